@@ -1,0 +1,31 @@
+using System.Collections;
+using System.Collections.Generic;
+
+namespace BBCloud
+{
+    public class FeaturesResponse : Cloud.Response
+    {
+        public List<FeatureManager.FeatureScheduleInfoDTO> Features
+        {
+            get
+            {
+                var features = new List<FeatureManager.FeatureScheduleInfoDTO>();
+                //read the collection of hashtables
+                var featureList = (ArrayList)data["upcoming"];
+                // An empty upcoming array gives an empty list.
+                foreach (Hashtable s in featureList)
+                {
+                    var feature = JsonSerializer.HashtableToObject<FeatureManager.FeatureScheduleInfoDTO>(s);
+                    // Every feature gets the same response-wide server time.
+                    feature.ServerTime = (long)(double)data["time"];
+
+                    //raw metadata has to be set manually
+                    feature.RawMetaData = (Hashtable)s["meta"];
+
+                    features.Add(feature);
+                }
+                return features;
+            }
+        }
+    }
+}

@@ -1,0 +1,36 @@
+using UnityEngine;
+using Spine;
+
+/// <summary>
+/// Requires a Spine skeleton on the same object; the handler subscribes in Start and is removed on
+/// destroy.
+/// </summary>
+[RequireComponent(typeof(SkeletonAnimation))]
+public class ConnectBusyBeesMapAnimationEffects : MonoBehaviour
+{
+    private SkeletonAnimation skeletonAnimation;
+
+    // Use this for initialization
+    void Start ()
+    {
+        skeletonAnimation = GetComponent<SkeletonAnimation>();
+        skeletonAnimation.state.Event += HandleAnimarionEvent; 
+    }
+
+    private void OnDestroy()
+    {
+        // If Start never ran, the skeleton field is null when this line runs.
+        skeletonAnimation.state.Event -= HandleAnimarionEvent;
+    }
+
+    private void HandleAnimarionEvent(Spine.AnimationState state, int trackIndex, Spine.Event animationEvent)
+    {
+        if (animationEvent.Data.Name == "'BOOM'")
+        {
+        }
+
+        if (animationEvent.Data.Name == "Bee buzzing by")
+        {
+        }
+    }
+}

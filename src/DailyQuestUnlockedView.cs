@@ -1,0 +1,18 @@
+using UnityEngine;
+using VelviNia.Foundation;
+
+public class DailyQuestUnlockedView : UIView
+{
+    public DailyQuestUnlockedView() : base()
+    {
+    }
+
+    /// <summary>
+    /// Closes with result 0, the only outcome.
+    /// </summary>
+    void Dismiss(UIEvent e)
+    {
+        this.Close(0);
+    }
+
+}

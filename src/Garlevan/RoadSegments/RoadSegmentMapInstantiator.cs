@@ -1,0 +1,10 @@
+namespace Garlevan.RoadSegments
+{
+    /// <summary>
+    /// Adds no members to MapInstantiator.
+    /// </summary>
+    public class RoadSegmentMapInstantiator : MapInstantiator
+    {
+
+    }
+}

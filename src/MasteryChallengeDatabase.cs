@@ -1,0 +1,81 @@
+using Synetro;
+
+/// <summary>
+/// Level database for the challenge; most lookups return invalid proxies or fixed values.
+/// </summary>
+public class MasteryChallengeDatabase : LevelDatabase
+{
+    public MasteryChallengeDatabase()
+    {
+    }
+
+    public override LevelProxy GetLevel(int levelIndex)
+    {
+        return LevelProxy.Invalid;
+    }
+
+    public LevelProxy GetLevelGroup(int tierIndex, int levelGroupIndex)
+    {
+        return LevelProxy.Invalid;
+    }
+
+    public LevelProxy GetDifficultyTier(int tierIndex)
+    {
+        // Negative tiers produce the invalid proxy instead of a proxy with a negative index.
+        if (tierIndex < 0)
+        {
+            return LevelProxy.Invalid;
+        }
+
+        LevelProxy tierLevelProxy = new LevelProxy(this, new[] { tierIndex });
+        return tierLevelProxy;
+    }
+
+    public override string GetAnalyticsDescriptor()
+    {
+        return string.Format("mastery-challenge-{0}", string.Empty);
+    }
+
+    public override string GetPersistedKey(LevelProxy levelProxy)
+    {
+        // Every level maps to the same persisted key, so no per-level data is stored under it.
+        return "DummyEntryMasteryChallenge";
+    }
+
+    /// <summary>
+    /// Saving goes through the manager, which persists the whole challenge state.
+    /// </summary>
+    public override void Save()
+    {
+        MasteryChallengeManager.Instance.Save();
+    }
+
+    public override ILevelAccomplishment GetLevelData(bool createIfNotExisting, LevelProxy levelProxy)
+    {
+        int levelIndex = levelProxy.Index;
+
+        //fake the levels as completed here before we hit the required level
+        int minPassedLevel = 0;
+
+        LevelAccomplishment acc = new LevelAccomplishment();
+        // With the minimum at 0, only the first level reports points; every other level gets an
+        // empty accomplishment.
+        if (levelIndex <= minPassedLevel)
+        {
+            // dummy stars
+            acc.Points = 1;
+        }
+
+        return acc;
+    }
+
+    public override void RemoveLevelData(LevelProxy levelProxy)
+    {
+
+    }
+
+    public override double GetGateProgress(LevelProxy levelProxy)
+    {
+        return 0d;
+    }
+}

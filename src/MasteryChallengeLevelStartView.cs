@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// Uses the base level start behaviour unchanged.
+/// </summary>
+public class MasteryChallengeLevelStartView : LevelStartViewBase {
+}
