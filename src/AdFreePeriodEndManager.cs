@@ -379,11 +379,45 @@ public class AdFreePeriodEndManager : MapPopupManager.IMapPopup {
     }
     
     public IEnumerator TryToShowNoAdsFreeSubscriptionViewAfterTrialEnded(Action<bool> callback) {
-        yield break;
+        if (!IsSubscriptionSystemActive || !IsEligibleForNoAdSubscription || !State.HasPlayerStartedFreeTrial
+            || IsTrialActive || IsSubscriptionActive || State.EndTrialSubscriptionViewShown) {
+            if (callback != null) callback(false);
+            yield break;
+        }
+
+        State.EndTrialSubscriptionViewShown = true;
+        Save();
+
+        var vs = UIViewManager.Instance.ShowView<NoAdsSubscriptionView>(true);
+        yield return vs.WaitForClose();
+        bool subscribed = (int)vs.ClosingResult == 1;
+        if (subscribed) {
+            yield return UIViewManager.Instance.ShowView<NoAdsSubscribeCelerationView>().WaitForClose();
+        }
+        if (callback != null) callback(subscribed);
     }
     
     public IEnumerator TryToShowNoAdsView(bool isOkWithAdsButtonVisible, Action<bool> callback = null) {
-        yield break;
+        if (!IsEligibleForNoAdSubscription) {
+            if (callback != null) callback(false);
+            yield break;
+        }
+
+        if (IsFreeTrialAvailable) {
+            var vs = UIViewManager.Instance.ShowView<NoAdsTrialView>(isOkWithAdsButtonVisible);
+            yield return vs.WaitForClose();
+            if ((int)vs.ClosingResult == 1) {
+                StartTrial(GetTrialDurationFromConfig());
+            }
+        } else {
+            var vs = UIViewManager.Instance.ShowView<NoAdsSubscriptionView>(false);
+            yield return vs.WaitForClose();
+            if ((int)vs.ClosingResult == 1) {
+                yield return UIViewManager.Instance.ShowView<NoAdsSubscribeCelerationView>().WaitForClose();
+            }
+        }
+
+        if (callback != null) callback(IsTrialActive);
     }
     #endregion No Ads Subscription View
 

@@ -193,6 +193,11 @@ public class Analytics : AnalyticsBase
         SynetroAnalytics.Instance.LogEvent(new TournamentCompletedEvent(rank, placement, rewards));
     }
 
+    public void LogChallengeChestOpened(int rank)
+    {
+        SynetroAnalytics.Instance.LogEvent(new ChallengeChestOpenedEvent(rank));
+    }
+
     public void LogNotificationRewardReceived(string rewards)
     {
         SynetroAnalytics.Instance.LogEvent(new NotificationRewardReceivedEvent(rewards));
@@ -814,6 +819,16 @@ public class Analytics : AnalyticsBase
         RequiredParam<int> ChallengeVersion { get; set; }
         RequiredParam<int> ChallengeId { get; set; }
         RequiredParam<int> ChallengeEntryId { get; set; }
+    }
+
+    [Event("challengeChestOpened")]
+    protected class ChallengeChestOpenedEvent : ChallengeBasicEvent
+    {
+        public ChallengeChestOpenedEvent(int rank)
+        {
+            ChestRank = rank;
+        }
+        RequiredParam<int> ChestRank { get; set; }
     }
 
     [Event("announcementAcceptClicked")]

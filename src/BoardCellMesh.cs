@@ -7,6 +7,7 @@ using UnityEngine;
 /// borders on selected sides.
 /// </summary>
 [ExecuteInEditMode()]
+[RequireComponent(typeof(MeshRenderer))]
 public class BoardCellMesh : UIWidget
 {
 	public Material borderMaterial;

@@ -96,7 +96,7 @@ public class CelebrationManager
         }
     }
 
-    public IEnumerator ShowCelebrationViewCr(RewardType rewardType, bool forceViewChange, params object[] optionalParameters)
+    public IEnumerator ShowCelebrationViewCr(RewardType rewardType, bool forceViewChange = false, params object[] optionalParameters)
     {
         // Resumes coin updates whenever this fiber exits, not only after the view closes.
         yield return new Fiber.OnExit(() => {

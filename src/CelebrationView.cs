@@ -255,7 +255,7 @@ public class CelebrationView : UIView
 			if (celItemComponent && otherParameters.Count > 0)
 			{
 				celItemComponent.Amount = (int)otherParameters[0];
-				celItemComponent.Init(otherParameters[1]);
+				celItemComponent.Init(otherParameters[1] as object[]);
 			}
 		}
 

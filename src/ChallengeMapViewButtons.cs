@@ -26,20 +26,20 @@ public class ChallengeMapViewButtons : UIView
             return;
         }
 
-        eventTimer.text = ChallengeManagerBase.Instance.GetTimeRemainingForChallengeAsString();
+        eventTimer.text = SocialChallengeManager.Instance.GetTimeRemainingForChallengeAsString();
 
         if (UIViewManager.Instance.IsEscapeKeyDownAndAvailable(gameObject.layer))
         {
             // Clears PlayingChallengeLevel before leaving for the main map, the same as the exit
             // button.
-            ChallengeManagerBase.Instance.PlayingChallengeLevel = false;
+            SocialChallengeManager.Instance.PlayingChallengeLevel = false;
             TransitionAnimation.TransitionToView<MapView>();
         }
     }
 
     private void ExitButtonClicked(UIEvent e)
     {
-        ChallengeManagerBase.Instance.PlayingChallengeLevel = false;
+        SocialChallengeManager.Instance.PlayingChallengeLevel = false;
         TransitionAnimation.TransitionToView<MapView>();
     }
 
@@ -60,7 +60,7 @@ public class ChallengeMapViewButtons : UIView
     public void CheckForChallengeCompleted()
     {
         // Completion is read only when this is called, which ViewWillAppear does.
-        isChallengeCompleted = ChallengeManagerBase.Instance.IsChallengeCompleted;
+        isChallengeCompleted = SocialChallengeManager.Instance.IsChallengeCompleted;
         if (isChallengeCompleted)
         {
             eventTimer.text = L.Get("Completed");

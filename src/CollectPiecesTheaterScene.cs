@@ -36,8 +36,8 @@ public class CollectPiecesTheaterScene : GameplayTheaterScene
 
 		for (int i = 0; i < level.enabledColours.Count; i++)
 		{
-			PieceColor enabledColour = level.enabledColours[i];
-			int amount = level.amountPerColor[enabledColour];
+			PieceColor enabledColour = (PieceColor)level.enabledColours[i];
+			int amount = level.amountPerColor[(int)enabledColour];
 			if (amount<=0) {
 				continue;
 			}

@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections;
-using Database;
+using static Database;
 using VelviNia.Validation;
 
 public class DailyQuestInfoDialog : MonoBehaviour
@@ -79,7 +79,7 @@ public class DailyQuestInfoDialog : MonoBehaviour
         // The booster wins over the ticket if both are given.
         if (boosterType != StartBoosterType.None)
         {
-            smallDialogIcon.SpriteName = BoosterDatabase.GetStartBoosterInfo(boosterType).spriteName;
+            smallDialogIcon.SpriteName = Database.BoosterDatabase.GetStartBoosterInfo(boosterType).spriteName;
             smallDialogItemAmount.text = "1";
         }
         else if (ticketRank != TournamentRank.None)
@@ -99,7 +99,7 @@ public class DailyQuestInfoDialog : MonoBehaviour
         bigDialogCoinAmount.text = coinAmount.ToString();
         if (boosterType != StartBoosterType.None)
         {
-            bigDialogBoosterIcon.SpriteName = BoosterDatabase.GetStartBoosterInfo(boosterType).spriteName;
+            bigDialogBoosterIcon.SpriteName = Database.BoosterDatabase.GetStartBoosterInfo(boosterType).spriteName;
         }
         else if (ticketRank != TournamentRank.None)
         {

@@ -147,6 +147,10 @@ public class DailyQuestManager : MapPopupManager.IMapPopup
 	{
 		if(e.type == GameEventType.LevelFailed)
 			EvaluateBadgeNotificationState();
+		// A solved quest level moves the ladder on; the reward waits on the quest view.
+		GameFlow.LevelFlowParameters data = e.context as GameFlow.LevelFlowParameters;
+		if(e.type == GameEventType.LevelSolved && data != null && data.levelType == GameFlow.LevelType.DailyQuest)
+			QuestLevelWasCompleted();
 	}
 	#endregion
 

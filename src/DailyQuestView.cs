@@ -195,6 +195,14 @@ public class DailyQuestView : UIView
 	private void InitializeDots()
 	{
 		List<UIInstantiator> dotInstantiatorList = new List<UIInstantiator>(dotRoot.GetComponentsInChildren<UIInstantiator>());
+		// A view without day dots gets one per quest day, named by its day index.
+		for (int i = 0; dotInstantiatorList.Count == i && i < DailyQuestConfig.DayItems.Count; i++)
+		{
+			GameObject dayDot = new GameObject(i.ToString());
+			dayDot.transform.parent = dotRoot.transform;
+			dayDot.transform.localPosition = new Vector3(i * 100f, 0f, 0f);
+			dotInstantiatorList.Add(dayDot.AddComponent<UIInstantiator>());
+		}
 
 		dotInstantiatorList.Sort(
 			(UIInstantiator a, UIInstantiator b) => {
@@ -579,7 +587,7 @@ public class DailyQuestView : UIView
 		currencyOverlay.PauseRefreshingCoins(true);
 		ManagerRepository.Get<UserSettingsManager>().AddCoins(info.Coins, "DailyQuest|Reward");
 
-		if (info.Booster != BoosterType.NONE) {
+		if (info.Booster != StartBoosterType.None) {
 			ManagerRepository.Get<BoostManager>().AddBooster(info.Booster, 1);
 			yield return FiberHelper.Wait(0.3f);
 			var boosterIconName = Database.BoosterDatabase.GetStartBoosterInfo(info.Booster).spriteName;
@@ -589,7 +597,7 @@ public class DailyQuestView : UIView
 			yield return AnimateCoins(1, posBegin, posEnd, scaleBegin, scaleEnd, boosterIconName);
 		}
 
-		if (info.Ticket != TicketType.NONE) {
+		if (info.Ticket != TournamentRank.None) {
 			yield return FiberHelper.Wait(0.3f);
 			ManagerRepository.Get<TournamentManager>().AddTicketsToUser(info.Ticket, 1);
 			var boosterIconName = "Ticket" + info.Ticket;

@@ -83,6 +83,30 @@ public class Database : ScriptableObject
         }
     }
 
+    /// <summary>
+    /// The challenge levels, read from the level database collection under the map name
+    /// "Challenge".
+    /// </summary>
+    public static ChallengeLevelDatabase ChallengeLevels
+    {
+        get
+        {
+            return VelviNia.Foundation.ManagerRepository.Get<LevelDatabaseCollection>().GetLevelDatabase<ChallengeLevelDatabase>("Challenge");
+        }
+    }
+
+    /// <summary>
+    /// The mastery challenge levels, read from the level database collection under the map name
+    /// "MasteryChallenge".
+    /// </summary>
+    public static MasteryChallengeDatabase MasteryChallengeDatabase
+    {
+        get
+        {
+            return VelviNia.Foundation.ManagerRepository.Get<LevelDatabaseCollection>().GetLevelDatabase<MasteryChallengeDatabase>("MasteryChallenge");
+        }
+    }
+
     private static Database instance;
 
 	public static Database Instance

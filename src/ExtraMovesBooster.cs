@@ -63,8 +63,8 @@ public class ExtraMovesBooster : BoosterAnimation {
             bool showButton = !gameView.board.IsCurrentTutorialStep(TutorialDismissType.UseBoosterExtraMoves);
 
             gameView.ShowBoosterMessage(StartBoosterType.ExtraMoves,
-                visible: true, showButton: showButton,
-                visibilityFlags: GameView.BoardVisibilityFlag.OutOfFocus);
+                showMessage: true, showButton: showButton,
+                boardVisibility: GameView.BoardVisibilityFlag.OutOfFocus);
 
             spineObject.PlayAnimation(0, "closed", true);
 
@@ -108,8 +108,8 @@ public class ExtraMovesBooster : BoosterAnimation {
         }
 
         if (titleAnimationFiber != null) titleAnimationFiber.Terminate();
-        gameView.ShowBoosterMessage(StartBoosterType.ExtraMoves, visible: false, showButton: false,
-                                    visibilityFlags: GameView.BoardVisibilityFlag.Normal);
+        gameView.ShowBoosterMessage(StartBoosterType.ExtraMoves, showMessage: false, showButton: false,
+                                    boardVisibility: GameView.BoardVisibilityFlag.Normal);
 
         if (false == useBooster) {            
             // User changed is mind, so let him use another booster.

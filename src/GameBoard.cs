@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using GameFlow;
+using static GameFlow;
 using Fibers;
 using UnityEngine;
 using NinjaUI;
@@ -2188,7 +2188,7 @@ public class GameBoard : MonoBehaviour {
 						}
 					}
 					// Landing animations play only when a single trapped, active cell is left.
-					s.JumpTo(jumpCell, moveFlowerBackInPlace: true, playLandingAnimations: trappedCells.Count == 1, startTime: cell.hitState.timing*0.05f);
+					s.JumpTo(jumpCell, true, trappedCells.Count == 1, cell.hitState.timing*0.05f);
 				}
 				else {
 					gameEventManager.Emit(GameEventType.PieceCleared, new ClearedPieceArgs { piece = s, hitCause = s.CurrentCell.hitState.cause });

@@ -49,6 +49,47 @@ public struct GameEventType
     public const int DraggedChain = 37;
     public const int HitPiece = 38;
     public const int JumperMonsterMoved = 39;
+    // ids 40 and up: events the board, the level session and the game's screens emit
+    public const int Score = 40; // points given on the board; value = points
+    public const int Points = 41; // bonus points given in the aftermath; value = points
+    public const int ChainResolved = 42; // context = the resolved chain (List<Hex>)
+    public const int PieceCleared = 43; // context = GameBoard.ClearedPieceArgs
+    public const int GameOver = 44; // context = LevelSession.SessionState, value = human level number
+    public const int OutOfMoves = 45;
+    public const int MoveMade = 46;
+    public const int Move = 47; // a move spent by the aftermath
+    public const int GoalAchieved = 48;
+    public const int BoosterUsed = 49; // context = StartBoosterType
+    public const int LevelEnded = 50; // value = human level number
+    public const int LevelSolved = 51; // value = human level number
+    public const int MapItemsNeedUpdating = 52;
+    public const int MapScreenStarted = 53;
+    public const int LevelTopologyActivated = 54;
+    public const int GameViewInitialized = 55; // value = level index
+    public const int BoardUpdated = 56; // context = GameBoard
+    public const int AwesomeMessage = 57;
+    public const int PowerbeeCascade = 58; // context = HitInfo, value = power level
+    public const int BusyBeeCreated = PowerbeeCascade; // the board counts cascading power pieces under this name
+    public const int BusyBeeCascadedFive = 59;
+    public const int BusyBeeCascadedWithabusyBee = 60;
+    public const int EnabledRemovable = 61;
+    public const int RemoveSpider = 62;
+    public const int RemoveGolem = 63;
+    public const int RemoveSlug = 64;
+    public const int HoneyRemoved = 65;
+    public const int SpreadWebToCell = 66;
+    public const int TimeBombsDestroyed = 67; // value = count
+    public const int SpecialBeesCreated = 68; // value = count
+    public const int JarsOpened = 69; // value = count
+    public const int FlowersCollected = 70; // value = count
+    public const int L1_FoodRemoved = 71; // value = count
+    public const int ClearImpossibleBoard = 72;
+    public const int StartSpawnSnacktimeBonus = 73;
+    public const int UsedFreeInSessionBooster = 74;
+    public const int ContinuePurchasedInSession = 75;
+    public const int FacebookKeyRequestFulfilled = 76;
+    public const int FacebookLifeRequestFulfilled = 77;
+    public const int FacebookTournamentLifeRequestFulfilled = 78;
 	
 	#region conversion to/from int
 

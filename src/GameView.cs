@@ -1,5 +1,5 @@
 using Code.System.SpecialContinue;
-using Database;
+using static Database;
 using Fibers;
 using ElraTro.Audio;
 using System.Collections;
@@ -743,7 +743,7 @@ public class GameView : UIView
                 // target.
                 var localPosition = GetProperReferenceBox().transform.localPosition;
                 var target = new Vector3(localPosition.x, localPosition.y);
-                board.transform.localPosition = FiberAnimation.LerpNoClamp(target + Vector3.down * (Screen.height + 500), target, t) + board.ScaleBoard(GetProperReferenceBox());
+                board.transform.localPosition = FiberAnimation.LerpNoClamp(target + Vector3.down * (Screen.height + 500), target, t) + board.ScaleBoard(GetProperReferenceBox(), true);
             }, false);
         }
     }
@@ -919,7 +919,7 @@ public class GameView : UIView
         activeScoreBar = aspectRatio >= 1f ? scoreBarPortrait : scoreBarLandscape;
         activeBottomBar = aspectRatio >= 1f ? bottomBarPortrait : bottomBarLandscape;
         activeCollectRow = aspectRatio >= 1f ? collectBoxRow : collectBoxRowLandscape;
-        activeCollectRow.GetComponent<Instantiator>().GetInstance<CollectBoxRow>().UpdateUI(null);
+        activeCollectRow.GetComponent<Instantiator.Instantiator>().GetInstance<CollectBoxRow>().UpdateUI(null);
         activeBoosterButtons = aspectRatio >= 1f ? boosterButtons : boosterButtonsLandscape;
 
         orientation = aspectRatio >= 1f ? OrientationType.Portrait : OrientationType.Landscape;

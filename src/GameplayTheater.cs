@@ -63,8 +63,8 @@ public class GameplayTheater : MonoBehaviour
         catch (System.Exception)
         {
         }
-        // The first scene whose goal type matches wins. If none matches, currentScene stays null
-        // and the Initialize call below throws.
+        // The first scene whose goal type matches wins. If none matches, a plain scene for the
+        // goal type is made.
         for (int i = 0; i < scenes.Length; i++)
         {
             var scene = scenes[i];
@@ -76,6 +76,8 @@ public class GameplayTheater : MonoBehaviour
                 break;
             }
         }
+        if (currentScene == null)
+            currentScene = GameplayTheaterScene.CreateDefault(goalType, scenesPivot);
 
         // Initialize
         currentScene.Initialize();

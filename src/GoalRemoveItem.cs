@@ -2,7 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using Fibers;
-using Database;
+using static Database;
 using VelviNia.Foundation;
 
 /// <summary>
@@ -51,7 +51,7 @@ public class GoalRemoveItem : LevelGoalBase
         base.InitAsObjective();
         LevelSession session = ManagerRepository.Get<LevelSession>();
 
-        itemObjectiveIcon.SpriteName = GoalsDatabase.GetInGameSpriteNameForGoalType(session.Level.goalType);
+        itemObjectiveIcon.SpriteName = Database.GoalsDatabase.GetInGameSpriteNameForGoalType(session.Level.goalType);
         shimmer.gameObject.SetActive(false);
         sparkles.Stop();
 
@@ -81,7 +81,7 @@ public class GoalRemoveItem : LevelGoalBase
             this.goalAmount.text = string.Format("{0}/{1}", session.GoalProgress, session.GoalAmount);
         }
 
-        this.itemIcon.SpriteName = GoalsDatabase.GetInGameSpriteNameForGoalType(session.Level.goalType);
+        this.itemIcon.SpriteName = Database.GoalsDatabase.GetInGameSpriteNameForGoalType(session.Level.goalType);
 
         // The honey pulse runs only for waffle goals and stops when the object is disabled.
         if (session.Level.goalType == GoalType.RemoveWaffles)

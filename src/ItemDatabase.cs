@@ -357,7 +357,7 @@ public class ItemDatabase : SingletonAsset<ItemDatabase>
 	/// Granting continues after a failure, so every known item is still given. Returns true for an
 	/// empty list. A null list throws.
 	/// </summary>
-	public bool GiveItems(List<ItemAmount> items, string causeTag)
+	public bool GiveItems(List<ItemAmount> items, string causeTag = null)
 	{
 		bool result = true;
 		foreach (ItemAmount item in items)

@@ -3,7 +3,7 @@ using System.Collections;
 using System;
 using Buildings;
 using Fibers;
-using Database;
+using static Database;
 using VelviNia.FacebookExtras;
 using VelviNia.Analytic;
 using VelviNia.Validation;

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using VelviNia.Foundation;
 using UnityEngine;
-using GameFlow;
+using static GameFlow;
 using VelviNia.PuzzleGame.HotStreak;
 using VelviNia.FeatureManager;
 using VelviNia.PuzzleGame.MainLevels;
@@ -14,6 +14,8 @@ using UnityEngine.Assertions;
 /// </summary>
 public class LevelStartView : LevelStartViewBase
 {
+    public enum LevelStartViewReturnAction { Back = 0, Play = 1 }
+
     [SerializeField] private GameObject closeButton;
     [SerializeField] private UISprite[] stars;
     [SerializeField] private GameObject gatePivot;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using VelviNia.Foundation;
 using VelviNia.PuzzleGame.MainLevels;
 using UnityEngine;
-using GameFlow;
+using static GameFlow;
 
 /// <summary>
 /// Shared level-start logic for goal text, booster buttons, booster purchase, and start or dismiss.

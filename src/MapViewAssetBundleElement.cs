@@ -16,7 +16,7 @@ public class MapViewAssetBundleElement : MonoBehaviour
 
     public Hashtable instantiatorParametersAsHashtable;
 
-    private Instantiator instantiator;
+    private Instantiator.Instantiator instantiator;
 
     private Fiber loadFiber;
 

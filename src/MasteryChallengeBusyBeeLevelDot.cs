@@ -63,6 +63,6 @@ public class MasteryChallengeBusyBeeLevelDot : MapDotBase
         disabledRoot.SetActive(!IsUnlocked);
 
         // Expects normal level metadata; any other metadata type gives null here.
-        objectiveIcon.SpriteName = Synetro.Database.GoalsDatabase.GetSpriteNameForGoalType(((this.LevelProxy.LevelMetaData as NormalLevelMetaData).goalType), LevelDifficulty.Normal);
+        objectiveIcon.SpriteName = Database.GoalsDatabase.GetSpriteNameForGoalType(((this.LevelProxy.LevelMetaData as NormalLevelMetaData).goalType), LevelDifficulty.Normal);
     }
 }

@@ -155,7 +155,7 @@ public class MasteryChallengeBusyBeeMapView : MapViewBase {
             titleText = L.Get("Level " + levelProxy.DisplayName)
         };
 
-        Synetro.GameFlow.StartNewGameFlow(levelFlowParameters);
+        GameFlow.StartNewGameFlow(levelFlowParameters);
     }
 
 

@@ -1,7 +1,7 @@
 using Synetro;
 
 /// <summary>
-/// Level database for the challenge; most lookups return invalid proxies or fixed values.
+/// Level database for the challenge: each set is a tier whose children are the set's levels.
 /// </summary>
 public class MasteryChallengeDatabase : LevelDatabase
 {
@@ -11,12 +11,14 @@ public class MasteryChallengeDatabase : LevelDatabase
 
     public override LevelProxy GetLevel(int levelIndex)
     {
-        return LevelProxy.Invalid;
+        return GetLevelGroup(MasteryChallengeManager.Instance.CurrentSetId, levelIndex);
     }
 
     public LevelProxy GetLevelGroup(int tierIndex, int levelGroupIndex)
     {
-        return LevelProxy.Invalid;
+        // The set's tier holds its levels as children.
+        LevelProxy tier = GetDifficultyTier(tierIndex);
+        return tier.IsValid && levelGroupIndex >= 0 ? tier.CreateChildProxy(levelGroupIndex) : LevelProxy.Invalid;
     }
 
     public LevelProxy GetDifficultyTier(int tierIndex)

@@ -12,7 +12,7 @@ public abstract class TournamentLeaderboardViewBase : UIView
 	protected UILabel timerLabel;
 
     [SerializeField]
-    protected Instantiator myItemObjectInstantiator;
+    protected Instantiator.Instantiator myItemObjectInstantiator;
 
     [SerializeField]
     protected GameObject elementPrefab;

@@ -3,7 +3,7 @@ using System.Collections;
 
 using Buildings;
 
-using Database;
+using static Database;
 
 using Fibers;
 

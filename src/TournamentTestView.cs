@@ -48,7 +48,7 @@ public class TournamentTestView : UIView
         }));
     }
 
-    void Join(TournamentCloudManager.Type type)
+    void Join(TournamentRank type)
     {
         var tcm = ManagerRepository.Get<TournamentCloudManager>();
         FiberCtrl.Pool.Run(tcm.Join(type, 
@@ -67,17 +67,17 @@ public class TournamentTestView : UIView
 
     private void JoinBronzeClicked(UIEvent e)
     {
-        Join(TournamentCloudManager.Type.Bronze);
+        Join(TournamentRank.Bronze);
     }
 
     private void JoinSilverClicked(UIEvent e)
     {
-        Join(TournamentCloudManager.Type.Silver);
+        Join(TournamentRank.Silver);
     }
 
     private void JoinGoldClicked(UIEvent e)
     {
-        Join(TournamentCloudManager.Type.Gold);
+        Join(TournamentRank.Gold);
     }
 
     private void SubmitNewBestClicked(UIEvent e)

@@ -242,6 +242,18 @@ public class TournamentView : UIView
 		this.cloudClient = ManagerRepository.Get<CloudClient>();
 		ManagerRepository.Get<TournamentManager>().PlayingTournamentLevel = true;
 		this.ChangeBackground();
+		// A view without dot markers gets one per tournament level under the dot pool.
+		if (this.levelDotsPositions.Count == 0)
+		{
+			int levelCount = ManagerRepository.Get<LevelDatabaseCollection>().GetLevelDatabase<TournamentLevelDatabase>((MapIdentifier)"Tournament").NumberOfAvailableLevels;
+			for (int i = 0; i < levelCount; i++)
+			{
+				Transform marker = new GameObject("LevelMarker" + i).transform;
+				marker.parent = this.dotPool;
+				marker.localPosition = new Vector3(0f, i * 100f, 0f);
+				this.levelDotsPositions.Add(marker);
+			}
+		}
 		for (int i = 0; i < this.levelDotsPositions.Count; i++)
 		{
 			Transform transform = this.levelDotsPositions[i];
@@ -346,8 +358,8 @@ public class TournamentView : UIView
 			gameObject.gameObject.SetActive(false);
 		}
 		int num = 0;
-		// None and Bronze share background 0, and any other rank also falls back to 0. Gold needs
-		// at least three backgrounds.
+		// None and Bronze share background 0, and any other rank also falls back to 0. A view with
+		// fewer backgrounds than the rank's keeps them all hidden.
 		switch (this.rank)
 		{
 		case TournamentRank.None:
@@ -361,7 +373,10 @@ public class TournamentView : UIView
 			num = 2;
 			break;
 		}
-		this.backgrounds[num].gameObject.SetActive(true);
+		if (num < this.backgrounds.Length)
+		{
+			this.backgrounds[num].gameObject.SetActive(true);
+		}
 	}
 
 	private IEnumerator ShowTournamentSelectView(Action<bool> continueFlow)

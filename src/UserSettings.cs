@@ -28,6 +28,8 @@ public class PrivateUserSettings
 		ThemeHuntManagerState = new VelviNia.PuzzleGame.ThemeHunt.ThemeHuntManagerBase.PersistableState();
 		ReengagementRewardsState = new VelviNia.PuzzleGame.ReengagementRewards.PersistableState();
 		FeatureManagerState = new VelviNia.FeatureManager.FeatureManagerPersistableState();
+		MasteryChallengeManagerState = new MasteryChallengeManager.PersistableState();
+		AdFreePeriodEndManagerState = new AdFreePeriodEndManager.PersistableState();
 		// Paying status is seeded from player prefs, so a newly built settings object reflects it
 		// without any saved JSON.
 		IsPayingUser = SynetroPlayerPrefs.GetBool("PersistIsPayingUser", false);
@@ -72,6 +74,18 @@ public class PrivateUserSettings
 
 	[JsonSerializable("rer")]
 	public VelviNia.PuzzleGame.ReengagementRewards.PersistableState ReengagementRewardsState { get; set; }
+
+	[JsonSerializable("mcs")]
+	public MasteryChallengeManager.PersistableState MasteryChallengeManagerState { get; set; }
+
+	[JsonSerializable("afp")]
+	public AdFreePeriodEndManager.PersistableState AdFreePeriodEndManagerState { get; set; }
+
+	[JsonSerializable("ssa")]
+	public bool IsSubscriptionSystemActivated { get; set; }
+
+	[JsonSerializable("npa")]
+	public bool IsNoAdsPackSystemActivated { get; set; }
 
 	[JsonSerializable("li")]
 	public int Lives { get; set; }

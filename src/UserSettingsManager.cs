@@ -600,6 +600,66 @@ public class UserSettingsManager
 		}
 	}
 
+	//--------------------------------------------------------------------------
+	public AdFreePeriodEndManager.PersistableState AdFreePeriodEndManagerState
+	{
+		get
+		{
+			return localSettings.Private.AdFreePeriodEndManagerState;
+		}
+		set
+		{
+			localSettings.Private.AdFreePeriodEndManagerState = value;
+			SaveLocalPrivateUserSettings();
+		}
+	}
+
+	public bool IsSubscriptionSystemActivated
+	{
+		get
+		{
+			return localSettings.Private.IsSubscriptionSystemActivated;
+		}
+		set
+		{
+			localSettings.Private.IsSubscriptionSystemActivated = value;
+			SaveLocalPrivateUserSettings();
+		}
+	}
+
+	public bool IsNoAdsPackSystemActivated
+	{
+		get
+		{
+			return localSettings.Private.IsNoAdsPackSystemActivated;
+		}
+		set
+		{
+			localSettings.Private.IsNoAdsPackSystemActivated = value;
+			SaveLocalPrivateUserSettings();
+		}
+	}
+
+	/// <summary>
+	/// A player who already pays (bought anything, which removes ads) is not offered the ad-free
+	/// trial or subscription.
+	/// </summary>
+	public bool IsEligibleForNoAdFreeTrial
+	{
+		get
+		{
+			return !localSettings.Private.IsPayingUser;
+		}
+	}
+
+	public bool IsEligibleForNoAdSubscription
+	{
+		get
+		{
+			return !localSettings.Private.IsPayingUser;
+		}
+	}
+
 	#endregion
 
 	//--------------------------------------------------------------------------

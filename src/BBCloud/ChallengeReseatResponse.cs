@@ -4,13 +4,13 @@ namespace BBCloud
 {
     public class ChallengeReseatResponse : Cloud.Response
     {
-        public ChallengeManagerBase.UserEntry UserEntry
+        public SocialChallengeManager.UserEntry UserEntry
         {
             get
             {
                 // Each read parses a new UserEntry from the hashtable.
                 Hashtable entry = (Hashtable)data["userEntry"];
-                ChallengeManagerBase.UserEntry userEntry = JsonSerializer.HashtableToObject<ChallengeManagerBase.UserEntry>(entry);
+                SocialChallengeManager.UserEntry userEntry = JsonSerializer.HashtableToObject<SocialChallengeManager.UserEntry>(entry);
                 return userEntry;
             }
         }

@@ -4,13 +4,13 @@ namespace BBCloud
 {
     public class ChallengeStatusResponse : Cloud.Response
     {
-        public ChallengeManagerBase.UserEntry UserEntry
+        public SocialChallengeManager.UserEntry UserEntry
         {
             get
             {
                 // userEntry must be a JSON object, or this cast throws.
                 Hashtable entry = (Hashtable)data["userEntry"];
-                ChallengeManagerBase.UserEntry userEntry = JsonSerializer.HashtableToObject<ChallengeManagerBase.UserEntry>(entry);
+                SocialChallengeManager.UserEntry userEntry = JsonSerializer.HashtableToObject<SocialChallengeManager.UserEntry>(entry);
                 return userEntry;
             }
         }

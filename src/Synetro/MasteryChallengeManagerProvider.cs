@@ -31,35 +31,65 @@ namespace Synetro
             get { return configurationManager.Config.MasteryChallengeConfig; }
         }
 
-        /// <summary>
-        /// Always returns null; callers that dereference the database get a null reference.
-        /// </summary>
-        public MasteryChallengeDatabase GetMasteryChallengeDatabase()
+        public void SavePersistableState()
         {
-            return null;
+            VelviNia.Foundation.ManagerRepository.Get<UserSettingsManager>().SaveLocalPrivateUserSettings();
         }
 
         /// <summary>
-        /// The popup, reward and map view members complete immediately and do nothing.
+        /// One database holds every challenge set; the manager's current set picks the levels in it.
         /// </summary>
-        public IEnumerator ShowStartPopup(bool isReminder)
+        public MasteryChallengeDatabase GetMasteryChallengeDatabase(GoalType goalType)
         {
-            yield break;
+            return Database.MasteryChallengeDatabase;
+        }
+
+        /// <summary>
+        /// The set of a goal type is the position of its entry in the configured level
+        /// requirements; -1 when the goal type has no entry or the database has no such set.
+        /// </summary>
+        public int GetSetId(GoalType goalType)
+        {
+            List<MasteryChallengeLevelRequirements> requirements = Config.MasteryChallengeLevelRequirements;
+            if (requirements == null)
+            {
+                return -1;
+            }
+            for (int i = 0; i < requirements.Count; i++)
+            {
+                if (requirements[i].GoalType == goalType.ToString())
+                {
+                    return i < Database.MasteryChallengeDatabase.NumberOfAvailableLevels ? i : -1;
+                }
+            }
+            return -1;
+        }
+
+        public IEnumerator ShowStartPopup()
+        {
+            yield return UIViewManager.Instance.ShowView<MasteryChallengeStartView>().WaitForClose();
         }
 
         public IEnumerator ShowEndPopup()
         {
-            yield break;
+            yield return UIViewManager.Instance.ShowView<MasteryChallengeEndView>().WaitForClose();
         }
 
+        /// <summary>
+        /// The items are granted before the reward view opens, so closing the view keeps them.
+        /// </summary>
         public IEnumerator ClaimReward(List<ItemAmount> rewardItems)
         {
-            yield break;
+            if (rewardItems != null)
+            {
+                SingletonAsset<ItemDatabase>.Instance.GiveItems(rewardItems, "MasteryChallenge|Reward");
+            }
+            yield return UIViewManager.Instance.ShowView<MasteryChallengeRewardView>(rewardItems).WaitForClose();
         }
 
-        public Type GetMapViewType()
+        public void ShowMapView(GoalType goalType)
         {
-            return null;
+            UIViewManager.Instance.FadeAndSwitchView<MasteryChallengeBusyBeeMapView>();
         }
     }
 }

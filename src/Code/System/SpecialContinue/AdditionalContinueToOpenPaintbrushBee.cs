@@ -16,13 +16,10 @@ public class SpecialContinueConfig
 
 namespace Code.System.SpecialContinue
 {
-	using GameFlow;
-	using LegacyResources.StaticConfig;
+	using static GameFlow;
 	using Synetro;
-	using VelviNia.PlayerRewardOffers.Model;
 	using VelviNia.Foundation;
 	using VelviNia.PuzzleGame.MainLevels;
-	using VelviNia.PuzzleGame.SpecialContinue.PublicScripts.API;
 	using UnityEngine;
 
 	public class SpecialContinueManager

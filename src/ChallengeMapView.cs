@@ -1,0 +1,185 @@
+using System.Collections;
+using Synetro;
+using VelviNia.Foundation;
+using UnityEngine;
+
+/// <summary>
+/// Map of the social challenge: its levels and chests, progress from SocialChallengeManager. On
+/// opening it reads the player's entry from the server and offers to send a completion the server
+/// did not get. A level dot starts ChallengeLevelGameFlow, a chest dot opens ChallengeChestView.
+/// </summary>
+public class ChallengeMapView : MapViewBase
+{
+	protected override IEnumerator StartupSequence()
+	{
+		SocialChallengeManager manager = SocialChallengeManager.Instance;
+		manager.PlayingChallengeLevel = true;
+
+		yield return manager.UpdateStatus(null);
+
+		if (manager.GetPersistedUnsubmittedLevelCompleted() != -1)
+		{
+			yield return UIViewManager.Instance.ShowView<ChallengeSubmitLevelCompletedView>().WaitForClose();
+		}
+
+		yield return AnimatePlayerAvatarIfProgress();
+
+		if (levelToShowAtStartup.IsValid)
+		{
+			TryShowLevelStartView(levelToShowAtStartup.Index);
+			levelToShowAtStartup = LevelProxy.Invalid;
+		}
+	}
+
+	IEnumerator AnimatePlayerAvatarIfProgress()
+	{
+		if (didProgress && levelToFocus.IsValid)
+		{
+			yield return MovePlayerAvatar(levelToFocus.PreviousLevel, levelToFocus);
+		}
+	}
+
+	protected override bool LastPlayedLevelBelongsToCurrentMap()
+	{
+		return lastLevelPlayedType == GameFlow.LevelType.Challenge.ToString();
+	}
+
+	protected override MapStreamer.IDataProvider GetMapStreamerDataProvider
+	{
+		get { return null; }
+	}
+
+	protected override void SubscribeToFriendsAndSettingsSynced(System.Action callback)
+	{
+	}
+
+	protected override void UnsubscribeToFriendsAndSettingsSynced(System.Action callback)
+	{
+	}
+
+	protected override void SubscribeToVIPStateChange(System.Action<bool> callback)
+	{
+	}
+
+	protected override void UnsubscribeToVIPStateChange(System.Action<bool> callback)
+	{
+	}
+
+	protected override UIViewManager.UIViewState ShowNoMoreLivesView()
+	{
+		return UIViewManager.Instance.ShowView<NoMoreLivesView>();
+	}
+
+	/// <summary>
+	/// A chest shows its rewards and lets the player claim it; an open level starts.
+	/// </summary>
+	protected override void HandleScrollPanelClicked(MapDotBase mapDot)
+	{
+		ChallengeGateDot gateDot = mapDot as ChallengeGateDot;
+		if (gateDot != null)
+		{
+			UIViewManager.Instance.ShowView<ChallengeChestView>(gateDot.GetChestInformation());
+			return;
+		}
+		ChallengeLevelDot levelDot = mapDot as ChallengeLevelDot;
+		if (levelDot != null && levelDot.IsUnlocked)
+		{
+			TryShowLevelStartView(levelDot.DotId);
+		}
+	}
+
+	protected override void OnAndroidBackButton()
+	{
+		SocialChallengeManager.Instance.PlayingChallengeLevel = false;
+		UIViewManager.Instance.FadeAndSwitchView<MapView>();
+	}
+
+	protected override void OnApplicationWillEnterForeground()
+	{
+	}
+
+	protected override MapAvatarController.IDataRetriever GetMapAvatarDataRetriever()
+	{
+		return new MapAvatarDataRetriever(this, ManagerRepository.Get<CloudClient>(), ManagerRepository.Get<VipManager>());
+	}
+
+	protected override UIViewManager.UIViewState ShowMapButtonView()
+	{
+		return UIViewManager.Instance.ShowView<ChallengeMapViewButtons>();
+	}
+
+	protected override LevelProxy FarthestCompletedLevel
+	{
+		get { return Database.ChallengeLevels.GetLevel(SocialChallengeManager.Instance.PublicState.UserEntry.HighestLevelCompleted); }
+	}
+
+	protected override LevelProxy FarthestUnlockedLevel
+	{
+		get { return Database.ChallengeLevels.GetLevel(SocialChallengeManager.Instance.HighestLevelUnlocked); }
+	}
+
+	/// <summary>
+	/// With no lives left the out of lives flow runs instead of the level.
+	/// </summary>
+	void TryShowLevelStartView(int dotId)
+	{
+		if (ManagerRepository.Get<UserSettingsManager>().Lives <= 0)
+		{
+			FiberCtrl.Pool.Run(HandleOutOfLives(), bucket: false);
+			return;
+		}
+		LevelProxy levelProxy = Database.ChallengeLevels.GetChallengeLevel(dotId);
+		GameFlow.StartNewGameFlow(new GameFlow.LevelFlowParameters
+		{
+			levelProxy = levelProxy,
+			levelIndex = dotId,
+			levelType = GameFlow.LevelType.Challenge,
+			titleText = string.Format(L.Get("Challenge Level {0}"), dotId + 1)
+		});
+	}
+
+	protected class MapAvatarDataRetriever : Synetro.MapAvatarDataProvider, MapAvatarController.IDataRetriever, MapAvatar.IDataRetriever
+	{
+		readonly MapViewBase mapViewBase;
+
+		public MapAvatarDataRetriever(MapViewBase mapViewBase, CloudClient cloudClient, VipManager vipManager) : base(cloudClient, vipManager)
+		{
+			this.mapViewBase = mapViewBase;
+		}
+
+		public Transform GetAvatarRoot
+		{
+			get { return mapViewBase.ScrollPanel.ScrollRoot; }
+		}
+
+		public int GetFarthestUnlockedLevel
+		{
+			get { return SocialChallengeManager.Instance.HighestLevelUnlocked; }
+		}
+
+		public bool CanShowOtherAvatars
+		{
+			get { return false; }
+		}
+
+		public AnimationCurve GetMovementCurve
+		{
+			get { return Database.Curves.MapAvatarMovementCurve; }
+		}
+
+		public System.Collections.Generic.List<MapAvatarController.IAvatarsInfoProvider> GetAvatarsList
+		{
+			get { return null; }
+		}
+
+		public Vector3 GetDotPosition(int dotIndex)
+		{
+			Vector3 position;
+			if (mapViewBase.mapStreamer.TryGetDotPosition(dotIndex, out position))
+			{
+				return position;
+			}
+			return new Vector3(0f, 0f, -9999f);
+		}
+	}
+}

@@ -1,0 +1,44 @@
+using VelviNia.Foundation;
+using UnityEngine;
+
+/// <summary>
+/// The main map's buttons over the map: lives bar (with the time to the next life), coins and
+/// scrolling by 40 levels. Parameters: [0] the MapView.
+/// </summary>
+public class MapViewButtons : MapButtonView
+{
+    [SerializeField] private CoinsButton coinsButton;
+
+    private MapView mapView;
+
+    public CoinsButton CoinsButton
+    {
+        get { return coinsButton; }
+    }
+
+    protected override void ViewLoad(object[] parameters)
+    {
+        mapView = (parameters != null && parameters.Length > 0) ? parameters[0] as MapView : null;
+    }
+
+    void Update()
+    {
+        timeLeftLabel.text = ManagerRepository.Get<LivesManager>().GetTimeLeftString();
+    }
+
+    void ScrollUpClicked(UIEvent e)
+    {
+        if (mapView != null)
+        {
+            mapView.RefocusCameraOnLevel(1);
+        }
+    }
+
+    void ScrollDownClicked(UIEvent e)
+    {
+        if (mapView != null)
+        {
+            mapView.RefocusCameraOnLevel(-1);
+        }
+    }
+}

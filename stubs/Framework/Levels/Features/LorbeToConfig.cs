@@ -1,0 +1,12 @@
+// Replacement for the maker's LorbeTo analytics library: the configuration's "AnalyticsConfig" section.
+namespace LorbeTo
+{
+	public class Config
+	{
+		[JsonSerializable("Enabled")]
+		public bool Enabled { get; set; }
+
+		[JsonSerializable("EventsToSkip", typeof(string))]
+		public System.Collections.Generic.List<string> EventsToSkip { get; set; }
+	}
+}

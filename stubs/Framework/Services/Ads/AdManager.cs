@@ -1,0 +1,113 @@
+// Stand-in for the maker's ad manager (AdManager): no banner or interstitial is ever shown; a rewarded video is always ready and reports it was watched to its end.
+using System;
+using System.Collections;
+using UnityEngine;
+using VelviNia.PuzzleGame.MainLevels;
+
+public class AdManager : AdManagerBase
+{
+	private const string PrefsTotalInterstitialsShown = "AdManagerTotalInterstitialsShown";
+
+	public bool IsInitialized { get; private set; }
+
+	public bool IsBannerRequested { get; private set; }
+
+	/// <summary>
+	/// True after a video was asked for at a level start (it loads at once).
+	/// </summary>
+	public bool IsFreeBoostVideoLoaded { get; private set; }
+
+	/// <summary>
+	/// How many rewarded videos were "watched" this session.
+	/// </summary>
+	public int RewardedVideosWatched { get; private set; }
+
+	/// <summary>
+	/// Interstitials ever shown to this player: none are shown here, so it stays at what was saved.
+	/// </summary>
+	public int PersistedTotalInterstitialsShown
+	{
+		get { return SynetroPlayerPrefs.GetInt(PrefsTotalInterstitialsShown, 0); }
+	}
+
+	public bool IsRewardedVideoAvailable
+	{
+		get { return true; }
+	}
+
+	public void InitializeIfEnabled()
+	{
+		IsInitialized = true;
+	}
+
+	public void RequestBannerAd()
+	{
+		IsBannerRequested = true;
+	}
+
+	/// <summary>
+	/// No banner is shown.
+	/// </summary>
+	public void ShowBannerAd()
+	{
+		IsBannerShowing = false;
+	}
+
+	public IEnumerator ShowStartSessionInterstitial()
+	{
+		yield break;
+	}
+
+	public void RequestSceneTransitionInterstitial()
+	{
+	}
+
+	public IEnumerator ShowSceneTransitionInterstitial()
+	{
+		yield break;
+	}
+
+	/// <summary>
+	/// Waits while an interstitial is on screen: there never is one.
+	/// </summary>
+	public IEnumerator WaitForInterstitialShowing()
+	{
+		yield break;
+	}
+
+	public void RequestFreeBoostVideoForLevel()
+	{
+		IsFreeBoostVideoLoaded = true;
+	}
+
+	/// <summary>
+	/// The free-booster video is offered when the settings allow it, the player has reached the
+	/// settings' level, and a video was asked for.
+	/// </summary>
+	public bool IsFreeBoostVideoEnabledForLevel()
+	{
+		AdConfig config = ActiveConfiguration;
+		if (!config.FreeBoostVideoEnabled || AdsHiddenForPurchase || !IsFreeBoostVideoLoaded)
+		{
+			return false;
+		}
+		MainProgressionManager progression = MainProgressionManager.Instance;
+		return progression == null || progression.GetFarthestUnlockedLevelHumanNumber() >= config.FreeBoostVideoLevelRequired;
+	}
+
+	/// <summary>
+	/// "Plays" a rewarded video: nothing is shown; one frame later the callback hears it was watched
+	/// to its end.
+	/// </summary>
+	public IEnumerator ShowRewardedVideo(Action<bool> videoCompleted)
+	{
+		yield return null;
+		RewardedVideosWatched++;
+		IsFreeBoostVideoLoaded = false;
+		Debug.Log("Ads stand-in: rewarded video watched to its end");
+		if (videoCompleted != null)
+		{
+			videoCompleted(true);
+		}
+	}
+}

@@ -1,0 +1,103 @@
+// Stand-in for the maker's ad manager base (AdManagerBase): ad settings from the configuration's "AdConfig" section, banners and interstitials that never show.
+using System.Collections.Generic;
+
+public class AdManagerBase
+{
+	/// <summary>
+	/// The configuration's "AdConfig" section: one set of ad settings, the active one.
+	/// </summary>
+	public class AdConfigContainer
+	{
+		public AdConfigContainer()
+		{
+			Config = new AdConfig();
+		}
+
+		[JsonSerializable("Config")]
+		public AdConfig Config { get; set; }
+	}
+
+	public class AdConfig
+	{
+		public AdConfig()
+		{
+			WatchVideoGetLifeRegenerationSeconds = 1800;
+			FreeBoostVideoEnabled = true;
+			FreeBoostVideoLevelRequired = 5;
+		}
+
+		/// <summary>
+		/// Seconds between two videos watched for a life.
+		/// </summary>
+		[JsonSerializable("WatchVideoGetLifeRegenerationSeconds")]
+		public int WatchVideoGetLifeRegenerationSeconds { get; set; }
+
+		/// <summary>
+		/// Whether a level start offers a free booster for watching a video.
+		/// </summary>
+		[JsonSerializable("FreeBoostVideoEnabled")]
+		public bool FreeBoostVideoEnabled { get; set; }
+
+		/// <summary>
+		/// The human level number from which the free-booster video is offered.
+		/// </summary>
+		[JsonSerializable("FreeBoostVideoLevelRequired")]
+		public int FreeBoostVideoLevelRequired { get; set; }
+	}
+
+	/// <summary>
+	/// A source of local (house) banners, such as cross promotions.
+	/// </summary>
+	public interface ILocalBanner
+	{
+		string GetTexturePath();
+
+		void OnBannerClicked();
+
+		ILocalBanner TryGetLocalBanner();
+	}
+
+	private readonly List<ILocalBanner> localBannerManagers = new List<ILocalBanner>();
+
+	/// <summary>
+	/// The ad settings in force, read from the current configuration on each access.
+	/// </summary>
+	public AdConfig ActiveConfiguration
+	{
+		get
+		{
+			Synetro.ConfigurationManagerBase configurationManager = Synetro.ConfigurationManagerBase.Current;
+			AdConfigContainer container = configurationManager != null ? configurationManager.GetConfig<AdConfigContainer>() : null;
+			return container != null && container.Config != null ? container.Config : new AdConfig();
+		}
+	}
+
+	/// <summary>
+	/// True once a purchase was validated: the player pays, so ads are hidden.
+	/// </summary>
+	public bool AdsHiddenForPurchase { get; private set; }
+
+	public bool IsBannerShowing { get; protected set; }
+
+	public List<ILocalBanner> LocalBannerManagers
+	{
+		get { return localBannerManagers; }
+	}
+
+	public void RegisterLocalBannerManager(ILocalBanner localBanner)
+	{
+		if (localBanner != null && !localBannerManagers.Contains(localBanner))
+		{
+			localBannerManagers.Add(localBanner);
+		}
+	}
+
+	/// <summary>
+	/// A purchase went through: the ads on screen are taken away.
+	/// </summary>
+	public void HandlePurchaseValidated()
+	{
+		AdsHiddenForPurchase = true;
+		IsBannerShowing = false;
+	}
+}

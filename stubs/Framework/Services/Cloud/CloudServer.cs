@@ -1,0 +1,497 @@
+// Stand-in for the game server itself: keeps in memory what the game sends and answers from it (no network, no other players).
+using System;
+using System.Collections;
+using System.Collections.Generic;
+
+/// <summary>
+/// The server's side of every request. Arguments and answers pass through JSON, as on the wire, so
+/// every number arrives as a double and nothing is shared with the caller's objects. The only player
+/// is this device (and its signed-in user, if any): every list answered holds the player's own
+/// entries and nothing else.
+/// Methods (arguments → answer keys):
+///   tournament/status     {}                                        → tournament state (below)
+///   tournament/join       type, firstName, facebookId               → state; error while one runs
+///   tournament/submitScore tournamentId, leaderboard, score, stars  → state; the best score per board is kept
+///   tournament/present    tournamentId                              → state + presentResult (0 failed, 1 presented, 2 already); the tournament is then over
+///     state: joined, type, tournamentId, periodId, resultPresented, endsIn, closesIn (seconds), scores [{score, stars, firstName, facebookId, deviceId, userId, leaderboard}]
+///   challenge/status      {}                                        → userEntry {challengeId, challengeEntryId, periodId, highestLevelCompleted, highestChestOpened}, secondsLeft
+///   challenge/submit      userEntry (progress), any other keys      → submitted (true), userEntry; every submission is kept (ChallengeSubmissions)
+///   challenge/reseat      userEntry (optional progress)             → userEntry
+///   challenge/getOtherPlayers {}                                    → entries [], users [] (no other players)
+///   features/get          {}                                        → upcoming (the features put in <see cref="UpcomingFeatures"/>), time (server seconds since 1970)
+///   leaderboards/submitScore leaderboard, score                     → score {leaderboard, score, userId} (best kept; needs a signed-in user)
+///   leaderboards/getScores leaderboards [ids]                       → scores {"id": [score...]}
+///   userSettings/get | create | update                              → see CloudClient
+///   friendsAndSettings/get {}                                       → friends [], settings []
+/// An unknown method answers an error.
+/// </summary>
+public class CloudServer
+{
+	public enum PresentResult
+	{
+		Failed = 0,
+		Presented = 1,
+		AlreadyPresented = 2
+	}
+
+	public CloudServer()
+	{
+		TournamentDuration = TimeSpan.FromMinutes(4320);
+		ChallengeDuration = TimeSpan.FromDays(7);
+		UpcomingFeatures = new ArrayList();
+	}
+
+	/// <summary>
+	/// The device the client registered (its cloud id).
+	/// </summary>
+	public string DeviceId { get; set; }
+
+	/// <summary>
+	/// The signed-in user's cloud id, or null.
+	/// </summary>
+	public string UserId { get; set; }
+
+	/// <summary>
+	/// Stand-in setting for tests: shifts the server's clock (for example past a tournament's end).
+	/// </summary>
+	public TimeSpan ClockOffset { get; set; }
+
+	public DateTime UtcNow
+	{
+		get { return DateTime.UtcNow + ClockOffset; }
+	}
+
+	/// <summary>
+	/// How long a tournament runs from the moment it is joined.
+	/// </summary>
+	public TimeSpan TournamentDuration { get; set; }
+
+	/// <summary>
+	/// How long a challenge runs from its first request.
+	/// </summary>
+	public TimeSpan ChallengeDuration { get; set; }
+
+	/// <summary>
+	/// Feature schedules the server announces (Hashtables as the features response reads them);
+	/// empty unless a test puts some in.
+	/// </summary>
+	public ArrayList UpcomingFeatures { get; private set; }
+
+	// tournament
+	int tournamentCounter;
+	bool tournamentJoined;
+	int tournamentType;
+	int tournamentId = -1;
+	int periodId = -1;
+	DateTime tournamentEnd;
+	bool resultPresented;
+	readonly List<Hashtable> tournamentScores = new List<Hashtable>();
+	string playerFirstName = string.Empty;
+	string playerFacebookId = string.Empty;
+
+	// challenge
+	int challengeCounter;
+	Hashtable challengeEntry;
+	DateTime challengeEnd = DateTime.MinValue;
+	readonly List<Hashtable> challengeSubmissions = new List<Hashtable>();
+
+	// settings and leaderboards, by user id
+	readonly Dictionary<string, Hashtable> userSettings = new Dictionary<string, Hashtable>();
+	readonly Dictionary<int, Dictionary<string, int>> leaderboards = new Dictionary<int, Dictionary<string, int>>();
+
+	/// <summary>
+	/// Every challenge submission received, in order (copies).
+	/// </summary>
+	public List<Hashtable> ChallengeSubmissions
+	{
+		get { return challengeSubmissions; }
+	}
+
+	/// <summary>
+	/// The tournament scores kept (copies of what was submitted, best per board).
+	/// </summary>
+	public List<Hashtable> TournamentScores
+	{
+		get { return tournamentScores; }
+	}
+
+	public Hashtable Handle(string method, Hashtable args, out object error)
+	{
+		error = null;
+		args = Wire(args) ?? new Hashtable();
+		Hashtable answer;
+		switch (method)
+		{
+		case "tournament/status":
+			answer = TournamentState();
+			break;
+		case "tournament/join":
+			answer = TournamentJoin(args, out error);
+			break;
+		case "tournament/submitScore":
+			answer = TournamentSubmit(args, out error);
+			break;
+		case "tournament/present":
+			answer = TournamentPresent(args);
+			break;
+		case "challenge/status":
+			answer = ChallengeStatus();
+			break;
+		case "challenge/submit":
+			answer = ChallengeSubmit(args);
+			break;
+		case "challenge/reseat":
+			answer = ChallengeReseat(args);
+			break;
+		case "challenge/getOtherPlayers":
+			answer = ChallengeOtherPlayers();
+			break;
+		case "features/get":
+			answer = new Hashtable();
+			answer["upcoming"] = UpcomingFeatures;
+			answer["time"] = (double)Seconds(UtcNow);
+			break;
+		case "leaderboards/submitScore":
+			answer = LeaderboardSubmit(args, out error);
+			break;
+		case "leaderboards/getScores":
+			answer = LeaderboardScores(args);
+			break;
+		case "friendsAndSettings/get":
+			answer = new Hashtable();
+			answer["friends"] = new ArrayList();
+			answer["settings"] = new ArrayList();
+			break;
+		default:
+			error = "Unknown server method " + method;
+			answer = null;
+			break;
+		}
+		return error == null ? Wire(answer) : null;
+	}
+
+	// ---- tournament
+
+	bool TournamentEnded
+	{
+		get { return tournamentJoined && UtcNow >= tournamentEnd; }
+	}
+
+	Hashtable TournamentState()
+	{
+		Hashtable state = new Hashtable();
+		state["joined"] = tournamentJoined;
+		state["type"] = tournamentJoined ? tournamentType : 0;
+		state["tournamentId"] = tournamentId;
+		state["periodId"] = periodId;
+		state["resultPresented"] = resultPresented;
+		state["endsIn"] = tournamentJoined ? Math.Max(0, (int)(tournamentEnd - UtcNow).TotalSeconds) : 0;
+		// Joining is open whenever no tournament runs.
+		state["closesIn"] = tournamentJoined ? 0 : (int)TournamentDuration.TotalSeconds;
+		state["scores"] = new ArrayList(tournamentScores);
+		return state;
+	}
+
+	Hashtable TournamentJoin(Hashtable args, out object error)
+	{
+		error = null;
+		if (tournamentJoined)
+		{
+			error = "A tournament is already joined";
+			return null;
+		}
+		tournamentCounter++;
+		tournamentJoined = true;
+		tournamentType = ReadInt(args, "type", 0);
+		tournamentId = tournamentCounter;
+		periodId = tournamentCounter;
+		tournamentEnd = UtcNow + TournamentDuration;
+		resultPresented = false;
+		tournamentScores.Clear();
+		playerFirstName = ReadString(args, "firstName");
+		playerFacebookId = ReadString(args, "facebookId");
+		return TournamentState();
+	}
+
+	Hashtable TournamentSubmit(Hashtable args, out object error)
+	{
+		error = null;
+		if (!tournamentJoined || ReadInt(args, "tournamentId", -1) != tournamentId)
+		{
+			error = "Not in this tournament";
+			return null;
+		}
+		if (TournamentEnded)
+		{
+			error = "The tournament has ended";
+			return null;
+		}
+		int leaderboard = ReadInt(args, "leaderboard", 0);
+		int score = ReadInt(args, "score", 0);
+		Hashtable mine = tournamentScores.Find(s => ReadInt(s, "leaderboard", -1) == leaderboard);
+		if (mine == null)
+		{
+			mine = new Hashtable();
+			mine["leaderboard"] = leaderboard;
+			mine["score"] = 0;
+			mine["stars"] = 0;
+			mine["firstName"] = playerFirstName;
+			mine["facebookId"] = playerFacebookId;
+			mine["deviceId"] = DeviceId ?? string.Empty;
+			mine["userId"] = UserId ?? string.Empty;
+			tournamentScores.Add(mine);
+		}
+		if (score > ReadInt(mine, "score", 0))
+		{
+			mine["score"] = score;
+			mine["stars"] = ReadInt(args, "stars", 0);
+		}
+		return TournamentState();
+	}
+
+	Hashtable TournamentPresent(Hashtable args)
+	{
+		PresentResult result;
+		if (!tournamentJoined || !TournamentEnded || ReadInt(args, "tournamentId", tournamentId) != tournamentId)
+		{
+			result = PresentResult.Failed;
+		}
+		else if (resultPresented)
+		{
+			result = PresentResult.AlreadyPresented;
+		}
+		else
+		{
+			result = PresentResult.Presented;
+			resultPresented = true;
+		}
+		Hashtable state = TournamentState();
+		state["presentResult"] = (int)result;
+		if (result != PresentResult.Failed)
+		{
+			// The standings went out with this answer; the tournament is over and a new one may be joined.
+			tournamentJoined = false;
+			tournamentScores.Clear();
+		}
+		return state;
+	}
+
+	// ---- challenge
+
+	/// <summary>
+	/// The running challenge, started at the first challenge request and again once it has ended;
+	/// the player's entry in it carries the server's ids and the progress submitted.
+	/// </summary>
+	void EnsureChallengePeriod()
+	{
+		if (challengeEntry == null || UtcNow >= challengeEnd)
+		{
+			challengeCounter++;
+			challengeEnd = UtcNow + ChallengeDuration;
+			challengeEntry = new Hashtable();
+			challengeEntry["challengeId"] = challengeCounter;
+			challengeEntry["challengeEntryId"] = challengeCounter;
+			challengeEntry["periodId"] = challengeCounter;
+			challengeEntry["highestLevelCompleted"] = -1;
+			challengeEntry["highestChestOpened"] = 0;
+		}
+	}
+
+	Hashtable ChallengeStatus()
+	{
+		EnsureChallengePeriod();
+		Hashtable answer = new Hashtable();
+		answer["userEntry"] = challengeEntry;
+		answer["secondsLeft"] = Math.Max(0, (int)(challengeEnd - UtcNow).TotalSeconds);
+		return answer;
+	}
+
+	/// <summary>
+	/// Keeps the submission; the entry's progress only grows, its ids stay the server's.
+	/// </summary>
+	Hashtable ChallengeSubmit(Hashtable args)
+	{
+		EnsureChallengePeriod();
+		challengeSubmissions.Add(args);
+		MergeChallengeProgress(args["userEntry"] as Hashtable);
+		Hashtable answer = new Hashtable();
+		answer["submitted"] = true;
+		answer["userEntry"] = challengeEntry;
+		return answer;
+	}
+
+	Hashtable ChallengeReseat(Hashtable args)
+	{
+		EnsureChallengePeriod();
+		MergeChallengeProgress(args["userEntry"] as Hashtable);
+		Hashtable answer = new Hashtable();
+		answer["userEntry"] = challengeEntry;
+		return answer;
+	}
+
+	void MergeChallengeProgress(Hashtable entry)
+	{
+		if (entry == null)
+		{
+			return;
+		}
+		foreach (string key in new[] { "highestLevelCompleted", "highestChestOpened" })
+		{
+			if (entry[key] != null)
+			{
+				challengeEntry[key] = Math.Max(ReadInt(challengeEntry, key, 0), ReadInt(entry, key, 0));
+			}
+		}
+	}
+
+	/// <summary>
+	/// The other players in the player's challenge: none, the server knows no one else.
+	/// </summary>
+	Hashtable ChallengeOtherPlayers()
+	{
+		EnsureChallengePeriod();
+		Hashtable answer = new Hashtable();
+		answer["entries"] = new ArrayList();
+		answer["users"] = new ArrayList();
+		return answer;
+	}
+
+	// ---- leaderboards
+
+	Hashtable LeaderboardSubmit(Hashtable args, out object error)
+	{
+		error = null;
+		if (string.IsNullOrEmpty(UserId))
+		{
+			error = "No user signed in";
+			return null;
+		}
+		int board = ReadInt(args, "leaderboard", 0);
+		Dictionary<string, int> scores;
+		if (!leaderboards.TryGetValue(board, out scores))
+		{
+			scores = new Dictionary<string, int>();
+			leaderboards[board] = scores;
+		}
+		int score = ReadInt(args, "score", 0);
+		int best;
+		if (!scores.TryGetValue(UserId, out best) || score > best)
+		{
+			scores[UserId] = score;
+		}
+		Hashtable answer = new Hashtable();
+		answer["score"] = ScoreEntry(board, UserId, scores[UserId]);
+		return answer;
+	}
+
+	Hashtable LeaderboardScores(Hashtable args)
+	{
+		Hashtable result = new Hashtable();
+		ArrayList ids = args["leaderboards"] as ArrayList ?? new ArrayList();
+		foreach (object id in ids)
+		{
+			int board = Convert.ToInt32(id);
+			ArrayList list = new ArrayList();
+			Dictionary<string, int> scores;
+			if (leaderboards.TryGetValue(board, out scores))
+			{
+				foreach (KeyValuePair<string, int> kv in scores)
+				{
+					list.Add(ScoreEntry(board, kv.Key, kv.Value));
+				}
+			}
+			result[board.ToString()] = list;
+		}
+		Hashtable answer = new Hashtable();
+		answer["scores"] = result;
+		return answer;
+	}
+
+	static Hashtable ScoreEntry(int board, string userId, int score)
+	{
+		Hashtable entry = new Hashtable();
+		entry["leaderboard"] = board;
+		entry["score"] = score;
+		entry["userId"] = userId;
+		return entry;
+	}
+
+	// ---- user settings (called by CloudClient)
+
+	public Hashtable GetUserSettings(string userId)
+	{
+		Hashtable settings;
+		return userSettings.TryGetValue(userId, out settings) ? Wire(settings) : null;
+	}
+
+	/// <summary>
+	/// Stores the first cloud copy (version 1); an existing copy is answered unchanged.
+	/// </summary>
+	public Hashtable CreateUserSettings(string userId, Hashtable privateSettings, Hashtable publicSettings)
+	{
+		if (!userSettings.ContainsKey(userId))
+		{
+			userSettings[userId] = MakeSettings(userId, privateSettings, publicSettings, 1);
+		}
+		return GetUserSettings(userId);
+	}
+
+	/// <summary>
+	/// Takes the upload only when it was made from the version kept (then the version goes up);
+	/// otherwise nothing changes and the kept copy is answered for a merge.
+	/// </summary>
+	public Hashtable UpdateUserSettings(string userId, Hashtable privateSettings, Hashtable publicSettings, int version, out bool updated)
+	{
+		Hashtable current;
+		updated = false;
+		if (!userSettings.TryGetValue(userId, out current))
+		{
+			userSettings[userId] = MakeSettings(userId, privateSettings, publicSettings, 1);
+			updated = true;
+		}
+		else if (ReadInt(current, "version", 0) == version)
+		{
+			userSettings[userId] = MakeSettings(userId, privateSettings, publicSettings, version + 1);
+			updated = true;
+		}
+		return GetUserSettings(userId);
+	}
+
+	static Hashtable MakeSettings(string userId, Hashtable privateSettings, Hashtable publicSettings, int version)
+	{
+		Hashtable settings = new Hashtable();
+		settings["_id"] = "settings-" + userId;
+		settings["userId"] = userId;
+		settings["privateSettings"] = Wire(privateSettings);
+		settings["publicSettings"] = Wire(publicSettings);
+		settings["version"] = version;
+		return Wire(settings);
+	}
+
+	// ---- helpers
+
+	/// <summary>
+	/// A copy as it would arrive over the wire (numbers as doubles).
+	/// </summary>
+	static Hashtable Wire(Hashtable table)
+	{
+		return table == null ? null : MiniJsonExtensions.hashtableFromJson(MiniJsonExtensions.toJson(table));
+	}
+
+	static long Seconds(DateTime utc)
+	{
+		return (long)(utc - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalSeconds;
+	}
+
+	static int ReadInt(Hashtable table, string key, int defaultValue)
+	{
+		object value = table[key];
+		return value == null ? defaultValue : Convert.ToInt32(value);
+	}
+
+	static string ReadString(Hashtable table, string key)
+	{
+		object value = table[key];
+		return value == null ? string.Empty : value.ToString();
+	}
+}

@@ -1,0 +1,21 @@
+// Stand-in for the maker's content-service namespaces the files name (user-generated content, legacy static config).
+namespace VelviNia.PuzzleGame.UserGeneratedContent.UGCServices
+{
+	internal static class UGCServicesNamespace
+	{
+	}
+}
+
+namespace VelviNia.PuzzleGame.UserGeneratedContent.UGCData
+{
+	internal static class UGCDataNamespace
+	{
+	}
+}
+
+namespace LegacyResources.StaticConfig
+{
+	internal static class StaticConfigNamespace
+	{
+	}
+}

@@ -1,0 +1,6 @@
+// Replacement for the maker's UI toolkit: portrait or landscape layout (UIViewManager.CurrentOrientation).
+public enum LayoutOrientation
+{
+    Portrait,
+    Landscape
+}

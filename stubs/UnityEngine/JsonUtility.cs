@@ -1,0 +1,111 @@
+// Stand-in for the Unity engine: JsonUtility over the engine's serialized fields (System.Text.Json underneath).
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Reflection;
+using System.Text.Json;
+using System.Text.Json.Nodes;
+using UnityEngine.Serialization;
+
+namespace UnityEngine
+{
+    /// <summary>
+    /// Reads the serialized fields (as Prefab/Instantiate see them). Vectors, colours and quaternions
+    /// are objects with their component names; enums are numbers or names; AnimationCurve is {"keys":[{time,value,
+    /// inTangent,outTangent}]}; an engine-object field given as a string is loaded with Resources.Load(path, fieldType).
+    /// </summary>
+    public static class JsonUtility
+    {
+        public static void FromJsonOverwrite(string json, object objectToOverwrite)
+        {
+            if (string.IsNullOrEmpty(json) || objectToOverwrite == null) return;
+            Overwrite(JsonNode.Parse(json) as JsonObject, objectToOverwrite);
+        }
+
+        static void Overwrite(JsonObject obj, object target)
+        {
+            if (obj == null) return;
+            foreach (var f in SerializedFields.Fields(target.GetType()))
+            {
+                JsonNode node;
+                if (!TryGet(obj, f, out node)) continue;
+                f.SetValue(target, Read(node, f.FieldType, f.GetValue(target)));
+            }
+        }
+
+        static bool TryGet(JsonObject obj, FieldInfo f, out JsonNode node)
+        {
+            if (obj.TryGetPropertyValue(f.Name, out node)) return true;
+            foreach (var a in f.GetCustomAttributes<FormerlySerializedAsAttribute>())
+                if (obj.TryGetPropertyValue(a.oldName, out node)) return true;
+            return false;
+        }
+
+        static float F(JsonObject o, string n, float d = 0f) { JsonNode v; return o != null && o.TryGetPropertyValue(n, out v) && v != null ? v.GetValue<float>() : d; }
+
+        static object Read(JsonNode node, Type t, object current)
+        {
+            if (node == null) return t.IsValueType ? Activator.CreateInstance(t) : null;
+            if (t == typeof(string)) return node is JsonValue ? node.ToString() : node.ToJsonString();
+            if (t == typeof(bool)) return node.GetValue<bool>();
+            if (t.IsEnum)
+            {
+                var v = node.AsValue();
+                string s;
+                if (v.TryGetValue(out s)) return Enum.Parse(t, s, true);
+                return Enum.ToObject(t, v.GetValue<long>());
+            }
+            if (t.IsPrimitive) return Convert.ChangeType(node.GetValue<double>(), t, CultureInfo.InvariantCulture);
+            if (t == typeof(decimal)) return node.GetValue<decimal>();
+            var o = node as JsonObject;
+            if (t == typeof(Vector2)) return new Vector2(F(o, "x"), F(o, "y"));
+            if (t == typeof(Vector3)) return new Vector3(F(o, "x"), F(o, "y"), F(o, "z"));
+            if (t == typeof(Vector4)) return new Vector4(F(o, "x"), F(o, "y"), F(o, "z"), F(o, "w"));
+            if (t == typeof(Quaternion)) return new Quaternion(F(o, "x"), F(o, "y"), F(o, "z"), F(o, "w", 1f));
+            if (t == typeof(Color)) return new Color(F(o, "r"), F(o, "g"), F(o, "b"), F(o, "a", 1f));
+            if (t == typeof(Color32)) return new Color32((byte)F(o, "r"), (byte)F(o, "g"), (byte)F(o, "b"), (byte)F(o, "a", 255f));
+            if (t == typeof(Keyframe)) return new Keyframe(F(o, "time"), F(o, "value"), F(o, "inTangent"), F(o, "outTangent"));
+            if (t == typeof(AnimationCurve))
+            {
+                var keys = new List<Keyframe>();
+                JsonNode k;
+                if (o != null && o.TryGetPropertyValue("keys", out k) && k is JsonArray ka)
+                    foreach (var e in ka) keys.Add((Keyframe)Read(e, typeof(Keyframe), null));
+                return new AnimationCurve(keys.ToArray());
+            }
+            if (typeof(Object).IsAssignableFrom(t))
+            {
+                if (node is JsonValue v && v.TryGetValue(out string path)) return Resources.Load(path, t);
+                return current;
+            }
+            if (t.IsArray)
+            {
+                var list = ReadList(node as JsonArray, t.GetElementType());
+                var arr = Array.CreateInstance(t.GetElementType(), list.Count);
+                for (int i = 0; i < list.Count; i++) arr.SetValue(list[i], i);
+                return arr;
+            }
+            if (SerializedFields.IsList(t))
+            {
+                var nl = (IList)Activator.CreateInstance(t);
+                foreach (var e in ReadList(node as JsonArray, t.GetGenericArguments()[0])) nl.Add(e);
+                return nl;
+            }
+            if (o != null && (t.IsClass || t.IsValueType))
+            {
+                object target = current ?? Cloner.NewInstance(t);
+                Overwrite(o, target);
+                return target;
+            }
+            return current;
+        }
+
+        static List<object> ReadList(JsonArray a, Type et)
+        {
+            var l = new List<object>();
+            if (a != null) foreach (var e in a) l.Add(Read(e, et, null));
+            return l;
+        }
+    }
+}
