@@ -3,9 +3,10 @@ using Fibers;
 using VelviNia.Foundation;
 
 /// <summary>
-/// Shown instead of a level when the player has no lives: the time until the next life, and a
-/// refill of all lives for coins (the ExtraLives shop item). Parameters: [0] true for the
-/// tournament's own lives (ExtraTournamentLives). Closes with 1 when lives were refilled, else 0.
+/// Shown instead of a level when the player has no lives: the time until the next life, a refill
+/// of all lives for coins (the ExtraLives shop item) and, when its timer allows, one life for
+/// watching a video (WatchVideoEarnLifeManager). Parameters: [0] true for the tournament's own
+/// lives (ExtraTournamentLives; no video). Closes with 1 when lives were given, else 0.
 /// </summary>
 public class NoMoreLivesView : UIView
 {
@@ -13,6 +14,7 @@ public class NoMoreLivesView : UIView
     public UILabel timerLabel;
     public UILabel priceLabel;
     public UILabel messageLabel;
+    public UILabel videoTimerLabel;
 
     protected bool isTournament;
     protected ShopItem refillItem;
@@ -49,11 +51,39 @@ public class NoMoreLivesView : UIView
         if (isTournament)
         {
             timerLabel.text = string.Empty;
+            videoTimerLabel.text = string.Empty;
             return;
         }
 
         string timeLeft = ManagerRepository.Get<LivesManager>().GetTimeLeftString();
         timerLabel.text = string.IsNullOrEmpty(timeLeft) ? string.Empty : string.Format(L.Get("Next life in {0}"), timeLeft);
+        videoTimerLabel.text = ManagerRepository.Get<WatchVideoEarnLifeManager>().GetTimeLeftString();
+    }
+
+    void WatchVideoClicked(UIEvent e)
+    {
+        if (!isTournament && purchaseFiber.IsTerminated && !ManagerRepository.Get<WatchVideoEarnLifeManager>().IsTimerActive())
+        {
+            purchaseFiber.Start(WatchVideo());
+        }
+    }
+
+    /// <summary>
+    /// A video watched to its end gives one life and starts the wait for the next video.
+    /// </summary>
+    IEnumerator WatchVideo()
+    {
+        bool watched = false;
+        yield return ManagerRepository.Get<AdManager>().ShowRewardedVideo(completed => watched = completed);
+        if (!watched)
+        {
+            messageLabel.text = L.Get("No video right now.");
+            yield break;
+        }
+
+        ManagerRepository.Get<WatchVideoEarnLifeManager>().VideoWasShown();
+        ManagerRepository.Get<UserSettingsManager>().Lives += 1;
+        Close(1);
     }
 
     void RefillClicked(UIEvent e)

@@ -13,7 +13,6 @@ namespace UnityEngine
         internal bool m_EnabledState;
         internal readonly List<Coroutine> m_Coroutines = new List<Coroutine>();
 
-
         // ---- coroutines ----
         public Coroutine StartCoroutine(IEnumerator routine)
         {
@@ -57,10 +56,7 @@ namespace UnityEngine
         public WaitForSeconds(float seconds) { m_Seconds = seconds; }
     }
 
-
-    public class AsyncOperation : YieldInstruction
-    {
-    }
+    public class AsyncOperation : YieldInstruction { }
 
     public abstract class CustomYieldInstruction : IEnumerator
     {

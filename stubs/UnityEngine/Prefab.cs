@@ -224,9 +224,9 @@ namespace UnityEngine
         {
             if (t.IsPrimitive || t.IsEnum || t == typeof(string)) return true;
             if (typeof(Object).IsAssignableFrom(t)) return true;
-            if (t.Assembly == typeof(SerializedFields).Assembly) return t.IsValueType || t == typeof(AnimationCurve);
             if (t.IsArray) return t.GetArrayRank() == 1 && IsElementType(t.GetElementType());
             if (IsList(t)) return IsElementType(t.GetGenericArguments()[0]);
+            if (t.Assembly == typeof(SerializedFields).Assembly) return t.IsValueType || t == typeof(AnimationCurve);
             return IsSerializableClass(t) || IsSerializableStruct(t);
         }
 

@@ -64,11 +64,7 @@ namespace UnityEngine
             if (file != null)
             {
                 byte[] data = File.ReadAllBytes(file);
-                if (type == typeof(Object) || type == typeof(TextAsset))
-                {
-                    if (type == typeof(Object) && file.EndsWith(".prefab.json", StringComparison.OrdinalIgnoreCase)) return Template(typeof(GameObject), shortName);
-                    return new TextAsset(data) { name = shortName };
-                }
+                if (type == typeof(Object) || type == typeof(TextAsset)) return new TextAsset(data) { name = shortName };
                 string json = new TextAsset(data).text;
                 if (typeof(ScriptableObject).IsAssignableFrom(type) && !type.IsAbstract)
                 {
