@@ -958,11 +958,15 @@ public class UserSettingsManager
 		localSettings.Private.GameStatisticsState.MergeOtherIntoThis(newPrivateSettings.GameStatisticsState, oldPrivateSettings == null ? (GameStatistics.PersistableState)null : oldPrivateSettings.GameStatisticsState);
 		localSettings.Private.FeatureManagerState.MergeFromOther(newPrivateSettings.FeatureManagerState);
 		localSettings.Private.ThemeHuntManagerState.MergeOtherIntoThis(newPrivateSettings.ThemeHuntManagerState);
+		localSettings.Private.MasteryChallengeManagerState.MergeOtherIntoThis(newPrivateSettings.MasteryChallengeManagerState);
+		localSettings.Private.AdFreePeriodEndManagerState.MergeOtherIntoThis(newPrivateSettings.AdFreePeriodEndManagerState);
 		
 		// These flags are sticky-or. The follow-us flags are not merged and keep their local
 		// values.
 		localSettings.Private.LikeUsFreeBeeConsumed |= newPrivateSettings.LikeUsFreeBeeConsumed;
 		localSettings.Private.IsPayingUser |= newPrivateSettings.IsPayingUser;
+		localSettings.Private.IsSubscriptionSystemActivated |= newPrivateSettings.IsSubscriptionSystemActivated;
+		localSettings.Private.IsNoAdsPackSystemActivated |= newPrivateSettings.IsNoAdsPackSystemActivated;
 
 		// Local settings are saved first. Setting CloudSettings then persists the new base and the
 		// Version used by the next update.

@@ -233,12 +233,24 @@ namespace UnityEngine
         }
 
         /// <summary>Stand-in only: destroys every object at once (OnDisable/OnDestroy run) and resets Time, Input, the loaded
-        /// resources, the PlayerPrefs cache (re-read from the file) and Application's Quit/OpenURL records. Tests call it between tests.</summary>
+        /// resources, the PlayerPrefs cache (re-read from the file), Application's Quit/OpenURL records and Random (seed 0). Tests call it between tests.</summary>
         public static void Reset()
         {
-            foreach (var go in s_GameObjects.ToArray())
-                if (!go.m_Destroyed && go.m_Transform.m_Parent == null) DestroyNow(go);
-            foreach (var so in ScriptableObject.s_Live.ToArray()) if (!so.m_Destroyed) DestroyNow(so);
+            // OnDestroy handlers may make new objects (a singleton's getter): those are destroyed too.
+            for (int pass = 0; pass < 8; pass++)
+            {
+                bool any = false;
+                foreach (var go in s_GameObjects.ToArray())
+                    if (!go.m_Destroyed && go.m_Transform.m_Parent == null) { DestroyNow(go); any = true; }
+                foreach (var so in ScriptableObject.s_Live.ToArray()) if (!so.m_Destroyed) { DestroyNow(so); any = true; }
+                if (!any) break;
+            }
+            foreach (var go in s_GameObjects)
+            {
+                foreach (var c in go.m_Components) c.m_Destroyed = true;
+                go.m_Destroyed = true;
+            }
+            foreach (var so in ScriptableObject.s_Live) so.m_Destroyed = true;
             s_GameObjects.Clear();
             s_Behaviours.Clear();
             s_Coroutines.Clear();
@@ -252,6 +264,7 @@ namespace UnityEngine
             Resources.ClearCache();
             PlayerPrefs.Unload();
             Lifecycle.s_Reported.Clear();
+            Random.InitState(0);
             Application.QuitRequested = false;
             Application.LastOpenedURL = null;
         }

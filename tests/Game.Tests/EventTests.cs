@@ -1,34 +1,394 @@
-using System;
-using UnityEngine;
+using System.Collections;
+using System.Linq;
+using Fibers;
 using VelviNia.Foundation;
 using VelviNia.PuzzleGame.MainLevels;
 using Xunit;
-using Xunit.Abstractions;
 
+/// <summary>
+/// The timed events, offers and social features (jobs J15-J25), driven from the player as a player reaches them.
+/// </summary>
 public class EventTests
 {
-    readonly ITestOutputHelper output;
-    public EventTests(ITestOutputHelper output) { this.output = output; }
+    const string WaitingForLevelPlay = "waiting for src/LevelStartView.cs:162 and src/GameBackgroundView.cs:99: a level cannot be opened";
 
-    /// <summary>Wins the first main levels the way the flow saves a win, then starts the player again.</summary>
-    static void WinLevels(GameRun run, int count)
+    /// <summary>A player who has won the first main levels, at the title after a new start.</summary>
+    static GameRun AtTitle(int levelsWon)
     {
+        var run = new GameRun();
         var db = MainProgressionManager.Instance.GetDatabase();
-        for (int i = 0; i < count; i++)
+        for (int i = 0; i < levelsWon; i++)
             db.GetLevel(i).SaveResult(3, 1000);
         run.Restart();
+        return run;
+    }
+
+    /// <summary>The same player on the map.</summary>
+    static GameRun OnMap(int levelsWon)
+    {
+        var run = AtTitle(levelsWon);
+        run.Do("tap StartGame", "wait 3");
+        return run;
+    }
+
+    /// <summary>Plays the level whose start view is open to a win: the result GameView closes with.</summary>
+    static void WinLevel(GameRun run, int points = 5000)
+    {
+        run.Do("tap StartClicked", "wait 3");
+        var game = Assert.IsType<GameView>(run.Top);
+        game.Close(new GameView.GameResult { GameResultType = GameView.GameResult.ResultType.Won, points = points, stars = 3, anyMoveMade = true });
+        run.Do("wait 5");
+    }
+
+    /// <summary>Runs a game coroutine to its end the way a fiber runs it, a frame at a time.</summary>
+    static void RunToEnd(GameRun run, IEnumerator routine)
+    {
+        var fiber = new Fiber();
+        fiber.Start(routine);
+        for (int i = 0; i < 600 && !fiber.IsTerminated; i++)
+            run.Player.Frames(1);
+    }
+
+    /// <summary>Dismisses the map popups of this start.</summary>
+    static void ClosePopups(GameRun run)
+    {
+        for (int i = 0; i < 6 && !(run.Top is MapViewButtons); i++)
+            run.Do("tap Dismiss", "tap DismissClicked", "tap OkClicked", "tap ButtonNo", "tap ButtonCloseClicked", "wait 1");
+    }
+
+    static int Coins(GameRun run) { return run.Get<UserSettingsManager>().GetCoins(); }
+
+    static void SolveLevel(GameRun run, GameFlow.LevelType type, LevelProxy level, int humanNumber)
+    {
+        // What GameFlow.HandleWin tells the game after a won level.
+        run.Get<GameEventManager>().Emit(GameEventType.LevelSolved, new GameFlow.LevelFlowParameters { levelType = type, levelProxy = level, levelIndex = level.Index }, humanNumber);
+    }
+
+    [Fact(Skip = "waiting for src/Resources/Configuration.json: no \"subscription-test\" feature in FeatureSchedule, so AdFreePeriodEndManager never turns the no-ads offers on")]
+    public void J15_NoAdsTrialFromMapPopupTurnsAdsOff()
+    {
+        using (var run = OnMap(1))
+        {
+            for (int i = 0; i < 4 && !(run.Top is NoAdsTrialView); i++)
+                run.Do("tap OkClicked", "tap Dismiss", "tap ButtonNo", "wait 1");
+            Assert.IsType<NoAdsTrialView>(run.Top);
+            run.Do("tap OnActivateButtonClicked", "wait 2");
+            var noAds = run.Get<AdFreePeriodEndManager>();
+            Assert.True(noAds.IsTrialActive);
+            Assert.True(noAds.IsAdsDisabled);
+        }
+    }
+
+    [Fact(Skip = "waiting for src/Resources/Levels/Main.json: the reminder is for human level 70 and every 50 after (src/Uk.cs:61), the main map ships 10 levels")]
+    public void J16_VipReminderShowsOnlyAtLevel70()
+    {
+        using (var run = OnMap(3))
+        {
+            ClosePopups(run);
+            // The map hands its popups the newly unlocked level.
+            var reminder = MapPopupManager.Instance.RegisteredPopups.OfType<VipReminderPopup>().Single();
+            var flow = new MapPopupManager.PopupFlow();
+            reminder.TryShowPopup(68, flow);
+            Assert.Equal(0, flow.Count);
+            reminder.TryShowPopup(69, flow);
+            FiberCtrl.Pool.Run(flow.Popups.Single());
+            run.Do("wait 1");
+            Assert.IsType<VipProgramNotSubscriberView>(run.Top);
+        }
     }
 
     [Fact]
-    public void Explore()
+    public void J16_VipComesOnlyWithAPaidPurchaseAndGivesItsStartBonusOnce()
     {
-        using (var run = new GameRun())
+        using (var run = OnMap(3))
         {
-            WinLevels(run, 9);
-            output.WriteLine(run.Do("tap StartGame", "wait 3", "screen"));
-            for (int i = 0; i < 6; i++)
-                output.WriteLine(run.Do("tap ButtonYes", "wait 2", "screen"));
-            output.WriteLine(string.Join(",", MapPopupManager.Instance.LastShownPopups));
+            ClosePopups(run);
+            UIViewManager.Instance.ShowView<VipProgramNotSubscriberView>();
+            run.Do("wait 1", "tap ButtonBuyClicked", "wait 2");
+            Assert.False(run.Get<VipManager>().UserIsVip());
+            Assert.IsType<VipProgramNotSubscriberView>(run.Top);
+
+            int coins = Coins(run);
+            run.Get<InAppPurchaseManager>().MarkNextPurchasePaid();
+            run.Do("tap ButtonBuyClicked", "wait 2");
+            Assert.True(run.Get<VipManager>().UserIsVip());
+            Assert.Equal(coins + 100, Coins(run));
+
+            run.Get<VipManager>().UserBoughtVipSubscription();
+            Assert.Null(run.Get<VipManager>().ClaimDayBonus());
+            Assert.Equal(coins + 100, Coins(run));
+        }
+    }
+
+    [Fact(Skip = WaitingForLevelPlay)]
+    public void J17_WonQuestLevelMovesLadderOnAndGrantsReward()
+    {
+        using (var run = OnMap(4))
+        {
+            run.Do("tap OkClicked", "wait 3");
+            Assert.IsType<DailyQuestView>(run.Top);
+            var quests = run.Get<DailyQuestManager>();
+            int done = quests.GetCompletedQuestNumber();
+            int coins = Coins(run);
+
+            run.Do("tap ButtonPlayClicked", "wait 3");
+            WinLevel(run);
+            run.Do("tap DismissClicked", "wait 2");
+            Assert.IsType<DailyQuestView>(run.Top);
+            run.Do("tap ButtonClaimRewardClicked", "wait 5");
+
+            Assert.Equal(done + 1, quests.GetCompletedQuestNumber());
+            Assert.Equal(coins + quests.GetDailyQuestInfo(done).Coins, Coins(run));
+        }
+    }
+
+    [Fact(Skip = WaitingForLevelPlay)]
+    public void J18_ClearingPiecesAdvancesAMissionAndADoneOneIsClaimed()
+    {
+        using (var run = OnMap(9))
+        {
+            var achievements = run.Get<AchievementsManager>();
+            var clearPieces = achievements.GetMissionDefinition(1);
+            run.Do("tap Dismiss", "tap ButtonNo", "wait 1", "tap DotClicked Dot9", "wait 2", "tap StartClicked", "wait 3", "drag 2,2 2,3 3,3");
+            Assert.True(achievements.GetMissionProgress(clearPieces) > 0);
+        }
+    }
+
+    [Fact]
+    public void J18_MissionsCountOnlyTheirEventAndAreClaimedOnce()
+    {
+        using (var run = OnMap(4))
+        {
+            var achievements = run.Get<AchievementsManager>();
+            MissionDefinition completeLevel5 = achievements.GetMissionDefinition(0);
+            SolveLevel(run, GameFlow.LevelType.Normal, MainProgressionManager.Instance.GetDatabase().GetLevel(3), 4);
+            run.Get<GameEventManager>().Emit(GameEventType.Score, null, 99999);
+            Assert.False(achievements.IsMissionCompleted(completeLevel5));
+            Assert.Equal(0, achievements.GetTotalUnclaimedMissions());
+
+            SolveLevel(run, GameFlow.LevelType.Normal, MainProgressionManager.Instance.GetDatabase().GetLevel(4), 5);
+            run.Do("wait 1");
+            Assert.IsType<AchievementsNotificationView>(run.Top);
+            Assert.Equal(1, achievements.GetTotalUnclaimedMissions());
+
+            achievements.ClaimMission(completeLevel5);
+            achievements.ClaimMission(completeLevel5);
+            Assert.Equal(0, achievements.GetTotalUnclaimedMissions());
+            run.Restart();
+            Assert.Equal(0, run.Get<AchievementsManager>().GetTotalUnclaimedMissions());
+        }
+    }
+
+    [Fact(Skip = WaitingForLevelPlay)]
+    public void J19_JoiningAndWinningATournamentLevelPutsTheScoreOnTheLeaderboard()
+    {
+        using (var run = OnMap(9))
+        {
+            run.Get<TournamentManager>().AddTicketsToUser(TournamentRank.Bronze, 1);
+            TransitionAnimation.TransitionToView<TournamentView>(-1);
+            run.Do("wait 3");
+            Assert.IsType<TournamentSelectView>(run.Top);
+            run.Do("tap JoinButtonClicked", "wait 4");
+            Assert.True(run.Get<TournamentCloudManager>().TournamentJoined);
+
+            run.Do("tap DotClicked Dot0", "wait 2");
+            WinLevel(run, 4321);
+            var scores = run.Get<CloudClient>().Cloud.Server.TournamentScores;
+            Assert.Contains(scores, s => System.Convert.ToInt32(s["score"]) == 4321);
+        }
+    }
+
+    [Fact]
+    public void J19_TournamentKeepsTheBestScoreAndSendsItAgainAfterAFailure()
+    {
+        using (var run = OnMap(9))
+        {
+            var tournament = run.Get<TournamentManager>();
+            var cloud = run.Get<TournamentCloudManager>();
+            RunToEnd(run, cloud.Join(TournamentRank.Bronze, null));
+            Assert.True(cloud.TournamentJoined);
+
+            tournament.LevelCompleted(0, 3000, 2);
+            tournament.LevelCompleted(0, 1000, 1);
+            Assert.Equal(3000, tournament.GetScoreForDot(0));
+            Assert.Equal(2, tournament.GetStarsForDot(0));
+            Assert.Equal(1, tournament.GetHighestUnlockedLevel());
+
+            run.Get<CloudClient>().Cloud.FailRequests = true;
+            RunToEnd(run, tournament.SubmitPersistedScore(null));
+            Assert.Equal(3000, tournament.PersistedUnsubmittedScore.Score);
+
+            run.Get<CloudClient>().Cloud.FailRequests = false;
+            RunToEnd(run, tournament.SubmitPersistedScore(null));
+            Assert.Null(tournament.PersistedUnsubmittedScore);
+            Assert.Contains(run.Get<CloudClient>().Cloud.Server.TournamentScores, s => System.Convert.ToInt32(s["score"]) == 3000);
+        }
+    }
+
+    [Fact(Skip = "waiting for src/GameStart.cs: MasteryChallengeLevelStartView has no view layout (LevelStartViewBase.cs:67 boostButtons is empty)")]
+    public void J20_WonMasteryLevelCountsTowardsTheReward()
+    {
+        using (var run = OnMap(9))
+        {
+            Assert.IsType<MasteryChallengeStartView>(run.Top);
+            run.Do("tap BeginClicked", "wait 3", "tap DotClicked Dot0", "wait 2");
+            WinLevel(run);
+            Assert.IsType<MasteryChallengeLevelCompletedView>(run.Top);
+            Assert.Equal(0, MasteryChallengeManager.Instance.GetFarthestCompletedLevel);
+        }
+    }
+
+    [Fact(Skip = WaitingForLevelPlay)]
+    public void J21_PlayedChallengeLevelIsSubmittedToTheServer()
+    {
+        using (var run = OnMap(9))
+        {
+            TransitionAnimation.TransitionToView<ChallengeMapView>();
+            run.Do("wait 3", "tap DotClicked Dot0", "wait 2");
+            WinLevel(run);
+            Assert.NotEmpty(run.Get<CloudClient>().Cloud.Server.ChallengeSubmissions);
+        }
+    }
+
+    [Fact]
+    public void J21_FailedChallengeSubmitIsOfferedAgainUntilItGoesThrough()
+    {
+        using (var run = OnMap(9))
+        {
+            var challenge = SocialChallengeManager.Instance;
+            challenge.SetPersistedUnsubmittedLevelCompleted(2);
+            var cloud = run.Get<CloudClient>().Cloud;
+            cloud.FailingMethods.Add("challenge/submit");
+
+            TransitionAnimation.TransitionToView<ChallengeMapView>();
+            run.Do("wait 3");
+            Assert.IsType<ChallengeSubmitLevelCompletedView>(run.Top);
+            run.Do("tap RetryClicked", "wait 1");
+            Assert.IsType<ChallengeSubmitLevelCompletedView>(run.Top);
+            Assert.Equal(2, challenge.GetPersistedUnsubmittedLevelCompleted());
+
+            cloud.FailingMethods.Clear();
+            run.Do("tap RetryClicked", "wait 1");
+            Assert.IsNotType<ChallengeSubmitLevelCompletedView>(run.Top);
+            Assert.Equal(-1, challenge.GetPersistedUnsubmittedLevelCompleted());
+            Assert.Single(cloud.Server.ChallengeSubmissions);
+        }
+    }
+
+    [Fact(Skip = WaitingForLevelPlay)]
+    public void J22_LastTreasureHuntLevelWonOpensTheChest()
+    {
+        using (var run = OnMap(9))
+        {
+            run.Do("tap Dismiss", "wait 2", "tap ButtonYes", "wait 3");
+            Assert.IsType<TreasureHuntMapButtonView>(run.Top);
+            for (int dot = 0; dot < 3; dot++)
+            {
+                run.Do("tap DotClicked Dot" + dot, "wait 2");
+                WinLevel(run);
+            }
+            Assert.IsType<TreasureHuntRewardView>(run.Top);
+        }
+    }
+
+    [Fact]
+    public void J22_TreasureHuntMovesOnOnlyWithItsOwnLevelsAndPaysTheChestOnce()
+    {
+        using (var run = OnMap(9))
+        {
+            var hunt = FeatureManager.GetFeatureHandler<TreasureHuntManager>();
+            var levels = run.Get<LevelDatabaseCollection>().GetLevelDatabase<TreasureHuntLevelDatabase>("TreasureHunt");
+            SolveLevel(run, GameFlow.LevelType.Normal, levels.GetLevel(0), 1);
+            Assert.Equal(-1, hunt.FarthestCompletedLevel);
+            SolveLevel(run, GameFlow.LevelType.TreasureHunt, levels.GetLevel(0), 1);
+            Assert.Equal(0, hunt.FarthestCompletedLevel);
+
+            int coins = Coins(run);
+            RunToEnd(run, hunt.ClaimReward());
+            Assert.True(Coins(run) > coins);
+        }
+    }
+
+    [Fact]
+    public void J23_LevelRushAndThemeHuntRewardsGrantTheirItemsOnce()
+    {
+        using (var run = OnMap(3))
+        {
+            ClosePopups(run);
+            var db = MainProgressionManager.Instance.GetDatabase();
+            var themeHunt = FeatureManager.GetFeatureHandler<VelviNia.PuzzleGame.ThemeHunt.ThemeHuntManagerBase>();
+            for (int i = 3; i < 8; i++)
+            {
+                db.GetLevel(i).SaveResult(3, 1000);
+                SolveLevel(run, GameFlow.LevelType.Normal, db.GetLevel(i), i + 1);
+            }
+            Assert.True(themeHunt.AllItemsCollected);
+
+            int coins = Coins(run);
+            int colorDestroyers = run.Get<BoostManager>().GetNumberOfBoosters(StartBoosterType.ColorDestroyer);
+            var flow = new MapPopupManager.PopupFlow();
+            LevelRushManager.Instance.TryShowPopup(-1, flow);
+            themeHunt.TryShowPopup(-1, flow);
+            Assert.Equal(3, flow.Count);
+            foreach (IEnumerator popup in flow.Popups)
+                FiberCtrl.Pool.Run(popup);
+            run.Do("wait 1", "tap Claim", "wait 1", "tap Claim", "wait 1", "tap OnClaimClicked", "wait 1");
+            Assert.Equal(coins + 5 + 150, Coins(run));
+            Assert.Equal(colorDestroyers + 1, run.Get<BoostManager>().GetNumberOfBoosters(StartBoosterType.ColorDestroyer));
+
+            var again = new MapPopupManager.PopupFlow();
+            LevelRushManager.Instance.TryShowPopup(-1, again);
+            themeHunt.TryShowPopup(-1, again);
+            Assert.Equal(0, again.Count);
+        }
+    }
+
+    [Fact(Skip = "waiting for stubs/Framework/Services/Content: no content-server stand-in serves the promotion's asset bundle (ViewCookieCatsAd)")]
+    public void J24_ConfiguredPromotionShowsOnTheMap()
+    {
+        using (var run = OnMap(4))
+        {
+            for (int i = 0; i < 5 && !(run.Top is CrossPromotionView); i++)
+                run.Do("tap OkClicked", "tap Dismiss", "tap ButtonNo", "wait 1");
+            Assert.IsAssignableFrom<CrossPromotionView>(run.Top);
+        }
+    }
+
+    [Fact]
+    public void J25_FacebookConnectIsRefusedAndTheGameGoesOn()
+    {
+        using (var run = AtTitle(3))
+        {
+            run.Do("tap ConnectButtonClicked", "wait 3");
+            Assert.False(run.Get<FacebookClient>().IsSessionValid);
+            Assert.IsType<IntroView>(run.Top);
+            run.Do("tap StartGame", "wait 3");
+            Assert.NotNull(UIViewManager.Instance.FindView<MapView>());
+        }
+    }
+
+    [Fact]
+    public void J17_QuestLadderPaysOncePerDayAndSkippingCostsCoins()
+    {
+        using (var run = OnMap(4))
+        {
+            run.Do("tap OkClicked", "wait 2", "tap DismissClicked", "wait 8");
+            var quests = run.Get<DailyQuestManager>();
+            int done = quests.GetCompletedQuestNumber();
+            int coins = Coins(run);
+
+            SolveLevel(run, GameFlow.LevelType.DailyQuest, quests.GetCurrentDailyQuestLevel(), done + 1);
+            Assert.True(quests.HasPendingReward());
+            Assert.True(quests.HasQuestBeenCompletedToday());
+            run.Do("tap ButtonClaimRewardClicked", "wait 5", "tap ButtonClaimRewardClicked", "wait 5");
+            Assert.Equal(done + 1, quests.GetCompletedQuestNumber());
+            Assert.Equal(coins + quests.GetDailyQuestInfo(done).Coins, Coins(run));
+
+            // Playing again today costs the skip price.
+            coins = Coins(run);
+            run.Do("tap ButtonSkipWaitingClicked", "wait 3");
+            Assert.Equal(coins - 10, Coins(run));
+            Assert.False(quests.HasQuestBeenCompletedToday());
         }
     }
 }

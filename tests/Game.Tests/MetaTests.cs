@@ -1,3 +1,5 @@
+using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -6,6 +8,10 @@ using VelviNia.PuzzleGame.MainLevels;
 using Xunit;
 using Xunit.Abstractions;
 
+/// <summary>
+/// The meta jobs (first play, map, level start, lives, saves, coins and shop, analytics, configuration) driven
+/// from the player, then the rules they rest on.
+/// </summary>
 public class MetaTests
 {
     readonly ITestOutputHelper output;
@@ -16,22 +22,312 @@ public class MetaTests
     }
 
     [Fact]
-    public void Explore()
+    public void J2_NewPlayerGoesStraightIntoLevelOneAndTheMapAfterItWalksTheFirstDots()
+    {
+        var dotsWalked = new List<int>();
+        Action<int, Transform> onDot = (dot, t) => dotsWalked.Add(dot);
+        FirstPlayAnimation.OnLevelDotReached += onDot;
+        try
+        {
+            using (var run = new GameRun())
+            {
+                run.Do("tap StartGame", "wait 30");
+                Assert.NotNull(UIViewManager.Instance.FindView<GameView>());
+                Assert.Null(UIViewManager.Instance.FindView<LevelStartView>());
+                Assert.Equal(0, run.Get<LevelSession>().LevelId);
+                Assert.True(run.Get<FirstTimeUserExperienceManager>().IsRunning);
+
+                run.Do("tap SettingsButtonClicked", "tap QuitClicked", "wait 10");
+                Assert.IsType<MapViewButtons>(run.Top);
+                Assert.Contains(0, dotsWalked);
+                Assert.False(run.Get<FirstTimeUserExperienceManager>().IsRunning);
+            }
+        }
+        finally
+        {
+            FirstPlayAnimation.OnLevelDotReached -= onDot;
+        }
+    }
+
+    [Fact]
+    public void J3_MapShowsTheLevelsWithTheirStarsAndAnOpenDotLeadsToTheLevelStart()
     {
         using (var run = new GameRun())
         {
-            run.Do("tap StartGame", "wait 30");
-            output.WriteLine(run.Player.Screen());
-            for (int i = 0; i < 20 && ManagerRepository.Get<LevelSession>().State == LevelSession.SessionState.Playing; i++)
-            {
-                string chain = LongestChain();
-                output.WriteLine(run.Do("drag " + chain, "wait 3"));
-                output.WriteLine(run.Player.Screen());
-            }
-            output.WriteLine(run.Do("wait 20"));
-            output.WriteLine(run.Player.Screen());
-            DumpFibers();
+            Complete(run, 3, 2);
+            run.Restart();
+            string map = run.Do("tap StartGame", "wait 5", "screen");
+            Assert.Contains("Dot2: Level 3 **-", map);
+            Assert.Contains("Dot3: Level 4 ---", map);
+            Assert.Contains("Dot4: Level 5 locked", map);
+
+            CloseMapPopups(run);
+            run.Do("tap Dot4");
+            Assert.IsType<MapViewButtons>(run.Top);
+            string start = run.Do("tap Dot3", "screen");
+            Assert.IsType<LevelStartView>(run.Top);
+            Assert.Contains("Level 4", start);
         }
+    }
+
+    [Fact]
+    public void J4_ABoosterBoughtWithCoinsAtTheLevelStartIsTakenIntoTheLevel()
+    {
+        using (var run = new GameRun())
+        {
+            Complete(run, 6, 1);
+            run.Get<UserSettingsManager>().AddCoins(100, "test");
+            run.Restart();
+            run.Do("tap StartGame", "wait 5");
+            CloseMapPopups(run);
+            run.Do("tap Dot6", "tap BoostButtonClicked BoostButton0");
+            Assert.IsType<PurchaseProgressView>(run.Top);
+
+            run.Do("tap BuyClicked", "wait 1");
+            Assert.Equal(70, run.Get<UserSettingsManager>().GetCoins());
+            run.Do("tap StartClicked", "wait 5");
+            Assert.Equal(6, run.Get<LevelSession>().LevelId);
+            Assert.Contains(StartBoosterType.PowerPieces, run.Get<LevelSession>().StartingBoosters);
+        }
+    }
+
+    [Fact]
+    public void J12_AQuitLevelCostsALifeAndWithNoneLeftTheMapOffersAVideoForOne()
+    {
+        using (var run = new GameRun())
+        {
+            run.Get<UserSettingsManager>().Lives = 1;
+            run.Restart();
+            run.Do("tap StartGame", "wait 30", "drag " + Chain(3), "wait 3", "tap SettingsButtonClicked", "tap QuitClicked", "wait 10");
+            Assert.Equal(0, run.Get<UserSettingsManager>().Lives);
+            Assert.IsType<NoMoreLivesView>(run.Top);
+
+            run.Do("tap WatchVideoClicked");
+            Assert.Equal(1, run.Get<UserSettingsManager>().Lives);
+            Assert.True(run.Get<WatchVideoEarnLifeManager>().IsTimerActive());
+        }
+    }
+
+    [Fact]
+    public void J13_CoinsLivesAndStarsSurviveARestartOfThePlayer()
+    {
+        using (var run = new GameRun())
+        {
+            Complete(run, 1, 3);
+            run.Get<UserSettingsManager>().AddCoins(45, "test");
+            run.Get<UserSettingsManager>().Lives = 2;
+            run.Restart();
+            string map = run.Do("tap StartGame", "wait 5", "screen");
+            Assert.Contains("Dot0: Level 1 ***", map);
+            Assert.Contains("coins: 45", map);
+            Assert.Contains("livesLabel: 2", map);
+        }
+    }
+
+    [Fact]
+    public void J14_UnpaidTheShopRefusesAndAPaidPackPaysTheLivesRefill()
+    {
+        using (var run = new GameRun())
+        {
+            Complete(run, 1, 1);
+            run.Get<UserSettingsManager>().Lives = 0;
+            run.Restart();
+            run.Do("tap StartGame", "wait 5");
+            CloseMapPopups(run);
+            run.Do("tap Dot1", "tap RefillClicked");
+            Assert.IsType<ShopView>(run.Top);
+
+            string refused = run.Do("tap BuyClicked", "wait 1", "screen");
+            Assert.Contains("The purchase was not completed.", refused);
+            Assert.Equal(0, run.Get<UserSettingsManager>().GetCoins());
+
+            run.Get<InAppPurchaseManager>().MarkNextPurchasePaid();
+            run.Do("tap BuyClicked", "wait 1");
+            Assert.Equal(100 - 20, run.Get<UserSettingsManager>().GetCoins());
+            Assert.Equal(5, run.Get<UserSettingsManager>().Lives);
+        }
+    }
+
+    [Fact]
+    public void J26_APlayedLevelRecordsItsStartAndItsEndWithTheirFields()
+    {
+        using (var run = new GameRun())
+        {
+            run.Do("tap StartGame", "wait 30", "drag " + Chain(3), "wait 3", "tap SettingsButtonClicked", "tap QuitClicked", "wait 2");
+            var recorded = SynetroAnalytics.Instance.Recorded;
+            var started = recorded.Single(e => e.Name == "levelStarted");
+            var abandoned = recorded.Single(e => e.Name == "levelAbandoned");
+            Assert.Equal("1", Field(started, "LevelNumber"));
+            Assert.Equal("Main/Level01", Field(started, "LevelFilename"));
+            Assert.Equal(Field(started, "LevelSessionId"), Field(abandoned, "LevelSessionId"));
+            Assert.Equal("1", Field(abandoned, "MovesUsed"));
+            Assert.Equal("19", Field(abandoned, "MovesLeft"));
+        }
+    }
+
+    [Fact]
+    public void J27_ARemoteConfigurationReleasingFewerLevelsShortensTheMap()
+    {
+        using (var run = new GameRun())
+        {
+            Complete(run, 1, 1);
+            run.Restart();
+            Assert.Contains("Dot10:", run.Do("tap StartGame", "wait 5", "screen"));
+
+            var configuration = run.Get<Synetro.ConfigurationManager>();
+            Hashtable raw = (Hashtable)configuration.RawConfiguration.Clone();
+            raw["LevelReleaseConfig"] = new Hashtable { { "ReleasedLevels", 4 } };
+            configuration.UpdateConfiguration(raw);
+            CloseMapPopups(run);
+            string map = run.Do("tap ExitButtonClicked", "wait 2", "tap StartGame", "wait 5", "screen");
+            Assert.Contains("Dot3:", map);
+            Assert.DoesNotContain("Dot4:", map);
+        }
+    }
+
+    // ---- the rules the jobs rest on ----
+
+    [Fact]
+    public void Lives_ComeBackOnePerPeriodWhileAwayUpToTheMaximum()
+    {
+        using (var run = new GameRun())
+        {
+            int period = run.Get<Synetro.ConfigurationManager>().GetConfig<LivesConfig>().LifeRegenerationTime;
+            run.Get<UserSettingsManager>().Lives = 1;
+            SetLastLifeRegeneration(DateTime.UtcNow.AddSeconds(-2.5 * period));
+            run.Restart();
+            Assert.Equal(3, run.Get<UserSettingsManager>().Lives);
+            Assert.InRange(run.Get<LivesManager>().GetSecondsUntilNextLife(), period / 2 - 5, period / 2 + 5);
+
+            SetLastLifeRegeneration(DateTime.UtcNow.AddSeconds(-100.0 * period));
+            run.Restart();
+            Assert.Equal(5, run.Get<UserSettingsManager>().Lives);
+        }
+    }
+
+    [Fact]
+    public void Lives_UnlimitedLivesTakeNoneAndAFullCountStartsTheClockOnlyWhenOneIsUsed()
+    {
+        using (var run = new GameRun())
+        {
+            var lives = run.Get<LivesManager>();
+            var settings = run.Get<UserSettingsManager>();
+            settings.Lives = 5;
+            lives.UseLife();
+            Assert.Equal(4, settings.Lives);
+            Assert.InRange(lives.GetSecondsUntilNextLife(), 1795, 1800);
+
+            lives.SetInfiniteLives(600);
+            Assert.Equal(5, settings.Lives);
+            lives.UseLife();
+            Assert.Equal(5, settings.Lives);
+            Assert.True(lives.GetTimeLeftForInfiniteLives() > 590);
+        }
+    }
+
+    [Fact]
+    public void Shop_EachPaidStoreItemGrantsWhatItSells()
+    {
+        using (var run = new GameRun())
+        {
+            var settings = run.Get<UserSettingsManager>();
+            var lives = run.Get<LivesManager>();
+            UIViewManager.Instance.ShowView<ShopView>(0, null);
+            run.Do("wait 1", "tap NextPackClicked");
+            Assert.Equal(550 + 50, Buy(run, "BuyClicked"));
+            Assert.False(lives.HasInfiniteLives());
+
+            UIViewManager.Instance.ShowView<ShopView>(1000, null);
+            run.Do("wait 1");
+            int before = settings.GetCoins();
+            Assert.Equal(1200 + 200, Buy(run, "BuyClicked") - before);
+            Assert.True(lives.HasInfiniteLives());
+        }
+    }
+
+    [Fact]
+    public void Coins_ABoosterBoughtWithCoinsCostsItsPriceAndGrantsItsPackOnlyWhenPaid()
+    {
+        using (var run = new GameRun())
+        {
+            var settings = run.Get<UserSettingsManager>();
+            var boosts = run.Get<BoostManager>();
+            ShopItem painter = run.Get<ShopManager>().GetShopItemFromBoosterType(StartBoosterType.PiecePainter);
+            settings.AddCoins(painter.CurrencyPrice - 1, "test");
+            UIViewManager.Instance.ShowView<PurchaseProgressView>(painter, null);
+            run.Do("wait 1", "tap BuyClicked");
+            Assert.IsType<ShopView>(run.Top);
+            run.Do("tap CloseClicked");
+            Assert.Equal(painter.CurrencyPrice - 1, settings.GetCoins());
+            Assert.Equal(0, boosts.GetNumberOfBoosters(StartBoosterType.PiecePainter));
+
+            settings.AddCoins(1, "test");
+            run.Do("tap BuyClicked");
+            Assert.Equal(0, settings.GetCoins());
+            Assert.Equal(painter.GetAmount, boosts.GetNumberOfBoosters(StartBoosterType.PiecePainter));
+        }
+    }
+
+    [Fact]
+    public void Saves_MergingTwoSavesKeepsTheBestResultOfEachLevelAndCountsBoostersChangedOnBothSides()
+    {
+        var local = new MainProgressionManager.PersistableState();
+        local.Levels.Add(new LevelAccomplishment { Key = "Main/0", Stars = 3, Points = 900 });
+        var cloud = new MainProgressionManager.PersistableState();
+        cloud.Levels.Add(new LevelAccomplishment { Key = "Main/0", Stars = 1, Points = 1200 });
+        cloud.Levels.Add(new LevelAccomplishment { Key = "Main/1", Stars = 2, Points = 500 });
+        local.MergeFromOther(cloud, null);
+        Assert.Equal(3, local.Find("Main/0").Stars);
+        Assert.Equal(1200, local.Find("Main/0").Points);
+        Assert.Equal(2, local.Find("Main/1").Stars);
+
+        var baseBoosts = new BoostManager.PersistableState();
+        baseBoosts.Boosters["PowerPieces"] = 2;
+        var localBoosts = new BoostManager.PersistableState();
+        localBoosts.Boosters["PowerPieces"] = 5;
+        var cloudBoosts = new BoostManager.PersistableState();
+        cloudBoosts.Boosters["PowerPieces"] = 1;
+        localBoosts.MergeOtherIntoThis(cloudBoosts, baseBoosts);
+        Assert.Equal(4, localBoosts.Boosters["PowerPieces"]);
+    }
+
+    // ---- helpers: what the player does ----
+
+    static void Complete(GameRun run, int levels, int stars)
+    {
+        MainLevelDatabase main = run.Get<LevelDatabaseCollection>().GetLevelDatabase<MainLevelDatabase>("Main");
+        for (int i = 0; i < levels; i++)
+            main.GetLevel(i).SaveResult(stars, 1000 * stars);
+    }
+
+    /// <summary>Closes the popups the map opens with, as the player taps them away.</summary>
+    static void CloseMapPopups(GameRun run)
+    {
+        for (int i = 0; i < 10 && !(run.Top is MapViewButtons); i++)
+        {
+            foreach (string button in new[] { "Dismiss", "ButtonNo", "CloseClicked", "ButtonCloseClicked" })
+                if (run.Do("tap " + button).StartsWith("tapped"))
+                    break;
+            run.Do("wait 1");
+        }
+    }
+
+    static int Buy(GameRun run, string button)
+    {
+        run.Get<InAppPurchaseManager>().MarkNextPurchasePaid();
+        run.Do("tap " + button, "wait 1");
+        return run.Get<UserSettingsManager>().GetCoins();
+    }
+
+    static void SetLastLifeRegeneration(DateTime time)
+    {
+        SynetroPlayerPrefs.SetSecuredString("LivesManagerLastLifeRegeneration", ((long)(time - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalSeconds).ToString());
+    }
+
+    static string Field(SynetroAnalytics.RecordedEvent e, string name)
+    {
+        object value;
+        return e.Fields.TryGetValue(name, out value) ? Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture) : null;
     }
 
     void DumpFibers()
@@ -40,29 +336,56 @@ public class MetaTests
         var sched = (System.Collections.IList)t.GetField("scheduled", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
         foreach (object f in sched)
         {
-            var stack = (System.Collections.IList)t.GetField("stack", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(f);
-            var names = new List<string>();
-            foreach (object fr in stack)
-                names.Add(fr.GetType().GetField("enumerator").GetValue(fr).GetType().Name);
-            output.WriteLine("fiber: " + string.Join(" > ", names));
+            output.WriteLine("fiber: " + Describe(f));
         }
     }
 
-    /// <summary>The longest chain of same-coloured plain pieces on the board, as the player's drag words.</summary>
-    static string LongestChain()
+    string Describe(object f)
+    {
+        var t = typeof(Fibers.Fiber);
+        var stack = (System.Collections.IList)t.GetField("stack", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(f);
+        var names = new List<string>();
+        foreach (object fr in stack)
+        {
+            object e = fr.GetType().GetField("enumerator").GetValue(fr);
+            string n = e.GetType().Name;
+            if (n == "ParallelEnumerator")
+            {
+                var fibers = (System.Collections.IList)e.GetType().GetField("fibers", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(e);
+                if (fibers == null) { names.Add(n + "[not started]"); continue; }
+                var subs = new List<string>();
+                foreach (object sf in fibers) if (!((Fibers.Fiber)sf).IsTerminated) subs.Add(Describe(sf));
+                n += "[" + fibers.Count + " running " + subs.Count + ": " + string.Join(" | ", subs.Take(3)) + "]";
+            }
+            if (n.Contains("AnimateDropTravel2"))
+            {
+                try {
+                foreach (var fld in e.GetType().GetFields(System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance))
+                    n += " " + fld.Name + "=" + fld.GetValue(e);
+                var piece = (Piece)e.GetType().GetField("<>4__this").GetValue(e);
+                n += " route=" + string.Join(",", piece.travelRoute.Select(r => r.time));
+                } catch (System.Exception ex) { n += " ?" + ex.Message; }
+            }
+            names.Add(n);
+        }
+        return string.Join(" > ", names);
+    }
+
+    /// <summary>A chain of same-coloured plain pieces on the board (the longest up to the length), as the player's drag words.</summary>
+    static string Chain(int length)
     {
         List<Hex> cells = GameBoard.Instance.BoardCells;
         List<Hex> best = new List<Hex>();
         foreach (Hex start in cells)
-            Extend(new List<Hex> { start }, ref best);
+            Extend(new List<Hex> { start }, ref best, length);
         int numY = (int)System.Math.Sqrt(cells.Count);
         return string.Join(" ", best.Select(c => { int i = cells.IndexOf(c); return (i / numY) + "," + (i % numY); }));
     }
 
-    static void Extend(List<Hex> chain, ref List<Hex> best)
+    static void Extend(List<Hex> chain, ref List<Hex> best, int length)
     {
         Hex last = chain[chain.Count - 1];
-        if (!Plain(last) || best.Count >= 8)
+        if (!Plain(last) || best.Count >= length)
             return;
         if (chain.Count > best.Count)
             best = new List<Hex>(chain);
@@ -71,7 +394,7 @@ public class MetaTests
             if (chain.Contains(next) || !Plain(next) || next.piece.PieceColor != chain[0].piece.PieceColor)
                 continue;
             chain.Add(next);
-            Extend(chain, ref best);
+            Extend(chain, ref best, length);
             chain.RemoveAt(chain.Count - 1);
         }
     }

@@ -30,6 +30,7 @@ public class SpawnPool : MonoBehaviour
 			prefabOfInstance[instance] = prefab;
 		}
 		instance.gameObject.SetActive(true);
+		instance.gameObject.BroadcastMessage("OnSpawned", null, SendMessageOptions.DontRequireReceiver);
 		return instance;
 	}
 
@@ -48,6 +49,7 @@ public class SpawnPool : MonoBehaviour
 			}
 			return;
 		}
+		instance.gameObject.BroadcastMessage("OnDespawned", null, SendMessageOptions.DontRequireReceiver);
 		instance.gameObject.SetActive(false);
 		instance.SetParent(transform, false);
 		Stack<Transform> free;

@@ -104,6 +104,27 @@ public class UIView : UIElement
         yield break;
     }
 
+    /// <summary>
+    /// A view the engine destroys while it is still shown (the scene ends) disappears first, so it
+    /// lets go of the events it subscribed to as it appeared.
+    /// </summary>
+    void OnDestroy()
+    {
+        if (state == null || state.closed || IsClosing)
+        {
+            return;
+        }
+        IsClosing = true;
+        try
+        {
+            ViewWillDisappear();
+        }
+        catch (System.Exception e)
+        {
+            Debug.LogWarning(GetType().Name + ".ViewWillDisappear on destroy: " + e.Message);
+        }
+    }
+
     internal void CallViewLoad(object[] parameters) { ViewLoad(parameters); }
     internal void CallViewWillAppear() { ViewWillAppear(); }
     internal void CallViewDidAppear() { ViewDidAppear(); }
