@@ -51,6 +51,9 @@ public class PlayerSession
                 return "escape";
             case "drag":
                 result = Drag(words);
+                // The engine runs on while the chain resolves, the pieces drop and the board refills.
+                for (int i = 0; i < 600 && GameBoard.Instance != null && GameBoard.Instance.IsResolving; i++)
+                    Frames(1);
                 Wait(0.5f);
                 return result;
             case "wait":
@@ -69,18 +72,26 @@ public class PlayerSession
         if (board == null || !board.BoardIsBuilt)
             return "no board";
         Camera camera = UIViewManager.Instance.GetCamera();
+        // While the board waits for the extra-moves answer, the booster's dark cover lies in front of it and takes the press.
+        GameView view = UIViewManager.Instance.FindView<GameView>();
+        GameObject target = board.IsDecidingForExtraMoves && view != null ? view.boosterMessageBlackBackground : board.gameObject;
         int numY = (int)Math.Sqrt(board.BoardCells.Count);
         for (int i = 1; i < words.Length; i++)
         {
             string[] xy = words[i].Split(',');
             Hex cell = board.BoardCells[HexGridUtils.GetIndexFromCoord(numY, int.Parse(xy[0]), int.Parse(xy[1]))];
             Vector2 pos = camera.WorldToScreenPoint(cell.transform.position);
-            bool sent = i == 1 ? UICamera.Press(board.gameObject, pos) : UICamera.Drag(pos);
+            Input.SetMouse(pos, true);
+            bool sent = i == 1 ? UICamera.Press(target, pos) : UICamera.Drag(pos);
             if (!sent)
+            {
+                Input.SetMouse(pos, false);
                 return "input is disabled";
+            }
             Frames(1);
         }
         UICamera.Release(UICamera.currentTouch.pos);
+        Input.SetMouse(UICamera.currentTouch.pos, false);
         return "dragged " + (words.Length - 1) + " cells";
     }
 

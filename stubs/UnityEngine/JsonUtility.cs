@@ -13,7 +13,9 @@ namespace UnityEngine
     /// <summary>
     /// Reads the serialized fields (as Prefab/Instantiate see them). Vectors, colours and quaternions
     /// are objects with their component names; enums are numbers or names; AnimationCurve is {"keys":[{time,value,
-    /// inTangent,outTangent}]}; an engine-object field given as a string is loaded with Resources.Load(path, fieldType).
+    /// inTangent,outTangent}]}; an engine-object field given as a string is loaded with Resources.Load(path, fieldType); given as an object (in a
+    /// component's fields) it is a child named after the field (plus the index in a list) carrying that component, filled
+    /// as an empty prefab's placeholder and then with the object's fields.
     /// </summary>
     public static class JsonUtility
     {
@@ -30,7 +32,7 @@ namespace UnityEngine
             {
                 JsonNode node;
                 if (!TryGet(obj, f, out node)) continue;
-                f.SetValue(target, Read(node, f.FieldType, f.GetValue(target)));
+                f.SetValue(target, Read(node, f.FieldType, f.GetValue(target), target as Component, f.Name));
             }
         }
 
@@ -44,7 +46,7 @@ namespace UnityEngine
 
         static float F(JsonObject o, string n, float d = 0f) { JsonNode v; return o != null && o.TryGetPropertyValue(n, out v) && v != null ? v.GetValue<float>() : d; }
 
-        static object Read(JsonNode node, Type t, object current)
+        static object Read(JsonNode node, Type t, object current, Component host = null, string name = null)
         {
             if (node == null) return t.IsValueType ? Activator.CreateInstance(t) : null;
             if (t == typeof(string)) return node is JsonValue ? node.ToString() : node.ToJsonString();
@@ -77,11 +79,17 @@ namespace UnityEngine
             if (typeof(Object).IsAssignableFrom(t))
             {
                 if (node is JsonValue v && v.TryGetValue(out string path)) return Resources.Load(path, t);
+                if (node is JsonObject inline && host != null)
+                {
+                    var child = Prefab.CreateChild(t, host.gameObject, name);
+                    if (child is Component cc) Overwrite(inline, cc);
+                    return child;
+                }
                 return current;
             }
             if (t.IsArray)
             {
-                var list = ReadList(node as JsonArray, t.GetElementType());
+                var list = ReadList(node as JsonArray, t.GetElementType(), host, name);
                 var arr = Array.CreateInstance(t.GetElementType(), list.Count);
                 for (int i = 0; i < list.Count; i++) arr.SetValue(list[i], i);
                 return arr;
@@ -89,7 +97,7 @@ namespace UnityEngine
             if (SerializedFields.IsList(t))
             {
                 var nl = (IList)Activator.CreateInstance(t);
-                foreach (var e in ReadList(node as JsonArray, t.GetGenericArguments()[0])) nl.Add(e);
+                foreach (var e in ReadList(node as JsonArray, t.GetGenericArguments()[0], host, name)) nl.Add(e);
                 return nl;
             }
             if (o != null && (t.IsClass || t.IsValueType))
@@ -101,10 +109,10 @@ namespace UnityEngine
             return current;
         }
 
-        static List<object> ReadList(JsonArray a, Type et)
+        static List<object> ReadList(JsonArray a, Type et, Component host, string name)
         {
             var l = new List<object>();
-            if (a != null) foreach (var e in a) l.Add(Read(e, et, null));
+            if (a != null) foreach (var e in a) l.Add(Read(e, et, null, host, name + l.Count));
             return l;
         }
     }

@@ -13,7 +13,8 @@ namespace UnityEngine
     /// named after the field carrying that component (GameObject/Transform fields: a plain child). Placeholders of
     /// fields named like a prefab or template ("...Prefab", "...Template") are inactive templates whose copies start
     /// active; the other placeholders are active children, as in a real prefab. A field whose component type is found
-    /// on the object itself or an ancestor points there. Lists and arrays get empty ones, strings "", [Serializable]
+    /// on the object itself or an ancestor points there. Null lists and arrays get empty ones (null entries of a list or
+    /// array the class sizes itself get placeholders, named field name + index), strings "", [Serializable]
     /// classes a new instance (filled too), AnimationCurve a linear 0..1 curve, ScriptableObjects and assets new blank
     /// ones. Placeholders are filled the same way down to MaxDepth levels.
     /// </summary>
@@ -41,6 +42,56 @@ namespace UnityEngine
             var c = Build(componentType, name, true);
             c.gameObject.m_Constructing = false;
             return c;
+        }
+
+        /// <summary>
+        /// An inactive template from a prefab file: {"ComponentType": {serialized fields as JsonUtility reads them}, ...}.
+        /// The first component names the object's main component; each is added, filled as an empty prefab's, then
+        /// overwritten with its fields. Gives the GameObject, or the asked-for component of it.
+        /// </summary>
+        internal static Object CreateTemplate(string json, Type type, string name)
+        {
+            GameObject go = null;
+            foreach (var entry in System.Text.Json.Nodes.JsonNode.Parse(json).AsObject())
+            {
+                Type componentType = FindComponentType(entry.Key);
+                Component c;
+                if (go == null) { c = CreateTemplate(componentType, name); go = c.gameObject; }
+                else
+                {
+                    go.m_Constructing = true;
+                    go.AddRequired(componentType, true);
+                    c = go.GetComponent(componentType) ?? go.AddComponentRaw(componentType);
+                    Fill(c, go, 1);
+                    go.m_Constructing = false;
+                }
+                JsonUtility.FromJsonOverwrite(entry.Value.ToJsonString(), c);
+            }
+            if (go == null) { go = new GameObject(name); go.m_ActiveSelf = false; go.m_IsTemplate = true; }
+            if (type == typeof(Object) || type == typeof(GameObject)) return go;
+            return typeof(Component).IsAssignableFrom(type) ? go.GetComponent(type) : null;
+        }
+
+        static Type FindComponentType(string name)
+        {
+            foreach (var assembly in AppDomain.CurrentDomain.GetAssemblies())
+            {
+                Type t = assembly.GetType(name);
+                if (t == null && !assembly.IsDynamic)
+                    try { t = Array.Find(assembly.GetExportedTypes(), e => e.Name == name); } catch (NotSupportedException) { }
+                if (t != null && typeof(Component).IsAssignableFrom(t)) return t;
+            }
+            throw new ArgumentException("Prefab file names an unknown component type: " + name);
+        }
+
+        /// <summary>A child of host carrying the component (a GameObject or Transform: a plain child), filled as a placeholder.</summary>
+        internal static object CreateChild(Type t, GameObject host, string name)
+        {
+            bool constructing = host.m_Constructing;
+            host.m_Constructing = true;
+            object child = Placeholder(t, host, name, 1, false);
+            host.m_Constructing = constructing;
+            return child;
         }
 
         /// <summary>Fills the serialized fields of an existing object (a ScriptableObject made for a missing asset).</summary>
@@ -93,7 +144,9 @@ namespace UnityEngine
                 var et = t.GetElementType();
                 if (cur == null) return Array.CreateInstance(et, 0);
                 var arr = (Array)cur;
-                if (SerializedFields.IsSerializableClass(et) && depth < 10)
+                if (typeof(Object).IsAssignableFrom(et))
+                    for (int i = 0; i < arr.Length; i++) arr.SetValue(FillValue(et, arr.GetValue(i), host, fieldName + i, depth, null), i);
+                else if (SerializedFields.IsSerializableClass(et) && depth < 10)
                     for (int i = 0; i < arr.Length; i++) arr.SetValue(FillValue(et, arr.GetValue(i), host, fieldName, depth + 1, null), i);
                 return cur;
             }
@@ -102,7 +155,9 @@ namespace UnityEngine
                 var et = t.GetGenericArguments()[0];
                 if (cur == null) return Activator.CreateInstance(t);
                 var list = (IList)cur;
-                if (SerializedFields.IsSerializableClass(et) && depth < 10)
+                if (typeof(Object).IsAssignableFrom(et))
+                    for (int i = 0; i < list.Count; i++) list[i] = FillValue(et, list[i], host, fieldName + i, depth, null);
+                else if (SerializedFields.IsSerializableClass(et) && depth < 10)
                     for (int i = 0; i < list.Count; i++) list[i] = FillValue(et, list[i], host, fieldName, depth + 1, null);
                 return cur;
             }
@@ -127,11 +182,11 @@ namespace UnityEngine
             { typeof(Component), typeof(Transform) },
         };
 
-        static object Placeholder(Type t, GameObject host, string fieldName, int depth)
+        static object Placeholder(Type t, GameObject host, string fieldName, int depth, bool shared = true)
         {
             Type concrete = t;
             if (t.IsAbstract && !s_Concrete.TryGetValue(t, out concrete)) return null;
-            if (typeof(Component).IsAssignableFrom(t) && t != typeof(Transform) && host != null)
+            if (shared && typeof(Component).IsAssignableFrom(t) && t != typeof(Transform) && host != null)
             {
                 for (var a = host.m_Transform; a != null; a = a.m_Parent)
                 {

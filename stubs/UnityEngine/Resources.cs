@@ -24,13 +24,14 @@ namespace UnityEngine
     /// <summary>
     /// Loads from AppContext.BaseDirectory/Resources (src/Resources copied next to the binaries). The path has no
     /// extension; .json, .txt, .bytes, .xml, .csv are tried (case-insensitive). Text files give a TextAsset; a
-    /// ScriptableObject type gets a new instance filled from a .json file (JsonUtility) or blank; a GameObject or
+    /// ScriptableObject type gets a new instance filled from a .json file (JsonUtility) or blank; a prefab file (Name.prefab.json: {"ComponentType": {its serialized fields}, ...})
+    /// gives an inactive template GameObject with those components (or the asked-for component of it); a GameObject or
     /// component type with no file gets a blank inactive prefab template (Prefab's empty-prefab rule).
     /// The same path and type give the same object until EngineLoop.Reset.
     /// </summary>
     public static class Resources
     {
-        static readonly string[] s_Extensions = { "", ".json", ".txt", ".bytes", ".xml", ".csv", ".yaml", ".html" };
+        static readonly string[] s_Extensions = { "", ".json", ".prefab.json", ".txt", ".bytes", ".xml", ".csv", ".yaml", ".html" };
         static readonly Dictionary<string, Object> s_Cache = new Dictionary<string, Object>();
         static string s_Root;
 
@@ -64,6 +65,7 @@ namespace UnityEngine
             if (file != null)
             {
                 byte[] data = File.ReadAllBytes(file);
+                if (file.EndsWith(".prefab.json", StringComparison.OrdinalIgnoreCase)) return Prefab.CreateTemplate(new TextAsset(data).text, type, shortName);
                 if (type == typeof(Object) || type == typeof(TextAsset)) return new TextAsset(data) { name = shortName };
                 string json = new TextAsset(data).text;
                 if (typeof(ScriptableObject).IsAssignableFrom(type) && !type.IsAbstract)
@@ -83,7 +85,7 @@ namespace UnityEngine
                 if (type == typeof(GameObject)) return Template(type, shortName);
                 return null;
             }
-            if (type == typeof(TextAsset)) return null;
+            if (type == typeof(TextAsset) || shortName.Length == 0) return null;
             return Template(type, shortName);
         }
 

@@ -6,7 +6,6 @@ using UnityEngine;
 using VelviNia.Foundation;
 using VelviNia.PuzzleGame.MainLevels;
 using Xunit;
-using Xunit.Abstractions;
 
 /// <summary>
 /// The meta jobs (first play, map, level start, lives, saves, coins and shop, analytics, configuration) driven
@@ -14,15 +13,8 @@ using Xunit.Abstractions;
 /// </summary>
 public class MetaTests
 {
-    readonly ITestOutputHelper output;
-
-    public MetaTests(ITestOutputHelper output)
-    {
-        this.output = output;
-    }
-
     [Fact]
-    public void J2_NewPlayerGoesStraightIntoLevelOneAndTheMapAfterItWalksTheFirstDots()
+    public void J2_NewPlayerGoesStraightIntoLevelOneAndAfterTheWinTheMapWalksTheFirstDots()
     {
         var dotsWalked = new List<int>();
         Action<int, Transform> onDot = (dot, t) => dotsWalked.Add(dot);
@@ -37,9 +29,12 @@ public class MetaTests
                 Assert.Equal(0, run.Get<LevelSession>().LevelId);
                 Assert.True(run.Get<FirstTimeUserExperienceManager>().IsRunning);
 
-                run.Do("tap SettingsButtonClicked", "tap QuitClicked", "wait 10");
+                for (int i = 0; i < 5 && run.Get<LevelSession>().State == LevelSession.SessionState.Playing; i++)
+                    run.Do("drag " + Chain(8), "wait 5");
+                run.Do("wait 60");
                 Assert.IsType<MapViewButtons>(run.Top);
-                Assert.Contains(0, dotsWalked);
+                Assert.Equal(1, MainProgressionManager.Instance.GetFarthestUnlockedLevelIndex());
+                Assert.Contains(1, dotsWalked);
                 Assert.False(run.Get<FirstTimeUserExperienceManager>().IsRunning);
             }
         }
@@ -98,7 +93,8 @@ public class MetaTests
         {
             run.Get<UserSettingsManager>().Lives = 1;
             run.Restart();
-            run.Do("tap StartGame", "wait 30", "drag " + Chain(3), "wait 3", "tap SettingsButtonClicked", "tap QuitClicked", "wait 10");
+            run.Do("tap StartGame", "wait 30");
+            run.Do("drag " + Chain(3), "wait 3", "tap SettingsButtonClicked", "tap QuitClicked", "wait 10");
             Assert.Equal(0, run.Get<UserSettingsManager>().Lives);
             Assert.IsType<NoMoreLivesView>(run.Top);
 
@@ -153,7 +149,8 @@ public class MetaTests
     {
         using (var run = new GameRun())
         {
-            run.Do("tap StartGame", "wait 30", "drag " + Chain(3), "wait 3", "tap SettingsButtonClicked", "tap QuitClicked", "wait 2");
+            run.Do("tap StartGame", "wait 30");
+            run.Do("drag " + Chain(3), "wait 3", "tap SettingsButtonClicked", "tap QuitClicked", "wait 2");
             var recorded = SynetroAnalytics.Instance.Recorded;
             var started = recorded.Single(e => e.Name == "levelStarted");
             var abandoned = recorded.Single(e => e.Name == "levelAbandoned");
@@ -226,7 +223,7 @@ public class MetaTests
     }
 
     [Fact]
-    public void Shop_EachPaidStoreItemGrantsWhatItSells()
+    public void Shop_APaidCoinPackGrantsItsCoinsAndTheBiggestAlsoUnlimitedLives()
     {
         using (var run = new GameRun())
         {
@@ -328,47 +325,6 @@ public class MetaTests
     {
         object value;
         return e.Fields.TryGetValue(name, out value) ? Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture) : null;
-    }
-
-    void DumpFibers()
-    {
-        var t = typeof(Fibers.Fiber);
-        var sched = (System.Collections.IList)t.GetField("scheduled", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
-        foreach (object f in sched)
-        {
-            output.WriteLine("fiber: " + Describe(f));
-        }
-    }
-
-    string Describe(object f)
-    {
-        var t = typeof(Fibers.Fiber);
-        var stack = (System.Collections.IList)t.GetField("stack", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(f);
-        var names = new List<string>();
-        foreach (object fr in stack)
-        {
-            object e = fr.GetType().GetField("enumerator").GetValue(fr);
-            string n = e.GetType().Name;
-            if (n == "ParallelEnumerator")
-            {
-                var fibers = (System.Collections.IList)e.GetType().GetField("fibers", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(e);
-                if (fibers == null) { names.Add(n + "[not started]"); continue; }
-                var subs = new List<string>();
-                foreach (object sf in fibers) if (!((Fibers.Fiber)sf).IsTerminated) subs.Add(Describe(sf));
-                n += "[" + fibers.Count + " running " + subs.Count + ": " + string.Join(" | ", subs.Take(3)) + "]";
-            }
-            if (n.Contains("AnimateDropTravel2"))
-            {
-                try {
-                foreach (var fld in e.GetType().GetFields(System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance))
-                    n += " " + fld.Name + "=" + fld.GetValue(e);
-                var piece = (Piece)e.GetType().GetField("<>4__this").GetValue(e);
-                n += " route=" + string.Join(",", piece.travelRoute.Select(r => r.time));
-                } catch (System.Exception ex) { n += " ?" + ex.Message; }
-            }
-            names.Add(n);
-        }
-        return string.Join(" > ", names);
     }
 
     /// <summary>A chain of same-coloured plain pieces on the board (the longest up to the length), as the player's drag words.</summary>

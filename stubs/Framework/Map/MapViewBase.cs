@@ -308,7 +308,10 @@ public abstract class MapViewBase : UIView
 
 	void Update()
 	{
-		if (UIViewManager.Instance.IsEscapeKeyDownAndAvailable(gameObject.layer))
+		// The map's own button view over it counts as the map.
+		UIView buttons = ButtonView != null ? ButtonView.View : null;
+		int layer = buttons != null && UIViewManager.Instance.TopView == buttons ? buttons.gameObject.layer : gameObject.layer;
+		if (UIViewManager.Instance.IsEscapeKeyDownAndAvailable(layer))
 		{
 			OnAndroidBackButton();
 		}

@@ -775,7 +775,8 @@ public class UIViewManager : MonoBehaviour
         }
         foreach (Transform child in root.GetComponentsInChildren<Transform>(true))
         {
-            if (child.name == childName)
+            // "Parent/Child" names a child under a named parent (an instantiator's instance).
+            if (child.name == childName || (child.parent != null && child.parent.name + "/" + child.name == childName))
             {
                 return child.gameObject;
             }

@@ -36,9 +36,21 @@ public class CloudServer
 
 	public CloudServer()
 	{
-		TournamentDuration = TimeSpan.FromMinutes(4320);
-		ChallengeDuration = TimeSpan.FromDays(7);
 		UpcomingFeatures = new ArrayList();
+	}
+
+	private TimeSpan? tournamentDuration;
+	private TimeSpan? challengeDuration;
+
+	/// <summary>
+	/// A duration the game's configuration gives (the server serves that configuration), in minutes
+	/// under section/key, or the fallback.
+	/// </summary>
+	static TimeSpan ConfiguredMinutes(string section, TimeSpan fallback)
+	{
+		Synetro.ConfigurationManagerBase configuration = Synetro.ConfigurationManagerBase.Current;
+		Hashtable values = configuration != null ? configuration.GetSection(section) as Hashtable : null;
+		return values != null && values["DurationInMinutes"] != null ? TimeSpan.FromMinutes(Convert.ToDouble(values["DurationInMinutes"])) : fallback;
 	}
 
 	/// <summary>
@@ -62,14 +74,22 @@ public class CloudServer
 	}
 
 	/// <summary>
-	/// How long a tournament runs from the moment it is joined.
+	/// How long a tournament runs from the moment it is joined: as configured (TournamentConfig), unless set.
 	/// </summary>
-	public TimeSpan TournamentDuration { get; set; }
+	public TimeSpan TournamentDuration
+	{
+		get { return tournamentDuration ?? ConfiguredMinutes("TournamentConfig", TimeSpan.FromMinutes(4320)); }
+		set { tournamentDuration = value; }
+	}
 
 	/// <summary>
-	/// How long a challenge runs from its first request.
+	/// How long a challenge runs from its first request: as configured (ChallengeConfig), unless set.
 	/// </summary>
-	public TimeSpan ChallengeDuration { get; set; }
+	public TimeSpan ChallengeDuration
+	{
+		get { return challengeDuration ?? ConfiguredMinutes("ChallengeConfig", TimeSpan.FromDays(7)); }
+		set { challengeDuration = value; }
+	}
 
 	/// <summary>
 	/// Feature schedules the server announces (Hashtables as the features response reads them);

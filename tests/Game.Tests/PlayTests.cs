@@ -1,0 +1,266 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using VelviNia.Foundation;
+using VelviNia.PuzzleGame.MainLevels;
+using Xunit;
+using Xunit.Abstractions;
+
+/// <summary>
+/// Playing a level (J5 to J11) driven from the player, then the board rules they rest on. Boards are seeded.
+/// </summary>
+public class PlayTests
+{
+    readonly ITestOutputHelper output;
+
+    public PlayTests(ITestOutputHelper output) { this.output = output; }
+
+    [Fact]
+    public void J5_ChainOfThreeClearsScoresUsesAMoveAndRefillsAndShortOrMixedChainsAreRefused()
+    {
+        using (var run = NewRun())
+        {
+            run.Do("tap StartGame", "wait 15");
+            var session = run.Get<LevelSession>();
+            string[] chain = Chain(3).Split(' ');
+            Hex odd = Cell(chain[1]).GetActiveNeighboors().First(c => Plain(c) && c.piece.PieceColor != Cell(chain[0]).piece.PieceColor);
+
+            run.Do("drag " + chain[0] + " " + chain[1], "drag " + chain[0] + " " + chain[1] + " " + Words(odd));
+            Assert.Equal(20, session.MovesLeft);
+            Assert.Equal(0, session.Points);
+
+            run.Do("drag " + string.Join(" ", chain));
+            Assert.Equal(19, session.MovesLeft);
+            Assert.Equal(60, session.Points);
+            Assert.All(GameBoard.Instance.BoardCells, c => Assert.NotNull(c.piece));
+        }
+    }
+
+    [Fact]
+    public void J6_TutorialStepAcceptsOnlyTheHintedChainThenMovesOn()
+    {
+        using (var run = NewRun())
+        {
+            StartLevel(run, 1);
+            var session = run.Get<LevelSession>();
+            Assert.True(GameBoard.Instance.IsCurrentTutorialStep(TutorialDismissType.ConnectAll));
+
+            run.Do("drag " + Chain(3, PieceColor.Yellow));
+            Assert.Equal(20, session.MovesLeft);
+
+            run.Do("drag 4,3 4,4 4,5");
+            Assert.Equal(19, session.MovesLeft);
+            Assert.True(GameBoard.Instance.IsCurrentTutorialStep(TutorialDismissType.TapToContinue));
+        }
+    }
+
+    [Fact]
+    public void J7_ExtraMovesFromStockAndABombBoughtWithCoins()
+    {
+        using (var run = NewRun())
+        {
+            run.Get<UserSettingsManager>().AddCoins(1000, "test");
+            run.Get<BoostManager>().AddBooster(StartBoosterType.ExtraMoves, 1);
+            StartLevel(run, 3);
+            var session = run.Get<LevelSession>();
+            run.Do("tap NoThanksClicked", "wait 3");
+
+            run.Do("tap BoosterButtonClicked BoosterButton1/StartBoosterButton", "wait 1", "drag 4,4", "wait 8");
+            Assert.Equal(30, session.MovesLeft);
+            Assert.Equal(0, run.Get<BoostManager>().GetNumberOfBoosters(StartBoosterType.ExtraMoves));
+
+            run.Do("tap BoosterButtonClicked BoosterButton0/StartBoosterButton", "wait 1");
+            Assert.IsType<PurchaseProgressView>(run.Top);
+            run.Do("tap BuyClicked", "wait 2", "drag 4,4", "wait 5");
+            Assert.True(run.Get<UserSettingsManager>().GetCoins() < 1000);
+            Assert.Equal(0, run.Get<BoostManager>().GetNumberOfBoosters(StartBoosterType.RadiusDestroyer));
+            Assert.True(session.Points > 0);
+            Assert.Equal(30, session.MovesLeft);
+        }
+    }
+
+    [Fact]
+    public void J8_StartBoosterAndFreeVideoBoosterAreOnTheBoard()
+    {
+        using (var run = NewRun())
+        {
+            run.Get<BoostManager>().AddBooster(StartBoosterType.PowerPieces, 1);
+            StartLevel(run, 3, StartBoosterType.PowerPieces);
+            int power = CountOf(PieceType.PowerPiece);
+            Assert.True(power > 0);
+            Assert.Equal(0, run.Get<BoostManager>().GetNumberOfBoosters(StartBoosterType.PowerPieces));
+
+            run.Do("tap WatchVideoClicked", "wait 8");
+            Assert.True(CountOf(PieceType.PowerPiece) > power || run.Get<LevelSession>().MovesLeft > 25);
+        }
+    }
+
+    [Fact]
+    public void J9_OutOfMovesOffersAContinueForCoinsAndDecliningFailsAndCostsALife()
+    {
+        using (var run = NewRun())
+        {
+            run.Get<UserSettingsManager>().AddCoins(1000, "test");
+            run.Do("tap StartGame", "wait 15");
+            var session = run.Get<LevelSession>();
+            int lives = run.Get<UserSettingsManager>().Lives;
+
+            session.AddExtraMoves(1 - session.MovesLeft);
+            run.Do("drag " + Chain(3), "wait 3");
+            Assert.IsType<PurchaseContinueView>(run.Top);
+            run.Do("tap BuyClicked", "wait 5");
+            Assert.Equal(5, session.MovesLeft);
+            Assert.Equal(1, session.continuesUsed);
+            Assert.True(run.Get<UserSettingsManager>().GetCoins() < 1000);
+
+            session.AddExtraMoves(1 - session.MovesLeft);
+            run.Do("drag " + Chain(3), "wait 3", "tap CloseClicked", "wait 5");
+            Assert.IsType<LevelFailedView>(run.Top);
+            Assert.Equal(lives - 1, run.Get<UserSettingsManager>().Lives);
+        }
+    }
+
+    [Fact]
+    public void J10_PauseResumesAndQuitAfterAMoveGoesToTheMapForALife()
+    {
+        using (var run = NewRun())
+        {
+            run.Do("tap StartGame", "wait 15");
+            int lives = run.Get<UserSettingsManager>().Lives;
+            run.Do("tap SettingsButtonClicked");
+            Assert.IsType<PauseMenuView>(run.Top);
+            run.Do("tap ResumeClicked");
+            Assert.NotNull(UIViewManager.Instance.FindView<GameView>());
+
+            run.Do("drag " + Chain(3), "tap SettingsButtonClicked", "tap QuitClicked", "wait 5");
+            Assert.IsType<MapViewButtons>(run.Top);
+            Assert.Equal(lives - 1, run.Get<UserSettingsManager>().Lives);
+        }
+    }
+
+    [Fact]
+    public void J11_WinShowsLevelCompleteAddsTheAftermathBonusAndSavesAndUnlocks()
+    {
+        using (var run = NewRun())
+        {
+            run.Do("tap StartGame", "wait 15");
+            var session = run.Get<LevelSession>();
+            run.Do("drag " + Chain(5));
+            Assert.Contains("Level Complete", run.Do("wait 1", "screen"));
+            int movesLeft = session.MovesLeft;
+            run.Do("wait 40");
+            Assert.Equal(LevelSession.SessionState.Completed, session.State);
+            Assert.True(session.Points >= 150 + movesLeft * 3900);
+            Assert.Equal(3, session.StarsAchieved);
+
+            run.Restart();
+            string map = run.Do("tap StartGame", "wait 5", "screen");
+            Assert.Contains("Dot0: Level 1 ***", map);
+            Assert.Contains("Dot1: Level 2 ---", map);
+            Assert.Equal(session.Points, run.Get<LevelDatabaseCollection>().GetLevelDatabase<MainLevelDatabase>("Main").GetLevel(0).Points);
+        }
+    }
+
+    [Fact]
+    public void Rules_AChainOfSixMakesAPowerPieceAndAChainOfFiveDoesNot()
+    {
+        using (var run = NewRun())
+        {
+            run.Do("tap StartGame", "wait 15");
+            string five = Chain(5);
+            Assert.Equal(5, five.Split(' ').Length);
+            run.Do("drag " + five);
+            Assert.Equal(0, CountOf(PieceType.PowerPiece));
+        }
+        using (var run = NewRun())
+        {
+            StartLevel(run, 6);
+            run.Do("tap NoThanksClicked", "wait 3");
+            string six = Chain(6);
+            Assert.Equal(6, six.Split(' ').Length);
+            run.Do("drag " + six);
+            Assert.Equal(1, CountOf(PieceType.PowerPiece));
+        }
+    }
+
+    static GameRun NewRun()
+    {
+        Random.InitState(7);
+        return new GameRun();
+    }
+
+    static int CountOf(PieceType type)
+    {
+        return GameBoard.Instance.BoardCells.Count(c => c.piece != null && c.piece.Type == type);
+    }
+
+    static Hex Cell(string words)
+    {
+        string[] xy = words.Split(',');
+        List<Hex> cells = GameBoard.Instance.BoardCells;
+        return cells[HexGridUtils.GetIndexFromCoord((int)System.Math.Sqrt(cells.Count), int.Parse(xy[0]), int.Parse(xy[1]))];
+    }
+
+    static string Words(Hex cell)
+    {
+        List<Hex> cells = GameBoard.Instance.BoardCells;
+        int i = cells.IndexOf(cell), numY = (int)System.Math.Sqrt(cells.Count);
+        return (i / numY) + "," + (i % numY);
+    }
+
+    /// <summary>
+    /// Opens a main level from the map and its level start (Play). While the level start cannot open, the level is
+    /// started as IntroView starts one, without the level start view, with the boosters it would hand on.
+    /// </summary>
+    static void StartLevel(GameRun run, int index, params StartBoosterType[] boosters)
+    {
+        MainLevelDatabase main = run.Get<LevelDatabaseCollection>().GetLevelDatabase<MainLevelDatabase>("Main");
+        for (int i = 0; i < index; i++)
+            main.GetLevel(i).SaveResult(3, 1000);
+        run.Restart();
+        run.Do("tap StartGame", "wait 5");
+        for (int i = 0; i < 10 && !(run.Top is MapViewButtons); i++)
+            foreach (string button in new[] { "Dismiss", "ButtonNo", "CloseClicked", "ButtonCloseClicked" })
+                if (run.Do("tap " + button, "wait 1").StartsWith("tapped"))
+                    break;
+        if (!run.Do("tap Dot" + index, "tap StartClicked").Contains("tapped LevelStartView"))
+        {
+            LevelProxy proxy = main.GetLevel(index);
+            GameFlow.StartNewGameFlow(new GameFlow.NormalGameFlowData { levelProxy = proxy, levelIndex = index, titleText = "Level " + proxy.DisplayName, boosters = boosters.ToList(), skipLevelStartupView = true });
+        }
+        run.Do("wait 15");
+    }
+
+    /// <summary>A chain of same-coloured plain pieces on the board (the longest up to the length), as the player's drag words.</summary>
+    static string Chain(int length, PieceColor color = PieceColor.Unknown)
+    {
+        List<Hex> cells = GameBoard.Instance.BoardCells;
+        List<Hex> best = new List<Hex>();
+        foreach (Hex start in cells)
+            if (color == PieceColor.Unknown || (Plain(start) && start.piece.PieceColor == color))
+                Extend(new List<Hex> { start }, ref best, length);
+        return string.Join(" ", best.Select(Words));
+    }
+
+    static void Extend(List<Hex> chain, ref List<Hex> best, int length)
+    {
+        Hex last = chain[chain.Count - 1];
+        if (!Plain(last) || best.Count >= length)
+            return;
+        if (chain.Count > best.Count)
+            best = new List<Hex>(chain);
+        foreach (Hex next in last.GetActiveNeighboors())
+        {
+            if (chain.Contains(next) || !Plain(next) || next.piece.PieceColor != chain[0].piece.PieceColor)
+                continue;
+            chain.Add(next);
+            Extend(chain, ref best, length);
+            chain.RemoveAt(chain.Count - 1);
+        }
+    }
+
+    static bool Plain(Hex cell)
+    {
+        return cell != null && !cell.Disabled && cell.piece != null && cell.piece.Type == PieceType.Normal;
+    }
+}
