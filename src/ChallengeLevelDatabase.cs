@@ -79,6 +79,15 @@ public class ChallengeLevelDatabase : LevelDatabase
     }
 
 	/// <summary>
+	/// A chest's number is its rank, so ChallengeGateDot reads DotId - HumanNumber as the last
+	/// level before it.
+	/// </summary>
+	public override int GetHumanNumber(LevelProxy levelProxy)
+	{
+		return levelProxy.LevelMetaData is RewardLevelMetaData ? GetChestRankFromIndex(levelProxy.Index) : base.GetHumanNumber(levelProxy);
+	}
+
+	/// <summary>
 	/// Returns the 1-based position of index among reward levels. Example: reward levels at 2 and 5
 	/// give 2 for index 5. An index that is not a reward level gets the total count of reward
 	/// levels.

@@ -20,7 +20,7 @@ public class GameStart : MonoBehaviour
 	/// Views whose prefab the scene holds: their layout (the entries of the lists they index) is in
 	/// Resources/Views/&lt;name&gt;; the other views are made as empty prefabs.
 	/// </summary>
-	static readonly System.Type[] ViewPrefabs = { typeof(LevelStartView) };
+	static readonly System.Type[] ViewPrefabs = { typeof(LevelStartView), typeof(MasteryChallengeLevelStartView) };
 
 	void Start()
 	{
@@ -60,7 +60,9 @@ public class GameStart : MonoBehaviour
 		ManagerRepository.Set(mainProgressionManager);
 		var gateManager = new GateManager(() => userSettingsManager.GateManagerState, userSettingsManager.SaveLocalPrivateUserSettings);
 		ManagerRepository.Set(gateManager);
-		ManagerRepository.Set(new MapStreamerCollection());
+		var mapStreamerCollection = new MapStreamerCollection();
+		ManagerRepository.Set(mapStreamerCollection);
+		mapStreamerCollection.Register((MapIdentifier)"Challenge", new MapSettings { mapBuilder = Resources.Load<MapBuilderChallenge>("Maps/MapBuilderChallenge") });
 
 		// A fresh popup registry, so a start never keeps the popups of an earlier one.
 		var mapPopupManager = new MapPopupManager();

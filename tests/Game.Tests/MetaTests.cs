@@ -75,7 +75,7 @@ public class MetaTests
             run.Restart();
             run.Do("tap StartGame", "wait 5");
             CloseMapPopups(run);
-            run.Do("tap Dot6", "tap BoostButtonClicked BoostButton0");
+            run.Do("tap Dot6", "tap BoostButtonClicked boostButtons0/StartBoosterButton");
             Assert.IsType<PurchaseProgressView>(run.Top);
 
             run.Do("tap BuyClicked", "wait 1");
@@ -207,12 +207,13 @@ public class MetaTests
     {
         using (var run = new GameRun())
         {
+            int period = run.Get<Synetro.ConfigurationManager>().GetConfig<LivesConfig>().LifeRegenerationTime;
             var lives = run.Get<LivesManager>();
             var settings = run.Get<UserSettingsManager>();
             settings.Lives = 5;
             lives.UseLife();
             Assert.Equal(4, settings.Lives);
-            Assert.InRange(lives.GetSecondsUntilNextLife(), 1795, 1800);
+            Assert.InRange(lives.GetSecondsUntilNextLife(), period - 5, period);
 
             lives.SetInfiniteLives(600);
             Assert.Equal(5, settings.Lives);
@@ -231,13 +232,13 @@ public class MetaTests
             var lives = run.Get<LivesManager>();
             UIViewManager.Instance.ShowView<ShopView>(0, null);
             run.Do("wait 1", "tap NextPackClicked");
-            Assert.Equal(550 + 50, Buy(run, "BuyClicked"));
+            Assert.Equal(550 + 50, Buy(run));
             Assert.False(lives.HasInfiniteLives());
 
             UIViewManager.Instance.ShowView<ShopView>(1000, null);
             run.Do("wait 1");
             int before = settings.GetCoins();
-            Assert.Equal(1200 + 200, Buy(run, "BuyClicked") - before);
+            Assert.Equal(1200 + 200, Buy(run) - before);
             Assert.True(lives.HasInfiniteLives());
         }
     }
@@ -309,10 +310,11 @@ public class MetaTests
         }
     }
 
-    static int Buy(GameRun run, string button)
+    /// <summary>Buys the shop's shown pack with a purchase the test marks paid; gives the coins after it.</summary>
+    static int Buy(GameRun run)
     {
         run.Get<InAppPurchaseManager>().MarkNextPurchasePaid();
-        run.Do("tap " + button, "wait 1");
+        run.Do("tap BuyClicked", "wait 1");
         return run.Get<UserSettingsManager>().GetCoins();
     }
 

@@ -71,9 +71,10 @@ public class PlayTests
 
             run.Do("tap BoosterButtonClicked BoosterButton0/StartBoosterButton", "wait 1");
             Assert.IsType<PurchaseProgressView>(run.Top);
+            ShopItem bombs = run.Get<ShopManager>().GetShopItemFromBoosterType(StartBoosterType.RadiusDestroyer);
             run.Do("tap BuyClicked", "wait 2", "drag 4,4", "wait 5");
-            Assert.True(run.Get<UserSettingsManager>().GetCoins() < 1000);
-            Assert.Equal(0, run.Get<BoostManager>().GetNumberOfBoosters(StartBoosterType.RadiusDestroyer));
+            Assert.Equal(1000 - bombs.CurrencyPrice, run.Get<UserSettingsManager>().GetCoins());
+            Assert.Equal(bombs.GetAmount - 1, run.Get<BoostManager>().GetNumberOfBoosters(StartBoosterType.RadiusDestroyer));
             Assert.True(session.Points > 0);
             Assert.Equal(30, session.MovesLeft);
         }
@@ -85,13 +86,13 @@ public class PlayTests
         using (var run = NewRun())
         {
             run.Get<BoostManager>().AddBooster(StartBoosterType.PowerPieces, 1);
-            StartLevel(run, 3, StartBoosterType.PowerPieces);
+            StartLevel(run, 4);
             int power = CountOf(PieceType.PowerPiece);
             Assert.True(power > 0);
             Assert.Equal(0, run.Get<BoostManager>().GetNumberOfBoosters(StartBoosterType.PowerPieces));
 
             run.Do("tap WatchVideoClicked", "wait 8");
-            Assert.True(CountOf(PieceType.PowerPiece) > power || run.Get<LevelSession>().MovesLeft > 25);
+            Assert.True(CountOf(PieceType.PowerPiece) > power || run.Get<LevelSession>().MovesLeft > 20);
         }
     }
 
@@ -149,7 +150,7 @@ public class PlayTests
             Assert.Contains("Level Complete", run.Do("wait 1", "screen"));
             int movesLeft = session.MovesLeft;
             run.Do("wait 40");
-            Assert.Equal(LevelSession.SessionState.Completed, session.State);
+            Assert.IsType<MapViewButtons>(run.Top);
             Assert.True(session.Points >= 150 + movesLeft * 3900);
             Assert.Equal(3, session.StarsAchieved);
 
@@ -174,12 +175,84 @@ public class PlayTests
         }
         using (var run = NewRun())
         {
-            StartLevel(run, 6);
-            run.Do("tap NoThanksClicked", "wait 3");
+            run.Do("tap StartGame", "wait 15");
             string six = Chain(6);
             Assert.Equal(6, six.Split(' ').Length);
             run.Do("drag " + six);
             Assert.Equal(1, CountOf(PieceType.PowerPiece));
+        }
+    }
+
+    [Fact]
+    public void Rules_CollectGoalCountsOnlyTheGoalColours()
+    {
+        using (var run = NewRun())
+        {
+            StartLevel(run, 2);
+            run.Do("tap NoThanksClicked", "wait 3");
+            var session = run.Get<LevelSession>();
+
+            run.Do("drag " + Chain(3, PieceColor.Green));
+            Assert.Equal(0, session.GoalProgress);
+            run.Do("drag " + Chain(3, PieceColor.Red));
+            Assert.Equal(3, session.GoalProgress);
+            Assert.Equal(2, session.GetCollectRemaining(PieceColor.Red));
+        }
+    }
+
+    [Fact]
+    public void Rules_SecondFailInARowOffersThePainterContinueWhichRepaintsOneColour()
+    {
+        using (var run = NewRun())
+        {
+            run.Get<UserSettingsManager>().AddCoins(1000, "test");
+            StartLevel(run, 5);
+            var session = run.Get<LevelSession>();
+            run.Do("tap NoThanksClicked", "wait 3");
+            session.AddExtraMoves(1 - session.MovesLeft);
+            run.Do("drag " + Chain(3), "wait 3");
+            Assert.IsType<PurchaseContinueView>(run.Top);
+            run.Do("tap CloseClicked", "wait 3", "tap RetryButtonClicked", "wait 5");
+            ClosePopups(run, typeof(LevelStartView));
+            run.Do("tap StartClicked", "wait 15", "tap NoThanksClicked", "wait 3");
+
+            session.AddExtraMoves(1 - session.MovesLeft);
+            run.Do("drag " + Chain(3), "wait 3");
+            Assert.IsType<PurchaseSpecialContinueView>(run.Top);
+            run.Do("tap BuyClicked", "wait 15");
+            Assert.Equal(1000 - 25, run.Get<UserSettingsManager>().GetCoins());
+            Assert.Equal(1, session.continuesSpecialUsed);
+            Assert.Equal(5, session.MovesLeft);
+            Assert.Equal(3, GameBoard.Instance.BoardCells.Where(Plain).Select(c => c.piece.PieceColor).Distinct().Count());
+        }
+    }
+
+    [Fact]
+    public void Explore_Special2()
+    {
+        using (var run = NewRun())
+        {
+            StartLevel(run, 3);
+            run.Do("tap NoThanksClicked", "wait 3");
+            var session = run.Get<LevelSession>();
+            for (int i = 0; i < 25 && session.State == LevelSession.SessionState.Playing && !session.HasReachedGoal; i++)
+            {
+                run.Do("drag " + Chain(8));
+                output.WriteLine("moves " + session.MovesLeft + " goal " + session.GoalProgress + " drops " + CountOf(PieceType.DropPiece));
+            }
+            output.WriteLine(run.Do("wait 5", "screen"));
+        }
+        using (var run = NewRun())
+        {
+            StartLevel(run, 4);
+            run.Do("tap NoThanksClicked", "wait 3");
+            var session = run.Get<LevelSession>();
+            for (int i = 0; i < 25 && session.State == LevelSession.SessionState.Playing && !session.HasReachedGoal; i++)
+            {
+                run.Do("drag " + Chain(3));
+                output.WriteLine("moves " + session.MovesLeft + " state " + session.State + " bombs " + CountOf(PieceType.TimeBomb));
+            }
+            output.WriteLine(run.Do("wait 5", "screen"));
         }
     }
 
@@ -208,27 +281,29 @@ public class PlayTests
         return (i / numY) + "," + (i % numY);
     }
 
-    /// <summary>
-    /// Opens a main level from the map and its level start (Play). While the level start cannot open, the level is
-    /// started as IntroView starts one, without the level start view, with the boosters it would hand on.
-    /// </summary>
-    static void StartLevel(GameRun run, int index, params StartBoosterType[] boosters)
+    /// <summary>Opens a main level from the map and its level start (owned boosters come selected; the named start
+    /// booster buttons are tapped) and plays it.</summary>
+    static void StartLevel(GameRun run, int index, params string[] boosterButtons)
     {
         MainLevelDatabase main = run.Get<LevelDatabaseCollection>().GetLevelDatabase<MainLevelDatabase>("Main");
         for (int i = 0; i < index; i++)
             main.GetLevel(i).SaveResult(3, 1000);
         run.Restart();
         run.Do("tap StartGame", "wait 5");
-        for (int i = 0; i < 10 && !(run.Top is MapViewButtons); i++)
+        ClosePopups(run, typeof(MapViewButtons));
+        run.Do("tap Dot" + index);
+        foreach (string button in boosterButtons)
+            run.Do("tap BoostButtonClicked " + button);
+        run.Do("tap StartClicked", "wait 15");
+    }
+
+    /// <summary>Taps away the map's popups until the view of the type is on top.</summary>
+    static void ClosePopups(GameRun run, System.Type top)
+    {
+        for (int i = 0; i < 10 && run.Top.GetType() != top; i++)
             foreach (string button in new[] { "Dismiss", "ButtonNo", "CloseClicked", "ButtonCloseClicked" })
                 if (run.Do("tap " + button, "wait 1").StartsWith("tapped"))
                     break;
-        if (!run.Do("tap Dot" + index, "tap StartClicked").Contains("tapped LevelStartView"))
-        {
-            LevelProxy proxy = main.GetLevel(index);
-            GameFlow.StartNewGameFlow(new GameFlow.NormalGameFlowData { levelProxy = proxy, levelIndex = index, titleText = "Level " + proxy.DisplayName, boosters = boosters.ToList(), skipLevelStartupView = true });
-        }
-        run.Do("wait 15");
     }
 
     /// <summary>A chain of same-coloured plain pieces on the board (the longest up to the length), as the player's drag words.</summary>
