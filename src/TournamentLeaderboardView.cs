@@ -28,11 +28,6 @@ public class TournamentLeaderboardView : TournamentLeaderboardViewBase
 		// myItem.
 		myItem = myItemObjectInstantiator.GetInstance<TournamentLeaderboardItem>();
 		myItem.gameObject.SetActive(true);
-		// Without a row prefab, the rows are copies of the player's row.
-		if (elementPrefab.GetComponent<TournamentLeaderboardItem>() == null)
-		{
-			elementPrefab = myItem.gameObject;
-		}
 
 		base.ViewLoad(parameters);
 	}

@@ -242,18 +242,6 @@ public class TournamentView : UIView
 		this.cloudClient = ManagerRepository.Get<CloudClient>();
 		ManagerRepository.Get<TournamentManager>().PlayingTournamentLevel = true;
 		this.ChangeBackground();
-		// A view without dot markers gets one per tournament level under the dot pool.
-		if (this.levelDotsPositions.Count == 0)
-		{
-			int levelCount = ManagerRepository.Get<LevelDatabaseCollection>().GetLevelDatabase<TournamentLevelDatabase>((MapIdentifier)"Tournament").NumberOfAvailableLevels;
-			for (int i = 0; i < levelCount; i++)
-			{
-				Transform marker = new GameObject("LevelMarker" + i).transform;
-				marker.parent = this.dotPool;
-				marker.localPosition = new Vector3(0f, i * 100f, 0f);
-				this.levelDotsPositions.Add(marker);
-			}
-		}
 		for (int i = 0; i < this.levelDotsPositions.Count; i++)
 		{
 			Transform transform = this.levelDotsPositions[i];
@@ -373,10 +361,7 @@ public class TournamentView : UIView
 			num = 2;
 			break;
 		}
-		if (num < this.backgrounds.Length)
-		{
-			this.backgrounds[num].gameObject.SetActive(true);
-		}
+		this.backgrounds[num].gameObject.SetActive(true);
 	}
 
 	private IEnumerator ShowTournamentSelectView(Action<bool> continueFlow)

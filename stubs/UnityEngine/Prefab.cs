@@ -311,7 +311,7 @@ namespace UnityEngine
                 var all = new List<GameObject>();
                 Collect(dst, all);
                 foreach (var clone in all) clone.m_Constructing = false;
-                if (srcRoot.m_IsTemplate) dst.m_ActiveSelf = true;
+                if (srcRoot.m_IsTemplate) { dst.m_ActiveSelf = true; dst.m_IsTemplate = false; }
                 if (parent != null)
                 {
                     if (worldSpace && !position.HasValue) { dst.m_Transform.SetParent(parent, true); }
@@ -341,7 +341,7 @@ namespace UnityEngine
             var dst = new GameObject(src.name);
             dst.m_Constructing = true;
             dst.m_ActiveSelf = src.m_ActiveSelf;
-            dst.m_IsTemplate = false;
+            dst.m_IsTemplate = src.m_IsTemplate;
             dst.tag = src.tag;
             dst.layer = src.layer;
             dst.hideFlags = src.hideFlags;

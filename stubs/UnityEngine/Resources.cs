@@ -182,20 +182,29 @@ namespace UnityEngine
         public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation(); }
     }
 
-    /// <summary>No bundles exist: loading one gives null.</summary>
+    /// <summary>A bundle on this machine: a folder under Resources whose files are its assets.</summary>
     public sealed class AssetBundle : Object
     {
-        public T LoadAsset<T>(string name) where T : Object { return null; }
+        readonly string m_Path;
+        internal AssetBundle(string path) { m_Path = path; }
+        public T LoadAsset<T>(string name) where T : Object { return Resources.Load<T>(m_Path + "/" + name); }
         public void Unload(bool unloadAllLoadedObjects) { }
     }
 
-    /// <summary>There is no network: every request finishes at once with an error.</summary>
+    /// <summary>There is no network: every request finishes at once, with a file:// folder under Resources as its bundle, else with an error.</summary>
     public class WWW : CustomYieldInstruction, IDisposable
     {
-        public WWW(string url) { Debug.Log("WWW: no network, request not sent: " + url); }
+        readonly AssetBundle m_Bundle;
 
-        public string error { get { return "No network access in this build"; } }
-        public AssetBundle assetBundle { get { return null; } }
+        public WWW(string url)
+        {
+            string dir = url != null && url.StartsWith("file://") ? url.Substring(7) : null;
+            if (dir != null && Directory.Exists(dir)) m_Bundle = new AssetBundle(Path.GetRelativePath(Path.GetFullPath(Resources.RootPath), dir).Replace('\\', '/'));
+            else Debug.Log("WWW: no network, request not sent: " + url);
+        }
+
+        public string error { get { return m_Bundle != null ? null : "No network access in this build"; } }
+        public AssetBundle assetBundle { get { return m_Bundle; } }
         public override bool keepWaiting { get { return false; } }
         public void Dispose() { }
 

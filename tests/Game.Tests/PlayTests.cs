@@ -228,31 +228,42 @@ public class PlayTests
     }
 
     [Fact]
-    public void Explore_Special2()
+    public void Rules_ClearingUnderADropPieceDropsItAndTheBottomRowCollectsIt()
     {
         using (var run = NewRun())
         {
             StartLevel(run, 3);
             run.Do("tap NoThanksClicked", "wait 3");
             var session = run.Get<LevelSession>();
-            for (int i = 0; i < 25 && session.State == LevelSession.SessionState.Playing && !session.HasReachedGoal; i++)
+            for (int i = 0; i < 20 && session.GoalProgress == 0; i++)
             {
-                run.Do("drag " + Chain(8));
-                output.WriteLine("moves " + session.MovesLeft + " goal " + session.GoalProgress + " drops " + CountOf(PieceType.DropPiece));
+                // A chain through a cell below a drop piece, in its column.
+                List<Hex> cells = GameBoard.Instance.BoardCells;
+                string chain = cells.Where(c => c.piece != null && c.piece.Type == PieceType.DropPiece)
+                    .SelectMany(d => cells.Where(c => cells.IndexOf(c) / 9 == cells.IndexOf(d) / 9 && cells.IndexOf(c) < cells.IndexOf(d)))
+                    .Select(c => ChainFrom(c, 3)).FirstOrDefault(c => c.Split(' ').Length == 3);
+                run.Do("drag " + (chain ?? Chain(3)));
             }
-            output.WriteLine(run.Do("wait 5", "screen"));
+            Assert.True(session.GoalProgress > 0);
+            Assert.Equal(3 - session.GoalProgress, CountOf(PieceType.DropPiece));
         }
+    }
+
+    [Fact]
+    public void Explore_Inactive()
+    {
         using (var run = NewRun())
         {
-            StartLevel(run, 4);
+            run.Get<BoostManager>().AddBooster(StartBoosterType.ExtraMoves, 1);
+            StartLevel(run, 3);
             run.Do("tap NoThanksClicked", "wait 3");
-            var session = run.Get<LevelSession>();
-            for (int i = 0; i < 25 && session.State == LevelSession.SessionState.Playing && !session.HasReachedGoal; i++)
+            run.Do("tap BoosterButtonClicked BoosterButton1/StartBoosterButton", "wait 1");
+            foreach (var b in UIViewManager.Instance.FindView<GameView>().GetComponentsInChildren<ExtraMovesBooster>(true))
             {
-                run.Do("drag " + Chain(3));
-                output.WriteLine("moves " + session.MovesLeft + " state " + session.State + " bombs " + CountOf(PieceType.TimeBomb));
+                string chain = "";
+                for (Transform t = b.transform; t != null; t = t.parent) chain += t.name + "(" + t.gameObject.activeSelf + ") ";
+                output.WriteLine(chain + " pivot " + b.visualPivot.name + " pivotParent " + (b.visualPivot.parent != null ? b.visualPivot.parent.name : "-") + " same " + (b.visualPivot == b.transform));
             }
-            output.WriteLine(run.Do("wait 5", "screen"));
         }
     }
 
@@ -314,6 +325,13 @@ public class PlayTests
         foreach (Hex start in cells)
             if (color == PieceColor.Unknown || (Plain(start) && start.piece.PieceColor == color))
                 Extend(new List<Hex> { start }, ref best, length);
+        return string.Join(" ", best.Select(Words));
+    }
+
+    static string ChainFrom(Hex start, int length)
+    {
+        List<Hex> best = new List<Hex>();
+        Extend(new List<Hex> { start }, ref best, length);
         return string.Join(" ", best.Select(Words));
     }
 

@@ -1,7 +1,7 @@
 // Replacement for the maker's UI toolkit: a text label.
 public class UILabel : UIWidget
 {
-    string labelText = "";
+    [UnityEngine.SerializeField] string labelText = "";
 
     public string text
     {
