@@ -1,7 +1,7 @@
 using VelviNia.Foundation;
 using System.Collections;
 
-public class CookieCatsAdView : UIView
+public class CookieCatsAdView : CrossPromotionView
 {
     public UILabel description;
 

@@ -164,7 +164,8 @@ public class GameFlow
 				data.numberOfStars = gameResult.stars;
 				UIViewManager.UIViewState resultView = UIViewManager.Instance.ShowView<LevelResultView>(data);
 				yield return resultView.WaitForClose();
-				if (resultView.ClosingResult is LevelResultView.LevelResultAction && (LevelResultView.LevelResultAction)resultView.ClosingResult == LevelResultView.LevelResultAction.PlayNext && initData.levelToFocus.IsValid)
+				// A reward entry (the hunt's chest) is opened at once: it is no level to start.
+				if ((initData.levelToFocus.IsValid && initData.levelToFocus.LevelAsset is RewardLevelAsset || resultView.ClosingResult is LevelResultView.LevelResultAction && (LevelResultView.LevelResultAction)resultView.ClosingResult == LevelResultView.LevelResultAction.PlayNext) && initData.levelToFocus.IsValid)
 				{
 					initData.levelToShowAtStartup = initData.levelToFocus;
 				}

@@ -31,9 +31,19 @@ public static class LevelViewPrefabs
 		}
 	}
 
+	/// <summary>
+	/// An inactive holder, so that the prefabs are never awoken, as a prefab asset is not.
+	/// </summary>
+	private static Transform Holder()
+	{
+		var holder = new GameObject("LevelViewPrefabs");
+		holder.SetActive(false);
+		return holder.transform;
+	}
+
 	private static GameView CreateGameView()
 	{
-		GameView view = UnityEngine.Prefab.Create<GameView>("GameView");
+		GameView view = UnityEngine.Prefab.Create<GameView>("GameView", Holder());
 		view.gameObject.SetActive(false);
 
 		if (view.scoreBarPortrait.GetComponent<UIInstantiator>() == null)
@@ -64,7 +74,7 @@ public static class LevelViewPrefabs
 
 	private static GameBackgroundView CreateBackgroundView()
 	{
-		GameBackgroundView view = UnityEngine.Prefab.Create<GameBackgroundView>("GameBackgroundView");
+		GameBackgroundView view = UnityEngine.Prefab.Create<GameBackgroundView>("GameBackgroundView", Holder());
 		view.gameObject.SetActive(false);
 		foreach (UIInstantiator instantiator in view.GetComponentsInChildren<UIInstantiator>(true))
 		{

@@ -1,4 +1,5 @@
 using VelviNia.Foundation;
+using VelviNia.PuzzleGame.MainLevels;
 using UnityEngine;
 
 /// <summary>
@@ -24,6 +25,17 @@ public class MapViewButtons : MapButtonView
     void Update()
     {
         timeLeftLabel.text = ManagerRepository.Get<LivesManager>().GetTimeLeftString();
+    }
+
+    /// <summary>
+    /// The map's tournament button: opens the tournament once its unlock level is reached.
+    /// </summary>
+    void TournamentButtonClicked(UIEvent e)
+    {
+        if (MainProgressionManager.Instance.GetFarthestUnlockedLevelHumanNumber() >= GameFeaturesManager.GetUnlockLevelForGameFeature(FeatureType.Tournament))
+        {
+            TransitionAnimation.TransitionToView<TournamentView>(-1);
+        }
     }
 
     void ScrollUpClicked(UIEvent e)

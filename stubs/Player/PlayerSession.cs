@@ -71,6 +71,10 @@ public class PlayerSession
         GameBoard board = GameBoard.Instance;
         if (board == null || !board.BoardIsBuilt)
             return "no board";
+        // A view opened over the level (a banner, an offer) lies in front of the board and takes the press.
+        UIView top = UIViewManager.Instance.TopView;
+        if (top != null && !(top is GameView) && !(top is GameBackgroundView))
+            return top.GetType().Name + " is in front of the board";
         Camera camera = UIViewManager.Instance.GetCamera();
         // While the board waits for the extra-moves answer, the booster's dark cover lies in front of it and takes the press.
         GameView view = UIViewManager.Instance.FindView<GameView>();

@@ -10,8 +10,6 @@ using Xunit;
 /// </summary>
 public class EventTests
 {
-    const string MasteryMadeOncePerProcess = "waiting for src/GameStart.cs:105: MasteryChallengeManager is made once per process, so after an earlier start in the same process its progress is never initialised (KeyNotFoundException 'Gate_0' at src/MasteryChallengeManager.cs:430); passes when run alone";
-
     /// <summary>A player who has won the first main levels, at the title after a new start.</summary>
     static GameRun AtTitle(int levelsWon)
     {
@@ -66,35 +64,41 @@ public class EventTests
         run.Get<GameEventManager>().Emit(GameEventType.LevelSolved, new GameFlow.LevelFlowParameters { levelType = type, levelProxy = level, levelIndex = level.Index }, humanNumber);
     }
 
-    [Fact(Skip = "waiting for src/Resources/Configuration.json: no \"subscription-test\" feature in FeatureSchedule, so AdFreePeriodEndManager never turns the no-ads offers on")]
+    [Fact]
     public void J15_NoAdsTrialFromMapPopupTurnsAdsOff()
     {
-        using (var run = OnMap(1))
+        using (var run = AtTitle(1))
         {
+            // The server's feature list switches the no-ads offers on for this player.
+            long now = System.DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+            FeatureManager.Instance.ReceiveFeaturesFromServer(new System.Collections.Generic.List<FeatureManager.FeatureScheduleInfoDTO> {
+                new FeatureManager.FeatureScheduleInfoDTO { Id = "no-ads-1", Name = "subscription-test", Start = now - 60, End = now + 86400 } });
+            var noAds = run.Get<AdFreePeriodEndManager>();
+            Assert.False(noAds.IsAdsDisabled);
+
+            run.Do("tap StartGame", "wait 3");
             for (int i = 0; i < 4 && !(run.Top is NoAdsTrialView); i++)
                 run.Do("tap OkClicked", "tap Dismiss", "tap ButtonNo", "wait 1");
             Assert.IsType<NoAdsTrialView>(run.Top);
             run.Do("tap OnActivateButtonClicked", "wait 2");
-            var noAds = run.Get<AdFreePeriodEndManager>();
             Assert.True(noAds.IsTrialActive);
             Assert.True(noAds.IsAdsDisabled);
+            Assert.True(run.Get<AdManager>().AdsHiddenForPurchase);
         }
     }
 
-    [Fact(Skip = "waiting for src/Resources/Levels/Main.json: the reminder is for human level 70 and every 50 after (src/Uk.cs:61), the main map ships 10 levels")]
+    [Fact]
     public void J16_VipReminderShowsOnlyAtLevel70()
     {
-        using (var run = OnMap(3))
+        using (var run = OnMap(68))
         {
             ClosePopups(run);
-            // The map hands its popups the newly unlocked level.
-            var reminder = MapPopupManager.Instance.RegisteredPopups.OfType<VipReminderPopup>().Single();
-            var flow = new MapPopupManager.PopupFlow();
-            reminder.TryShowPopup(68, flow);
-            Assert.Equal(0, flow.Count);
-            reminder.TryShowPopup(69, flow);
-            FiberCtrl.Pool.Run(flow.Popups.Single());
-            run.Do("wait 1");
+            run.Do("tap DotClicked Dot68", "wait 2");
+            WinLevel(run); // human level 69 opens: the map asks its popups, no reminder
+            Assert.DoesNotContain("VipReminderPopup", MapPopupManager.Instance.LastShownPopups);
+            ClosePopups(run);
+            run.Do("tap DotClicked Dot69", "wait 2");
+            WinLevel(run); // human level 70 opens
             Assert.IsType<VipProgramNotSubscriberView>(run.Top);
         }
     }
@@ -230,7 +234,7 @@ public class EventTests
         }
     }
 
-    [Fact(Skip = MasteryMadeOncePerProcess)]
+    [Fact]
     public void J20_WonMasteryLevelCountsTowardsTheReward()
     {
         using (var run = OnMap(3))
@@ -243,7 +247,7 @@ public class EventTests
         }
     }
 
-    [Fact(Skip = MasteryMadeOncePerProcess)]
+    [Fact]
     public void J20_MasteryChallengeDoneWhenItsLastLevelIsWonAndPaysItsReward()
     {
         using (var run = OnMap(3))
@@ -267,7 +271,7 @@ public class EventTests
         }
     }
 
-    [Fact(Skip = "waiting for the challenge map's dots: stubs/Framework/Map builds generic dots (\"Dot0: Gate closed\") as ChallengeMapView gives no data provider, so no level dot opens")]
+    [Fact]
     public void J21_PlayedChallengeLevelIsSubmittedToTheServer()
     {
         using (var run = OnMap(9))
@@ -373,14 +377,18 @@ public class EventTests
         }
     }
 
-    [Fact(Skip = "waiting for stubs/Framework/Services/Content: no content-server stand-in serves the promotion's asset bundle (ViewCookieCatsAd)")]
+    [Fact]
     public void J24_ConfiguredPromotionShowsOnTheMap()
     {
-        using (var run = OnMap(4))
+        using (var run = OnMap(9))
         {
-            for (int i = 0; i < 5 && !(run.Top is CrossPromotionView); i++)
-                run.Do("tap OkClicked", "tap Dismiss", "tap ButtonNo", "wait 1");
-            Assert.IsAssignableFrom<CrossPromotionView>(run.Top);
+            // The session's first popups fill the map's popups for this visit; the promotion comes after a level.
+            ClosePopups(run);
+            run.Do("tap DotClicked Dot9", "wait 2");
+            WinLevel(run);
+            for (int i = 0; i < 5 && !(run.Top is CookieCatsAdView); i++)
+                run.Do("tap Claim", "tap OkClicked", "tap DismissClicked", "wait 1");
+            Assert.IsType<CookieCatsAdView>(run.Top);
         }
     }
 

@@ -4,17 +4,12 @@ using UnityEngine;
 using VelviNia.Foundation;
 using VelviNia.PuzzleGame.MainLevels;
 using Xunit;
-using Xunit.Abstractions;
 
 /// <summary>
 /// Playing a level (J5 to J11) driven from the player, then the board rules they rest on. Boards are seeded.
 /// </summary>
 public class PlayTests
 {
-    readonly ITestOutputHelper output;
-
-    public PlayTests(ITestOutputHelper output) { this.output = output; }
-
     [Fact]
     public void J5_ChainOfThreeClearsScoresUsesAMoveAndRefillsAndShortOrMixedChainsAreRefused()
     {
@@ -112,7 +107,7 @@ public class PlayTests
             run.Do("tap BuyClicked", "wait 5");
             Assert.Equal(5, session.MovesLeft);
             Assert.Equal(1, session.continuesUsed);
-            Assert.True(run.Get<UserSettingsManager>().GetCoins() < 1000);
+            Assert.Equal(1000 - run.Get<ShopManager>().GetShopItem(ShopItemType.Continue).CurrencyPrice, run.Get<UserSettingsManager>().GetCoins());
 
             session.AddExtraMoves(1 - session.MovesLeft);
             run.Do("drag " + Chain(3), "wait 3", "tap CloseClicked", "wait 5");
@@ -220,7 +215,7 @@ public class PlayTests
             run.Do("drag " + Chain(3), "wait 3");
             Assert.IsType<PurchaseSpecialContinueView>(run.Top);
             run.Do("tap BuyClicked", "wait 15");
-            Assert.Equal(1000 - 25, run.Get<UserSettingsManager>().GetCoins());
+            Assert.Equal(1000 - run.Get<ShopManager>().GetShopItem(ShopItemType.SpecialContinue).CurrencyPrice, run.Get<UserSettingsManager>().GetCoins());
             Assert.Equal(1, session.continuesSpecialUsed);
             Assert.Equal(5, session.MovesLeft);
             Assert.Equal(3, GameBoard.Instance.BoardCells.Where(Plain).Select(c => c.piece.PieceColor).Distinct().Count());
@@ -249,24 +244,6 @@ public class PlayTests
         }
     }
 
-    [Fact]
-    public void Explore_Inactive()
-    {
-        using (var run = NewRun())
-        {
-            run.Get<BoostManager>().AddBooster(StartBoosterType.ExtraMoves, 1);
-            StartLevel(run, 3);
-            run.Do("tap NoThanksClicked", "wait 3");
-            run.Do("tap BoosterButtonClicked BoosterButton1/StartBoosterButton", "wait 1");
-            foreach (var b in UIViewManager.Instance.FindView<GameView>().GetComponentsInChildren<ExtraMovesBooster>(true))
-            {
-                string chain = "";
-                for (Transform t = b.transform; t != null; t = t.parent) chain += t.name + "(" + t.gameObject.activeSelf + ") ";
-                output.WriteLine(chain + " pivot " + b.visualPivot.name + " pivotParent " + (b.visualPivot.parent != null ? b.visualPivot.parent.name : "-") + " same " + (b.visualPivot == b.transform));
-            }
-        }
-    }
-
     static GameRun NewRun()
     {
         Random.InitState(7);
@@ -292,9 +269,8 @@ public class PlayTests
         return (i / numY) + "," + (i % numY);
     }
 
-    /// <summary>Opens a main level from the map and its level start (owned boosters come selected; the named start
-    /// booster buttons are tapped) and plays it.</summary>
-    static void StartLevel(GameRun run, int index, params string[] boosterButtons)
+    /// <summary>Opens a main level from the map and plays it from its level start (owned boosters come selected).</summary>
+    static void StartLevel(GameRun run, int index)
     {
         MainLevelDatabase main = run.Get<LevelDatabaseCollection>().GetLevelDatabase<MainLevelDatabase>("Main");
         for (int i = 0; i < index; i++)
@@ -302,10 +278,7 @@ public class PlayTests
         run.Restart();
         run.Do("tap StartGame", "wait 5");
         ClosePopups(run, typeof(MapViewButtons));
-        run.Do("tap Dot" + index);
-        foreach (string button in boosterButtons)
-            run.Do("tap BoostButtonClicked " + button);
-        run.Do("tap StartClicked", "wait 15");
+        run.Do("tap Dot" + index, "tap StartClicked", "wait 15");
     }
 
     /// <summary>Taps away the map's popups until the view of the type is on top.</summary>
