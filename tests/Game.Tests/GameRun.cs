@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using VelviNia.Foundation;
 using Xunit;
@@ -41,5 +43,52 @@ public class GameRun : IDisposable
     {
         EngineLoop.Reset();
         try { Directory.Delete(DataPath, true); } catch (IOException) { }
+    }
+
+    public static string Words(Hex cell)
+    {
+        List<Hex> cells = GameBoard.Instance.BoardCells;
+        int i = cells.IndexOf(cell), numY = (int)System.Math.Sqrt(cells.Count);
+        return (i / numY) + "," + (i % numY);
+    }
+
+    /// <summary>A chain of same-coloured plain pieces on the board (the longest up to the length), as the player's drag words.</summary>
+    public static string Chain(int length, PieceColor color = PieceColor.Unknown)
+    {
+        List<Hex> cells = GameBoard.Instance.BoardCells;
+        List<Hex> best = new List<Hex>();
+        foreach (Hex start in cells)
+            if (color == PieceColor.Unknown || (Plain(start) && start.piece.PieceColor == color))
+                Extend(new List<Hex> { start }, ref best, length);
+        return string.Join(" ", best.Select(Words));
+    }
+
+    public static string ChainFrom(Hex start, int length)
+    {
+        List<Hex> best = new List<Hex>();
+        Extend(new List<Hex> { start }, ref best, length);
+        return string.Join(" ", best.Select(Words));
+    }
+
+    public static void Extend(List<Hex> chain, ref List<Hex> best, int length)
+    {
+        Hex last = chain[chain.Count - 1];
+        if (!Plain(last) || best.Count >= length)
+            return;
+        if (chain.Count > best.Count)
+            best = new List<Hex>(chain);
+        foreach (Hex next in last.GetActiveNeighboors())
+        {
+            if (chain.Contains(next) || !Plain(next) || next.piece.PieceColor != chain[0].piece.PieceColor)
+                continue;
+            chain.Add(next);
+            Extend(chain, ref best, length);
+            chain.RemoveAt(chain.Count - 1);
+        }
+    }
+
+    public static bool Plain(Hex cell)
+    {
+        return cell != null && !cell.Disabled && cell.piece != null && cell.piece.Type == PieceType.Normal;
     }
 }

@@ -30,7 +30,7 @@ public class MetaTests
                 Assert.True(run.Get<FirstTimeUserExperienceManager>().IsRunning);
 
                 for (int i = 0; i < 5 && run.Get<LevelSession>().State == LevelSession.SessionState.Playing; i++)
-                    run.Do("drag " + Chain(8), "wait 5");
+                    run.Do("drag " + GameRun.Chain(8), "wait 5");
                 run.Do("wait 60");
                 Assert.IsType<MapViewButtons>(run.Top);
                 Assert.Equal(1, MainProgressionManager.Instance.GetFarthestUnlockedLevelIndex());
@@ -94,7 +94,7 @@ public class MetaTests
             run.Get<UserSettingsManager>().Lives = 1;
             run.Restart();
             run.Do("tap StartGame", "wait 30");
-            run.Do("drag " + Chain(3), "wait 3", "tap SettingsButtonClicked", "tap QuitClicked", "wait 10");
+            run.Do("drag " + GameRun.Chain(3), "wait 3", "tap SettingsButtonClicked", "tap QuitClicked", "wait 10");
             Assert.Equal(0, run.Get<UserSettingsManager>().Lives);
             Assert.IsType<NoMoreLivesView>(run.Top);
 
@@ -150,7 +150,7 @@ public class MetaTests
         using (var run = new GameRun())
         {
             run.Do("tap StartGame", "wait 30");
-            run.Do("drag " + Chain(3), "wait 3", "tap SettingsButtonClicked", "tap QuitClicked", "wait 2");
+            run.Do("drag " + GameRun.Chain(3), "wait 3", "tap SettingsButtonClicked", "tap QuitClicked", "wait 2");
             var recorded = SynetroAnalytics.Instance.Recorded;
             var started = recorded.Single(e => e.Name == "levelStarted");
             var abandoned = recorded.Single(e => e.Name == "levelAbandoned");
@@ -327,38 +327,5 @@ public class MetaTests
     {
         object value;
         return e.Fields.TryGetValue(name, out value) ? Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture) : null;
-    }
-
-    /// <summary>A chain of same-coloured plain pieces on the board (the longest up to the length), as the player's drag words.</summary>
-    static string Chain(int length)
-    {
-        List<Hex> cells = GameBoard.Instance.BoardCells;
-        List<Hex> best = new List<Hex>();
-        foreach (Hex start in cells)
-            Extend(new List<Hex> { start }, ref best, length);
-        int numY = (int)System.Math.Sqrt(cells.Count);
-        return string.Join(" ", best.Select(c => { int i = cells.IndexOf(c); return (i / numY) + "," + (i % numY); }));
-    }
-
-    static void Extend(List<Hex> chain, ref List<Hex> best, int length)
-    {
-        Hex last = chain[chain.Count - 1];
-        if (!Plain(last) || best.Count >= length)
-            return;
-        if (chain.Count > best.Count)
-            best = new List<Hex>(chain);
-        foreach (Hex next in last.GetActiveNeighboors())
-        {
-            if (chain.Contains(next) || !Plain(next) || next.piece.PieceColor != chain[0].piece.PieceColor)
-                continue;
-            chain.Add(next);
-            Extend(chain, ref best, length);
-            chain.RemoveAt(chain.Count - 1);
-        }
-    }
-
-    static bool Plain(Hex cell)
-    {
-        return cell != null && !cell.Disabled && cell.piece != null && cell.piece.Type == PieceType.Normal;
     }
 }

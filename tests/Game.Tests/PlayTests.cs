@@ -17,10 +17,10 @@ public class PlayTests
         {
             run.Do("tap StartGame", "wait 15");
             var session = run.Get<LevelSession>();
-            string[] chain = Chain(3).Split(' ');
-            Hex odd = Cell(chain[1]).GetActiveNeighboors().First(c => Plain(c) && c.piece.PieceColor != Cell(chain[0]).piece.PieceColor);
+            string[] chain = GameRun.Chain(3).Split(' ');
+            Hex odd = Cell(chain[1]).GetActiveNeighboors().First(c => GameRun.Plain(c) && c.piece.PieceColor != Cell(chain[0]).piece.PieceColor);
 
-            run.Do("drag " + chain[0] + " " + chain[1], "drag " + chain[0] + " " + chain[1] + " " + Words(odd));
+            run.Do("drag " + chain[0] + " " + chain[1], "drag " + chain[0] + " " + chain[1] + " " + GameRun.Words(odd));
             Assert.Equal(20, session.MovesLeft);
             Assert.Equal(0, session.Points);
 
@@ -40,7 +40,7 @@ public class PlayTests
             var session = run.Get<LevelSession>();
             Assert.True(GameBoard.Instance.IsCurrentTutorialStep(TutorialDismissType.ConnectAll));
 
-            run.Do("drag " + Chain(3, PieceColor.Yellow));
+            run.Do("drag " + GameRun.Chain(3, PieceColor.Yellow));
             Assert.Equal(20, session.MovesLeft);
 
             run.Do("drag 4,3 4,4 4,5");
@@ -102,7 +102,7 @@ public class PlayTests
             int lives = run.Get<UserSettingsManager>().Lives;
 
             session.AddExtraMoves(1 - session.MovesLeft);
-            run.Do("drag " + Chain(3), "wait 3");
+            run.Do("drag " + GameRun.Chain(3), "wait 3");
             Assert.IsType<PurchaseContinueView>(run.Top);
             run.Do("tap BuyClicked", "wait 5");
             Assert.Equal(5, session.MovesLeft);
@@ -110,7 +110,7 @@ public class PlayTests
             Assert.Equal(1000 - run.Get<ShopManager>().GetShopItem(ShopItemType.Continue).CurrencyPrice, run.Get<UserSettingsManager>().GetCoins());
 
             session.AddExtraMoves(1 - session.MovesLeft);
-            run.Do("drag " + Chain(3), "wait 3", "tap CloseClicked", "wait 5");
+            run.Do("drag " + GameRun.Chain(3), "wait 3", "tap CloseClicked", "wait 5");
             Assert.IsType<LevelFailedView>(run.Top);
             Assert.Equal(lives - 1, run.Get<UserSettingsManager>().Lives);
         }
@@ -128,7 +128,7 @@ public class PlayTests
             run.Do("tap ResumeClicked");
             Assert.NotNull(UIViewManager.Instance.FindView<GameView>());
 
-            run.Do("drag " + Chain(3), "tap SettingsButtonClicked", "tap QuitClicked", "wait 5");
+            run.Do("drag " + GameRun.Chain(3), "tap SettingsButtonClicked", "tap QuitClicked", "wait 5");
             Assert.IsType<MapViewButtons>(run.Top);
             Assert.Equal(lives - 1, run.Get<UserSettingsManager>().Lives);
         }
@@ -141,7 +141,7 @@ public class PlayTests
         {
             run.Do("tap StartGame", "wait 15");
             var session = run.Get<LevelSession>();
-            run.Do("drag " + Chain(5));
+            run.Do("drag " + GameRun.Chain(5));
             Assert.Contains("Level Complete", run.Do("wait 1", "screen"));
             int movesLeft = session.MovesLeft;
             run.Do("wait 40");
@@ -163,7 +163,7 @@ public class PlayTests
         using (var run = NewRun())
         {
             run.Do("tap StartGame", "wait 15");
-            string five = Chain(5);
+            string five = GameRun.Chain(5);
             Assert.Equal(5, five.Split(' ').Length);
             run.Do("drag " + five);
             Assert.Equal(0, CountOf(PieceType.PowerPiece));
@@ -171,7 +171,7 @@ public class PlayTests
         using (var run = NewRun())
         {
             run.Do("tap StartGame", "wait 15");
-            string six = Chain(6);
+            string six = GameRun.Chain(6);
             Assert.Equal(6, six.Split(' ').Length);
             run.Do("drag " + six);
             Assert.Equal(1, CountOf(PieceType.PowerPiece));
@@ -187,9 +187,9 @@ public class PlayTests
             run.Do("tap NoThanksClicked", "wait 3");
             var session = run.Get<LevelSession>();
 
-            run.Do("drag " + Chain(3, PieceColor.Green));
+            run.Do("drag " + GameRun.Chain(3, PieceColor.Green));
             Assert.Equal(0, session.GoalProgress);
-            run.Do("drag " + Chain(3, PieceColor.Red));
+            run.Do("drag " + GameRun.Chain(3, PieceColor.Red));
             Assert.Equal(3, session.GoalProgress);
             Assert.Equal(2, session.GetCollectRemaining(PieceColor.Red));
         }
@@ -205,20 +205,20 @@ public class PlayTests
             var session = run.Get<LevelSession>();
             run.Do("tap NoThanksClicked", "wait 3");
             session.AddExtraMoves(1 - session.MovesLeft);
-            run.Do("drag " + Chain(3), "wait 3");
+            run.Do("drag " + GameRun.Chain(3), "wait 3");
             Assert.IsType<PurchaseContinueView>(run.Top);
             run.Do("tap CloseClicked", "wait 3", "tap RetryButtonClicked", "wait 5");
             ClosePopups(run, typeof(LevelStartView));
             run.Do("tap StartClicked", "wait 15", "tap NoThanksClicked", "wait 3");
 
             session.AddExtraMoves(1 - session.MovesLeft);
-            run.Do("drag " + Chain(3), "wait 3");
+            run.Do("drag " + GameRun.Chain(3), "wait 3");
             Assert.IsType<PurchaseSpecialContinueView>(run.Top);
             run.Do("tap BuyClicked", "wait 15");
             Assert.Equal(1000 - run.Get<ShopManager>().GetShopItem(ShopItemType.SpecialContinue).CurrencyPrice, run.Get<UserSettingsManager>().GetCoins());
             Assert.Equal(1, session.continuesSpecialUsed);
             Assert.Equal(5, session.MovesLeft);
-            Assert.Equal(3, GameBoard.Instance.BoardCells.Where(Plain).Select(c => c.piece.PieceColor).Distinct().Count());
+            Assert.Equal(3, GameBoard.Instance.BoardCells.Where(GameRun.Plain).Select(c => c.piece.PieceColor).Distinct().Count());
         }
     }
 
@@ -236,8 +236,8 @@ public class PlayTests
                 List<Hex> cells = GameBoard.Instance.BoardCells;
                 string chain = cells.Where(c => c.piece != null && c.piece.Type == PieceType.DropPiece)
                     .SelectMany(d => cells.Where(c => cells.IndexOf(c) / 9 == cells.IndexOf(d) / 9 && cells.IndexOf(c) < cells.IndexOf(d)))
-                    .Select(c => ChainFrom(c, 3)).FirstOrDefault(c => c.Split(' ').Length == 3);
-                run.Do("drag " + (chain ?? Chain(3)));
+                    .Select(c => GameRun.ChainFrom(c, 3)).FirstOrDefault(c => c.Split(' ').Length == 3);
+                run.Do("drag " + (chain ?? GameRun.Chain(3)));
             }
             Assert.True(session.GoalProgress > 0);
             Assert.Equal(3 - session.GoalProgress, CountOf(PieceType.DropPiece));
@@ -262,13 +262,6 @@ public class PlayTests
         return cells[HexGridUtils.GetIndexFromCoord((int)System.Math.Sqrt(cells.Count), int.Parse(xy[0]), int.Parse(xy[1]))];
     }
 
-    static string Words(Hex cell)
-    {
-        List<Hex> cells = GameBoard.Instance.BoardCells;
-        int i = cells.IndexOf(cell), numY = (int)System.Math.Sqrt(cells.Count);
-        return (i / numY) + "," + (i % numY);
-    }
-
     /// <summary>Opens a main level from the map and plays it from its level start (owned boosters come selected).</summary>
     static void StartLevel(GameRun run, int index)
     {
@@ -288,45 +281,5 @@ public class PlayTests
             foreach (string button in new[] { "Dismiss", "ButtonNo", "CloseClicked", "ButtonCloseClicked" })
                 if (run.Do("tap " + button, "wait 1").StartsWith("tapped"))
                     break;
-    }
-
-    /// <summary>A chain of same-coloured plain pieces on the board (the longest up to the length), as the player's drag words.</summary>
-    static string Chain(int length, PieceColor color = PieceColor.Unknown)
-    {
-        List<Hex> cells = GameBoard.Instance.BoardCells;
-        List<Hex> best = new List<Hex>();
-        foreach (Hex start in cells)
-            if (color == PieceColor.Unknown || (Plain(start) && start.piece.PieceColor == color))
-                Extend(new List<Hex> { start }, ref best, length);
-        return string.Join(" ", best.Select(Words));
-    }
-
-    static string ChainFrom(Hex start, int length)
-    {
-        List<Hex> best = new List<Hex>();
-        Extend(new List<Hex> { start }, ref best, length);
-        return string.Join(" ", best.Select(Words));
-    }
-
-    static void Extend(List<Hex> chain, ref List<Hex> best, int length)
-    {
-        Hex last = chain[chain.Count - 1];
-        if (!Plain(last) || best.Count >= length)
-            return;
-        if (chain.Count > best.Count)
-            best = new List<Hex>(chain);
-        foreach (Hex next in last.GetActiveNeighboors())
-        {
-            if (chain.Contains(next) || !Plain(next) || next.piece.PieceColor != chain[0].piece.PieceColor)
-                continue;
-            chain.Add(next);
-            Extend(chain, ref best, length);
-            chain.RemoveAt(chain.Count - 1);
-        }
-    }
-
-    static bool Plain(Hex cell)
-    {
-        return cell != null && !cell.Disabled && cell.piece != null && cell.piece.Type == PieceType.Normal;
     }
 }
