@@ -13,7 +13,7 @@ using UnityEngine;
 /// player's entry (levels completed, chests opened) lives on the game server and is cached here
 /// and in the prefs; a completion the server did not receive is kept for a retry.
 /// </summary>
-public class SocialChallengeManager : FeatureTypeHandlerBase
+public class SocialChallengeManager : FeatureTypeHandlerBase, MapPopupManager.IMapPopup
 {
 	public const string FEATURE_TYPE = "SocialChallenge";
 
@@ -29,6 +29,7 @@ public class SocialChallengeManager : FeatureTypeHandlerBase
 	private ChallengeState state;
 	private List<OtherPlayerEntry> otherPlayers = new List<OtherPlayerEntry>();
 	private DateTime utcEndTime = DateTime.MinValue;
+	private bool offerShown;
 
 	/// <summary>
 	/// Without arguments the registered cloud client and configuration manager are used.
@@ -38,6 +39,7 @@ public class SocialChallengeManager : FeatureTypeHandlerBase
 		this.cloudClient = cloudClient ?? ManagerRepository.Get<CloudClient>();
 		this.configurationManager = configurationManager ?? ManagerRepository.Get<ConfigurationManager>();
 		Instance = this;
+		MapPopupManager.Instance.RegisterPopupObject(this);
 	}
 
 	public static SocialChallengeManager Instance { get; private set; }
@@ -59,6 +61,30 @@ public class SocialChallengeManager : FeatureTypeHandlerBase
 	public override bool CanActivateFeature(global::FeatureManager.FeatureScheduleInfo feature)
 	{
 		return Config.IsAvailable && MainProgressionManager.Instance.GetFarthestUnlockedLevelHumanNumber() >= Config.LevelNrRequiredForChallenge;
+	}
+	#endregion
+
+	#region MapPopup
+	/// <summary>
+	/// While the challenge runs, the main map offers it once a session.
+	/// </summary>
+	public void TryShowPopup(int unlockedLevelIndex, MapPopupManager.PopupFlow popupFlow)
+	{
+		if (!offerShown && SecondsLeft > 0 && MainProgressionManager.Instance.GetFarthestUnlockedLevelHumanNumber() >= Config.LevelNrRequiredForChallenge)
+		{
+			popupFlow.AddPopup(ShowStartPopup());
+		}
+	}
+
+	private IEnumerator ShowStartPopup()
+	{
+		offerShown = true;
+		var vs = UIViewManager.Instance.ShowView<MessageBoxView>(L.Get("Challenge"), L.Get("A challenge has begun! Win its levels with other players to open the chests."), L.Get("Play"), L.Get("Later"));
+		yield return vs.WaitForClose();
+		if (vs.ClosingResult == MessageBoxView.Result.Yes)
+		{
+			TransitionAnimation.TransitionToView<ChallengeMapView>(new object[] { null });
+		}
 	}
 	#endregion
 
