@@ -83,7 +83,7 @@ public class SocialChallengeManager : FeatureTypeHandlerBase, MapPopupManager.IM
 		yield return vs.WaitForClose();
 		if (vs.ClosingResult == MessageBoxView.Result.Yes)
 		{
-			TransitionAnimation.TransitionToView<ChallengeMapView>(new object[] { null });
+			TransitionAnimation.TransitionToView<ChallengeMapView>();
 		}
 	}
 	#endregion
