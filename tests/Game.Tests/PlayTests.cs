@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using VelviNia.Foundation;
+using VelviNia.PuzzleGame.HotStreak;
 using VelviNia.PuzzleGame.MainLevels;
 using Xunit;
 
@@ -88,6 +89,24 @@ public class PlayTests
 
             run.Do("tap WatchVideoClicked", "wait 8");
             Assert.True(CountOf(PieceType.PowerPiece) > power || run.Get<LevelSession>().MovesLeft > 20);
+        }
+    }
+
+    [Fact]
+    public void J8_HotStreakBonusBoostersArePlacedAtLevelStartWithoutTakingStock()
+    {
+        using (var run = NewRun())
+        {
+            // Five main levels won in a row: the top tier gives power pieces, the painter and the colour destroyer.
+            HotStreakManager hotStreak = FeatureManager.GetFeatureHandler<HotStreakManager>();
+            hotStreak.GetFeatureInstanceCustomData<HotStreakManager.HotStreakInstanceCustomData, object, object>().Progress = 5;
+            hotStreak.SaveFeatureState();
+            StartLevel(run, 2);
+            run.Do("wait 10");
+            Assert.Equal(3, CountOf(PieceType.PowerPiece));
+            Assert.Equal(3, GameBoard.Instance.BoardCells.Where(GameRun.Plain).Select(c => c.piece.PieceColor).Distinct().Count());
+            Assert.Equal(1, CountOf(PieceType.ColorDestroyer));
+            Assert.Equal(0, run.Get<BoostManager>().GetNumberOfBoosters(StartBoosterType.PowerPieces));
         }
     }
 
@@ -219,6 +238,26 @@ public class PlayTests
             Assert.Equal(1, session.continuesSpecialUsed);
             Assert.Equal(5, session.MovesLeft);
             Assert.Equal(3, GameBoard.Instance.BoardCells.Where(GameRun.Plain).Select(c => c.piece.PieceColor).Distinct().Count());
+        }
+    }
+
+    [Fact]
+    public void Rules_PainterRepaintsAColourAndAColourDestroyerInAChainClearsEveryPieceOfTheChainColour()
+    {
+        using (var run = NewRun())
+        {
+            run.Get<BoostManager>().AddBooster(StartBoosterType.PiecePainter, 1);
+            run.Get<BoostManager>().AddBooster(StartBoosterType.ColorDestroyer, 1);
+            StartLevel(run, 7);
+            run.Do("tap NoThanksClicked", "wait 3");
+            // The level has four colours.
+            Assert.Equal(3, GameBoard.Instance.BoardCells.Where(GameRun.Plain).Select(c => c.piece.PieceColor).Distinct().Count());
+
+            Hex destroyer = GameBoard.Instance.BoardCells.Single(c => c.piece != null && c.piece.Type == PieceType.ColorDestroyer);
+            string[] two = destroyer.GetActiveNeighboors().Select(c => GameRun.ChainFrom(c, 2).Split(' ')).First(w => w.Length == 2);
+            int sameColour = GameBoard.Instance.BoardCells.Count(c => GameRun.Plain(c) && c.piece.PieceColor == Cell(two[0]).piece.PieceColor);
+            run.Do("drag " + two[1] + " " + two[0] + " " + GameRun.Words(destroyer));
+            Assert.Equal((sameColour + 1) * 20, run.Get<LevelSession>().Points);
         }
     }
 
