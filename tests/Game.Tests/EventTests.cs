@@ -194,8 +194,7 @@ public class EventTests
         using (var run = OnMap(9))
         {
             run.Get<TournamentManager>().AddTicketsToUser(TournamentRank.Bronze, 1);
-            TransitionAnimation.TransitionToView<TournamentView>(-1);
-            run.Do("wait 3");
+            run.Do("tap TournamentButtonClicked", "wait 3");
             Assert.IsType<TournamentSelectView>(run.Top);
             run.Do("tap JoinButtonClicked", "wait 4");
             Assert.True(run.Get<TournamentCloudManager>().TournamentJoined);
@@ -276,8 +275,10 @@ public class EventTests
     {
         using (var run = OnMap(9))
         {
-            TransitionAnimation.TransitionToView<ChallengeMapView>();
-            run.Do("wait 3", "tap DotClicked Dot0", "wait 2");
+            // Two popups a map opening: the challenge's offer comes on the second one.
+            run.Do("tap Dismiss", "wait 2", "tap ButtonNo", "wait 2", "escape", "wait 2", "tap StartGame", "wait 5", "tap Dismiss", "wait 2");
+            Assert.Contains("titleLabel: Challenge", run.Do("screen"));
+            run.Do("tap ButtonYes", "wait 5", "tap DotClicked Dot0", "wait 2");
             WinLevel(run);
             Assert.NotEmpty(run.Get<CloudClient>().Cloud.Server.ChallengeSubmissions);
         }
