@@ -88,6 +88,7 @@ public class TransitionAnimation : MonoBehaviour
 	private IEnumerator TransitionToViewCr<T>(params object[] initialParameters) where T : UIView
 	{
 		yield return TransitionAnimation.AnimateIn(null);
+		this.SyncFeatures();
 		// The clouds are left covering the screen. TournamentView removes them with AnimateOut
 		// when its startup runs.
 		UIViewManager.Instance.CloseAll(new UIView[0]);

@@ -71,8 +71,9 @@ public class EventTests
         {
             // The server's feature list switches the no-ads offers on for this player.
             long now = System.DateTimeOffset.UtcNow.ToUnixTimeSeconds();
-            FeatureManager.Instance.ReceiveFeaturesFromServer(new System.Collections.Generic.List<FeatureManager.FeatureScheduleInfoDTO> {
-                new FeatureManager.FeatureScheduleInfoDTO { Id = "no-ads-1", Name = "subscription-test", Start = now - 60, End = now + 86400 } });
+            run.Get<CloudClient>().Cloud.Server.UpcomingFeatures.Add(new System.Collections.Hashtable {
+                { "id", "no-ads-1" }, { "name", "subscription-test" }, { "start", (double)(now - 60) }, { "end", (double)(now + 86400) } });
+            FeatureManager.Instance.UpdateFeatureLists(null); // as each screen transition does
             var noAds = run.Get<AdFreePeriodEndManager>();
             Assert.False(noAds.IsAdsDisabled);
 
@@ -403,6 +404,11 @@ public class EventTests
             Assert.IsType<IntroView>(run.Top);
             run.Do("tap StartGame", "wait 3");
             Assert.NotNull(UIViewManager.Instance.FindView<MapView>());
+            run.Do("tap DotClicked Dot3", "wait 2");
+            Assert.Contains("tapped LevelScoreList", run.Do("tap FacebookPlayWithFriendsClicked", "wait 3"));
+            Assert.True(run.Top.GetComponentInChildren<LevelScoreList>().playWithFriendsPivot.activeSelf);
+            run.Do("tap StartClicked", "wait 5");
+            Assert.Equal(3, run.Get<LevelSession>().LevelId);
         }
     }
 

@@ -75,7 +75,9 @@ public class MetaTests
             run.Restart();
             run.Do("tap StartGame", "wait 5");
             CloseMapPopups(run);
-            run.Do("tap Dot6", "tap BoostButtonClicked boostButtons0/StartBoosterButton");
+            run.Do("tap Dot6");
+            Assert.True(run.Top.GetComponentInChildren<LevelScoreList>().playWithFriendsPivot.activeSelf);
+            run.Do("tap BoostButtonClicked boostButtons0/StartBoosterButton");
             Assert.IsType<PurchaseProgressView>(run.Top);
 
             run.Do("tap BuyClicked", "wait 1");

@@ -368,7 +368,8 @@ public class UIViewManager : MonoBehaviour
 
     /// <summary>
     /// Stand-in helper (the player's tap): calls methodName(UIEvent) (or methodName()) on the
-    /// topmost open view that has it; failing that, clicks the topmost active UIButton whose method
+    /// topmost open view that has it, or on an active component inside it (as a button's receiver);
+    /// failing that, clicks the topmost active UIButton whose method
     /// or object name is methodName. The event's sender is the view's child object named
     /// senderName when given and found, else the view's own object. Exceptions thrown by the method
     /// reach the caller. Returns what happened, one line.
@@ -387,7 +388,16 @@ public class UIViewManager : MonoBehaviour
             {
                 continue;
             }
+            MonoBehaviour target = view;
             MethodInfo method = FindTapMethod(view.GetType(), methodName);
+            foreach (MonoBehaviour part in view.GetComponentsInChildren<MonoBehaviour>())
+            {
+                if (method == null && !(part is UIView))
+                {
+                    target = part;
+                    method = FindTapMethod(part.GetType(), methodName);
+                }
+            }
             if (method == null)
             {
                 continue;
@@ -396,13 +406,13 @@ public class UIViewManager : MonoBehaviour
             object[] args = method.GetParameters().Length == 1 ? new object[] { new UIEvent(sender) } : new object[0];
             try
             {
-                method.Invoke(view, args);
+                method.Invoke(target, args);
             }
             catch (TargetInvocationException e)
             {
                 System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException ?? e).Throw();
             }
-            return "tapped " + view.GetType().Name + "." + methodName;
+            return "tapped " + target.GetType().Name + "." + methodName;
         }
         for (int i = views.Count - 1; i >= 0; i--)
         {

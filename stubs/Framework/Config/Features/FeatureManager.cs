@@ -111,28 +111,46 @@ public partial class FeatureManager
 	#region Schedule
 
 	/// <summary>
-	/// Takes the server's list of upcoming features, then updates the lists as UpdateFeatureLists does.
+	/// Asks the server of the registered CloudClient for this player's upcoming features, sending the
+	/// provider's targeting parameters and install network, and keeps its answer and time. Without a
+	/// client, or when the request fails, the last answer stays.
 	/// </summary>
-	public void ReceiveFeaturesFromServer(List<FeatureScheduleInfoDTO> upcoming)
+	private void RequestFeaturesFromServer()
 	{
-		serverSchedule = upcoming ?? new List<FeatureScheduleInfoDTO>();
-		foreach (FeatureScheduleInfoDTO feature in serverSchedule)
+		CloudClient cloudClient = VelviNia.Foundation.ManagerRepository.Get<CloudClient>();
+		if (cloudClient == null || Provider == null)
 		{
-			if (feature.ServerTime > 0)
-			{
-				LastServerTime = feature.ServerTime;
-				LastServerTimeReceivedAt = DateTime.UtcNow;
-			}
+			return;
 		}
-		UpdateFeatureLists(null);
+		Hashtable targeting = Provider.AdditionalTargetingParameters != null ? new Hashtable(Provider.AdditionalTargetingParameters) : new Hashtable();
+		if (Provider.GetAdjustAttribution != null)
+		{
+			targeting["network"] = Provider.GetAdjustAttribution.network;
+		}
+		Hashtable answer;
+		if (cloudClient.Cloud.Call("features/get", targeting, out answer) != null)
+		{
+			return;
+		}
+		LastServerTime = (long)(double)answer["time"];
+		LastServerTimeReceivedAt = DateTime.UtcNow;
+		serverSchedule = new List<FeatureScheduleInfoDTO>();
+		foreach (Hashtable entry in (ArrayList)answer["upcoming"])
+		{
+			FeatureScheduleInfoDTO feature = JsonSerializer.HashtableToObject<FeatureScheduleInfoDTO>(entry);
+			feature.ServerTime = LastServerTime;
+			feature.RawMetaData = entry["meta"] as Hashtable;
+			serverSchedule.Add(feature);
+		}
 	}
 
 	/// <summary>
-	/// Re-reads the schedule, activates scheduled features for handlers that have none active, raises
+	/// Asks the server for its schedule, re-reads the whole schedule, activates scheduled features for handlers that have none active, raises
 	/// OnReceivedFeaturesFromServer, then calls onDone.
 	/// </summary>
 	public void UpdateFeatureLists(Action onDone)
 	{
+		RequestFeaturesFromServer();
 		List<FeatureScheduleInfo> active = GetAllActiveFeatures();
 		foreach (IFeatureTypeHandler handler in FeatureHandlers.ToArray())
 		{

@@ -18,7 +18,7 @@ using System.Collections.Generic;
 ///   challenge/submit      userEntry (progress), any other keys      → submitted (true), userEntry; every submission is kept (ChallengeSubmissions)
 ///   challenge/reseat      userEntry (optional progress)             → userEntry
 ///   challenge/getOtherPlayers {}                                    → entries [], users [] (no other players)
-///   features/get          {}                                        → upcoming (the features put in <see cref="UpcomingFeatures"/>), time (server seconds since 1970)
+///   features/get          targeting (not used to choose)            → upcoming (the features put in <see cref="UpcomingFeatures"/>), time (server seconds since 1970)
 ///   leaderboards/submitScore leaderboard, score                     → score {leaderboard, score, userId} (best kept; needs a signed-in user)
 ///   leaderboards/getScores leaderboards [ids]                       → scores {"id": [score...]}
 ///   userSettings/get | create | update                              → see CloudClient
