@@ -1,5 +1,6 @@
 using ElraTro.Audio;
 using UnityEngine;
+using VelviNia.AgeInfo;
 using VelviNia.FeatureManager;
 using VelviNia.Foundation;
 using VelviNia.HardLevels.HardLevels;
@@ -12,7 +13,7 @@ using VelviNia.PuzzleGame.ThemeHunt;
 /// <summary>
 /// The start object of the scene: creates the game's managers and registers them where the game
 /// reads them (ManagerRepository, the singletons' Instance), loads the saved user settings, sets up
-/// the map popups and opens the title screen.
+/// the map popups and opens the title screen after the age gate.
 /// </summary>
 public class GameStart : MonoBehaviour
 {
@@ -139,6 +140,17 @@ public class GameStart : MonoBehaviour
 			UIViewManager.Instance.AddNewViewToPool(Resources.Load("Views/" + viewType.Name, viewType) as UIView);
 		}
 
+		var ageInfoManager = new AgeInfoManager(new Synetro.AgeInfoManagerProvider(configurationManager));
+		ManagerRepository.Set(ageInfoManager);
+		FiberCtrl.Pool.Run(ShowTitle(ageInfoManager));
+	}
+
+	/// <summary>
+	/// The age gate (when the configuration asks for it) comes before the title screen.
+	/// </summary>
+	System.Collections.IEnumerator ShowTitle(AgeInfoManager ageInfoManager)
+	{
+		yield return ageInfoManager.EnsureAgeGiven();
 		UIViewManager.Instance.ShowView<IntroView>();
 	}
 }

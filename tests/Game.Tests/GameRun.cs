@@ -16,9 +16,12 @@ public class GameRun : IDisposable
     public readonly string DataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
     public PlayerSession Player;
 
-    public GameRun()
+    /// <summary>A new save: unless told not to, the player answers the age gate with the year it offers and is at the title.</summary>
+    public GameRun(bool answerAgeGate = true)
     {
         Player = new PlayerSession(DataPath);
+        if (answerAgeGate)
+            Do("tap ContinueClicked");
     }
 
     public string Do(params string[] commands)

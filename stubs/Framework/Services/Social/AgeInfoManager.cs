@@ -1,4 +1,4 @@
-// Stand-in for the maker's age-gate library (VelviNia.AgeInfo.AgeInfoManager): asks the year of birth through the game's provider and checks it against the settings.
+// Stand-in for the maker's age-gate library (VelviNia.AgeInfo.AgeInfoManager): asks the year of birth through the game's provider (the view logs it), checks it against the settings and keeps an accepted one.
 using System;
 using System.Collections;
 
@@ -31,9 +31,13 @@ namespace VelviNia.AgeInfo
 		}
 
 		/// <summary>
-		/// The year given, or 0 before one was.
+		/// The year given (kept in the player prefs), or 0 before one was.
 		/// </summary>
-		public int YearOfBirth { get; private set; }
+		public int YearOfBirth
+		{
+			get { return UnityEngine.PlayerPrefs.GetInt("AgeInfoYearOfBirth", 0); }
+			private set { UnityEngine.PlayerPrefs.SetInt("AgeInfoYearOfBirth", value); UnityEngine.PlayerPrefs.Save(); }
+		}
 
 		/// <summary>
 		/// When the settings ask for it: shows the question until a year old enough is given; a year
@@ -50,7 +54,6 @@ namespace VelviNia.AgeInfo
 				if (year > 0 && DateTime.UtcNow.Year - year >= config.MinimumAge)
 				{
 					YearOfBirth = year;
-					provider.LogAgeInfo(year);
 				}
 				else
 				{
