@@ -184,6 +184,42 @@ public class MetaTests
         }
     }
 
+    /// <summary>A player who has won the eight levels before the first gate, before its closed gate on the map.</summary>
+    static GameRun AtGate(int coins)
+    {
+        var run = new GameRun();
+        Complete(run, 8, 1);
+        run.Get<UserSettingsManager>().AddCoins(coins, "test");
+        run.Restart();
+        run.Do("tap StartGame", "wait 5");
+        CloseMapPopups(run);
+        Assert.Contains("Dot8: Gate closed", run.Do("tap DotClicked Dot8", "wait 3", "screen"));
+        Assert.IsType<UnlockMoreLevelsView>(run.Top);
+        return run;
+    }
+
+    [Fact]
+    public void J27_AClosedGateIsUnlockedWithCoins()
+    {
+        using (var run = AtGate(100))
+        {
+            Assert.Contains("Dot8: Gate open", run.Do("tap UnlockClicked", "wait 5", "screen"));
+            Assert.Equal(50, run.Get<UserSettingsManager>().GetCoins());
+        }
+    }
+
+    [Fact]
+    public void NotificationRewards_AreCelebratedOnTheMapAndAGateKeyOpensTheGate()
+    {
+        using (var run = AtGate(0))
+        {
+            run.Get<RemoteNotificationManager>().ReceiveNotificationItems(RemoteNotificationManager.ReceivedItems.GateUnlocker, 1);
+            Assert.Contains("A little something from the Goodies!", run.Do("wait 2", "screen"));
+            Assert.Contains("Dot8: Gate open", run.Do("tap OkClicked", "wait 5", "screen"));
+            Assert.Empty(run.Get<RemoteNotificationManager>().GetPendingItems());
+        }
+    }
+
     // ---- the rules the jobs rest on ----
 
     [Fact]

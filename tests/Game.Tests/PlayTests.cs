@@ -51,6 +51,22 @@ public class PlayTests
     }
 
     [Fact]
+    public void Crash_ABoosterUsedInALevelCutShortComesBackWithAMessageOnTheMap()
+    {
+        using (var run = NewRun())
+        {
+            run.Get<BoostManager>().AddBooster(StartBoosterType.ExtraMoves, 1);
+            StartLevel(run, 3);
+            run.Do("tap NoThanksClicked", "wait 3", "tap BoosterButtonClicked BoosterButton1/StartBoosterButton", "wait 1", "drag 4,4", "wait 8");
+            Assert.Equal(0, run.Get<BoostManager>().GetNumberOfBoosters(StartBoosterType.ExtraMoves));
+
+            run.Restart();
+            Assert.Contains("Whoops!", run.Do("tap StartGame", "wait 5", "screen"));
+            Assert.Equal(1, run.Get<BoostManager>().GetNumberOfBoosters(StartBoosterType.ExtraMoves));
+        }
+    }
+
+    [Fact]
     public void J7_ExtraMovesFromStockAndABombBoughtWithCoins()
     {
         using (var run = NewRun())
