@@ -209,6 +209,23 @@ public class MetaTests
     }
 
     [Fact]
+    public void J27_APlayerBackAfterDaysAwayGetsExtraMovesOnTheNextLevels()
+    {
+        using (var run = new GameRun())
+        {
+            Complete(run, 4, 1);
+            run.Get<UserSettingsManager>().ReengagementRewardsState.LastSeen = System.DateTimeOffset.UtcNow.AddDays(-4).ToUnixTimeSeconds();
+            run.Get<UserSettingsManager>().SaveLocalPrivateUserSettings();
+            run.Restart();
+            run.Do("tap StartGame", "wait 5");
+            CloseMapPopups(run);
+            run.Do("tap Dot4", "tap StartClicked", "wait 5");
+            Assert.Equal(4, run.Get<LevelSession>().LevelId);
+            Assert.Contains(StartBoosterType.ExtraMoves, run.Get<LevelSession>().StartingBoosters);
+        }
+    }
+
+    [Fact]
     public void NotificationRewards_AreCelebratedOnTheMapAndAGateKeyOpensTheGate()
     {
         using (var run = AtGate(0))
