@@ -391,6 +391,8 @@ public class EventTests
             for (int i = 0; i < 5 && !(run.Top is CookieCatsAdView); i++)
                 run.Do("tap Claim", "tap OkClicked", "tap DismissClicked", "wait 1");
             Assert.IsType<CookieCatsAdView>(run.Top);
+            run.Do("tap VisitStore", "wait 2");
+            Assert.Contains("cookiecats", UnityEngine.Application.LastOpenedURL);
         }
     }
 
