@@ -195,14 +195,6 @@ public class DailyQuestView : UIView
 	private void InitializeDots()
 	{
 		List<UIInstantiator> dotInstantiatorList = new List<UIInstantiator>(dotRoot.GetComponentsInChildren<UIInstantiator>());
-		// A view without day dots gets one per quest day, named by its day index.
-		for (int i = 0; dotInstantiatorList.Count == i && i < DailyQuestConfig.DayItems.Count; i++)
-		{
-			GameObject dayDot = new GameObject(i.ToString());
-			dayDot.transform.parent = dotRoot.transform;
-			dayDot.transform.localPosition = new Vector3(i * 100f, 0f, 0f);
-			dotInstantiatorList.Add(dayDot.AddComponent<UIInstantiator>());
-		}
 
 		dotInstantiatorList.Sort(
 			(UIInstantiator a, UIInstantiator b) => {

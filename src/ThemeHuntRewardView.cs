@@ -32,7 +32,7 @@ public class ThemeHuntRewardView : UIView
 		base.ViewLoad(parameters);
 
 		Transform instance = rewardInstantiator.GetInstance<Transform>();
-		spine = rewardInstantiator.GetInstance<SkeletonAnimation>();
+		spine = instance.GetComponentInChildren<SkeletonAnimation>();
 
 		// parameters[0] must be a Dictionary of reward key to count; any other type makes this
 		// cast throw.

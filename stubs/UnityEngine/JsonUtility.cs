@@ -15,7 +15,8 @@ namespace UnityEngine
     /// are objects with their component names; enums are numbers or names; AnimationCurve is {"keys":[{time,value,
     /// inTangent,outTangent}]}; an engine-object field given as a string is loaded with Resources.Load(path, fieldType); given as an object (in a
     /// component's fields) it is a child named after the field (plus the index in a list) carrying that component, filled
-    /// as an empty prefab's placeholder and then with the object's fields.
+    /// as an empty prefab's placeholder and then with the object's fields; its "children" ({name: {components as in a
+    /// prefab file}}) become active children of it.
     /// </summary>
     public static class JsonUtility
     {
@@ -83,6 +84,10 @@ namespace UnityEngine
                 {
                     var child = Prefab.CreateChild(t, host.gameObject, name);
                     if (child is Component cc) Overwrite(inline, cc);
+                    JsonNode kids;
+                    if (inline.TryGetPropertyValue("children", out kids))
+                        foreach (var kid in kids.AsObject())
+                            Prefab.CreateChild(kid.Value.ToJsonString(), child as GameObject ?? ((Component)child).gameObject, kid.Key);
                     return child;
                 }
                 return current;

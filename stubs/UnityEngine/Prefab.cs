@@ -94,6 +94,16 @@ namespace UnityEngine
             return child;
         }
 
+        /// <summary>An active child of host named name, carrying the components of a prefab file's object.</summary>
+        internal static GameObject CreateChild(string json, GameObject host, string name)
+        {
+            var go = (GameObject)CreateTemplate(json, typeof(GameObject), name);
+            go.m_IsTemplate = false;
+            go.m_ActiveSelf = true;
+            go.m_Transform.AttachRaw(host.m_Transform);
+            return go;
+        }
+
         /// <summary>Fills the serialized fields of an existing object (a ScriptableObject made for a missing asset).</summary>
         internal static void FillObject(Object obj) { Fill(obj, obj is Component comp ? comp.gameObject : null, 1); }
 

@@ -11,7 +11,7 @@ namespace Instantiator
     /// </summary>
     public class Instantiator : MonoBehaviour
     {
-        GameObject prefab;
+        [SerializeField] GameObject prefab;
         GameObject instance;
 
         public GameObject Prefab
