@@ -216,7 +216,6 @@ public class GameFlow
 
 		yield return TransitionAnimation.AnimateIn();
 		UIViewManager.Instance.CloseAll(new UIView[0]);
-		LevelViewPrefabs.EnsureRegistered();
 		UIViewManager.UIViewState gameViewState = UIViewManager.Instance.ShowView<GameView>(data);
 		while (gameViewState.View == null)
 		{

@@ -21,7 +21,8 @@ public class GameStart : MonoBehaviour
 	/// Views whose prefab the scene holds: their layout (the entries of the lists they index) is in
 	/// Resources/Views/&lt;name&gt;; the other views are made as empty prefabs.
 	/// </summary>
-	static readonly System.Type[] ViewPrefabs = { typeof(LevelStartView), typeof(MasteryChallengeLevelStartView), typeof(TournamentView), typeof(TournamentLeaderboardView), typeof(DailyQuestView), typeof(ThemeHuntRewardView) };
+	static readonly System.Type[] ViewPrefabs = { typeof(LevelStartView), typeof(MasteryChallengeLevelStartView), typeof(TournamentView), typeof(TournamentLeaderboardView), typeof(DailyQuestView), typeof(ThemeHuntRewardView),
+		typeof(GameView), typeof(GameBackgroundView) };
 
 	void Start()
 	{

@@ -63,8 +63,8 @@ public class GameplayTheater : MonoBehaviour
         catch (System.Exception)
         {
         }
-        // The first scene whose goal type matches wins. If none matches, a plain scene for the
-        // goal type is made.
+        // The first scene whose goal type matches wins. If none matches, currentScene stays null
+        // and the Initialize call below throws.
         for (int i = 0; i < scenes.Length; i++)
         {
             var scene = scenes[i];
@@ -76,8 +76,6 @@ public class GameplayTheater : MonoBehaviour
                 break;
             }
         }
-        if (currentScene == null)
-            currentScene = GameplayTheaterScene.CreateDefault(goalType, scenesPivot);
 
         // Initialize
         currentScene.Initialize();

@@ -97,33 +97,4 @@ public class GameplayTheaterScene : MonoBehaviour
             Actor.PlayWin();
         }
     }
-
-    /// <summary>
-    /// A scene for a goal type no scene prefab covers, made the way the engine makes an empty
-    /// prefab: the goal's own scene class where the game has one.
-    /// </summary>
-    public static GameplayTheaterScene CreateDefault(GoalType goalType, Transform parent)
-    {
-        System.Type sceneType;
-        switch (goalType)
-        {
-            case GoalType.RemoveWaffles:
-                sceneType = typeof(SpecialTilesTheaterScene);
-                break;
-            case GoalType.CollectPieces:
-                sceneType = typeof(CollectPiecesTheaterScene);
-                break;
-            case GoalType.CollectDropPieces:
-                sceneType = typeof(DropPieceTheaterScene);
-                break;
-            default:
-                sceneType = typeof(GameplayTheaterScene);
-                break;
-        }
-        var scene = (GameplayTheaterScene)UnityEngine.Prefab.Create(sceneType, goalType + "Scene", parent);
-        scene.goalType = goalType;
-        scene.gameObject.SetActive(true);
-        scene.transform.localPosition = Vector3.zero;
-        return scene;
-    }
 }

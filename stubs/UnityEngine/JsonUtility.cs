@@ -13,10 +13,12 @@ namespace UnityEngine
     /// <summary>
     /// Reads the serialized fields (as Prefab/Instantiate see them). Vectors, colours and quaternions
     /// are objects with their component names; enums are numbers or names; AnimationCurve is {"keys":[{time,value,
-    /// inTangent,outTangent}]}; an engine-object field given as a string is loaded with Resources.Load(path, fieldType); given as an object (in a
+    /// inTangent,outTangent}]}; an engine-object field given as a string is loaded with Resources.Load(path, fieldType), or,
+    /// as "#path", is the object at that path below the component's own object (set by a field before it); given as an object (in a
     /// component's fields) it is a child named after the field (plus the index in a list) carrying that component, filled
-    /// as an empty prefab's placeholder and then with the object's fields; its "children" ({name: {components as in a
-    /// prefab file}}) become active children of it.
+    /// as an empty prefab's placeholder and then with the object's fields, and with the more "components" it lists as a
+    /// prefab file does; for a GameObject field the object lists the child's components as a prefab file does. Its
+    /// "children" ({name: {components as in a prefab file}}) become active children of it.
     /// </summary>
     public static class JsonUtility
     {
@@ -79,15 +81,38 @@ namespace UnityEngine
             }
             if (typeof(Object).IsAssignableFrom(t))
             {
-                if (node is JsonValue v && v.TryGetValue(out string path)) return Resources.Load(path, t);
+                if (node is JsonValue v && v.TryGetValue(out string path))
+                {
+                    if (!path.StartsWith("#") || host == null) return Resources.Load(path, t);
+                    Transform found = host.transform.Find(path.Substring(1));
+                    if (found == null || t == typeof(Transform)) return found;
+                    return t == typeof(GameObject) ? (object)found.gameObject : found.gameObject.GetComponent(t);
+                }
                 if (node is JsonObject inline && host != null)
                 {
-                    var child = Prefab.CreateChild(t, host.gameObject, name);
-                    if (child is Component cc) Overwrite(inline, cc);
-                    JsonNode kids;
+                    // The object given replaces the field's blank placeholder.
+                    GameObject placeholder = current as GameObject ?? (current as Component)?.gameObject;
+                    if (placeholder != null && placeholder.transform.parent == host.transform && placeholder.name == name)
+                        Object.DestroyImmediate(placeholder);
+                    JsonNode more, kids;
+                    object child;
+                    GameObject childObject;
+                    if (t == typeof(GameObject))
+                    {
+                        var components = (JsonObject)inline.DeepClone();
+                        components.Remove("children");
+                        child = childObject = Prefab.CreateChild(components.ToJsonString(), host.gameObject, name);
+                    }
+                    else
+                    {
+                        child = Prefab.CreateChild(t, host.gameObject, name);
+                        childObject = child as GameObject ?? ((Component)child).gameObject;
+                        if (child is Component cc) Overwrite(inline, cc);
+                        if (inline.TryGetPropertyValue("components", out more)) Prefab.AddComponents(more.AsObject(), childObject);
+                    }
                     if (inline.TryGetPropertyValue("children", out kids))
                         foreach (var kid in kids.AsObject())
-                            Prefab.CreateChild(kid.Value.ToJsonString(), child as GameObject ?? ((Component)child).gameObject, kid.Key);
+                            Prefab.CreateChild(kid.Value.ToJsonString(), childObject, kid.Key);
                     return child;
                 }
                 return current;

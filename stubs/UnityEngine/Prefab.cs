@@ -51,35 +51,51 @@ namespace UnityEngine
         /// </summary>
         internal static Object CreateTemplate(string json, Type type, string name)
         {
+            var components = System.Text.Json.Nodes.JsonNode.Parse(json).AsObject();
             GameObject go = null;
-            foreach (var entry in System.Text.Json.Nodes.JsonNode.Parse(json).AsObject())
+            foreach (var entry in components)
             {
-                Type componentType = FindComponentType(entry.Key);
-                Component c;
-                if (go == null) { c = CreateTemplate(componentType, name); go = c.gameObject; }
-                else
-                {
-                    go.m_Constructing = true;
-                    go.AddRequired(componentType, true);
-                    c = go.GetComponent(componentType) ?? go.AddComponentRaw(componentType);
-                    Fill(c, go, 1);
-                    go.m_Constructing = false;
-                }
-                JsonUtility.FromJsonOverwrite(entry.Value.ToJsonString(), c);
+                go = CreateTemplate(FindComponentType(entry.Key), name).gameObject;
+                break;
             }
             if (go == null) { go = new GameObject(name); go.m_ActiveSelf = false; go.m_IsTemplate = true; }
+            else AddComponents(components, go);
             if (type == typeof(Object) || type == typeof(GameObject)) return go;
             return typeof(Component).IsAssignableFrom(type) ? go.GetComponent(type) : null;
         }
 
+        /// <summary>Adds the components a prefab file lists ({"ComponentType": {fields}, ...}), each filled as an empty prefab's, then overwritten with its fields.</summary>
+        internal static void AddComponents(System.Text.Json.Nodes.JsonObject components, GameObject go)
+        {
+            foreach (var entry in components)
+            {
+                Type componentType = FindComponentType(entry.Key);
+                Component c = go.GetComponent(componentType);
+                if (c == null)
+                {
+                    bool constructing = go.m_Constructing;
+                    go.m_Constructing = true;
+                    go.AddRequired(componentType, true);
+                    c = go.GetComponent(componentType) ?? go.AddComponentRaw(componentType);
+                    Fill(c, go, 1);
+                    go.m_Constructing = constructing;
+                }
+                JsonUtility.FromJsonOverwrite(entry.Value.ToJsonString(), c);
+            }
+        }
+
+        static readonly Dictionary<string, Type> s_ComponentTypes = new Dictionary<string, Type>();
+
         static Type FindComponentType(string name)
         {
+            Type known;
+            if (s_ComponentTypes.TryGetValue(name, out known)) return known;
             foreach (var assembly in AppDomain.CurrentDomain.GetAssemblies())
             {
                 Type t = assembly.GetType(name);
                 if (t == null && !assembly.IsDynamic)
                     try { t = Array.Find(assembly.GetExportedTypes(), e => e.Name == name); } catch (NotSupportedException) { }
-                if (t != null && typeof(Component).IsAssignableFrom(t)) return t;
+                if (t != null && typeof(Component).IsAssignableFrom(t)) return s_ComponentTypes[name] = t;
             }
             throw new ArgumentException("Prefab file names an unknown component type: " + name);
         }
