@@ -397,6 +397,21 @@ public class EventTests
     }
 
     [Fact]
+    public void J24_OutOfLivesThePromotionFollowsTheLivesOffer()
+    {
+        using (var run = AtTitle(5))
+        {
+            run.Get<UserSettingsManager>().Lives = 0;
+            run.Do("tap StartGame", "wait 3");
+            ClosePopups(run);
+            run.Do("tap DotClicked Dot5", "wait 2");
+            Assert.IsType<NoMoreLivesView>(run.Top);
+            run.Do("tap CloseClicked", "wait 2");
+            Assert.IsType<CookieCatsAdView>(run.Top);
+        }
+    }
+
+    [Fact]
     public void J25_FacebookConnectIsRefusedAndTheGameGoesOn()
     {
         using (var run = AtTitle(3))
