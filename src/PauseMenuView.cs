@@ -16,7 +16,7 @@ public class PauseMenuView : UIView
         var session = VelviNia.Foundation.ManagerRepository.Get<LevelSession>();
         if (session.Level != null)
         {
-            goalLabel.text = string.Format(ObjectiveSlideInView.GetGoalText(session.Level.goalType), session.GoalAmount);
+            goalLabel.text = string.Format(Database.GoalsDatabase.GetTextForGoalType(session.Level.goalType), session.GoalAmount);
         }
     }
 
