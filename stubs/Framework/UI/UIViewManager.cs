@@ -86,7 +86,6 @@ public class UIViewManager : MonoBehaviour
     const int LastViewLayer = 29;
 
     static UIViewManager instance;
-    static readonly Dictionary<string, Type> viewTypes = new Dictionary<string, Type>();
 
     readonly List<UIView> views = new List<UIView>();
     readonly Dictionary<string, UIView> prefabs = new Dictionary<string, UIView>();
@@ -392,7 +391,11 @@ public class UIViewManager : MonoBehaviour
             MethodInfo method = FindTapMethod(view.GetType(), methodName);
             foreach (MonoBehaviour part in view.GetComponentsInChildren<MonoBehaviour>())
             {
-                if (method == null && !(part is UIView))
+                if (method != null)
+                {
+                    break;
+                }
+                if (!(part is UIView))
                 {
                     target = part;
                     method = FindTapMethod(part.GetType(), methodName);
@@ -796,40 +799,6 @@ public class UIViewManager : MonoBehaviour
 
     static Type FindViewType(string viewName)
     {
-        if (string.IsNullOrEmpty(viewName))
-        {
-            return null;
-        }
-        Type type;
-        if (viewTypes.TryGetValue(viewName, out type))
-        {
-            return type;
-        }
-        foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
-        {
-            Type[] types;
-            try
-            {
-                types = assembly.GetTypes();
-            }
-            catch (ReflectionTypeLoadException e)
-            {
-                types = e.Types;
-            }
-            foreach (Type t in types)
-            {
-                if (t != null && t.Name == viewName && typeof(UIView).IsAssignableFrom(t) && !t.IsAbstract)
-                {
-                    type = t;
-                    break;
-                }
-            }
-            if (type != null)
-            {
-                break;
-            }
-        }
-        viewTypes[viewName] = type;
-        return type;
+        return LevelJson.FindType(viewName, typeof(UIView));
     }
 }
