@@ -123,9 +123,10 @@ public partial class FeatureManager
 			return;
 		}
 		Hashtable targeting = Provider.AdditionalTargetingParameters != null ? new Hashtable(Provider.AdditionalTargetingParameters) : new Hashtable();
-		if (Provider.GetAdjustAttribution != null)
+		com.adjust.sdk.AdjustAttribution attribution = Provider.GetAdjustAttribution;
+		if (attribution != null)
 		{
-			targeting["network"] = Provider.GetAdjustAttribution.network;
+			targeting["network"] = attribution.network;
 		}
 		Hashtable answer;
 		if (cloudClient.Cloud.Call("features/get", targeting, out answer) != null)
