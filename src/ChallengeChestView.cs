@@ -60,8 +60,8 @@ public class ChallengeChestView : UIView
             followsAfterLevel = (int) parameters[2];
         }
 
-        requiredPlayers = SocialChallengeManager.Instance.GetRequiredPlayersForChestRank(rank);
-        int otherPlayersCompleted = SocialChallengeManager.Instance.GetOtherPlayersAtOrAfterLevel(requiredPlayers, ChestIndex).Count;
+        requiredPlayers = ChallengeManagerBase.Instance.GetRequiredPlayersForChestRank(rank);
+        int otherPlayersCompleted = ChallengeManagerBase.Instance.GetOtherPlayersAtOrAfterLevel(requiredPlayers, ChestIndex).Count;
         // For example, with 3 required and 2 others there, the player makes 3, so the chest can be
         // opened if it is unlocked.
         canBeOpened = unlocked && !(otherPlayersCompleted + 1 < requiredPlayers); // + 1 means "And yourself"
@@ -76,7 +76,7 @@ public class ChallengeChestView : UIView
 
         // A null config leaves no rewards: nothing is shown or granted, and no celebration
         // appears.
-        ChallengeRewardConfig rewardsConfig = SocialChallengeManager.Instance.GetRewardsForChestRank(rank);
+        ChallengeRewardConfig rewardsConfig = ChallengeManagerBase.Instance.GetRewardsForChestRank(rank);
         if (rewardsConfig != null)
         {
             rewards.Add("PiecePainter", rewardsConfig.PiecePainter);
@@ -137,11 +137,11 @@ public class ChallengeChestView : UIView
                 // is needed, that is, when 2 are required. With 0 required, both labels keep their
                 // prefab text.
                 lockedDescription.text = string.Format(L.Get("To claim the reward and {0}, you and at least {1} other {2} need to have reached the chest."),
-                    SocialChallengeManager.Instance.IsLastLevel(ChestIndex) ? L.Get("complete the Challenge") : L.Get("unlock the next levels"),
+                    ChallengeManagerBase.Instance.IsLastLevel(ChestIndex) ? L.Get("complete the Challenge") : L.Get("unlock the next levels"),
                     (requiredPlayers - 1), requiredPlayers > 2 ? L.Get("players") : L.Get("player"));
 
                 // Player has not yet completed level, and is thus not included here.
-                List<string> otherPlayers = SocialChallengeManager.Instance.GetOtherPlayersAtOrAfterLevel(requiredPlayers, ChestIndex);
+                List<string> otherPlayers = ChallengeManagerBase.Instance.GetOtherPlayersAtOrAfterLevel(requiredPlayers, ChestIndex);
                 // Unlike the gate dot, this count is not capped at requiredPlayers.
                 int playersToShow = unlocked ? otherPlayers.Count + 1 : otherPlayers.Count;
                 playerNumberStatus.text = string.Format("{0}/{1}", playersToShow, requiredPlayers);
@@ -174,7 +174,7 @@ public class ChallengeChestView : UIView
         // The timer stops updating once the chest can be claimed.
         if (!unlocked || !canBeOpened)
         {
-            eventTimer.text = SocialChallengeManager.Instance.GetTimeRemainingForChallengeAsString();
+            eventTimer.text = ChallengeManagerBase.Instance.GetTimeRemainingForChallengeAsString();
         }
         
     }
@@ -188,7 +188,7 @@ public class ChallengeChestView : UIView
     {
         object err = null;
         // Any error aborts before anything is granted, and the view stays open after the message.
-        yield return SocialChallengeManager.Instance.SubmitChestOpened(rank, error => { if (error != null) { err = error; }});
+        yield return ChallengeManagerBase.Instance.SubmitChestOpened(rank, error => { if (error != null) { err = error; }});
         if (err != null)
         {
             UIViewManager.UIViewState vs = UIViewManager.Instance.ShowView<MessageBoxView>( new object[] {

@@ -15,12 +15,12 @@ public class ChallengeGateDot : ChallengeLevelDot
 
     public override bool IsUnlocked
     {
-        get { return SocialChallengeManager.Instance.PublicState.UserEntry.HighestLevelCompleted >= DotId - levelProxy.HumanNumber; }
+        get { return ChallengeManagerBase.Instance.PublicState.UserEntry.HighestLevelCompleted >= DotId - levelProxy.HumanNumber; }
     }
 
     public override bool IsCompleted
     {
-        get { return SocialChallengeManager.Instance.PublicState.UserEntry.HighestChestOpened >= Rank; }
+        get { return ChallengeManagerBase.Instance.PublicState.UserEntry.HighestChestOpened >= Rank; }
     }
 
     public override void UpdateUI()
@@ -38,9 +38,9 @@ public class ChallengeGateDot : ChallengeLevelDot
         // players must have reached.
         LevelMetaData previousLevel = Database.ChallengeLevels.GetLevel(DotId - 1).LevelMetaData;
         int followsAfterLevel = ((GateMetaData) previousLevel).gateIndex;
-        int requiredPlayers = SocialChallengeManager.Instance.GetRequiredPlayersForChestRank(Rank);
+        int requiredPlayers = ChallengeManagerBase.Instance.GetRequiredPlayersForChestRank(Rank);
         // Player has not yet completed level, and is thus not included here.
-        List<string> otherPlayers = SocialChallengeManager.Instance.GetOtherPlayersAtOrAfterLevel(requiredPlayers, followsAfterLevel);
+        List<string> otherPlayers = ChallengeManagerBase.Instance.GetOtherPlayersAtOrAfterLevel(requiredPlayers, followsAfterLevel);
         // Once unlocked, the local player counts toward the total, capped at the requirement. For
         // example, 2 others with 4 required shows 3/4.
         int playersToShow = IsUnlocked ? Mathf.Min(otherPlayers.Count + 1, requiredPlayers) : Mathf.Min(otherPlayers.Count, requiredPlayers);
@@ -66,12 +66,12 @@ public class ChallengeGateDot : ChallengeLevelDot
     {
         LevelMetaData previousLevel = Database.ChallengeLevels.GetLevel(DotId - 1).LevelMetaData;
         int followsAfterLevel = ((GateMetaData)previousLevel).gateIndex;
-        int requiredPlayers = SocialChallengeManager.Instance.GetRequiredPlayersForChestRank(Rank);
+        int requiredPlayers = ChallengeManagerBase.Instance.GetRequiredPlayersForChestRank(Rank);
         // Player has not yet completed level, and is thus not included here.
-        List<string> otherPlayers = SocialChallengeManager.Instance.GetOtherPlayersAtOrAfterLevel(requiredPlayers, followsAfterLevel);
+        List<string> otherPlayers = ChallengeManagerBase.Instance.GetOtherPlayersAtOrAfterLevel(requiredPlayers, followsAfterLevel);
         // Here the player counts only when the highest completed level is exactly DotId - 1,
         // rather than by IsUnlocked.
-        int playersToShow = SocialChallengeManager.Instance.PublicState.UserEntry.HighestLevelCompleted == DotId - 1 ? otherPlayers.Count + 1 : otherPlayers.Count;
+        int playersToShow = ChallengeManagerBase.Instance.PublicState.UserEntry.HighestLevelCompleted == DotId - 1 ? otherPlayers.Count + 1 : otherPlayers.Count;
         return playersToShow >= requiredPlayers;
     }
 

@@ -68,7 +68,7 @@ public class ChallengeLevelDatabase : LevelDatabase
 
         var groupAsset = (LevelGroupAsset)group.LevelAsset;
 
-        var index = SocialChallengeManager.ClientChallengeVersion - offset;
+        var index = ChallengeManagerBase.ClientChallengeVersion - offset;
 
         index %= groupAsset.NumberOfAvailableLevels;
 

@@ -42,12 +42,12 @@ public class ChallengeLevelDot: MapDotBase
 
     public override bool IsUnlocked
     {
-        get { return LevelId <= SocialChallengeManager.Instance.HighestLevelUnlocked; }
+        get { return LevelId <= ChallengeManagerBase.Instance.HighestLevelUnlocked; }
     }
 
     public override bool IsCompleted
     {
-        get { return SocialChallengeManager.Instance.PublicState.UserEntry.HighestLevelCompleted >= LevelId; }
+        get { return ChallengeManagerBase.Instance.PublicState.UserEntry.HighestLevelCompleted >= LevelId; }
     }
 
     public override void Initialize()

@@ -22,7 +22,7 @@ public class ChallengeLevelGameFlow : GameFlow
         base.StartFlow(data, onFlowEndCallback);
         // When in a flow, the challenge metadata is sometimes zero-initialized;
         // we need to set the current index separately from the levelMetaData.
-        SocialChallengeManager.Instance.PlayingDotId = data.levelIndex;
+        ChallengeManagerBase.Instance.PlayingDotId = data.levelIndex;
     }
 
     protected override IEnumerator DoGameFlow()
@@ -59,12 +59,12 @@ public class ChallengeLevelGameFlow : GameFlow
             UIViewManager.UIViewState vs = UIViewManager.Instance.ShowView<ProgressView>( new object[] { "Submitting..." } );
             // A failed submission does not stop the flow. The gate index and the client challenge
             // version are stored as an unsubmitted completion, and the win view is still shown.
-            yield return SocialChallengeManager.Instance.SubmitLevelCompleted(((GateMetaData) group.LevelMetaData).gateIndex, false, error =>
+            yield return ChallengeManagerBase.Instance.SubmitLevelCompleted(((GateMetaData) group.LevelMetaData).gateIndex, false, error =>
             {
                 if (error != null)
                 {
-                    SocialChallengeManager.Instance.SetPersistedUnsubmittedLevelCompleted(((GateMetaData)group.LevelMetaData).gateIndex);
-                    SocialChallengeManager.Instance.SetPersistedChallengeVersionForUnsubmittedLevelCompleted(SocialChallengeManager.ClientChallengeVersion);
+                    ChallengeManagerBase.Instance.SetPersistedUnsubmittedLevelCompleted(((GateMetaData)group.LevelMetaData).gateIndex);
+                    ChallengeManagerBase.Instance.SetPersistedChallengeVersionForUnsubmittedLevelCompleted(ChallengeManagerBase.ClientChallengeVersion);
                 }
             });
             // The progress view is closed whether or not the submission succeeded.

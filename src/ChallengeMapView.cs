@@ -4,7 +4,7 @@ using VelviNia.Foundation;
 using UnityEngine;
 
 /// <summary>
-/// Map of the social challenge: its levels and chests, progress from SocialChallengeManager. On
+/// Map of the social challenge: its levels and chests, progress from ChallengeManagerBase. On
 /// opening it reads the player's entry from the server and offers to send a completion the server
 /// did not get. A level dot starts ChallengeLevelGameFlow, a chest dot opens ChallengeChestView.
 /// </summary>
@@ -12,7 +12,7 @@ public class ChallengeMapView : MapViewBase
 {
 	protected override IEnumerator StartupSequence()
 	{
-		SocialChallengeManager manager = SocialChallengeManager.Instance;
+		ChallengeManagerBase manager = ChallengeManagerBase.Instance;
 		manager.PlayingChallengeLevel = true;
 
 		yield return manager.UpdateStatus(null);
@@ -90,7 +90,7 @@ public class ChallengeMapView : MapViewBase
 
 	protected override void OnAndroidBackButton()
 	{
-		SocialChallengeManager.Instance.PlayingChallengeLevel = false;
+		ChallengeManagerBase.Instance.PlayingChallengeLevel = false;
 		UIViewManager.Instance.FadeAndSwitchView<MapView>();
 	}
 
@@ -110,12 +110,12 @@ public class ChallengeMapView : MapViewBase
 
 	protected override LevelProxy FarthestCompletedLevel
 	{
-		get { return Database.ChallengeLevels.GetLevel(SocialChallengeManager.Instance.PublicState.UserEntry.HighestLevelCompleted); }
+		get { return Database.ChallengeLevels.GetLevel(ChallengeManagerBase.Instance.PublicState.UserEntry.HighestLevelCompleted); }
 	}
 
 	protected override LevelProxy FarthestUnlockedLevel
 	{
-		get { return Database.ChallengeLevels.GetLevel(SocialChallengeManager.Instance.HighestLevelUnlocked); }
+		get { return Database.ChallengeLevels.GetLevel(ChallengeManagerBase.Instance.HighestLevelUnlocked); }
 	}
 
 	/// <summary>
@@ -154,7 +154,7 @@ public class ChallengeMapView : MapViewBase
 
 		public int GetFarthestUnlockedLevel
 		{
-			get { return SocialChallengeManager.Instance.HighestLevelUnlocked; }
+			get { return ChallengeManagerBase.Instance.HighestLevelUnlocked; }
 		}
 
 		public bool CanShowOtherAvatars

@@ -26,20 +26,20 @@ public class ChallengeMapViewButtons : UIView
             return;
         }
 
-        eventTimer.text = SocialChallengeManager.Instance.GetTimeRemainingForChallengeAsString();
+        eventTimer.text = ChallengeManagerBase.Instance.GetTimeRemainingForChallengeAsString();
 
         if (UIViewManager.Instance.IsEscapeKeyDownAndAvailable(gameObject.layer))
         {
             // Clears PlayingChallengeLevel before leaving for the main map, the same as the exit
             // button.
-            SocialChallengeManager.Instance.PlayingChallengeLevel = false;
+            ChallengeManagerBase.Instance.PlayingChallengeLevel = false;
             TransitionAnimation.TransitionToView<MapView>();
         }
     }
 
     private void ExitButtonClicked(UIEvent e)
     {
-        SocialChallengeManager.Instance.PlayingChallengeLevel = false;
+        ChallengeManagerBase.Instance.PlayingChallengeLevel = false;
         TransitionAnimation.TransitionToView<MapView>();
     }
 
@@ -60,7 +60,7 @@ public class ChallengeMapViewButtons : UIView
     public void CheckForChallengeCompleted()
     {
         // Completion is read only when this is called, which ViewWillAppear does.
-        isChallengeCompleted = SocialChallengeManager.Instance.IsChallengeCompleted;
+        isChallengeCompleted = ChallengeManagerBase.Instance.IsChallengeCompleted;
         if (isChallengeCompleted)
         {
             eventTimer.text = L.Get("Completed");

@@ -26,7 +26,7 @@ public class ChallengeSubmitLevelCompletedView : UIView
     {
         // A value of -1 means no completed level is waiting to be submitted, so the view closes at
         // once with 1.
-        int unsubmittedLevel = SocialChallengeManager.Instance.GetPersistedUnsubmittedLevelCompleted();
+        int unsubmittedLevel = ChallengeManagerBase.Instance.GetPersistedUnsubmittedLevelCompleted();
 
         if (unsubmittedLevel != -1)
         {
@@ -35,7 +35,7 @@ public class ChallengeSubmitLevelCompletedView : UIView
             object error = null;
             // The callback sets error only on failure. A non-null error keeps the level persisted
             // and shows the retry pivot.
-            yield return SocialChallengeManager.Instance.SubmitLevelCompleted(unsubmittedLevel, true, err => { error = err; });
+            yield return ChallengeManagerBase.Instance.SubmitLevelCompleted(unsubmittedLevel, true, err => { error = err; });
 
             if (error != null)
             {
@@ -44,8 +44,8 @@ public class ChallengeSubmitLevelCompletedView : UIView
             else
             {
                 // Both persisted values are reset to -1 so the level is not sent again.
-                SocialChallengeManager.Instance.SetPersistedUnsubmittedLevelCompleted(-1);
-                SocialChallengeManager.Instance.SetPersistedChallengeVersionForUnsubmittedLevelCompleted(-1);
+                ChallengeManagerBase.Instance.SetPersistedUnsubmittedLevelCompleted(-1);
+                ChallengeManagerBase.Instance.SetPersistedChallengeVersionForUnsubmittedLevelCompleted(-1);
                 Close(1);
             }
         }

@@ -108,11 +108,7 @@ public class GameStart : MonoBehaviour
 		ManagerRepository.Set(dailyQuestManager);
 		ManagerRepository.Set(new AdFreePeriodEndManager(userSettingsManager, configurationManager, inAppPurchaseManager, featureManager, adManager, shopManager, adManager));
 		ManagerRepository.Set(new CrossPromotionManager(configurationManager, adManager, new AssetBundleManager(), UIViewManager.Instance));
-		// The challenge manager can be created once per process; a later start keeps it.
-		if (MasteryChallengeManager.Instance == null)
-		{
-			MasteryChallengeManager.CreateInstance(featureManager, new Synetro.MasteryChallengeManagerProvider(mapPopupManager, configurationManager));
-		}
+		MasteryChallengeManager.CreateInstance(featureManager, new Synetro.MasteryChallengeManagerProvider(mapPopupManager, configurationManager));
 		new MasteryChallengeStartPopup();
 		new MasteryChallengeEndPopup();
 		// ... and these do not.

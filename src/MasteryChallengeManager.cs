@@ -19,7 +19,6 @@ public class MasteryChallengeManager
     private MasteryChallengeManager(FeatureManager featureManager, IMasteryChallengeProvider pProvider)
     {
         provider = pProvider;
-        this.featureManager = featureManager;
         // The constructor runs only through CreateInstance, which guards against a second
         // instance.
         featureManager.OnReceivedFeaturesFromServer += OnReceivedFeaturesFromServer;
@@ -34,15 +33,7 @@ public class MasteryChallengeManager
         }
     }
 
-    private static MasteryChallengeManager instance;
-    private readonly FeatureManager featureManager;
-
-    // A new start (a new feature manager) gets a new manager.
-    public static MasteryChallengeManager Instance
-    {
-        get { return instance != null && instance.featureManager == FeatureManager.Instance ? instance : null; }
-        private set { instance = value; }
-    }
+    public static MasteryChallengeManager Instance { get; private set; }
 
     public int GetFarthestCompletedLevel
     {

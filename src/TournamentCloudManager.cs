@@ -22,6 +22,17 @@ public class TournamentCloudManager
 	}
 
 	/// <summary>
+	/// The tier to join, numbered as TournamentRank.
+	/// </summary>
+	public enum Type
+	{
+		None,
+		Bronze,
+		Silver,
+		Gold
+	}
+
+	/// <summary>
 	/// One player's best score on one leaderboard, or the sum of their bests for the overall board.
 	/// The owner is known by device id or user id, so players without an account are matched too.
 	/// </summary>
@@ -267,10 +278,10 @@ public class TournamentCloudManager
 		}
 	}
 
-	public IEnumerator Join(TournamentRank rank, Action<object> callback)
+	public IEnumerator Join(Type type, Action<object> callback)
 	{
 		Hashtable args = new Hashtable();
-		args["type"] = (int)rank;
+		args["type"] = (int)type;
 		args["firstName"] = cloudClient.HasValidUser ? cloudClient.CachedMe.FirstName : string.Empty;
 		args["facebookId"] = cloudClient.HasValidUser ? cloudClient.CachedMe.FacebookId : string.Empty;
 		object error = null;

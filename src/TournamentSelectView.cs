@@ -415,7 +415,9 @@ public class TournamentSelectView : UIView
         var viewState = UIViewManager.Instance.ShowView<ProgressView>(L.Get("Joining Tournament"));
 
         object error = null;
-        yield return tournamentCloudManager.Join(rank, err => error = err);
+        // The cast goes by underlying value, so TournamentRank and TournamentCloudManager.Type
+        // must number each tier the same way.
+        yield return tournamentCloudManager.Join((TournamentCloudManager.Type)rank, err => error = err);
         // The progress view is closed and awaited before any animation or message box appears.
         viewState.View.Close(0);
         yield return viewState.WaitForClose();

@@ -48,7 +48,7 @@ public class TournamentTestView : UIView
         }));
     }
 
-    void Join(TournamentRank type)
+    void Join(TournamentCloudManager.Type type)
     {
         var tcm = ManagerRepository.Get<TournamentCloudManager>();
         FiberCtrl.Pool.Run(tcm.Join(type, 
@@ -67,17 +67,17 @@ public class TournamentTestView : UIView
 
     private void JoinBronzeClicked(UIEvent e)
     {
-        Join(TournamentRank.Bronze);
+        Join(TournamentCloudManager.Type.Bronze);
     }
 
     private void JoinSilverClicked(UIEvent e)
     {
-        Join(TournamentRank.Silver);
+        Join(TournamentCloudManager.Type.Silver);
     }
 
     private void JoinGoldClicked(UIEvent e)
     {
-        Join(TournamentRank.Gold);
+        Join(TournamentCloudManager.Type.Gold);
     }
 
     private void SubmitNewBestClicked(UIEvent e)

@@ -346,8 +346,8 @@ public class TournamentView : UIView
 			gameObject.gameObject.SetActive(false);
 		}
 		int num = 0;
-		// None and Bronze share background 0, and any other rank also falls back to 0. A view with
-		// fewer backgrounds than the rank's keeps them all hidden.
+		// None and Bronze share background 0, and any other rank also falls back to 0. Gold needs
+		// at least three backgrounds.
 		switch (this.rank)
 		{
 		case TournamentRank.None:

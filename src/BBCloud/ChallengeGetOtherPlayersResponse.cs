@@ -9,15 +9,15 @@ namespace BBCloud
         /// Each read builds a new list. A missing key throws, and so does any element that is not a
         /// JSON object.
         /// </summary>
-        public List<SocialChallengeManager.OtherPlayerEntry> Entries
+        public List<ChallengeManagerBase.OtherPlayerEntry> Entries
         {
             get
             {
-                var res = new List<SocialChallengeManager.OtherPlayerEntry>();
+                var res = new List<ChallengeManagerBase.OtherPlayerEntry>();
                 ArrayList list = (ArrayList)data["entries"];
                 foreach (Hashtable e in list)
                 {
-                    var entry = JsonSerializer.HashtableToObject<SocialChallengeManager.OtherPlayerEntry>(e);
+                    var entry = JsonSerializer.HashtableToObject<ChallengeManagerBase.OtherPlayerEntry>(e);
                     res.Add(entry);
                 }
                 return res;

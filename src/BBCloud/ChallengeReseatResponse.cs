@@ -4,13 +4,13 @@ namespace BBCloud
 {
     public class ChallengeReseatResponse : Cloud.Response
     {
-        public SocialChallengeManager.UserEntry UserEntry
+        public ChallengeManagerBase.UserEntry UserEntry
         {
             get
             {
                 // Each read parses a new UserEntry from the hashtable.
                 Hashtable entry = (Hashtable)data["userEntry"];
-                SocialChallengeManager.UserEntry userEntry = JsonSerializer.HashtableToObject<SocialChallengeManager.UserEntry>(entry);
+                ChallengeManagerBase.UserEntry userEntry = JsonSerializer.HashtableToObject<ChallengeManagerBase.UserEntry>(entry);
                 return userEntry;
             }
         }

@@ -4,13 +4,13 @@ namespace BBCloud
 {
     public class ChallengeStatusResponse : Cloud.Response
     {
-        public SocialChallengeManager.UserEntry UserEntry
+        public ChallengeManagerBase.UserEntry UserEntry
         {
             get
             {
                 // userEntry must be a JSON object, or this cast throws.
                 Hashtable entry = (Hashtable)data["userEntry"];
-                SocialChallengeManager.UserEntry userEntry = JsonSerializer.HashtableToObject<SocialChallengeManager.UserEntry>(entry);
+                ChallengeManagerBase.UserEntry userEntry = JsonSerializer.HashtableToObject<ChallengeManagerBase.UserEntry>(entry);
                 return userEntry;
             }
         }

@@ -214,7 +214,7 @@ public class EventTests
         {
             var tournament = run.Get<TournamentManager>();
             var cloud = run.Get<TournamentCloudManager>();
-            RunToEnd(run, cloud.Join(TournamentRank.Bronze, null));
+            RunToEnd(run, cloud.Join(TournamentCloudManager.Type.Bronze, null));
             Assert.True(cloud.TournamentJoined);
 
             tournament.LevelCompleted(0, 3000, 2);

@@ -19,7 +19,7 @@ public class GameRun : IDisposable
     /// <summary>A new save: unless told not to, the player answers the age gate with the year it offers and is at the title.</summary>
     public GameRun(bool answerAgeGate = true)
     {
-        Player = new PlayerSession(DataPath);
+        Player = Start(DataPath);
         if (answerAgeGate)
             Do("tap ContinueClicked");
     }
@@ -35,7 +35,14 @@ public class GameRun : IDisposable
     /// <summary>Starts the player again on the same data folder, as a new run of the program would.</summary>
     public void Restart()
     {
-        Player = new PlayerSession(DataPath);
+        Player = Start(DataPath);
+    }
+
+    /// <summary>Each start in this process stands for a new run of the program, which makes its challenge manager once.</summary>
+    static PlayerSession Start(string dataPath)
+    {
+        typeof(MasteryChallengeManager).GetProperty("Instance").SetValue(null, null);
+        return new PlayerSession(dataPath);
     }
 
     public T Get<T>() { return ManagerRepository.Get<T>(); }

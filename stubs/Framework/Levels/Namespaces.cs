@@ -132,6 +132,13 @@ namespace VelviNia.PuzzleGame.SpecialContinue.PublicScripts.API
 	}
 }
 
+namespace VelviNia.PlayerRewardOffers.Model
+{
+	internal static class LevelsNamespaceMarker
+	{
+	}
+}
+
 namespace VelviNia.PuzzleGame.Season
 {
 	internal static class LevelsNamespaceMarker

@@ -17,9 +17,12 @@ public class SpecialContinueConfig
 namespace Code.System.SpecialContinue
 {
 	using static GameFlow;
+	using LegacyResources.StaticConfig;
 	using Synetro;
+	using VelviNia.PlayerRewardOffers.Model;
 	using VelviNia.Foundation;
 	using VelviNia.PuzzleGame.MainLevels;
+	using VelviNia.PuzzleGame.SpecialContinue.PublicScripts.API;
 	using UnityEngine;
 
 	public class SpecialContinueManager

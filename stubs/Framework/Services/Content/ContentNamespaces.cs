@@ -1,4 +1,4 @@
-// Stand-in for the maker's content-service namespaces the files name (user-generated content, legacy static config).
+// Stand-in for the maker's content-service namespaces the files name (user-generated content).
 namespace VelviNia.PuzzleGame.UserGeneratedContent.UGCServices
 {
 	internal static class UGCServicesNamespace
@@ -9,13 +9,6 @@ namespace VelviNia.PuzzleGame.UserGeneratedContent.UGCServices
 namespace VelviNia.PuzzleGame.UserGeneratedContent.UGCData
 {
 	internal static class UGCDataNamespace
-	{
-	}
-}
-
-namespace LegacyResources.StaticConfig
-{
-	internal static class StaticConfigNamespace
 	{
 	}
 }
