@@ -57,10 +57,10 @@ public class MasteryChallengeDatabase : LevelDatabase
         int levelIndex = levelProxy.Index;
 
         //fake the levels as completed here before we hit the required level
-        int minPassedLevel = 0;
+        int minPassedLevel = MasteryChallengeManager.Instance.GetFarthestCompletedLevel;
 
         LevelAccomplishment acc = new LevelAccomplishment();
-        // With the minimum at 0, only the first level reports points; every other level gets an
+        // Levels up to the farthest completed one report points; every other level gets an
         // empty accomplishment.
         if (levelIndex <= minPassedLevel)
         {

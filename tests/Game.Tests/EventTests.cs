@@ -345,6 +345,41 @@ public class EventTests
     }
 
     [Fact]
+    public void J3_EachRunningEventIsEnteredAgainFromItsMapButtonAfterItsPopupAndARestart()
+    {
+        using (var run = OnMap(4))
+        {
+            // The one-time popups, dismissed over two visits: quests' unlock and ladder, the challenge's start, the hunt's "Later", the promotion.
+            run.Do("tap OkClicked", "wait 2", "tap DismissClicked", "wait 8", "tap ButtonCloseClicked", "wait 2", "tap Dismiss", "wait 2");
+            run.Do("escape", "wait 2", "tap StartGame", "wait 3", "tap ButtonNo", "wait 2", "tap Dismiss", "wait 2");
+            run.Restart();
+            run.Do("tap StartGame", "wait 3");
+            ClosePopups(run);
+            string map = run.Do("screen");
+            foreach (string button in new[] { "treasureHuntTimeLeftLabel: 13 days", "titleLabel: Busy Bee Challenge", "dailyQuestButton: Daily Quests", "dailyQuestBadgeLabel: 1", "ButtonCookieCatsAd: Cookie Cats" })
+                Assert.Contains(button, map);
+
+            run.Do("tap TreasureHuntButtonClicked", "wait 3");
+            Assert.IsType<TreasureHuntMapButtonView>(run.Top);
+            run.Do("tap ExitButtonClicked", "wait 3");
+            ClosePopups(run);
+            run.Do("tap DailyQuestButtonClicked", "wait 3");
+            Assert.IsType<DailyQuestView>(run.Top);
+            run.Do("tap ButtonCloseClicked", "wait 2", "tap CrossPromotionButtonClicked", "wait 2");
+            Assert.Contains("iconsLabel: CookieCats", run.Do("screen"));
+            run.Do("tap CloseClicked", "wait 2");
+
+            // Two challenge levels won: their dots are completed and the third is the one to play.
+            var mastery = MasteryChallengeManager.Instance;
+            mastery.LevelCompleted(mastery.GetMasteryChallengeDatabase.GetLevel(1));
+            Assert.True(mastery.GetMasteryChallengeDatabase.GetLevel(1).IsCompleted);
+            run.Do("tap OnClicked", "wait 3");
+            Assert.IsType<MasteryChallengeMapButtonView>(run.Top);
+            Assert.Contains("lvlNumber: 2\n  completedRoot: completed\n  lvlNumber: 3\n  enabledRoot: open\n", run.Do("screen"));
+        }
+    }
+
+    [Fact]
     public void J23_LevelRushAndThemeHuntRewardsGrantTheirItemsOnce()
     {
         using (var run = OnMap(3))
