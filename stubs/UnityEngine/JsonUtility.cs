@@ -18,7 +18,8 @@ namespace UnityEngine
     /// component's fields) it is a child named after the field (plus the index in a list) carrying that component, filled
     /// as an empty prefab's placeholder and then with the object's fields, and with the more "components" it lists as a
     /// prefab file does; for a GameObject field the object lists the child's components as a prefab file does. Its
-    /// "children" ({name: {components as in a prefab file}}) become active children of it.
+    /// "children" ({name: {components as in a prefab file}}) become active children of it; "m_IsActive": false starts the
+    /// child hidden, as a prefab's inactive object.
     /// </summary>
     public static class JsonUtility
     {
@@ -94,13 +95,14 @@ namespace UnityEngine
                     GameObject placeholder = current as GameObject ?? (current as Component)?.gameObject;
                     if (placeholder != null && placeholder.transform.parent == host.transform && placeholder.name == name)
                         Object.DestroyImmediate(placeholder);
-                    JsonNode more, kids;
+                    JsonNode more, kids, active;
                     object child;
                     GameObject childObject;
                     if (t == typeof(GameObject))
                     {
                         var components = (JsonObject)inline.DeepClone();
                         components.Remove("children");
+                        components.Remove("m_IsActive");
                         child = childObject = Prefab.CreateChild(components.ToJsonString(), host.gameObject, name);
                     }
                     else
@@ -113,6 +115,7 @@ namespace UnityEngine
                     if (inline.TryGetPropertyValue("children", out kids))
                         foreach (var kid in kids.AsObject())
                             Prefab.CreateChild(kid.Value.ToJsonString(), childObject, kid.Key);
+                    if (inline.TryGetPropertyValue("m_IsActive", out active)) childObject.m_ActiveSelf = active.GetValue<bool>();
                     return child;
                 }
                 return current;

@@ -161,6 +161,7 @@ public class MetaTests
             Assert.Equal(Field(started, "LevelSessionId"), Field(abandoned, "LevelSessionId"));
             Assert.Equal("1", Field(abandoned, "MovesUsed"));
             Assert.Equal("19", Field(abandoned, "MovesLeft"));
+            Assert.True(int.Parse(Field(abandoned, "LevelSecondsPlayed")) > 0);
         }
     }
 
