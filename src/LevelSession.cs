@@ -234,7 +234,11 @@ public class LevelSession
 			MovesLeft--;
 		}
 		droppedFlowerThisTurn = false;
-		gameEventManager.Emit(GameEventType.MoveMade, this, MovesLeft);
+		// Once the goal is achieved the aftermath spends the moves left: they are not the player's moves.
+		if (!goalAchievedSent)
+		{
+			gameEventManager.Emit(GameEventType.MoveMade, this, MovesLeft);
+		}
 	}
 
 	public void AddExtraMoves(int moves)

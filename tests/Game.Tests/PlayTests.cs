@@ -183,6 +183,8 @@ public class PlayTests
             Assert.IsType<MapViewButtons>(run.Top);
             Assert.True(session.Points >= 150 + movesLeft * 3900);
             Assert.Equal(3, session.StarsAchieved);
+            // The aftermath's moves are not the player's: "Make 100 moves" counts the one drag.
+            Assert.Equal(1, run.Get<UserSettingsManager>().AchievementsManagerState.GetMissionProgress(run.Get<AchievementsManager>().GetMissionDefinition(5).id));
 
             run.Restart();
             string map = run.Do("tap StartGame", "wait 5", "screen");
