@@ -143,6 +143,7 @@ public class PlayTests
             Assert.Equal(5, session.MovesLeft);
             Assert.Equal(1, session.continuesUsed);
             Assert.Equal(1000 - run.Get<ShopManager>().GetShopItem(ShopItemType.Continue).CurrencyPrice, run.Get<UserSettingsManager>().GetCoins());
+            Assert.Equal(0, run.Get<BoostManager>().GetNumberOfBoosters(StartBoosterType.Continue));
 
             session.AddExtraMoves(1 - session.MovesLeft);
             run.Do("drag " + GameRun.Chain(3), "wait 3", "tap CloseClicked", "wait 5");
