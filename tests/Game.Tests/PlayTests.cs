@@ -143,6 +143,7 @@ public class PlayTests
             Assert.Equal(5, session.MovesLeft);
             Assert.Equal(1, session.continuesUsed);
             Assert.Equal(1000 - run.Get<ShopManager>().GetShopItem(ShopItemType.Continue).CurrencyPrice, run.Get<UserSettingsManager>().GetCoins());
+            Assert.Equal(0, run.Get<BoostManager>().GetNumberOfBoosters(StartBoosterType.Continue));
 
             session.AddExtraMoves(1 - session.MovesLeft);
             run.Do("drag " + GameRun.Chain(3), "wait 3", "tap CloseClicked", "wait 5");
@@ -183,6 +184,8 @@ public class PlayTests
             Assert.IsType<MapViewButtons>(run.Top);
             Assert.True(session.Points >= 150 + movesLeft * 3900);
             Assert.Equal(3, session.StarsAchieved);
+            // The aftermath's moves are not the player's: "Make 100 moves" counts the one drag.
+            Assert.Equal(1, run.Get<UserSettingsManager>().AchievementsManagerState.GetMissionProgress(run.Get<AchievementsManager>().GetMissionDefinition(5).id));
 
             run.Restart();
             string map = run.Do("tap StartGame", "wait 5", "screen");
