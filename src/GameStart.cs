@@ -22,7 +22,7 @@ public class GameStart : MonoBehaviour
 	/// Resources/Views/&lt;name&gt;; the other views are made as empty prefabs.
 	/// </summary>
 	static readonly System.Type[] ViewPrefabs = { typeof(LevelStartView), typeof(MasteryChallengeLevelStartView), typeof(TournamentView), typeof(TournamentLeaderboardView), typeof(DailyQuestView), typeof(ThemeHuntRewardView),
-		typeof(GameView), typeof(GameBackgroundView) };
+		typeof(GameView), typeof(GameBackgroundView), typeof(MapView) };
 
 	void Start()
 	{
@@ -65,6 +65,7 @@ public class GameStart : MonoBehaviour
 		var mapStreamerCollection = new MapStreamerCollection();
 		ManagerRepository.Set(mapStreamerCollection);
 		mapStreamerCollection.Register((MapIdentifier)"Challenge", new MapSettings { mapBuilder = Resources.Load<MapBuilderChallenge>("Maps/MapBuilderChallenge") });
+		mapStreamerCollection.Register((MapIdentifier)"Main", new MapSettings { mapBuilder = Resources.Load<MapBuilder>("Maps/MapBuilder") });
 
 		// A fresh popup registry, so a start never keeps the popups of an earlier one.
 		var mapPopupManager = new MapPopupManager();

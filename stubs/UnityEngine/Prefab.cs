@@ -47,7 +47,8 @@ namespace UnityEngine
         /// <summary>
         /// An inactive template from a prefab file: {"ComponentType": {serialized fields as JsonUtility reads them}, ...}.
         /// The first component names the object's main component; each is added, filled as an empty prefab's, then
-        /// overwritten with its fields. Gives the GameObject, or the asked-for component of it.
+        /// overwritten with its fields. "children" ({name: {components as in a prefab file}}) become active children.
+        /// Gives the GameObject, or the asked-for component of it.
         /// </summary>
         internal static Object CreateTemplate(string json, Type type, string name)
         {
@@ -55,11 +56,12 @@ namespace UnityEngine
             GameObject go = null;
             foreach (var entry in components)
             {
+                if (entry.Key == "children") continue;
                 go = CreateTemplate(FindComponentType(entry.Key), name).gameObject;
                 break;
             }
             if (go == null) { go = new GameObject(name); go.m_ActiveSelf = false; go.m_IsTemplate = true; }
-            else AddComponents(components, go);
+            AddComponents(components, go);
             if (type == typeof(Object) || type == typeof(GameObject)) return go;
             return typeof(Component).IsAssignableFrom(type) ? go.GetComponent(type) : null;
         }
@@ -69,6 +71,11 @@ namespace UnityEngine
         {
             foreach (var entry in components)
             {
+                if (entry.Key == "children")
+                {
+                    foreach (var kid in entry.Value.AsObject()) CreateChild(kid.Value.ToJsonString(), go, kid.Key);
+                    continue;
+                }
                 Type componentType = FindComponentType(entry.Key);
                 Component c = go.GetComponent(componentType);
                 if (c == null)

@@ -66,6 +66,30 @@ public class MetaTests
     }
 
     [Fact]
+    public void J3_TheBuildersGateAndAfterLevelTwoTheStarsFlyToItsDotAndTheFirstDoodadsDrop()
+    {
+        using (var run = new GameRun())
+        {
+            Complete(run, 1, 3);
+            run.Restart();
+            run.Do("tap StartGame", "wait 5");
+            CloseMapPopups(run);
+            MapStreamer streamer = UIViewManager.Instance.FindView<MapView>().mapStreamer;
+            Assert.Equal(new[] { "MapDot(Clone)", "MapGate(Clone)" }, new[] { streamer.GetDot(7).name, streamer.GetDot(8).name });
+
+            int confetti = Database.Sounds.levelDotConfetti.TimesPlayed;
+            run.Do("tap Dot1", "tap StartClicked", "wait 15", "drag 4,3 4,4 4,5", "tap Dismissed");
+            for (int i = 0; i < 10 && run.Get<LevelSession>().State == LevelSession.SessionState.Playing; i++)
+                run.Do("drag " + GameRun.Chain(6));
+            run.Do("wait 40", "tap BackClicked", "wait 20");
+            Assert.Equal(confetti + 1, Database.Sounds.levelDotConfetti.TimesPlayed);
+            var dropped = UIViewManager.Instance.FindView<MapView>().GetComponentsInChildren<MapPowerUpDoodad>()
+                .Where(d => d.transform.Find("questionMarkSlab").gameObject.activeSelf).Select(d => d.name);
+            Assert.Equal(new[] { "DoodadExtraMoves", "DoodadRadiusDestroyer", "DoodadPowerPieces", "DoodadDailyQuests" }, dropped);
+        }
+    }
+
+    [Fact]
     public void J4_ABoosterBoughtWithCoinsAtTheLevelStartIsTakenIntoTheLevel()
     {
         using (var run = new GameRun())
