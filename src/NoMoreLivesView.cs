@@ -5,8 +5,9 @@ using VelviNia.Foundation;
 /// <summary>
 /// Shown instead of a level when the player has no lives: the time until the next life, a refill
 /// of all lives for coins (the ExtraLives shop item) and, when its timer allows, one life for
-/// watching a video (WatchVideoEarnLifeManager). Parameters: [0] true for the tournament's own
-/// lives (ExtraTournamentLives; no video). Closes with 1 when lives were given, else 0.
+/// watching a video (WatchVideoEarnLifeManager); beside them the unlimited lives offer
+/// (UnlimitedLivesView). Parameters: [0] true for the tournament's own lives (ExtraTournamentLives;
+/// no video, no unlimited lives). Closes with 1 when lives were given, else 0.
 /// </summary>
 public class NoMoreLivesView : UIView
 {
@@ -118,6 +119,14 @@ public class NoMoreLivesView : UIView
         Analytics.Instance.LogCoinsUsed(analyticsData, price, refillItem.Title);
         ManagerRepository.Get<ShopManager>().HandleShopItemBought(refillItem, analyticsData);
         Close(1);
+    }
+
+    void UnlimitedLivesClicked(UIEvent e)
+    {
+        if (!isTournament && purchaseFiber.IsTerminated)
+        {
+            UIViewManager.Instance.ShowView<UnlimitedLivesView>();
+        }
     }
 
     void CloseClicked(UIEvent e)

@@ -376,6 +376,13 @@ public class EventTests
             LevelRushManager.Instance.TryShowPopup(-1, again);
             themeHunt.TryShowPopup(-1, again);
             Assert.Equal(0, again.Count);
+
+            // The hunt's time runs out: the next map shows its end once.
+            themeHunt.GetActivatedFeature().FeatureData.EndDate = System.DateTime.UtcNow.AddDays(-1);
+            run.Do("wait 10", "tap ExitButtonClicked", "wait 5");
+            Assert.Contains("messageLabel: The hunt is over: you found every item!", run.Do("screen"));
+            Assert.Equal("caught_all", run.Top.GetComponentInChildren<SkeletonAnimation>().AnimationName);
+            Assert.False(themeHunt.HasActiveFeature());
         }
     }
 

@@ -123,6 +123,11 @@ public class MetaTests
             run.Do("drag " + GameRun.Chain(3), "wait 3", "tap SettingsButtonClicked", "tap QuitClicked", "wait 10");
             Assert.Equal(0, run.Get<UserSettingsManager>().Lives);
             Assert.IsType<NoMoreLivesView>(run.Top);
+            Assert.Contains("Buy 1000 or more coins and receive 1 hours of Unlimited Lives!", run.Do("tap UnlimitedLivesClicked", "screen"));
+            run.Do("tap ButtonContinueClicked", "wait 1");
+            Assert.IsType<ShopView>(run.Top);
+            run.Do("tap CloseClicked", "wait 1");
+            Assert.IsType<NoMoreLivesView>(run.Top);
 
             run.Do("tap WatchVideoClicked");
             Assert.Equal(1, run.Get<UserSettingsManager>().Lives);

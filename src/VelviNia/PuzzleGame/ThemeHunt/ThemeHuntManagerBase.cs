@@ -12,8 +12,9 @@ namespace VelviNia.PuzzleGame.ThemeHunt
 	/// <summary>
 	/// The theme hunt: while the "ThemeHunt" feature runs, every main level won finds one of the
 	/// hunt's hidden items. With all of them found, a map popup grants the rewards of ThemeHuntConfig
-	/// through ItemDatabase and shows them in ThemeHuntRewardView. The progress is kept in the user
-	/// settings (ThemeHuntManagerState).
+	/// through ItemDatabase and shows them in ThemeHuntRewardView. Once its time is up, a map popup
+	/// ends it and shows its end (ThemeHuntEndedView). The progress is kept in the user settings
+	/// (ThemeHuntManagerState).
 	/// </summary>
 	public class ThemeHuntManagerBase : FeatureTypeHandlerBase, MapPopupManager.IMapPopup
 	{
@@ -105,6 +106,21 @@ namespace VelviNia.PuzzleGame.ThemeHunt
 			{
 				popupFlow.AddPopup(ClaimReward());
 			}
+			if (HasActiveFeature() && SecondsLeft <= 0)
+			{
+				popupFlow.AddPopup(ShowEnd());
+			}
+		}
+
+		/// <summary>
+		/// The feature is deactivated before the ended view shows, so the end shows once and the next
+		/// hunt can start.
+		/// </summary>
+		private IEnumerator ShowEnd()
+		{
+			int itemsLeft = System.Math.Max(0, Config.TotalItems - CollectedItems);
+			global::FeatureManager.Instance.DeactivateFeature(this);
+			yield return UIViewManager.Instance.ShowView<BeeBrilliant.ThemeHunt.Views.ThemeHuntEndedView>(itemsLeft).WaitForClose();
 		}
 
 		/// <summary>
