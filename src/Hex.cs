@@ -327,7 +327,7 @@ public class Hex : MonoBehaviour
 			}
 			hitState.hasBeenHit = true;
 			// Drop pieces are only collected at the bottom of the board, never cleared by hits.
-			if (strongHit && piece.Type != PieceType.DropPiece)
+			if (piece.Type != PieceType.DropPiece)
 			{
 				hitState.shouldBeCleared = true;
 			}

@@ -299,6 +299,19 @@ public class PlayTests
         }
     }
 
+    [Fact]
+    public void Rules_ASplashBreaksTheObstaclesNextToTheChainOnceAndScoresThemOnce()
+    {
+        using (var run = NewRun())
+        {
+            StartLevel(run, 5);
+            run.Do("tap NoThanksClicked", "wait 3", "drag 4,1 4,2 5,2");
+            // The chain's 60 points and 50 for each of the three obstacles at 3,0 4,0 5,0.
+            Assert.Equal(60 + 3 * 50, run.Get<LevelSession>().Points);
+            Assert.Equal(2, CountOf(PieceType.Obstacle));
+        }
+    }
+
     static GameRun NewRun()
     {
         Random.InitState(7);
