@@ -132,6 +132,6 @@ public class PlayerSession
             return "   .";
         string color = cell.piece.PieceColor == PieceColor.Unknown ? "" : cell.piece.PieceColor.ToString().Substring(0, 1);
         string type = cell.piece.Type == PieceType.Normal ? "" : cell.piece.Type.ToString().Substring(0, 2);
-        return (type + color).PadLeft(4);
+        return (type + color + (cell.Trapped ? "*" : "") + (cell.HoneyAmount > 0 ? "~" : "")).PadLeft(4);
     }
 }
