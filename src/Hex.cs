@@ -308,7 +308,7 @@ public class Hex : MonoBehaviour
 		{
 			hitState.timing = info.timing;
 		}
-		if (firstHit || info.cause > hitState.cause)
+		if (firstHit || (info.cause > hitState.cause && !hitState.cascaded))
 		{
 			hitState.cause = info.cause;
 		}

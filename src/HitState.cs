@@ -1,6 +1,7 @@
 /// <summary>
 /// What the hits calculated for a cell this resolve add up to; the board resolves every cell that
-/// NeedResolving. A cell keeps the earliest timing and the strongest cause it was hit with.
+/// NeedResolving. A cell keeps the earliest timing and the strongest cause it was hit with before
+/// its piece was set off (cascaded), so a power piece's own line never counts as a hit on it.
 /// </summary>
 public class HitState
 {

@@ -312,6 +312,38 @@ public class PlayTests
         }
     }
 
+    [Fact]
+    public void Rules_TheLaterLevelsSpecialPiecesDoTheirWorkAndEachGoalEndsItsLevel()
+    {
+        using (var run = NewRun())
+        {
+            // Waffles: the fridge fills a cleared cell beside it with an obstacle; a chain into the muffin turns the
+            // muffin's neighbours to the chain's colour, so it goes round them over the seven waffles.
+            Play(run, 11, "drag 3,7 4,7 5,7");
+            Assert.Equal(1, CountOf(PieceType.Obstacle));
+            Won(run, "drag 4,5 4,4 5,4 5,3 4,3 3,3 3,4");
+
+            // Monsters: the chain splashes the spider's web and the slug's cell; its bomb bee blasts the golem beside its tip.
+            Play(run, 12);
+            Won(run, "drag 2,4 3,4 4,4 5,4");
+
+            // Frozen pieces: a present is collected and the time bomb counts down, then a chain ending in the colour
+            // destroyer splashes the three frozen pieces below it free.
+            Play(run, 13, "drag 1,4 1,5 1,6", "tap ContinueClicked", "wait 3");
+            Assert.Equal(1, run.Get<LevelSession>().PresentsCollectedInSession);
+            Assert.Equal(9, GameBoard.Instance.BoardCells.Select(c => c.piece).OfType<TimeBomb>().Single().TurnsLeft);
+            Won(run, "drag 3,1 4,1 5,1");
+
+            // Power pieces: two in one chain; then one whose line fires through another, where a lone one's line back
+            // through its own cell does not count.
+            Play(run, 14);
+            Won(run, "drag 3,4 4,4 5,4");
+            Play(run, 15, "drag 7,1 7,2 7,3");
+            Assert.Equal(0, run.Get<LevelSession>().GoalProgress);
+            Won(run, "drag 3,4 4,4 4,5");
+        }
+    }
+
     static GameRun NewRun()
     {
         Random.InitState(7);
@@ -328,6 +360,23 @@ public class PlayTests
         string[] xy = words.Split(',');
         List<Hex> cells = GameBoard.Instance.BoardCells;
         return cells[HexGridUtils.GetIndexFromCoord((int)System.Math.Sqrt(cells.Count), int.Parse(xy[0]), int.Parse(xy[1]))];
+    }
+
+    /// <summary>Opens a main level, turns down the free booster and plays the commands.</summary>
+    static void Play(GameRun run, int index, params string[] commands)
+    {
+        StartLevel(run, index);
+        run.Do("tap NoThanksClicked", "wait 3");
+        run.Do(commands);
+    }
+
+    /// <summary>Plays the move that reaches the level's goal: the level is complete.</summary>
+    static void Won(GameRun run, string move)
+    {
+        run.Do(move);
+        var session = run.Get<LevelSession>();
+        Assert.Equal(session.GoalAmount, session.GoalProgress);
+        Assert.Contains("Level Complete", run.Do("wait 1", "screen"));
     }
 
     /// <summary>Opens a main level from the map and plays it from its level start (owned boosters come selected).</summary>
