@@ -290,11 +290,13 @@ public class PlayTests
             var session = run.Get<LevelSession>();
             for (int i = 0; i < 20 && session.GoalProgress == 0; i++)
             {
-                // A chain through a cell below a drop piece, in its column.
+                // A chain through a cell a drop piece falls into: below it in its column, or diagonally below it.
                 List<Hex> cells = GameBoard.Instance.BoardCells;
-                string chain = cells.Where(c => c.piece != null && c.piece.Type == PieceType.DropPiece)
-                    .SelectMany(d => cells.Where(c => cells.IndexOf(c) / 9 == cells.IndexOf(d) / 9 && cells.IndexOf(c) < cells.IndexOf(d)))
-                    .Select(c => GameRun.ChainFrom(c, 3)).FirstOrDefault(c => c.Split(' ').Length == 3);
+                HashSet<string> under = new HashSet<string>(cells.Where(c => c.piece != null && c.piece.Type == PieceType.DropPiece)
+                    .SelectMany(d => cells.Where(c => cells.IndexOf(c) / 9 == cells.IndexOf(d) / 9 && cells.IndexOf(c) < cells.IndexOf(d))
+                        .Concat(new[] { d.GetActiveNeighboor(Direction.DownLeft), d.GetActiveNeighboor(Direction.DownRight) }))
+                    .Where(c => c != null).Select(GameRun.Words));
+                string chain = cells.Select(c => GameRun.ChainFrom(c, 3)).FirstOrDefault(c => c.Split(' ').Length == 3 && c.Split(' ').Any(under.Contains));
                 run.Do("drag " + (chain ?? GameRun.Chain(3)));
             }
             Assert.True(session.GoalProgress > 0);
