@@ -451,6 +451,15 @@ public class EventTests
             run.Do("tap ButtonSkipWaitingClicked", "wait 3");
             Assert.Equal(coins - run.Get<Synetro.ConfigurationManager>().GetConfig<DailyQuestConfig>().DailyQuestSkipPrice, Coins(run));
             Assert.False(quests.HasQuestBeenCompletedToday());
+
+            // The next day is a chest: its claim pays coins and a booster once and the ladder moves on.
+            Assert.True(quests.IsChest(quests.GetDailyQuestInfo(done + 1).VisualType));
+            coins = Coins(run);
+            SolveLevel(run, GameFlow.LevelType.DailyQuest, quests.GetCurrentDailyQuestLevel(), done + 2);
+            run.Do("tap ButtonClaimRewardClicked", "wait 8", "tap ButtonClaimRewardClicked", "wait 8");
+            Assert.False(quests.HasPendingReward());
+            Assert.Equal(done + 2, quests.GetCompletedQuestNumber());
+            Assert.Equal(coins + quests.GetDailyQuestInfo(done + 1).Coins, Coins(run));
         }
     }
 }
