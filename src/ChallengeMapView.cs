@@ -19,7 +19,7 @@ public class ChallengeMapView : MapViewBase
 
 		if (manager.GetPersistedUnsubmittedLevelCompleted() != -1)
 		{
-			yield return UIViewManager.Instance.ShowView<ChallengeSubmitLevelCompletedView>().WaitForClose();
+			yield return UpdateAfterClose(UIViewManager.Instance.ShowView<ChallengeSubmitLevelCompletedView>());
 		}
 
 		yield return AnimatePlayerAvatarIfProgress();
@@ -28,6 +28,20 @@ public class ChallengeMapView : MapViewBase
 		{
 			TryShowLevelStartView(levelToShowAtStartup.Index);
 			levelToShowAtStartup = LevelProxy.Invalid;
+		}
+	}
+
+	/// <summary>
+	/// Once a chest view or a submit closes, the dots and the timer show what it sent to the server.
+	/// </summary>
+	IEnumerator UpdateAfterClose(UIViewManager.UIViewState view)
+	{
+		yield return view.WaitForClose();
+		UpdateAll();
+		ChallengeMapViewButtons buttons = ButtonView.View as ChallengeMapViewButtons;
+		if (buttons != null)
+		{
+			buttons.CheckForChallengeCompleted();
 		}
 	}
 
@@ -78,7 +92,7 @@ public class ChallengeMapView : MapViewBase
 		ChallengeGateDot gateDot = mapDot as ChallengeGateDot;
 		if (gateDot != null)
 		{
-			UIViewManager.Instance.ShowView<ChallengeChestView>(gateDot.GetChestInformation());
+			FiberCtrl.Pool.Run(UpdateAfterClose(UIViewManager.Instance.ShowView<ChallengeChestView>(gateDot.GetChestInformation())), bucket: false);
 			return;
 		}
 		ChallengeLevelDot levelDot = mapDot as ChallengeLevelDot;

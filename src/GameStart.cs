@@ -22,7 +22,7 @@ public class GameStart : MonoBehaviour
 	/// Resources/Views/&lt;name&gt;; the other views are made as empty prefabs.
 	/// </summary>
 	static readonly System.Type[] ViewPrefabs = { typeof(LevelStartView), typeof(MasteryChallengeLevelStartView), typeof(TournamentView), typeof(TournamentLeaderboardView), typeof(DailyQuestView), typeof(ThemeHuntRewardView),
-		typeof(GameView), typeof(GameBackgroundView) };
+		typeof(GameView), typeof(GameBackgroundView), typeof(ChallengeChestView) };
 
 	void Start()
 	{

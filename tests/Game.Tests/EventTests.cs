@@ -307,6 +307,15 @@ public class EventTests
             Assert.IsNotType<ChallengeSubmitLevelCompletedView>(run.Top);
             Assert.Equal(-1, challenge.GetPersistedUnsubmittedLevelCompleted());
             Assert.Single(cloud.Server.ChallengeSubmissions);
+            // The map shows what went through: the first chest can be claimed, the last level is done.
+            Assert.Contains("playerNumberStatus: Claim!", run.Do("screen"));
+            Assert.Contains("eventTimer: Completed", run.Do("screen"));
+
+            // The second chest needs another player: it shows its rewards, locked.
+            run.Do("tap DotClicked Dot4", "wait 1");
+            Assert.True(Assert.IsType<ChallengeChestView>(run.Top).pivotLocked.activeSelf);
+            run.Do("tap Dismiss", "wait 1", "tap DotClicked Dot2", "wait 1", "tap ClaimReward", "wait 2");
+            Assert.Contains("playerNumberStatus: Claimed!", run.Do("screen"));
         }
     }
 
