@@ -541,7 +541,8 @@ public class TournamentManager
 		public PersistableState()
 		{
 			Lives = -1;
-			Rank = (int)TournamentRank.None;
+			// A player new to tournaments starts at Bronze, the tier the select view starts on.
+			Rank = (int)TournamentRank.Bronze;
 			TournamentId = -1;
 			UnsubmittedDotId = -1;
 			LevelScores = new Dictionary<string, int>();

@@ -199,9 +199,15 @@ public class EventTests
             Assert.IsType<TournamentSelectView>(run.Top);
             run.Do("tap JoinButtonClicked", "wait 4");
             Assert.True(run.Get<TournamentCloudManager>().TournamentJoined);
+            // A first tournament, at Bronze: its tutorial runs over the map.
+            Assert.IsType<TournamentTutorialMessage>(run.Top);
+            run.Do("tap Dismissed", "tap Dismissed", "tap Dismissed", "tap Dismissed");
+            Assert.IsType<TournamentViewButtons>(run.Top);
 
             run.Do("tap DotClicked TournamentDot0", "wait 2");
             WinLevel(run, 4321);
+            // The level's start lists its own board with the player's score.
+            Assert.Contains("nameLabel: 1. You", run.Do("tap DotClicked TournamentDot0", "wait 3", "screen"));
             var scores = run.Get<CloudClient>().Cloud.Server.TournamentScores;
             Assert.Contains(scores, s => System.Convert.ToInt32(s["score"]) == 4321);
         }
