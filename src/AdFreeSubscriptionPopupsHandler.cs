@@ -1,4 +1,5 @@
 using System.Collections;
+using VelviNia.Foundation;
 
 /// <summary>
 /// The ad-free subscription's map popups, once the subscription system is on for the player: the
@@ -24,9 +25,12 @@ public class AdFreeSubscriptionPopupsHandler : MapPopupManager.IMapPopup
             return;
         }
 
-        // Something may show: the first offer is still due, or no trial or subscription runs.
+        // Something shows: the first offer is still due, or a trial has run out and the offer to
+        // subscribe has not been shown yet.
+        AdFreePeriodEndManager.PersistableState state = ManagerRepository.Get<UserSettingsManager>().AdFreePeriodEndManagerState;
         if (!adFreePeriodEndManager.IsSubscriptionSystemActive
-            || (!adFreePeriodEndManager.IsTrialActive && !adFreePeriodEndManager.IsSubscriptionActive))
+            || (state.HasPlayerStartedFreeTrial && !state.EndTrialSubscriptionViewShown
+                && !adFreePeriodEndManager.IsTrialActive && !adFreePeriodEndManager.IsSubscriptionActive))
         {
             popupFlow.AddPopup(ShowPopups());
         }

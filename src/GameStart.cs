@@ -133,6 +133,11 @@ public class GameStart : MonoBehaviour
 
 		// A VIP's bonus of the day, given once per day at the start.
 		vipManager.ClaimDayBonus();
+		// A no-ads trial or subscription still running keeps the ads hidden from the start.
+		if (ManagerRepository.Get<AdFreePeriodEndManager>().IsAdsDisabled)
+		{
+			adManager.HandlePurchaseValidated();
+		}
 		userSettingsManager.SyncUserSettings();
 		GameSessionManager.Instance.StartNewSession();
 

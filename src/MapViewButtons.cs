@@ -9,6 +9,7 @@ using UnityEngine;
 public class MapViewButtons : MapButtonView
 {
     [SerializeField] private CoinsButton coinsButton;
+    [SerializeField] private AdFreePackButton adFreePackButton;
 
     private MapView mapView;
 
@@ -25,6 +26,7 @@ public class MapViewButtons : MapButtonView
     void Update()
     {
         timeLeftLabel.text = ManagerRepository.Get<LivesManager>().GetTimeLeftString();
+        adFreePackButton.gameObject.SetActive(ManagerRepository.Get<AdFreePeriodEndManager>().ShouldShowAdFreePeriodEndPackTimer);
     }
 
     /// <summary>
@@ -36,6 +38,14 @@ public class MapViewButtons : MapButtonView
         {
             TransitionAnimation.TransitionToView<TournamentView>(-1);
         }
+    }
+
+    /// <summary>
+    /// The no-ads pack's button, shown with its countdown while the pack is offered: opens the offer.
+    /// </summary>
+    void AdFreePackButtonClicked(UIEvent e)
+    {
+        FiberCtrl.Pool.Run(ManagerRepository.Get<AdFreePeriodEndManager>().ShowPackView());
     }
 
     void ScrollUpClicked(UIEvent e)

@@ -65,15 +65,10 @@ public class EventTests
     }
 
     [Fact]
-    public void J15_NoAdsTrialFromMapPopupTurnsAdsOff()
+    public void J15_NoAdsTrialFromMapPopupTurnsAdsOffAlsoAfterARestart()
     {
         using (var run = AtTitle(1))
         {
-            // The server's feature list switches the no-ads offers on for this player.
-            long now = System.DateTimeOffset.UtcNow.ToUnixTimeSeconds();
-            run.Get<CloudClient>().Cloud.Server.UpcomingFeatures.Add(new System.Collections.Hashtable {
-                { "id", "no-ads-1" }, { "name", "subscription-test" }, { "start", (double)(now - 60) }, { "end", (double)(now + 86400) } });
-            FeatureManager.Instance.UpdateFeatureLists(null); // as each screen transition does
             var noAds = run.Get<AdFreePeriodEndManager>();
             Assert.False(noAds.IsAdsDisabled);
 
@@ -83,7 +78,9 @@ public class EventTests
             Assert.IsType<NoAdsTrialView>(run.Top);
             run.Do("tap OnActivateButtonClicked", "wait 2");
             Assert.True(noAds.IsTrialActive);
-            Assert.True(noAds.IsAdsDisabled);
+            Assert.True(run.Get<AdManager>().AdsHiddenForPurchase);
+
+            run.Restart();
             Assert.True(run.Get<AdManager>().AdsHiddenForPurchase);
         }
     }
@@ -282,8 +279,9 @@ public class EventTests
     {
         using (var run = OnMap(9))
         {
-            // Two popups a map opening: the challenge's offer comes on the second one.
+            // Two popups a map opening: the challenge's offer comes on the third one, after the no-ads offer.
             run.Do("tap Dismiss", "wait 2", "tap ButtonNo", "wait 2", "escape", "wait 2", "tap StartGame", "wait 5", "tap Dismiss", "wait 2");
+            run.Do("tap Dismiss", "wait 2", "escape", "wait 2", "tap StartGame", "wait 5", "tap Dismiss", "wait 2");
             Assert.Contains("titleLabel: Challenge", run.Do("screen"));
             run.Do("tap ButtonYes", "wait 5", "tap DotClicked Dot0", "wait 2");
             WinLevel(run);

@@ -32,6 +32,9 @@ public class MetaTests
                 for (int i = 0; i < 5 && run.Get<LevelSession>().State == LevelSession.SessionState.Playing; i++)
                     run.Do("drag " + GameRun.Chain(8), "wait 5");
                 run.Do("wait 60");
+                // The configuration's subscription test offers the no-ads trial on the map after level 1.
+                Assert.IsType<NoAdsTrialView>(run.Top);
+                run.Do("tap Dismiss", "wait 2");
                 Assert.IsType<MapViewButtons>(run.Top);
                 Assert.Equal(1, MainProgressionManager.Instance.GetFarthestUnlockedLevelIndex());
                 Assert.Contains(1, dotsWalked);
@@ -96,7 +99,7 @@ public class MetaTests
             run.Get<UserSettingsManager>().Lives = 1;
             run.Restart();
             run.Do("tap StartGame", "wait 30");
-            run.Do("drag " + GameRun.Chain(3), "wait 3", "tap SettingsButtonClicked", "tap QuitClicked", "wait 10");
+            run.Do("drag " + GameRun.Chain(3), "wait 3", "tap SettingsButtonClicked", "tap QuitClicked", "wait 10", "tap Dismiss", "wait 2");
             Assert.Equal(0, run.Get<UserSettingsManager>().Lives);
             Assert.IsType<NoMoreLivesView>(run.Top);
 

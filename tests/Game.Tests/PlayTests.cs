@@ -179,7 +179,7 @@ public class PlayTests
             run.Do("drag " + GameRun.Chain(5));
             Assert.Contains("Level Complete", run.Do("wait 1", "screen"));
             int movesLeft = session.MovesLeft;
-            run.Do("wait 40");
+            run.Do("wait 40", "tap Dismiss", "wait 1");
             Assert.IsType<MapViewButtons>(run.Top);
             Assert.True(session.Points >= 150 + movesLeft * 3900);
             Assert.Equal(3, session.StarsAchieved);
