@@ -23,7 +23,7 @@ public class GameStart : MonoBehaviour
 	/// </summary>
 	static readonly System.Type[] ViewPrefabs = { typeof(LevelStartView), typeof(MasteryChallengeLevelStartView), typeof(TournamentView), typeof(TournamentLeaderboardView), typeof(DailyQuestView), typeof(ThemeHuntRewardView),
 		typeof(GameView), typeof(GameBackgroundView), typeof(MapViewButtons), typeof(LevelResultView), typeof(LevelFailedView), typeof(MapView),
-		typeof(BeeBrilliant.ThemeHunt.Views.ThemeHuntEndedView) };
+		typeof(BeeBrilliant.ThemeHunt.Views.ThemeHuntEndedView), typeof(ChallengeChestView) };
 
 	void Start()
 	{
@@ -132,6 +132,11 @@ public class GameStart : MonoBehaviour
 
 		// A VIP's bonus of the day, given once per day at the start.
 		vipManager.ClaimDayBonus();
+		// A no-ads trial or subscription still running keeps the ads hidden from the start.
+		if (ManagerRepository.Get<AdFreePeriodEndManager>().IsAdsDisabled)
+		{
+			adManager.HandlePurchaseValidated();
+		}
 		userSettingsManager.SyncUserSettings();
 		GameSessionManager.Instance.StartNewSession();
 

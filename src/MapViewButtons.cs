@@ -16,6 +16,7 @@ public class MapViewButtons : MapButtonView
     [SerializeField] private GameObject dailyQuestButton;
     [SerializeField] private UILabel dailyQuestBadgeLabel;
     [SerializeField] private Transform crossPromotionButtonPivot;
+    [SerializeField] private AdFreePackButton adFreePackButton;
 
     private MapView mapView;
 
@@ -49,7 +50,8 @@ public class MapViewButtons : MapButtonView
     }
 
     /// <summary>
-    /// An event's button shows while the event runs; the promotion's button once its view was seen.
+    /// An event's button shows while the event runs; the promotion's button once its view was seen; the no-ads
+    /// pack's button with its countdown while the pack is offered.
     /// </summary>
     void UpdateEventButtons()
     {
@@ -61,6 +63,7 @@ public class MapViewButtons : MapButtonView
         int badge = ManagerRepository.Get<BadgeManager>().GetBadge(BadgeManager.DAILY_QUESTLEVEL_READY_TO_PLAY);
         dailyQuestBadgeLabel.text = dailyQuestButton.activeSelf && badge > 0 ? badge.ToString() : "";
         crossPromotionButtonPivot.gameObject.SetActive(ManagerRepository.Get<CrossPromotionManager>().ShouldShowPromotionButton);
+        adFreePackButton.gameObject.SetActive(ManagerRepository.Get<AdFreePeriodEndManager>().ShouldShowAdFreePeriodEndPackTimer);
     }
 
     /// <summary>
@@ -111,6 +114,14 @@ public class MapViewButtons : MapButtonView
         {
             TransitionAnimation.TransitionToView<TournamentView>(-1);
         }
+    }
+
+    /// <summary>
+    /// The no-ads pack's button, shown with its countdown while the pack is offered: opens the offer.
+    /// </summary>
+    void AdFreePackButtonClicked(UIEvent e)
+    {
+        FiberCtrl.Pool.Run(ManagerRepository.Get<AdFreePeriodEndManager>().ShowPackView());
     }
 
     void ScrollUpClicked(UIEvent e)

@@ -65,15 +65,10 @@ public class EventTests
     }
 
     [Fact]
-    public void J15_NoAdsTrialFromMapPopupTurnsAdsOff()
+    public void J15_NoAdsTrialFromMapPopupTurnsAdsOffAlsoAfterARestart()
     {
         using (var run = AtTitle(1))
         {
-            // The server's feature list switches the no-ads offers on for this player.
-            long now = System.DateTimeOffset.UtcNow.ToUnixTimeSeconds();
-            run.Get<CloudClient>().Cloud.Server.UpcomingFeatures.Add(new System.Collections.Hashtable {
-                { "id", "no-ads-1" }, { "name", "subscription-test" }, { "start", (double)(now - 60) }, { "end", (double)(now + 86400) } });
-            FeatureManager.Instance.UpdateFeatureLists(null); // as each screen transition does
             var noAds = run.Get<AdFreePeriodEndManager>();
             Assert.False(noAds.IsAdsDisabled);
 
@@ -83,7 +78,9 @@ public class EventTests
             Assert.IsType<NoAdsTrialView>(run.Top);
             run.Do("tap OnActivateButtonClicked", "wait 2");
             Assert.True(noAds.IsTrialActive);
-            Assert.True(noAds.IsAdsDisabled);
+            Assert.True(run.Get<AdManager>().AdsHiddenForPurchase);
+
+            run.Restart();
             Assert.True(run.Get<AdManager>().AdsHiddenForPurchase);
         }
     }
@@ -199,9 +196,15 @@ public class EventTests
             Assert.IsType<TournamentSelectView>(run.Top);
             run.Do("tap JoinButtonClicked", "wait 4");
             Assert.True(run.Get<TournamentCloudManager>().TournamentJoined);
+            // A first tournament, at Bronze: its tutorial runs over the map.
+            Assert.IsType<TournamentTutorialMessage>(run.Top);
+            run.Do("tap Dismissed", "tap Dismissed", "tap Dismissed", "tap Dismissed");
+            Assert.IsType<TournamentViewButtons>(run.Top);
 
             run.Do("tap DotClicked TournamentDot0", "wait 2");
             WinLevel(run, 4321);
+            // The level's start lists its own board with the player's score.
+            Assert.Contains("nameLabel: 1. You", run.Do("tap DotClicked TournamentDot0", "wait 3", "screen"));
             var scores = run.Get<CloudClient>().Cloud.Server.TournamentScores;
             Assert.Contains(scores, s => System.Convert.ToInt32(s["score"]) == 4321);
         }
@@ -276,8 +279,9 @@ public class EventTests
     {
         using (var run = OnMap(9))
         {
-            // Two popups a map opening: the challenge's offer comes on the second one.
+            // Two popups a map opening: the challenge's offer comes on the third one, after the no-ads offer.
             run.Do("tap Dismiss", "wait 2", "tap ButtonNo", "wait 2", "escape", "wait 2", "tap StartGame", "wait 5", "tap Dismiss", "wait 2");
+            run.Do("tap Dismiss", "wait 2", "escape", "wait 2", "tap StartGame", "wait 5", "tap Dismiss", "wait 2");
             Assert.Contains("titleLabel: Challenge", run.Do("screen"));
             run.Do("tap ButtonYes", "wait 5", "tap DotClicked Dot0", "wait 2");
             WinLevel(run);
@@ -307,6 +311,15 @@ public class EventTests
             Assert.IsNotType<ChallengeSubmitLevelCompletedView>(run.Top);
             Assert.Equal(-1, challenge.GetPersistedUnsubmittedLevelCompleted());
             Assert.Single(cloud.Server.ChallengeSubmissions);
+            // The map shows what went through: the first chest can be claimed, the last level is done.
+            Assert.Contains("playerNumberStatus: Claim!", run.Do("screen"));
+            Assert.Contains("eventTimer: Completed", run.Do("screen"));
+
+            // The second chest needs another player: it shows its rewards, locked.
+            run.Do("tap DotClicked Dot4", "wait 1");
+            Assert.True(Assert.IsType<ChallengeChestView>(run.Top).pivotLocked.activeSelf);
+            run.Do("tap Dismiss", "wait 1", "tap DotClicked Dot2", "wait 1", "tap ClaimReward", "wait 2");
+            Assert.Contains("playerNumberStatus: Claimed!", run.Do("screen"));
         }
     }
 
@@ -493,6 +506,15 @@ public class EventTests
             run.Do("tap ButtonSkipWaitingClicked", "wait 3");
             Assert.Equal(coins - run.Get<Synetro.ConfigurationManager>().GetConfig<DailyQuestConfig>().DailyQuestSkipPrice, Coins(run));
             Assert.False(quests.HasQuestBeenCompletedToday());
+
+            // The next day is a chest: its claim pays coins and a booster once and the ladder moves on.
+            Assert.True(quests.IsChest(quests.GetDailyQuestInfo(done + 1).VisualType));
+            coins = Coins(run);
+            SolveLevel(run, GameFlow.LevelType.DailyQuest, quests.GetCurrentDailyQuestLevel(), done + 2);
+            run.Do("tap ButtonClaimRewardClicked", "wait 8", "tap ButtonClaimRewardClicked", "wait 8");
+            Assert.False(quests.HasPendingReward());
+            Assert.Equal(done + 2, quests.GetCompletedQuestNumber());
+            Assert.Equal(coins + quests.GetDailyQuestInfo(done + 1).Coins, Coins(run));
         }
     }
 }
