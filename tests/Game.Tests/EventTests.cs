@@ -53,7 +53,7 @@ public class EventTests
     static void ClosePopups(GameRun run)
     {
         for (int i = 0; i < 6 && !(run.Top is MapViewButtons); i++)
-            run.Do("tap Dismiss", "tap DismissClicked", "tap OkClicked", "tap ButtonNo", "tap ButtonCloseClicked", "wait 1");
+            run.Do(run.Top is DailyQuestView ? "wait 8" : "wait 0", "tap Dismiss", "tap DismissClicked", "tap OkClicked", "tap ButtonNo", "tap ButtonCloseClicked", "wait 1");
     }
 
     static int Coins(GameRun run) { return run.Get<UserSettingsManager>().GetCoins(); }
@@ -194,6 +194,7 @@ public class EventTests
     {
         using (var run = OnMap(9))
         {
+            ClosePopups(run);
             run.Get<TournamentManager>().AddTicketsToUser(TournamentRank.Bronze, 1);
             run.Do("tap TournamentButtonClicked", "wait 3");
             Assert.IsType<TournamentSelectView>(run.Top);
@@ -421,6 +422,7 @@ public class EventTests
             Assert.IsType<IntroView>(run.Top);
             run.Do("tap StartGame", "wait 3");
             Assert.NotNull(UIViewManager.Instance.FindView<MapView>());
+            ClosePopups(run);
             run.Do("tap DotClicked Dot3", "wait 2");
             Assert.Contains("tapped LevelScoreList", run.Do("tap FacebookPlayWithFriendsClicked", "wait 3"));
             Assert.True(run.Top.GetComponentInChildren<LevelScoreList>().playWithFriendsPivot.activeSelf);

@@ -56,6 +56,9 @@ public class MetaTests
             Assert.Contains("Dot3: Level 4 ---", map);
             Assert.Contains("Dot4: Level 5 locked", map);
 
+            // The map opens under a popup: a dot it covers takes no tap.
+            Assert.StartsWith("the top view has no Dot3", run.Do("tap Dot3"));
+            Assert.IsType<MasteryChallengeStartView>(run.Top);
             CloseMapPopups(run);
             run.Do("tap Dot4");
             Assert.IsType<MapViewButtons>(run.Top);
@@ -358,8 +361,8 @@ public class MetaTests
     {
         for (int i = 0; i < 10 && !(run.Top is MapViewButtons); i++)
         {
-            foreach (string button in new[] { "Dismiss", "ButtonNo", "CloseClicked", "ButtonCloseClicked" })
-                if (run.Do("tap " + button).StartsWith("tapped"))
+            foreach (string button in new[] { "Dismiss", "DismissClicked", "OkClicked", "ButtonNo", "CloseClicked", "ButtonCloseClicked" })
+                if (run.Do(run.Top is DailyQuestView ? "wait 8" : "wait 0", "tap " + button).Contains("tapped"))
                     break;
             run.Do("wait 1");
         }

@@ -333,8 +333,8 @@ public class PlayTests
     static void ClosePopups(GameRun run, System.Type top)
     {
         for (int i = 0; i < 10 && run.Top.GetType() != top; i++)
-            foreach (string button in new[] { "Dismiss", "ButtonNo", "CloseClicked", "ButtonCloseClicked" })
-                if (run.Do("tap " + button, "wait 1").StartsWith("tapped"))
+            foreach (string button in new[] { "Dismiss", "DismissClicked", "OkClicked", "ButtonNo", "CloseClicked", "ButtonCloseClicked" })
+                if (run.Do(run.Top is DailyQuestView ? "wait 8" : "wait 0", "tap " + button, "wait 1").Contains("tapped"))
                     break;
     }
 }

@@ -366,12 +366,14 @@ public class UIViewManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Stand-in helper (the player's tap): calls methodName(UIEvent) (or methodName()) on the
-    /// topmost open view that has it, or on an active component inside it (as a button's receiver);
-    /// failing that, clicks the topmost active UIButton whose method
-    /// or object name is methodName. The event's sender is the view's child object named
-    /// senderName when given and found, else the view's own object. Exceptions thrown by the method
-    /// reach the caller. Returns what happened, one line.
+    /// Stand-in helper (the player's tap): calls methodName(UIEvent) (or methodName()) on the top
+    /// view, or on an active component inside it (as a button's receiver); failing that, clicks an
+    /// active UIButton of it whose method or object name is methodName. Views under the top one are
+    /// covered and get no tap, but where the top one is a bar of buttons laid over a map (a view
+    /// named ...Buttons or ...ButtonView) or a level's background (...BackgroundView): these cover
+    /// nothing, so the tap goes on to the view beneath. The event's sender is the view's
+    /// child object named senderName when given and found, else the view's own object. Exceptions
+    /// thrown by the method reach the caller. Returns what happened, one line.
     /// </summary>
     public string Tap(string methodName, string senderName = null)
     {
@@ -379,14 +381,22 @@ public class UIViewManager : MonoBehaviour
         {
             return "input is disabled";
         }
-        Prune();
-        for (int i = views.Count - 1; i >= 0; i--)
+        List<UIView> reached = new List<UIView>();
+        for (int i = views.IndexOf(TopView); i >= 0; i--)
         {
-            UIView view = views[i];
-            if (view.IsClosing)
+            if (views[i].isOverlay || views[i].IsClosing)
             {
                 continue;
             }
+            reached.Add(views[i]);
+            string name = views[i].GetType().Name;
+            if (!name.EndsWith("Buttons") && !name.EndsWith("ButtonView") && !name.EndsWith("BackgroundView"))
+            {
+                break;
+            }
+        }
+        foreach (UIView view in reached)
+        {
             MonoBehaviour target = view;
             MethodInfo method = FindTapMethod(view.GetType(), methodName);
             foreach (MonoBehaviour part in view.GetComponentsInChildren<MonoBehaviour>())
@@ -417,22 +427,18 @@ public class UIViewManager : MonoBehaviour
             }
             return "tapped " + target.GetType().Name + "." + methodName;
         }
-        for (int i = views.Count - 1; i >= 0; i--)
+        foreach (UIView view in reached)
         {
-            if (views[i].IsClosing)
-            {
-                continue;
-            }
-            foreach (UIButton button in views[i].GetComponentsInChildren<UIButton>())
+            foreach (UIButton button in view.GetComponentsInChildren<UIButton>())
             {
                 if (button.methodName == methodName || button.name == methodName)
                 {
                     button.Click();
-                    return "clicked button " + button.name + " of " + views[i].GetType().Name;
+                    return "clicked button " + button.name + " of " + view.GetType().Name;
                 }
             }
         }
-        return "no open view has " + methodName;
+        return "the top view has no " + methodName;
     }
 
     /// <summary>
