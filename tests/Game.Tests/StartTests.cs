@@ -30,10 +30,11 @@ public class StartTests
             for (int i = 0; i < 10; i++)
                 run.Do("tap YearUpClicked");
             Assert.Contains("You must be at least 13", run.Do("tap ContinueClicked", "screen"));
-            Assert.NotNull(UIViewManager.Instance.FindView<AgeInfoView>());
+            Assert.IsType<MessageBoxView>(run.Top);
             Assert.Null(UIViewManager.Instance.FindView<IntroView>());
 
             run.Do("tap ButtonYes");
+            Assert.IsType<AgeInfoView>(run.Top);
             for (int i = 0; i < 10; i++)
                 run.Do("tap YearDownClicked");
             run.Do("tap ContinueClicked", "wait 1");

@@ -1,4 +1,4 @@
-// Stand-in for the maker's age-gate library (VelviNia.AgeInfo.AgeInfoManager): asks the year of birth through the game's provider (the view logs it), checks it against the settings and keeps an accepted one.
+// Stand-in for the maker's age-gate library (VelviNia.AgeInfo.AgeInfoManager): asks the year of birth through the game's provider (the view logs it), checks it against the settings and keeps an accepted one; after a refusal it asks again once the refusal is closed.
 using System;
 using System.Collections;
 
@@ -41,7 +41,7 @@ namespace VelviNia.AgeInfo
 
 		/// <summary>
 		/// When the settings ask for it: shows the question until a year old enough is given; a year
-		/// too young shows the refusal and asks again.
+		/// too young shows the refusal and, once it is closed, asks again.
 		/// </summary>
 		public IEnumerator EnsureAgeGiven()
 		{
@@ -57,7 +57,13 @@ namespace VelviNia.AgeInfo
 				}
 				else
 				{
+					// The question comes again once the refusal (the view it opens on top) is closed.
 					provider.ShowInvalidAgeView();
+					UIView refusal = UIViewManager.Instance.TopView;
+					while (refusal != null && !refusal.IsClosing)
+					{
+						yield return null;
+					}
 				}
 			}
 		}
