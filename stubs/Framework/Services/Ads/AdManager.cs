@@ -1,4 +1,4 @@
-// Stand-in for the maker's ad manager (AdManager): no banner or interstitial is ever shown; a rewarded video is always ready and reports it was watched to its end.
+// Stand-in for the maker's ad manager (AdManager): no banner is ever shown; an interstitial the game asks for is reported shown (nothing is drawn) and counted; a rewarded video is always ready and reports it was watched to its end.
 using System;
 using System.Collections;
 using UnityEngine;
@@ -23,7 +23,7 @@ public class AdManager : AdManagerBase
 	public int RewardedVideosWatched { get; private set; }
 
 	/// <summary>
-	/// Interstitials ever shown to this player: none are shown here, so it stays at what was saved.
+	/// Interstitials ever shown to this player (kept in the prefs).
 	/// </summary>
 	public int PersistedTotalInterstitialsShown
 	{
@@ -55,7 +55,7 @@ public class AdManager : AdManagerBase
 
 	public IEnumerator ShowStartSessionInterstitial()
 	{
-		yield break;
+		return ShowInterstitial("start session");
 	}
 
 	public void RequestSceneTransitionInterstitial()
@@ -64,11 +64,25 @@ public class AdManager : AdManagerBase
 
 	public IEnumerator ShowSceneTransitionInterstitial()
 	{
+		return ShowInterstitial("scene transition");
+	}
+
+	/// <summary>
+	/// Unless a purchase hides the ads, the interstitial is "shown": nothing is drawn, it is printed
+	/// and added to the total shown, as the ads library counts it.
+	/// </summary>
+	private IEnumerator ShowInterstitial(string placement)
+	{
+		if (!AdsHiddenForPurchase)
+		{
+			SynetroPlayerPrefs.SetInt(PrefsTotalInterstitialsShown, PersistedTotalInterstitialsShown + 1);
+			Debug.Log("Ads stand-in: " + placement + " interstitial shown (" + PersistedTotalInterstitialsShown + " in all)");
+		}
 		yield break;
 	}
 
 	/// <summary>
-	/// Waits while an interstitial is on screen: there never is one.
+	/// Waits while an interstitial is on screen: none stays on screen here.
 	/// </summary>
 	public IEnumerator WaitForInterstitialShowing()
 	{
