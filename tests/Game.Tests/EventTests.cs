@@ -81,6 +81,7 @@ public class EventTests
             for (int i = 0; i < 4 && !(run.Top is NoAdsTrialView); i++)
                 run.Do("tap OkClicked", "tap Dismiss", "tap ButtonNo", "wait 1");
             Assert.IsType<NoAdsTrialView>(run.Top);
+            Assert.Contains("price: $1.99", run.Do("screen")); // the store's price of the subscription the configuration's shop names
             run.Do("tap OnActivateButtonClicked", "wait 2");
             Assert.True(noAds.IsTrialActive);
             Assert.True(noAds.IsAdsDisabled);

@@ -1,4 +1,4 @@
-// Stand-in for the maker's billing library (InAppPurchaseManagerBase): the store answers every purchase unpaid; only a test's own MarkNextPurchasePaid() lets one purchase go through.
+// Stand-in for the maker's billing library (InAppPurchaseManagerBase): the store lists the configuration's shop products and answers every purchase unpaid; only a test's own MarkNextPurchasePaid() lets one purchase go through.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -18,7 +18,6 @@ public class InAppPurchaseManagerBase
 		public string TransactionId { get; set; }
 	}
 
-	private readonly Dictionary<string, InAppProduct> products = new Dictionary<string, InAppProduct>();
 	private readonly List<InAppSubscription> subscriptions = new List<InAppSubscription>();
 	private bool nextPurchasePaid;
 
@@ -35,16 +34,11 @@ public class InAppPurchaseManagerBase
 	}
 
 	/// <summary>
-	/// Stand-in for the store's catalogue, for tests: lists a product with its type and price.
-	/// </summary>
-	public void RegisterProduct(InAppProduct product)
-	{
-		products[product.Identifier] = product;
-	}
-
-	/// <summary>
-	/// The store lists every identifier asked for; one not registered is a consumable without a
-	/// store price (callers then show their configured price). Null for an empty identifier.
+	/// The store lists the products that the configuration's shop names (its ShopItemsConfig items
+	/// with that IAPIdentifier): price FormattedPrice, type ProductType ("Consumable" when not given),
+	/// amount PeriodDays (the days of a subscription), else the item's Amount. Any other identifier is
+	/// a consumable without a store price (callers then show their configured price). Null for an
+	/// empty identifier.
 	/// </summary>
 	public InAppProduct GetProductForIdentifier(string identifier)
 	{
@@ -52,13 +46,18 @@ public class InAppPurchaseManagerBase
 		{
 			return null;
 		}
-		InAppProduct product;
-		if (!products.TryGetValue(identifier, out product))
+		Synetro.ConfigurationManagerBase configuration = Synetro.ConfigurationManagerBase.Current;
+		Hashtable shop = configuration != null ? configuration.GetSection("ShopItemsConfig") as Hashtable : null;
+		foreach (object entry in (shop != null ? shop["ShopItems"] as ArrayList : null) ?? new ArrayList())
 		{
-			product = new InAppProduct(identifier, "Consumable", string.Empty, 0);
-			products[identifier] = product;
+			Hashtable item = entry as Hashtable;
+			if (item != null && identifier.Equals(item["IAPIdentifier"]))
+			{
+				return new InAppProduct(identifier, (item["ProductType"] as string) ?? "Consumable", (item["FormattedPrice"] as string) ?? string.Empty,
+					Convert.ToInt32(item["PeriodDays"] ?? item["Amount"] ?? 0));
+			}
 		}
-		return product;
+		return new InAppProduct(identifier, "Consumable", string.Empty, 0);
 	}
 
 	public bool IsSubscriptionActive(string productId)
