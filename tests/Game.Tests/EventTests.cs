@@ -206,6 +206,15 @@ public class EventTests
             WinLevel(run, 4321);
             var scores = run.Get<CloudClient>().Cloud.Server.TournamentScores;
             Assert.Contains(scores, s => System.Convert.ToInt32(s["score"]) == 4321);
+
+            // The server outlives the game: after a restart the tournament and its score are still there.
+            run.Restart();
+            run.Do("tap StartGame", "wait 3");
+            ClosePopups(run);
+            run.Do("tap TournamentButtonClicked", "wait 3");
+            Assert.IsType<TournamentViewButtons>(run.Top);
+            Assert.True(run.Get<TournamentCloudManager>().TournamentJoined);
+            Assert.Contains(run.Get<CloudClient>().Cloud.Server.TournamentScores, s => System.Convert.ToInt32(s["score"]) == 4321);
         }
     }
 

@@ -1,4 +1,4 @@
-// Stand-in for the game server's request channel (Cloud, Cloud.Response): requests are answered by an in-memory server, never over a network.
+// Stand-in for the game server's request channel (Cloud, Cloud.Response): requests are answered by the stand-in server (CloudServer), never over a network.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -31,7 +31,7 @@ public class Cloud
 	}
 
 	/// <summary>
-	/// The in-memory server that answers; tests may read what it keeps.
+	/// The stand-in server that answers; tests may read what it keeps.
 	/// </summary>
 	public CloudServer Server { get; private set; }
 

@@ -1,10 +1,10 @@
-// Stand-in for the game server client (CloudClient): the device, the signed-in user, friends and the user-settings sync, answered by the in-memory CloudServer.
+// Stand-in for the game server client (CloudClient): the device, the signed-in user, friends and the user-settings sync, answered by the stand-in CloudServer.
 using System;
 using System.Collections;
 using System.Collections.Generic;
 
 /// <summary>
-/// Registers this install as a device at once (no network is needed for the in-memory server).
+/// Registers this install as a device at once (no network is needed for the stand-in server).
 /// A user exists only after a Facebook sign-in, which never succeeds here, so HasValidUser stays
 /// false, the friend list stays empty and the settings calls answer "no user".
 /// Values of the game's own types (its CloudUserSettings, PublicUserSettings) are handed over as

@@ -1,7 +1,9 @@
-// Stand-in for the game server itself: keeps in memory what the game sends and answers from it (no network, no other players).
+// Stand-in for the game server itself: keeps what the game sends (in server.json in the data folder, so it outlives the game) and answers from it (no network, no other players).
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
 
 /// <summary>
 /// The server's side of every request. Arguments and answers pass through JSON, as on the wire, so
@@ -24,6 +26,9 @@ using System.Collections.Generic;
 ///   userSettings/get | create | update                              → see CloudClient
 ///   friendsAndSettings/get {}                                       → friends [], settings []
 /// An unknown method answers an error.
+/// A server outlives the game: what it keeps is read from server.json in the data folder (beside the
+/// save) when it starts and written there after each request; its times are UTC text, so a
+/// tournament's end may be moved in that file, as a save's values may.
 /// </summary>
 public class CloudServer
 {
@@ -37,6 +42,7 @@ public class CloudServer
 	public CloudServer()
 	{
 		UpcomingFeatures = new ArrayList();
+		Load();
 	}
 
 	private TimeSpan? tournamentDuration;
@@ -187,6 +193,7 @@ public class CloudServer
 			answer = null;
 			break;
 		}
+		Save();
 		return error == null ? Wire(answer) : null;
 	}
 
@@ -452,6 +459,7 @@ public class CloudServer
 		if (!userSettings.ContainsKey(userId))
 		{
 			userSettings[userId] = MakeSettings(userId, privateSettings, publicSettings, 1);
+			Save();
 		}
 		return GetUserSettings(userId);
 	}
@@ -474,6 +482,7 @@ public class CloudServer
 			userSettings[userId] = MakeSettings(userId, privateSettings, publicSettings, version + 1);
 			updated = true;
 		}
+		Save();
 		return GetUserSettings(userId);
 	}
 
@@ -486,6 +495,93 @@ public class CloudServer
 		settings["publicSettings"] = Wire(publicSettings);
 		settings["version"] = version;
 		return Wire(settings);
+	}
+
+	// ---- the state file
+
+	static string StatePath
+	{
+		get { return Path.Combine(UnityEngine.Application.persistentDataPath, "server.json"); }
+	}
+
+	void Load()
+	{
+		Hashtable state = File.Exists(StatePath) ? MiniJsonExtensions.hashtableFromJson(File.ReadAllText(StatePath)) : null;
+		if (state == null)
+		{
+			return;
+		}
+		tournamentCounter = ReadInt(state, "tournamentCounter", 0);
+		tournamentJoined = true.Equals(state["tournamentJoined"]);
+		tournamentType = ReadInt(state, "tournamentType", 0);
+		tournamentId = ReadInt(state, "tournamentId", -1);
+		periodId = ReadInt(state, "periodId", -1);
+		tournamentEnd = ReadTime(state, "tournamentEnd");
+		resultPresented = true.Equals(state["resultPresented"]);
+		tournamentScores.AddRange(Tables(state["tournamentScores"]));
+		playerFirstName = ReadString(state, "playerFirstName");
+		playerFacebookId = ReadString(state, "playerFacebookId");
+		challengeCounter = ReadInt(state, "challengeCounter", 0);
+		challengeEntry = state["challengeEntry"] as Hashtable;
+		challengeEnd = ReadTime(state, "challengeEnd");
+		challengeSubmissions.AddRange(Tables(state["challengeSubmissions"]));
+		foreach (DictionaryEntry user in state["userSettings"] as Hashtable ?? new Hashtable())
+		{
+			userSettings[(string)user.Key] = (Hashtable)user.Value;
+		}
+		foreach (DictionaryEntry board in state["leaderboards"] as Hashtable ?? new Hashtable())
+		{
+			Dictionary<string, int> scores = new Dictionary<string, int>();
+			foreach (DictionaryEntry score in (Hashtable)board.Value)
+			{
+				scores[(string)score.Key] = Convert.ToInt32(score.Value);
+			}
+			leaderboards[int.Parse((string)board.Key)] = scores;
+		}
+	}
+
+	void Save()
+	{
+		Hashtable boards = new Hashtable();
+		foreach (KeyValuePair<int, Dictionary<string, int>> board in leaderboards)
+		{
+			boards[board.Key.ToString()] = new Hashtable(board.Value);
+		}
+		Hashtable state = new Hashtable();
+		state["tournamentCounter"] = tournamentCounter;
+		state["tournamentJoined"] = tournamentJoined;
+		state["tournamentType"] = tournamentType;
+		state["tournamentId"] = tournamentId;
+		state["periodId"] = periodId;
+		state["tournamentEnd"] = tournamentEnd.ToString("u", CultureInfo.InvariantCulture);
+		state["resultPresented"] = resultPresented;
+		state["tournamentScores"] = new ArrayList(tournamentScores);
+		state["playerFirstName"] = playerFirstName;
+		state["playerFacebookId"] = playerFacebookId;
+		state["challengeCounter"] = challengeCounter;
+		state["challengeEntry"] = challengeEntry;
+		state["challengeEnd"] = challengeEnd.ToString("u", CultureInfo.InvariantCulture);
+		state["challengeSubmissions"] = new ArrayList(challengeSubmissions);
+		state["userSettings"] = new Hashtable(userSettings);
+		state["leaderboards"] = boards;
+		using (System.Text.Json.JsonDocument json = System.Text.Json.JsonDocument.Parse(state.toJson()))
+		{
+			File.WriteAllText(StatePath, System.Text.Json.JsonSerializer.Serialize(json.RootElement, new System.Text.Json.JsonSerializerOptions { WriteIndented = true }));
+		}
+	}
+
+	static DateTime ReadTime(Hashtable table, string key)
+	{
+		object value = table[key];
+		return value == null ? DateTime.MinValue : DateTime.Parse(value.ToString(), CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal | DateTimeStyles.AssumeUniversal);
+	}
+
+	static IEnumerable<Hashtable> Tables(object list)
+	{
+		foreach (object item in list as ArrayList ?? new ArrayList())
+		{
+			yield return (Hashtable)item;
+		}
 	}
 
 	// ---- helpers

@@ -1,4 +1,4 @@
-// Stand-in for the game server's friend leaderboards (LeaderboardManager): per-level scores kept by the in-memory server.
+// Stand-in for the game server's friend leaderboards (LeaderboardManager): per-level scores kept by the stand-in server.
 using System;
 using System.Collections;
 using System.Collections.Generic;
