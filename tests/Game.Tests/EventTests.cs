@@ -215,6 +215,15 @@ public class EventTests
             Assert.IsType<TournamentViewButtons>(run.Top);
             Assert.True(run.Get<TournamentCloudManager>().TournamentJoined);
             Assert.Contains(run.Get<CloudClient>().Cloud.Server.TournamentScores, s => System.Convert.ToInt32(s["score"]) == 4321);
+
+            // The last level of the tournament's database won: its score goes out and the tournament is completed.
+            for (int dot = 1; dot < 3; dot++)
+            {
+                run.Do("tap DotClicked TournamentDot" + dot, "wait 2");
+                WinLevel(run, 4321);
+            }
+            Assert.Equal(3, run.Get<CloudClient>().Cloud.Server.TournamentScores.Count);
+            Assert.IsType<TournamentCompletedView>(run.Top);
         }
     }
 

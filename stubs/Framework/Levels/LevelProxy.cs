@@ -184,6 +184,10 @@ public struct LevelProxy
 		get { return Sibling(Index - 1); }
 	}
 
+	/// <summary>
+	/// The entry at that index of the same collection. Past the last one it is not valid but keeps
+	/// its database and path, as callers read the database of the level after the last.
+	/// </summary>
 	LevelProxy Sibling(int index)
 	{
 		if (database == null || Path.Length == 0 || index < 0)
@@ -192,8 +196,7 @@ public struct LevelProxy
 		}
 		int[] siblingPath = (int[])Path.Clone();
 		siblingPath[siblingPath.Length - 1] = index;
-		LevelProxy sibling = new LevelProxy(database, siblingPath);
-		return sibling.IsValid ? sibling : Invalid;
+		return new LevelProxy(database, siblingPath);
 	}
 
 	public LevelProxy CreateChildProxy(int index)
