@@ -53,7 +53,7 @@ public class EventTests
     static void ClosePopups(GameRun run)
     {
         for (int i = 0; i < 6 && !(run.Top is MapViewButtons); i++)
-            run.Do("tap Dismiss", "tap DismissClicked", "tap OkClicked", "tap ButtonNo", "tap ButtonCloseClicked", "wait 1");
+            run.Do(run.Top is DailyQuestView ? "wait 8" : "wait 0", "tap Dismiss", "tap DismissClicked", "tap OkClicked", "tap ButtonNo", "tap ButtonCloseClicked", "wait 1");
     }
 
     static int Coins(GameRun run) { return run.Get<UserSettingsManager>().GetCoins(); }
@@ -76,6 +76,7 @@ public class EventTests
             for (int i = 0; i < 4 && !(run.Top is NoAdsTrialView); i++)
                 run.Do("tap OkClicked", "tap Dismiss", "tap ButtonNo", "wait 1");
             Assert.IsType<NoAdsTrialView>(run.Top);
+            Assert.Contains("price: $1.99", run.Do("screen")); // the store's price of the subscription the configuration's shop names
             run.Do("tap OnActivateButtonClicked", "wait 2");
             Assert.True(noAds.IsTrialActive);
             Assert.True(run.Get<AdManager>().AdsHiddenForPurchase);
@@ -191,6 +192,7 @@ public class EventTests
     {
         using (var run = OnMap(9))
         {
+            ClosePopups(run);
             run.Get<TournamentManager>().AddTicketsToUser(TournamentRank.Bronze, 1);
             run.Do("tap TournamentButtonClicked", "wait 3");
             Assert.IsType<TournamentSelectView>(run.Top);
@@ -207,6 +209,24 @@ public class EventTests
             Assert.Contains("nameLabel: 1. You", run.Do("tap DotClicked TournamentDot0", "wait 3", "screen"));
             var scores = run.Get<CloudClient>().Cloud.Server.TournamentScores;
             Assert.Contains(scores, s => System.Convert.ToInt32(s["score"]) == 4321);
+
+            // The server outlives the game: after a restart the tournament and its score are still there.
+            run.Restart();
+            run.Do("tap StartGame", "wait 3");
+            ClosePopups(run);
+            run.Do("tap TournamentButtonClicked", "wait 3");
+            Assert.IsType<TournamentViewButtons>(run.Top);
+            Assert.True(run.Get<TournamentCloudManager>().TournamentJoined);
+            Assert.Contains(run.Get<CloudClient>().Cloud.Server.TournamentScores, s => System.Convert.ToInt32(s["score"]) == 4321);
+
+            // The last level of the tournament's database won: its score goes out and the tournament is completed.
+            for (int dot = 1; dot < 3; dot++)
+            {
+                run.Do("tap DotClicked TournamentDot" + dot, "wait 2");
+                WinLevel(run, 4321);
+            }
+            Assert.Equal(3, run.Get<CloudClient>().Cloud.Server.TournamentScores.Count);
+            Assert.IsType<TournamentCompletedView>(run.Top);
         }
     }
 
@@ -476,6 +496,7 @@ public class EventTests
             Assert.IsType<IntroView>(run.Top);
             run.Do("tap StartGame", "wait 3");
             Assert.NotNull(UIViewManager.Instance.FindView<MapView>());
+            ClosePopups(run);
             run.Do("tap DotClicked Dot3", "wait 2");
             Assert.Contains("tapped LevelScoreList", run.Do("tap FacebookPlayWithFriendsClicked", "wait 3"));
             Assert.True(run.Top.GetComponentInChildren<LevelScoreList>().playWithFriendsPivot.activeSelf);

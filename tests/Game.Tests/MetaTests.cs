@@ -39,6 +39,8 @@ public class MetaTests
                 Assert.Equal(1, MainProgressionManager.Instance.GetFarthestUnlockedLevelIndex());
                 Assert.Contains(1, dotsWalked);
                 Assert.False(run.Get<FirstTimeUserExperienceManager>().IsRunning);
+                // The interstitials the game asked for: the session's start and the move to the map.
+                Assert.Equal(2, run.Get<AdManager>().PersistedTotalInterstitialsShown);
             }
         }
         finally
@@ -59,6 +61,9 @@ public class MetaTests
             Assert.Contains("Dot3: Level 4 ---", map);
             Assert.Contains("Dot4: Level 5 locked", map);
 
+            // The map opens under a popup: a dot it covers takes no tap.
+            Assert.StartsWith("the top view has no Dot3", run.Do("tap Dot3"));
+            Assert.IsType<MasteryChallengeStartView>(run.Top);
             CloseMapPopups(run);
             run.Do("tap Dot4");
             Assert.IsType<MapViewButtons>(run.Top);
@@ -391,8 +396,8 @@ public class MetaTests
     {
         for (int i = 0; i < 10 && !(run.Top is MapViewButtons); i++)
         {
-            foreach (string button in new[] { "Dismiss", "ButtonNo", "CloseClicked", "ButtonCloseClicked" })
-                if (run.Do("tap " + button).StartsWith("tapped"))
+            foreach (string button in new[] { "Dismiss", "DismissClicked", "OkClicked", "ButtonNo", "CloseClicked", "ButtonCloseClicked" })
+                if (run.Do(run.Top is DailyQuestView ? "wait 8" : "wait 0", "tap " + button).Contains("tapped"))
                     break;
             run.Do("wait 1");
         }
