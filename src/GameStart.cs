@@ -90,6 +90,8 @@ public class GameStart : MonoBehaviour
 		ManagerRepository.Set(tournamentCloudManager);
 		var tournamentManager = new TournamentManager(tournamentCloudManager);
 		ManagerRepository.Set(tournamentManager);
+		// The tournament's state as the server keeps it: the tournament view only refreshes it.
+		FiberCtrl.Pool.Run(tournamentCloudManager.UpdateStatus(null));
 
 		var livesManager = new LivesManager(userSettingsManager, configurationManager);
 		ManagerRepository.Set(livesManager);

@@ -39,8 +39,8 @@ public class MetaTests
                 Assert.Equal(1, MainProgressionManager.Instance.GetFarthestUnlockedLevelIndex());
                 Assert.Contains(1, dotsWalked);
                 Assert.False(run.Get<FirstTimeUserExperienceManager>().IsRunning);
-                // The interstitials the game asked for: the session's start and the move to the map.
-                Assert.Equal(2, run.Get<AdManager>().PersistedTotalInterstitialsShown);
+                // The interstitials the game asked for: the session's start (the map's popup takes the transition's place).
+                Assert.Equal(1, run.Get<AdManager>().PersistedTotalInterstitialsShown);
             }
         }
         finally
