@@ -2,8 +2,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Holds the current touch and the last object hit. DisableInput/EnableInput is a plain switch
-/// (not counted). Stand-in helpers Press, Drag and Release let the player or a test touch an object:
+/// Holds the current touch and the last object hit. DisableInput/EnableInput are counted: input
+/// stays off while any lock taken is not given back (a lock given back twice frees no other). Stand-in helpers Press, Drag and Release let the player or a test touch an object:
 /// they set currentTouch and lastHit and send OnPress(bool) / OnDrag(Vector2 delta) to the object's
 /// components, as the toolkit's camera does; they do nothing while input is disabled.
 /// </summary>
@@ -28,16 +28,18 @@ public class UICamera : MonoBehaviour
 
     public static Hit lastHit;
 
-    public static bool InputDisabled { get; private set; }
+    static int inputLocks;
+
+    public static bool InputDisabled { get { return inputLocks > 0; } }
 
     public static void DisableInput()
     {
-        InputDisabled = true;
+        inputLocks++;
     }
 
     public static void EnableInput()
     {
-        InputDisabled = false;
+        inputLocks = Mathf.Max(0, inputLocks - 1);
     }
 
     /// <summary>Stand-in only: presses the object at a screen position (OnPress(true)). False while input is disabled.</summary>
@@ -91,7 +93,7 @@ public class UICamera : MonoBehaviour
     /// <summary>Clears the touch state and enables input (a new UIViewManager does this).</summary>
     internal static void ResetState()
     {
-        InputDisabled = false;
+        inputLocks = 0;
         currentTouch = new MouseOrTouch();
         lastHit = new Hit();
     }
