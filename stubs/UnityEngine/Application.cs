@@ -6,13 +6,8 @@ using System.Text.Json;
 
 namespace UnityEngine
 {
-    public enum RuntimePlatform
-    {
-        OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16, WebGLPlayer = 17
-    }
-    public enum NetworkReachability { NotReachable = 0, ReachableViaCarrierDataNetwork = 1, ReachableViaLocalAreaNetwork = 2 }
-    public enum ScreenOrientation { Unknown = 0, Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, LandscapeRight = 4, AutoRotation = 5, Landscape = 3 }
-    public enum LogType { Error = 0, Assert = 1, Warning = 2, Log = 3, Exception = 4 }
+    public enum ScreenOrientation { Portrait = 1, AutoRotation = 5 }
+    public enum LogType { Error = 0, Warning = 2, Log = 3, Exception = 4 }
 
     public static class SleepTimeout
     {
@@ -50,13 +45,8 @@ namespace UnityEngine
         public static bool QuitRequested { get; set; }
         /// <summary>Stand-in only: the last URL given to OpenURL (nothing is opened).</summary>
         public static string LastOpenedURL { get; set; }
-        /// <summary>Stand-in only: what internetReachability reports.</summary>
-        public static void SetInternetReachability(NetworkReachability value) { internetReachability = value; }
 
-        public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
-        public static bool isEditor { get { return false; } }
         public static bool isPlaying { get { return true; } }
-        public static NetworkReachability internetReachability { get; private set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
         public static string version { get; set; } = "1.0.0";
 
         public static void Quit() { QuitRequested = true; }
@@ -67,7 +57,6 @@ namespace UnityEngine
     {
         public static int width { get; set; } = 640;
         public static int height { get; set; } = 1136;
-        public static float dpi { get; set; } = 326f;
         public static ScreenOrientation orientation { get; set; } = ScreenOrientation.Portrait;
         public static bool autorotateToPortrait { get; set; } = true;
         public static bool autorotateToPortraitUpsideDown { get; set; } = true;
@@ -110,7 +99,6 @@ namespace UnityEngine
         static JsonElement El<T>(T value) { return JsonSerializer.SerializeToElement(value); }
 
         public static void SetInt(string key, int value) { Put(key, El(new Dictionary<string, int> { { "i", value } })); }
-        public static void SetFloat(string key, float value) { Put(key, El(new Dictionary<string, float> { { "f", value } })); }
         public static void SetString(string key, string value) { Put(key, El(new Dictionary<string, string> { { "s", value ?? "" } })); }
 
         static bool TryGet(string key, string kind, out JsonElement v)
@@ -121,13 +109,8 @@ namespace UnityEngine
         }
         public static int GetInt(string key) { return GetInt(key, 0); }
         public static int GetInt(string key, int defaultValue) { JsonElement v; return TryGet(key, "i", out v) ? v.GetInt32() : defaultValue; }
-        public static float GetFloat(string key) { return GetFloat(key, 0f); }
-        public static float GetFloat(string key, float defaultValue) { JsonElement v; return TryGet(key, "f", out v) ? v.GetSingle() : defaultValue; }
-        public static string GetString(string key) { return GetString(key, ""); }
         public static string GetString(string key, string defaultValue) { JsonElement v; return TryGet(key, "s", out v) ? v.GetString() : defaultValue; }
         public static bool HasKey(string key) { return key != null && Values.ContainsKey(key); }
-        public static void DeleteKey(string key) { if (key != null && Values.Remove(key)) Save(); }
-        public static void DeleteAll() { Values.Clear(); Save(); }
         public static void Save()
         {
             try { File.WriteAllText(FilePath, JsonSerializer.Serialize(Values, new JsonSerializerOptions { WriteIndented = true })); }
@@ -137,17 +120,11 @@ namespace UnityEngine
 
     public static class Debug
     {
-        /// <summary>Stand-in only: when false, Log messages (not warnings or errors) are not printed.</summary>
-        public static bool PrintLogs { get; set; } = true;
-
         static void Write(LogType type, object message)
         {
             string text = message == null ? "Null" : message.ToString();
-            if (type != LogType.Log || PrintLogs)
-            {
-                string prefix = type == LogType.Log ? "" : type == LogType.Warning ? "Warning: " : type == LogType.Exception ? "Exception: " : "Error: ";
-                Console.Out.WriteLine(prefix + text);
-            }
+            string prefix = type == LogType.Log ? "" : type == LogType.Warning ? "Warning: " : type == LogType.Exception ? "Exception: " : "Error: ";
+            Console.Out.WriteLine(prefix + text);
             Application.RaiseLog(text, "", type);
         }
 
@@ -164,6 +141,5 @@ namespace UnityEngine
                 if (!line.Contains(" System.Reflection.") && !line.Contains(" System.RuntimeMethodHandle.")) lines.Add(line.TrimEnd('\r'));
             return string.Join("\n", lines);
         }
-        public static void LogAssertion(object message) { Write(LogType.Assert, message); }
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: the frame loop (lifecycle order, coroutines, Invoke, deferred destroy) and Time.
+// Stand-in for the Unity engine: the frame loop (lifecycle order, coroutines, deferred destroy) and Time.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -8,7 +8,7 @@ namespace UnityEngine
 {
     /// <summary>
     /// Stand-in only (not Unity API): runs the engine's frames. Frame(dt): Start for components not started yet,
-    /// Update, the FrameUpdate event, due Invokes, coroutines, LateUpdate, then the end-of-frame destroys.
+    /// Update, the FrameUpdate event, coroutines, LateUpdate, then the end-of-frame destroys.
     /// </summary>
     public static class EngineLoop
     {
@@ -18,32 +18,13 @@ namespace UnityEngine
         static readonly List<GameObject> s_GameObjects = new List<GameObject>();
         static readonly List<MonoBehaviour> s_Behaviours = new List<MonoBehaviour>();
         internal static readonly List<Coroutine> s_Coroutines = new List<Coroutine>();
-        internal static readonly List<Invocation> s_Invokes = new List<Invocation>();
         static readonly List<Object> s_PendingDestroy = new List<Object>();
         static readonly List<KeyValuePair<Object, float>> s_DelayedDestroy = new List<KeyValuePair<Object, float>>();
         static bool s_AnyDestroyed;
 
-        internal sealed class Invocation
-        {
-            public readonly MonoBehaviour Target;
-            public readonly string Method;
-            public float Time;
-            public readonly float Repeat;
-            public bool Cancelled;
-            public Invocation(MonoBehaviour target, string method, float time, float repeat) { Target = target; Method = method; Time = time; Repeat = repeat; }
-        }
-
         internal static void Register(GameObject go) { s_GameObjects.Add(go); }
         internal static void Register(MonoBehaviour mb) { s_Behaviours.Add(mb); }
         internal static List<GameObject> AllGameObjects() { return new List<GameObject>(s_GameObjects); }
-
-        /// <summary>Stand-in only: the live root GameObjects (no parent), in creation order.</summary>
-        public static GameObject[] RootObjects()
-        {
-            var l = new List<GameObject>();
-            foreach (var go in s_GameObjects) if (!go.m_Destroyed && go.m_Transform.m_Parent == null) l.Add(go);
-            return l.ToArray();
-        }
 
         /// <summary>Runs one frame of deltaTime seconds (real time; Time.deltaTime is scaled by Time.timeScale).</summary>
         public static void Frame(float deltaTime)
@@ -63,7 +44,6 @@ namespace UnityEngine
                 try { frameUpdate(); } catch (Exception ex) { Debug.LogException(ex); }
             }
 
-            RunInvokes();
             RunCoroutines();
 
             foreach (var mb in s_Behaviours.ToArray())
@@ -87,21 +67,6 @@ namespace UnityEngine
                 }
                 if (!any) break;
             }
-        }
-
-        static void RunInvokes()
-        {
-            if (s_Invokes.Count == 0) return;
-            foreach (var inv in s_Invokes.ToArray())
-            {
-                if (inv.Cancelled || inv.Target.m_Destroyed) { inv.Cancelled = true; continue; }
-                if (inv.Time > Time.time) continue;
-                if (inv.Repeat > 0f) inv.Time += inv.Repeat; else inv.Cancelled = true;
-                var m = Lifecycle.FindMessage(inv.Target.GetType(), inv.Method, null);
-                if (m == null) Debug.LogError("Trying to Invoke method: " + inv.Target.GetType().Name + "." + inv.Method + " couldn't be called.");
-                else Lifecycle.Invoke(inv.Target, m, null);
-            }
-            s_Invokes.RemoveAll(i => i.Cancelled);
         }
 
         static void RunCoroutines()
@@ -204,7 +169,6 @@ namespace UnityEngine
                 if (mb.m_EnabledState) { mb.m_EnabledState = false; Lifecycle.Call(mb, "OnDisable"); }
                 if (mb.m_Awoken) Lifecycle.Call(mb, "OnDestroy");
                 mb.StopAllCoroutines();
-                foreach (var inv in s_Invokes) if (inv.Target == mb) inv.Cancelled = true;
             }
             c.m_Destroyed = true;
         }
@@ -254,7 +218,6 @@ namespace UnityEngine
             s_GameObjects.Clear();
             s_Behaviours.Clear();
             s_Coroutines.Clear();
-            s_Invokes.Clear();
             s_PendingDestroy.Clear();
             s_DelayedDestroy.Clear();
             ScriptableObject.s_Live.Clear();

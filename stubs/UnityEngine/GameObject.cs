@@ -14,7 +14,6 @@ namespace UnityEngine
         internal bool m_Constructing;
         /// <summary>A prefab template (a placeholder or a loaded prefab): its copies start active.</summary>
         internal bool m_IsTemplate;
-        string m_Tag = "Untagged";
 
         public GameObject(string name)
         {
@@ -28,8 +27,6 @@ namespace UnityEngine
         public Transform transform { get { return m_Transform; } }
         public GameObject gameObject { get { return this; } }
         public int layer { get; set; }
-        public string tag { get { return m_Tag; } set { m_Tag = value ?? "Untagged"; } }
-        public bool CompareTag(string tag) { return m_Tag == tag; }
         public bool activeSelf { get { return m_ActiveSelf; } }
         public bool activeInHierarchy
         {
@@ -87,12 +84,6 @@ namespace UnityEngine
             foreach (var c in m_Components) if (Matches(c, type)) return c;
             return null;
         }
-        public T[] GetComponents<T>()
-        {
-            var l = new List<T>();
-            foreach (var c in m_Components) if (Matches(c, typeof(T))) l.Add((T)(object)c);
-            return l.ToArray();
-        }
 
         public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
         public T GetComponentInChildren<T>(bool includeInactive) { return (T)(object)GetComponentInChildren(typeof(T), includeInactive); }
@@ -129,37 +120,12 @@ namespace UnityEngine
                 if (includeInactive || child.m_GameObject.m_ActiveSelf) Collect(child.m_GameObject, type, includeInactive, result);
         }
 
-        public T GetComponentInParent<T>()
-        {
-            Type type = typeof(T);
-            for (var t = m_Transform; t != null; t = t.m_Parent)
-            {
-                if (!t.m_GameObject.activeInHierarchy) continue;
-                var c = t.m_GameObject.GetComponent(type);
-                if (c != null) return (T)(object)c;
-            }
-            return default(T);
-        }
-        public T[] GetComponentsInParent<T>(bool includeInactive = false)
-        {
-            var l = new List<T>();
-            for (var t = m_Transform; t != null; t = t.m_Parent)
-            {
-                if (!includeInactive && !t.m_GameObject.activeInHierarchy) continue;
-                foreach (var c in t.m_GameObject.m_Components) if (Matches(c, typeof(T))) l.Add((T)(object)c);
-            }
-            return l.ToArray();
-        }
-
         // ---- messages ----
-        public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-        public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
         public void SendMessage(string methodName, object value, SendMessageOptions options)
         {
             if (!Deliver(this, methodName, value) && options == SendMessageOptions.RequireReceiver)
                 Debug.LogError("SendMessage " + methodName + " has no receiver!");
         }
-        public void BroadcastMessage(string methodName) { BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver); }
         public void BroadcastMessage(string methodName, object parameter) { BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver); }
         public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
         {

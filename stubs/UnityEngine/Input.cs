@@ -1,85 +1,43 @@
-// Stand-in for the Unity engine: keyboard, mouse and touch state, set by the player through stand-in setters.
+// Stand-in for the Unity engine: keyboard and mouse state, set by the player through stand-in setters.
 using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum TouchPhase { Began = 0, Moved = 1, Stationary = 2, Ended = 3, Canceled = 4 }
-
-    public struct Touch
-    {
-        public int fingerId { get; set; }
-        public Vector2 position { get; set; }
-        public Vector2 deltaPosition { get; set; }
-        public TouchPhase phase { get; set; }
-    }
-
-    public enum KeyCode
-    {
-        None = 0, Backspace = 8, Tab = 9, Clear = 12, Return = 13, Pause = 19, Escape = 27, Space = 32,
-        Exclaim = 33, DoubleQuote = 34, Hash = 35, Dollar = 36, Ampersand = 38, Quote = 39, LeftParen = 40, RightParen = 41,
-        Asterisk = 42, Plus = 43, Comma = 44, Minus = 45, Period = 46, Slash = 47,
-        Alpha0 = 48, Alpha1 = 49, Alpha2 = 50, Alpha3 = 51, Alpha4 = 52, Alpha5 = 53, Alpha6 = 54, Alpha7 = 55, Alpha8 = 56, Alpha9 = 57,
-        Colon = 58, Semicolon = 59, Less = 60, Equals = 61, Greater = 62, Question = 63, At = 64,
-        LeftBracket = 91, Backslash = 92, RightBracket = 93, Caret = 94, Underscore = 95, BackQuote = 96,
-        A = 97, B = 98, C = 99, D = 100, E = 101, F = 102, G = 103, H = 104, I = 105, J = 106, K = 107, L = 108, M = 109,
-        N = 110, O = 111, P = 112, Q = 113, R = 114, S = 115, T = 116, U = 117, V = 118, W = 119, X = 120, Y = 121, Z = 122,
-        Delete = 127,
-        Keypad0 = 256, Keypad1 = 257, Keypad2 = 258, Keypad3 = 259, Keypad4 = 260, Keypad5 = 261, Keypad6 = 262, Keypad7 = 263, Keypad8 = 264, Keypad9 = 265,
-        KeypadPeriod = 266, KeypadDivide = 267, KeypadMultiply = 268, KeypadMinus = 269, KeypadPlus = 270, KeypadEnter = 271, KeypadEquals = 272,
-        UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276, Insert = 277, Home = 278, End = 279, PageUp = 280, PageDown = 281,
-        F1 = 282, F2 = 283, F3 = 284, F4 = 285, F5 = 286, F6 = 287, F7 = 288, F8 = 289, F9 = 290, F10 = 291, F11 = 292, F12 = 293,
-        RightShift = 303, LeftShift = 304, RightControl = 305, LeftControl = 306, RightAlt = 307, LeftAlt = 308, Menu = 319,
-        Mouse0 = 323, Mouse1 = 324, Mouse2 = 325, Mouse3 = 326, Mouse4 = 327, Mouse5 = 328, Mouse6 = 329
-    }
+    public enum KeyCode { Escape = 27, Mouse0 = 323 }
 
     public static class Input
     {
         static readonly HashSet<KeyCode> s_Held = new HashSet<KeyCode>();
         static readonly HashSet<KeyCode> s_Down = new HashSet<KeyCode>();
-        static readonly HashSet<KeyCode> s_Up = new HashSet<KeyCode>();
-        static Touch[] s_Touches = new Touch[0];
 
         public static Vector3 mousePosition { get; private set; }
 
         // ---- stand-in setters (not Unity API) ----
-        /// <summary>Stand-in only: presses or releases a key. GetKeyDown/GetKeyUp are true until the end of the next frame.</summary>
+        /// <summary>Stand-in only: presses or releases a key. GetKeyDown is true until the end of the next frame.</summary>
         public static void SetKey(KeyCode key, bool pressed)
         {
             if (pressed && s_Held.Add(key)) s_Down.Add(key);
-            else if (!pressed && s_Held.Remove(key)) s_Up.Add(key);
+            else if (!pressed) s_Held.Remove(key);
         }
-        /// <summary>Stand-in only: moves the mouse (screen pixels) and presses or releases a mouse button (0 = left).</summary>
-        public static void SetMouse(Vector3 position, bool pressed, int button = 0)
+        /// <summary>Stand-in only: moves the mouse (screen pixels) and presses or releases the left button.</summary>
+        public static void SetMouse(Vector3 position, bool pressed)
         {
             mousePosition = position;
-            SetKey(KeyCode.Mouse0 + button, pressed);
+            SetKey(KeyCode.Mouse0, pressed);
         }
-        /// <summary>Stand-in only: the touches for the coming frames (empty when none).</summary>
-        public static void SetTouches(params Touch[] touches) { s_Touches = touches ?? new Touch[0]; }
 
         internal static void EndFrame()
         {
             s_Down.Clear();
-            s_Up.Clear();
         }
         internal static void ResetInput()
         {
-            s_Held.Clear(); s_Down.Clear(); s_Up.Clear();
-            s_Touches = new Touch[0];
+            s_Held.Clear(); s_Down.Clear();
             mousePosition = Vector3.zero;
         }
 
-        public static bool GetKey(KeyCode key) { return s_Held.Contains(key); }
         public static bool GetKeyDown(KeyCode key) { return s_Down.Contains(key); }
-        public static bool GetKeyUp(KeyCode key) { return s_Up.Contains(key); }
-
-        public static bool GetMouseButton(int button) { return s_Held.Contains(KeyCode.Mouse0 + button); }
         public static bool GetMouseButtonDown(int button) { return s_Down.Contains(KeyCode.Mouse0 + button); }
-        public static bool GetMouseButtonUp(int button) { return s_Up.Contains(KeyCode.Mouse0 + button); }
-
-        public static int touchCount { get { return s_Touches.Length; } }
-        public static Touch[] touches { get { return (Touch[])s_Touches.Clone(); } }
-        public static Touch GetTouch(int index) { return s_Touches[index]; }
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: MonoBehaviour with coroutines and Invoke, and the yield instructions.
+// Stand-in for the Unity engine: MonoBehaviour with coroutines and the yield instructions.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -29,23 +29,12 @@ namespace UnityEngine
             c.Step();
             return c;
         }
-        public void StopCoroutine(IEnumerator routine)
-        {
-            foreach (var c in m_Coroutines) if (c.m_Root == routine) c.m_Done = true;
-        }
-        public void StopCoroutine(Coroutine routine) { if (routine != null && routine.m_Owner == this) routine.m_Done = true; }
         public void StopAllCoroutines()
         {
             if (m_Coroutines.Count == 0) return;
             foreach (var c in m_Coroutines) c.m_Done = true;
             m_Coroutines.Clear();
         }
-
-        // ---- Invoke ----
-        public void Invoke(string methodName, float time) { EngineLoop.s_Invokes.Add(new EngineLoop.Invocation(this, methodName, Time.time + time, -1f)); }
-        public void InvokeRepeating(string methodName, float time, float repeatRate) { EngineLoop.s_Invokes.Add(new EngineLoop.Invocation(this, methodName, Time.time + time, repeatRate)); }
-        public void CancelInvoke() { foreach (var i in EngineLoop.s_Invokes) if (i.Target == this) i.Cancelled = true; }
-        public void CancelInvoke(string methodName) { foreach (var i in EngineLoop.s_Invokes) if (i.Target == this && i.Method == methodName) i.Cancelled = true; }
     }
 
     public class YieldInstruction { }
@@ -70,7 +59,6 @@ namespace UnityEngine
     public sealed class Coroutine : YieldInstruction
     {
         internal readonly MonoBehaviour m_Owner;
-        internal readonly IEnumerator m_Root;
         internal readonly Stack<IEnumerator> m_Stack = new Stack<IEnumerator>();
         internal bool m_Done;
         int m_ReadyFrame;
@@ -80,7 +68,6 @@ namespace UnityEngine
         internal Coroutine(MonoBehaviour owner, IEnumerator root)
         {
             m_Owner = owner;
-            m_Root = root;
             m_Stack.Push(root);
         }
 

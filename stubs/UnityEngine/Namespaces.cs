@@ -6,20 +6,12 @@ namespace UnityEngine.SocialPlatforms
 
 namespace UnityEngine.SceneManagement
 {
-    /// <summary>There is one scene, built by the start object: loading another only logs its name.</summary>
-    public static class SceneManager
-    {
-        public static void LoadScene(string sceneName) { Debug.Log("SceneManager.LoadScene: " + sceneName); }
-    }
+    public static class SceneManager { }
 }
 
 namespace UnityEngine.Assertions
 {
-    /// <summary>Like the engine's player: a failed assertion logs an error.</summary>
-    public static class Assert
-    {
-        public static void IsTrue(bool condition, string message = null) { if (!condition) Debug.LogAssertion("Assertion failed. Value was False " + message); }
-    }
+    public static class Assert { }
 }
 
 namespace UnityEngine.UI

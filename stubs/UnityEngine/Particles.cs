@@ -11,8 +11,6 @@ namespace UnityEngine
         bool m_Playing;
         float m_AliveUntil = float.NegativeInfinity;
 
-        public bool isPlaying { get { return m_Playing; } }
-
         public void Play() { Play(true); }
         public void Play(bool withChildren) { ForEach(withChildren, p => p.m_Playing = true); }
         public void Stop() { Stop(true); }

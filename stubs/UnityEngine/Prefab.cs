@@ -23,8 +23,6 @@ namespace UnityEngine
         /// <summary>How many levels of placeholders are filled below the created component.</summary>
         public static int MaxDepth = 3;
 
-        public static T Create<T>(string name = null, Transform parent = null) where T : Component { return (T)Create(typeof(T), name, parent); }
-
         public static Component Create(Type componentType, string name = null, Transform parent = null)
         {
             var c = Build(componentType, name, false);
@@ -375,9 +373,7 @@ namespace UnityEngine
             dst.m_Constructing = true;
             dst.m_ActiveSelf = src.m_ActiveSelf;
             dst.m_IsTemplate = src.m_IsTemplate;
-            dst.tag = src.tag;
             dst.layer = src.layer;
-            dst.hideFlags = src.hideFlags;
             map[src] = dst;
             map[src.m_Transform] = dst.m_Transform;
             dst.m_Transform.localPosition = src.m_Transform.localPosition;

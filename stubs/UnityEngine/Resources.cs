@@ -144,41 +144,6 @@ namespace UnityEngine
             return null;
         }
 
-        public static T[] LoadAll<T>(string path) where T : Object { return (T[])LoadAll(path, typeof(T)); }
-        public static Object[] LoadAll(string path) { return LoadAll(path, typeof(Object)); }
-        public static Object[] LoadAll(string path, Type systemTypeInstance)
-        {
-            var found = new List<Object>();
-            string dir = RootPath;
-            foreach (var part in (path ?? "").Replace('\\', '/').Trim('/').Split('/'))
-            {
-                if (part.Length == 0 || dir == null) continue;
-                dir = FindEntry(dir, part, true);
-            }
-            if (dir != null && Directory.Exists(dir))
-            {
-                var files = Directory.GetFiles(dir, "*", SearchOption.AllDirectories);
-                Array.Sort(files, StringComparer.Ordinal);
-                string root = Path.GetFullPath(RootPath);
-                foreach (var f in files)
-                {
-                    string rel = Path.GetRelativePath(root, f).Replace('\\', '/');
-                    int dot = rel.IndexOf('.', rel.LastIndexOf('/') + 1);
-                    if (dot > 0) rel = rel.Substring(0, dot);
-                    var o = Load(rel, systemTypeInstance);
-                    if (o != null && systemTypeInstance.IsInstanceOfType(o) && !found.Contains(o)) found.Add(o);
-                }
-            }
-            else if (FindFile(path ?? "") != null)
-            {
-                var o = Load(path, systemTypeInstance);
-                if (o != null) found.Add(o);
-            }
-            Array result = Array.CreateInstance(systemTypeInstance, found.Count);
-            for (int i = 0; i < found.Count; i++) result.SetValue(found[i], i);
-            return (Object[])result;
-        }
-
         public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation(); }
     }
 

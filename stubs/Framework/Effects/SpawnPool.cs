@@ -63,9 +63,4 @@ public class SpawnPool : MonoBehaviour
 			free.Push(instance);
 		}
 	}
-
-	private void OnDestroy()
-	{
-		PoolManager.Pools.Remove(this);
-	}
 }

@@ -14,11 +14,6 @@ public abstract class SpawnedEffect : MonoBehaviour
 	/// </summary>
 	public string PrefabName { get; internal set; }
 
-	public bool IsRunning
-	{
-		get { return running; }
-	}
-
 	/// <summary>
 	/// Starts the animation with the spawn parameters; a running one is stopped first.
 	/// </summary>

@@ -88,8 +88,6 @@ namespace Fibers
             Start(enumerator);
         }
 
-        public FiberBucket Bucket { get { return bucket; } }
-
         public bool IsTerminated { get { return stack.Count == 0; } }
 
         /// <summary>
@@ -232,19 +230,6 @@ namespace Fibers
                 }
                 RunExits(frames[i]);
             }
-        }
-
-        /// <summary>
-        /// Terminates every fiber of the update bucket (stand-in helper for tests that restart the
-        /// engine with EngineLoop.Reset).
-        /// </summary>
-        public static void TerminateAll()
-        {
-            foreach (Fiber fiber in scheduled.ToArray())
-            {
-                fiber.Terminate();
-            }
-            scheduled.Clear();
         }
 
         /// <summary>

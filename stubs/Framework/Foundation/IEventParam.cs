@@ -3,7 +3,5 @@ public interface IEventParam
 {
 	bool HasValue { get; }
 
-	bool IsRequired { get; }
-
 	object Value { get; }
 }

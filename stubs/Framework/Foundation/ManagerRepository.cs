@@ -42,15 +42,5 @@ namespace VelviNia.Foundation
 				managers[typeof(T)] = manager;
 			}
 		}
-
-		public static void Register<T>(T manager)
-		{
-			Set(manager);
-		}
-
-		public static void Clear()
-		{
-			managers.Clear();
-		}
 	}
 }

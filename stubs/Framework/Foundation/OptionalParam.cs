@@ -15,16 +15,6 @@ public struct OptionalParam<T> : IEventParam
 		get { return hasValue; }
 	}
 
-	public T Value
-	{
-		get { return value; }
-	}
-
-	public bool IsRequired
-	{
-		get { return false; }
-	}
-
 	object IEventParam.Value
 	{
 		get { return value; }

@@ -13,16 +13,6 @@ public struct RequiredParam<T> : IEventParam
 		get { return true; }
 	}
 
-	public T Value
-	{
-		get { return value; }
-	}
-
-	public bool IsRequired
-	{
-		get { return true; }
-	}
-
 	object IEventParam.Value
 	{
 		get { return value; }

@@ -3,11 +3,6 @@ public abstract class SingleInstance<T> where T : class
 {
 	protected static T instance;
 
-	public static T Instance
-	{
-		get { return instance; }
-	}
-
 	protected SingleInstance()
 	{
 		instance = this as T;

@@ -63,17 +63,6 @@ public class GateManager
 		return State.KeyGivers.Contains(facebookId);
 	}
 
-	public void AddGateKey(string facebookId)
-	{
-		if (!PlayerOnGate || IsUserAlreadyAGateKeyGiver(facebookId))
-		{
-			return;
-		}
-		State.KeyGivers.Add(facebookId);
-		UpdateGate();
-		Save();
-	}
-
 	/// <summary>
 	/// Opens the current gate when all its quest levels are completed or enough keys arrived.
 	/// </summary>

@@ -41,9 +41,4 @@ public class LevelDatabaseCollection
 		LevelDatabase database = GetLevelDatabase<LevelDatabase>(identifier);
 		database.Load();
 	}
-
-	public IEnumerable<LevelDatabase> AllDatabases
-	{
-		get { return databases.Values; }
-	}
 }

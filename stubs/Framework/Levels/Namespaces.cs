@@ -55,13 +55,6 @@ namespace VelviNia.PuzzleGames.Gameplay
 	}
 }
 
-namespace VelviNia.PuzzleGames.StarTournament
-{
-	internal static class LevelsNamespaceMarker
-	{
-	}
-}
-
 namespace VelviNia.PuzzleGames.GameFlow
 {
 	internal static class LevelsNamespaceMarker
@@ -83,28 +76,7 @@ namespace VelviNia.PuzzleGameLogic.ResourceHandling
 	}
 }
 
-namespace VelviNia.PuzzleGame.HotStreak
-{
-	internal static class LevelsNamespaceMarker
-	{
-	}
-}
-
-namespace VelviNia.PuzzleGame.HotStreak.Data
-{
-	internal static class LevelsNamespaceMarker
-	{
-	}
-}
-
 namespace VelviNia.PuzzleGame.Boosters
-{
-	internal static class LevelsNamespaceMarker
-	{
-	}
-}
-
-namespace VelviNia.PuzzleGame.ThemeHunt
 {
 	internal static class LevelsNamespaceMarker
 	{
@@ -161,13 +133,6 @@ namespace VelviNia.PuzzleGame.LevelGoals
 }
 
 namespace VelviNia.PuzzleGame.Gui.Timers
-{
-	internal static class LevelsNamespaceMarker
-	{
-	}
-}
-
-namespace VelviNia.PuzzleGame.Gate
 {
 	internal static class LevelsNamespaceMarker
 	{
@@ -231,13 +196,6 @@ namespace VelviNia.Piglet.Promos
 }
 
 namespace VelviNia.Piglet.Promos.Gui
-{
-	internal static class LevelsNamespaceMarker
-	{
-	}
-}
-
-namespace VelviNia.HardLevels.HardLevels
 {
 	internal static class LevelsNamespaceMarker
 	{
@@ -314,13 +272,6 @@ namespace Synetro.TilePuzzleEngine.ResultActions
 	}
 }
 
-namespace Bs2
-{
-	internal static class LevelsNamespaceMarker
-	{
-	}
-}
-
 namespace Buildings
 {
 	internal static class LevelsNamespaceMarker
@@ -335,7 +286,7 @@ namespace VelviNia.PuzzleGame.Foundation
 	}
 }
 
-namespace VelviNia.PuzzleGame.Analytics
+namespace VelviNia.CommandHandlers
 {
 	internal static class LevelsNamespaceMarker
 	{

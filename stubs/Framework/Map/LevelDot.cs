@@ -54,11 +54,6 @@ public class LevelDot : MapDotBase
 		}
 	}
 
-	public int Stars
-	{
-		get { return Level.Stars; }
-	}
-
 	public override void Initialize()
 	{
 		UpdateUI();

@@ -49,11 +49,6 @@ public class MapAvatarController : MonoBehaviour
 		get { return playerAvatar; }
 	}
 
-	public IList<MapAvatar> OtherAvatars
-	{
-		get { return otherAvatars.AsReadOnly(); }
-	}
-
 	public void Initialize(IDataRetriever dataRetriever, MapAvatarDataProvider dataProvider)
 	{
 		retriever = dataRetriever;

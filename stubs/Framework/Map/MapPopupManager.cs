@@ -63,16 +63,6 @@ public class MapPopupManager
 		}
 	}
 
-	public void UnregisterPopupObject(IMapPopup popup)
-	{
-		popups.Remove(popup);
-	}
-
-	public IList<IMapPopup> RegisteredPopups
-	{
-		get { return popups.AsReadOnly(); }
-	}
-
 	/// <summary>
 	/// A new game session began: the per-session popup count starts again.
 	/// </summary>

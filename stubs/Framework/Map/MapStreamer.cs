@@ -47,11 +47,6 @@ public class MapStreamer : MonoBehaviour
 		}
 	}
 
-	public IList<MapDotBase> Dots
-	{
-		get { return dots.AsReadOnly(); }
-	}
-
 	/// <summary>
 	/// Removes the old dots and places the new ones.
 	/// </summary>

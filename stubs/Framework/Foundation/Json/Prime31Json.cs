@@ -1,4 +1,4 @@
-// Replacement for the Prime31 plugins' JSON helper (Prime31.Json): encodes an object's public fields and properties, decodes to Hashtable/ArrayList.
+// Replacement for the Prime31 plugins' JSON helper (Prime31.Json): encodes an object's public fields and properties, over MiniJSON.
 using System;
 using System.Collections;
 using System.Reflection;
@@ -10,11 +10,6 @@ namespace Prime31
 		public static string encode(object obj)
 		{
 			return MiniJSON.Json.encode(ToPlain(obj, 0));
-		}
-
-		public static object decode(string json)
-		{
-			return MiniJSON.Json.decode(json);
 		}
 
 		/// <summary>

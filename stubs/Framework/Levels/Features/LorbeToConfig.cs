@@ -5,8 +5,5 @@ namespace LorbeTo
 	{
 		[JsonSerializable("Enabled")]
 		public bool Enabled { get; set; }
-
-		[JsonSerializable("EventsToSkip", typeof(string))]
-		public System.Collections.Generic.List<string> EventsToSkip { get; set; }
 	}
 }

@@ -1,12 +1,10 @@
 // Replacement for the maker's re-engagement reward library (VelviNia.PuzzleGame.ReengagementRewards): a player back after a long absence gets help (extra moves) on the next levels.
 using System;
-using System.Collections;
 
 namespace VelviNia.PuzzleGame.ReengagementRewards
 {
 	/// <summary>
-	/// What the game gives the library: where its state and configuration live, saving, and the
-	/// gate calls.
+	/// What the game gives the library: where its state and configuration live, and saving.
 	/// </summary>
 	public interface IReengagementDataProvider
 	{
@@ -15,14 +13,6 @@ namespace VelviNia.PuzzleGame.ReengagementRewards
 		Config Config { get; }
 
 		void Save();
-
-		void Reset();
-
-		IEnumerator UnlockCurrentGate();
-
-		void UpdateGate(int levelIndex);
-
-		LevelProxy GetCurrentGate();
 
 		/// <summary>
 		/// Raised with the level index each time the player completes a level.
@@ -39,15 +29,11 @@ namespace VelviNia.PuzzleGame.ReengagementRewards
 	{
 		readonly IReengagementDataProvider provider;
 
-		public ReengagementRewardManager(IReengagementDataProvider provider) : this(provider, DateTime.UtcNow)
-		{
-		}
-
-		public ReengagementRewardManager(IReengagementDataProvider provider, DateTime now)
+		public ReengagementRewardManager(IReengagementDataProvider provider)
 		{
 			this.provider = provider;
 			provider.OnLevelComplete += LevelCompleted;
-			CheckReturn(now);
+			CheckReturn(DateTime.UtcNow);
 		}
 
 		PersistableState State
@@ -58,11 +44,6 @@ namespace VelviNia.PuzzleGame.ReengagementRewards
 		Config Config
 		{
 			get { return provider.Config ?? new Config(); }
-		}
-
-		public bool IsActive
-		{
-			get { return State.ActiveFromLevel >= 0; }
 		}
 
 		public bool IsActiveOnLevel(int levelIndex)

@@ -30,11 +30,6 @@ public class AdManager : AdManagerBase
 		get { return SynetroPlayerPrefs.GetInt(PrefsTotalInterstitialsShown, 0); }
 	}
 
-	public bool IsRewardedVideoAvailable
-	{
-		get { return true; }
-	}
-
 	public void InitializeIfEnabled()
 	{
 		IsInitialized = true;

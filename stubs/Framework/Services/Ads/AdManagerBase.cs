@@ -1,5 +1,4 @@
 // Stand-in for the maker's ad manager base (AdManagerBase): ad settings from the configuration's "AdConfig" section, banners and interstitials that never show.
-using System.Collections.Generic;
 
 public class AdManagerBase
 {
@@ -46,18 +45,11 @@ public class AdManagerBase
 	}
 
 	/// <summary>
-	/// A source of local (house) banners, such as cross promotions.
+	/// A source of local (house) banners, such as cross promotions; banners never show here.
 	/// </summary>
 	public interface ILocalBanner
 	{
-		string GetTexturePath();
-
-		void OnBannerClicked();
-
-		ILocalBanner TryGetLocalBanner();
 	}
-
-	private readonly List<ILocalBanner> localBannerManagers = new List<ILocalBanner>();
 
 	/// <summary>
 	/// The ad settings in force, read from the current configuration on each access.
@@ -79,17 +71,8 @@ public class AdManagerBase
 
 	public bool IsBannerShowing { get; protected set; }
 
-	public List<ILocalBanner> LocalBannerManagers
-	{
-		get { return localBannerManagers; }
-	}
-
 	public void RegisterLocalBannerManager(ILocalBanner localBanner)
 	{
-		if (localBanner != null && !localBannerManagers.Contains(localBanner))
-		{
-			localBannerManagers.Add(localBanner);
-		}
 	}
 
 	/// <summary>
