@@ -12,11 +12,6 @@ public class AgeInfoView : UIView
     private AgeInfoManager.IDataProvider provider;
     private int year;
 
-    public int Year
-    {
-        get { return year; }
-    }
-
     protected override void ViewLoad(object[] parameters)
     {
         provider = (parameters != null && parameters.Length > 0) ? parameters[0] as AgeInfoManager.IDataProvider : null;

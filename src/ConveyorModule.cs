@@ -43,11 +43,6 @@ public class ConveyorModule
 		}
 	}
 
-	public bool HasConveyors
-	{
-		get { return loops.Count > 0; }
-	}
-
 	public IEnumerator ResolveAfterInteraction()
 	{
 		var animations = new List<IEnumerator>();

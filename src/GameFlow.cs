@@ -69,11 +69,6 @@ public class GameFlow
 	private readonly Fiber flowFiber = new Fiber();
 	private Action onFlowEndCallback;
 
-	public bool IsRunning
-	{
-		get { return !flowFiber.IsTerminated; }
-	}
-
 	public LevelFlowParameters Data
 	{
 		get { return data; }

@@ -10,11 +10,6 @@ public class GrassUpdater : MonoBehaviour
 
 	public static Material[] grassMaterials = new Material[0];
 
-	public static bool IsUpdating
-	{
-		get { return instance != null; }
-	}
-
 	public static void StartUpdate()
 	{
 		if (instance != null)

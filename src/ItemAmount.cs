@@ -9,12 +9,6 @@ public class ItemAmount
         ItemId = string.Empty;
     }
 
-    public ItemAmount(string itemId, int amount)
-    {
-        ItemId = itemId;
-        Amount = amount;
-    }
-
     [JsonSerializable("ItemId", null)]
     public string ItemId { get; set; }
 

@@ -102,11 +102,6 @@ public class LevelSession
 		get { return Level != null && Level.limitType == LimitType.Time ? Mathf.Max(0f, secondsLeft) : 0f; }
 	}
 
-	public int MovesLeftBeforeAftermath
-	{
-		get { return movesLeftBeforeAftermath; }
-	}
-
 	/// <summary>
 	/// Moves added by extra-moves boosters used during play (five each), not counting those chosen
 	/// before the level.

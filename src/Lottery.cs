@@ -25,13 +25,6 @@ public class Lottery<T>
 		totalWeight += weight;
 	}
 
-	public void Clear()
-	{
-		items.Clear();
-		weights.Clear();
-		totalWeight = 0f;
-	}
-
 	/// <summary>
 	/// Picks an item with chance proportional to its weight; default(T) when empty. With remove
 	/// the picked item leaves the lottery.

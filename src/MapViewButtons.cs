@@ -20,11 +20,6 @@ public class MapViewButtons : MapButtonView
 
     private MapView mapView;
 
-    public CoinsButton CoinsButton
-    {
-        get { return coinsButton; }
-    }
-
     protected override void ViewLoad(object[] parameters)
     {
         mapView = (parameters != null && parameters.Length > 0) ? parameters[0] as MapView : null;

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 
 /// <summary>
 /// The screen-dimming overlay of tutorials, kept per named layer with the holes cut over the
-/// objects the player should look at. Nothing is drawn; the state is what tutorials read back.
+/// objects the player should look at. Nothing is drawn.
 /// </summary>
 public class MaskOverlay
 {
@@ -28,11 +28,6 @@ public class MaskOverlay
 	/// </summary>
 	public int Depth { get; set; }
 
-	public bool IsEnabled(string layer)
-	{
-		return enabledLayers.Contains(layer);
-	}
-
 	public void Enable(string layer)
 	{
 		enabledLayers.Add(layer);
@@ -54,12 +49,6 @@ public class MaskOverlay
 		MaskOverlayCutout cutout = new MaskOverlayCutout();
 		list.Add(cutout);
 		return cutout;
-	}
-
-	public List<MaskOverlayCutout> GetCutouts(string layer)
-	{
-		List<MaskOverlayCutout> list;
-		return cutouts.TryGetValue(layer, out list) ? list : new List<MaskOverlayCutout>();
 	}
 
 	public void RemoveAllCutoutsFromLayer(string layer)

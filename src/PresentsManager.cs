@@ -49,11 +49,6 @@ public class PresentsManager
         }
     }
 
-    public int PresentsCollected
-    {
-        get { return State.PresentsCollected; }
-    }
-
     public int PresentsRequiredForReward
     {
         get { return Math.Max(1, Config.PresentsRequiredForReward); }

@@ -37,11 +37,6 @@ public class ScoreBar : MonoBehaviour
         get { return movesPivot != null ? movesPivot : movesLabel.transform; }
     }
 
-    public LevelGoalBase Goal
-    {
-        get { return goal; }
-    }
-
     /// <summary>
     /// Sets the bar up for the level: a goal widget from the goals database (the general one when
     /// the goal has none) and the current numbers.

@@ -13,11 +13,6 @@ public class SimpleTrailMesh : MonoBehaviour
 	private readonly List<Vector3> points = new List<Vector3>();
 	private Mesh mesh;
 
-	public List<Vector3> Points
-	{
-		get { return points; }
-	}
-
 	public void Clear()
 	{
 		points.Clear();

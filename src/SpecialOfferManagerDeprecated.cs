@@ -2,20 +2,13 @@ using System;
 
 /// <summary>
 /// The older timed special offer: an offer shop item sold for a limited time beside the item it
-/// discounts. It gives the two prices and the time left.
+/// discounts. It gives the two prices and the time left. Nothing in this version creates one.
 /// </summary>
 public class SpecialOfferManagerDeprecated
 {
     readonly ShopItem offerItem;
     readonly ShopItem regularItem;
     readonly DateTime offerEndUtc;
-
-    public SpecialOfferManagerDeprecated(ShopItem offerItem, ShopItem regularItem, DateTime offerEndUtc)
-    {
-        this.offerItem = offerItem;
-        this.regularItem = regularItem;
-        this.offerEndUtc = offerEndUtc;
-    }
 
     /// <summary>
     /// The offer's price, or with isOldPrice the regular item's; empty when there is no item.

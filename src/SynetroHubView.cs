@@ -17,11 +17,6 @@ public class SynetroHubView : UIView
 
 	public Action<CrossPromotionEntryConfig, AdGroupContext> IconClicked { get; set; }
 
-	public IList<CrossPromotionEntryConfig> Icons
-	{
-		get { return icons; }
-	}
-
 	public void ClearIcons()
 	{
 		icons.Clear();

@@ -30,12 +30,6 @@ public class TheaterActor : MonoBehaviour
     private bool currentLoops;
     private float busyUntil;
 
-    public SkeletonAnimation Spine
-    {
-        get { return spine; }
-        set { spine = value; }
-    }
-
     protected string CurrentAnimationName
     {
         get { return currentAnimation; }
@@ -138,11 +132,6 @@ public class TheaterActor : MonoBehaviour
     public virtual void PlayWin()
     {
         PlayAnimation("win", new PlayAnimationParams { Loop = true });
-    }
-
-    public virtual void PlayLose()
-    {
-        PlayAnimation("loose", new PlayAnimationParams { Loop = true });
     }
 
     public virtual void PlayReactBasket()

@@ -248,19 +248,6 @@ public class TournamentManager
 		Save();
 	}
 
-	/// <summary>
-	/// Seconds until the next life comes back, 0 when the lives are full.
-	/// </summary>
-	public int GetSecondsToNextLife()
-	{
-		if (GetNumberOfLives() >= Config.LifeRegenerationMaxCount)
-		{
-			return 0;
-		}
-		TimeSpan elapsed = DateTime.UtcNow - new DateTime(State.LifeRegenerationStartTicks, DateTimeKind.Utc);
-		return Mathf.Max(0, Config.LifeRegenerationTimeInSeconds - (int)elapsed.TotalSeconds);
-	}
-
 	private void RegenerateLives()
 	{
 		int max = Config.LifeRegenerationMaxCount;

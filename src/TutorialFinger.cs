@@ -17,11 +17,6 @@ public class TutorialFinger : MonoBehaviour
 	private readonly Fiber fiber = new Fiber();
 	private readonly List<Vector3> points = new List<Vector3>();
 
-	public List<Vector3> Points
-	{
-		get { return points; }
-	}
-
 	public void StartAnimation(List<Vector3> newPoints)
 	{
 		points.Clear();

@@ -14,12 +14,6 @@ namespace Instantiator
         [SerializeField] GameObject prefab;
         GameObject instance;
 
-        public GameObject Prefab
-        {
-            get { return prefab; }
-            set { prefab = value; }
-        }
-
         /// <summary>Creates the instance (again, if the old one was destroyed); an existing one is kept.</summary>
         public GameObject CreateInstance()
         {

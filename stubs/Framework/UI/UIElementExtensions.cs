@@ -1,4 +1,4 @@
-// Replacement for the maker's UI toolkit: helpers that find the UI element or button of an object.
+// Replacement for the maker's UI toolkit: helpers that find the UI element of an object.
 using UnityEngine;
 
 public static class UIElementExtensions
@@ -29,16 +29,5 @@ public static class UIElementExtensions
     {
         UIElement element = gameObject.GetElement();
         return element != null ? element.Size : Vector2.zero;
-    }
-
-    /// <summary>The object's UIButton; one is added if the object has none.</summary>
-    public static UIButton GetButton(this Component component)
-    {
-        if (component == null)
-        {
-            return null;
-        }
-        UIButton button = component.GetComponent<UIButton>();
-        return button != null ? button : component.gameObject.AddComponent<UIButton>();
     }
 }

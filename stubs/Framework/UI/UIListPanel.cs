@@ -25,8 +25,6 @@ public class UIListPanel : UIElement
 
     public Vector2 TotalContentSize { get; private set; }
 
-    public Vector2 Scroll { get { return scroll; } }
-
     bool Horizontal { get { return Size.x > Size.y; } }
 
     Transform Content

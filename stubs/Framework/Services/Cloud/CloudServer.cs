@@ -8,8 +8,7 @@ using System.IO;
 /// <summary>
 /// The server's side of every request. Arguments and answers pass through JSON, as on the wire, so
 /// every number arrives as a double and nothing is shared with the caller's objects. The only player
-/// is this device (and its signed-in user, if any): every list answered holds the player's own
-/// entries and nothing else.
+/// is this device (no one signs in): every list answered holds the player's own entries and nothing else.
 /// Methods (arguments → answer keys):
 ///   tournament/status     {}                                        → tournament state (below)
 ///   tournament/join       type, firstName, facebookId               → state; error while one runs
@@ -21,10 +20,6 @@ using System.IO;
 ///   challenge/reseat      userEntry (optional progress)             → userEntry
 ///   challenge/getOtherPlayers {}                                    → entries [], users [] (no other players)
 ///   features/get          targeting (not used to choose)            → upcoming (the features put in <see cref="UpcomingFeatures"/>), time (server seconds since 1970)
-///   leaderboards/submitScore leaderboard, score                     → score {leaderboard, score, userId} (best kept; needs a signed-in user)
-///   leaderboards/getScores leaderboards [ids]                       → scores {"id": [score...]}
-///   userSettings/get | create | update                              → see CloudClient
-///   friendsAndSettings/get {}                                       → friends [], settings []
 /// An unknown method answers an error.
 /// A server outlives the game: what it keeps is read from server.json in the data folder (beside the
 /// save) when it starts and written there after each request; its times are UTC text, so a
@@ -45,9 +40,6 @@ public class CloudServer
 		Load();
 	}
 
-	private TimeSpan? tournamentDuration;
-	private TimeSpan? challengeDuration;
-
 	/// <summary>
 	/// A duration the game's configuration gives (the server serves that configuration), in minutes
 	/// under section/key, or the fallback.
@@ -65,36 +57,19 @@ public class CloudServer
 	public string DeviceId { get; set; }
 
 	/// <summary>
-	/// The signed-in user's cloud id, or null.
+	/// How long a tournament runs from the moment it is joined: as configured (TournamentConfig).
 	/// </summary>
-	public string UserId { get; set; }
-
-	/// <summary>
-	/// Stand-in setting for tests: shifts the server's clock (for example past a tournament's end).
-	/// </summary>
-	public TimeSpan ClockOffset { get; set; }
-
-	public DateTime UtcNow
+	static TimeSpan TournamentDuration
 	{
-		get { return DateTime.UtcNow + ClockOffset; }
+		get { return ConfiguredMinutes("TournamentConfig", TimeSpan.FromMinutes(4320)); }
 	}
 
 	/// <summary>
-	/// How long a tournament runs from the moment it is joined: as configured (TournamentConfig), unless set.
+	/// How long a challenge runs from its first request: as configured (ChallengeConfig).
 	/// </summary>
-	public TimeSpan TournamentDuration
+	static TimeSpan ChallengeDuration
 	{
-		get { return tournamentDuration ?? ConfiguredMinutes("TournamentConfig", TimeSpan.FromMinutes(4320)); }
-		set { tournamentDuration = value; }
-	}
-
-	/// <summary>
-	/// How long a challenge runs from its first request: as configured (ChallengeConfig), unless set.
-	/// </summary>
-	public TimeSpan ChallengeDuration
-	{
-		get { return challengeDuration ?? ConfiguredMinutes("ChallengeConfig", TimeSpan.FromDays(7)); }
-		set { challengeDuration = value; }
+		get { return ConfiguredMinutes("ChallengeConfig", TimeSpan.FromDays(7)); }
 	}
 
 	/// <summary>
@@ -120,10 +95,6 @@ public class CloudServer
 	Hashtable challengeEntry;
 	DateTime challengeEnd = DateTime.MinValue;
 	readonly List<Hashtable> challengeSubmissions = new List<Hashtable>();
-
-	// settings and leaderboards, by user id
-	readonly Dictionary<string, Hashtable> userSettings = new Dictionary<string, Hashtable>();
-	readonly Dictionary<int, Dictionary<string, int>> leaderboards = new Dictionary<int, Dictionary<string, int>>();
 
 	/// <summary>
 	/// Every challenge submission received, in order (copies).
@@ -175,18 +146,7 @@ public class CloudServer
 		case "features/get":
 			answer = new Hashtable();
 			answer["upcoming"] = UpcomingFeatures;
-			answer["time"] = (double)Seconds(UtcNow);
-			break;
-		case "leaderboards/submitScore":
-			answer = LeaderboardSubmit(args, out error);
-			break;
-		case "leaderboards/getScores":
-			answer = LeaderboardScores(args);
-			break;
-		case "friendsAndSettings/get":
-			answer = new Hashtable();
-			answer["friends"] = new ArrayList();
-			answer["settings"] = new ArrayList();
+			answer["time"] = (double)Seconds(DateTime.UtcNow);
 			break;
 		default:
 			error = "Unknown server method " + method;
@@ -201,7 +161,7 @@ public class CloudServer
 
 	bool TournamentEnded
 	{
-		get { return tournamentJoined && UtcNow >= tournamentEnd; }
+		get { return tournamentJoined && DateTime.UtcNow >= tournamentEnd; }
 	}
 
 	Hashtable TournamentState()
@@ -212,7 +172,7 @@ public class CloudServer
 		state["tournamentId"] = tournamentId;
 		state["periodId"] = periodId;
 		state["resultPresented"] = resultPresented;
-		state["endsIn"] = tournamentJoined ? Math.Max(0, (int)(tournamentEnd - UtcNow).TotalSeconds) : 0;
+		state["endsIn"] = tournamentJoined ? Math.Max(0, (int)(tournamentEnd - DateTime.UtcNow).TotalSeconds) : 0;
 		// Joining is open whenever no tournament runs.
 		state["closesIn"] = tournamentJoined ? 0 : (int)TournamentDuration.TotalSeconds;
 		state["scores"] = new ArrayList(tournamentScores);
@@ -232,7 +192,7 @@ public class CloudServer
 		tournamentType = ReadInt(args, "type", 0);
 		tournamentId = tournamentCounter;
 		periodId = tournamentCounter;
-		tournamentEnd = UtcNow + TournamentDuration;
+		tournamentEnd = DateTime.UtcNow + TournamentDuration;
 		resultPresented = false;
 		tournamentScores.Clear();
 		playerFirstName = ReadString(args, "firstName");
@@ -265,7 +225,7 @@ public class CloudServer
 			mine["firstName"] = playerFirstName;
 			mine["facebookId"] = playerFacebookId;
 			mine["deviceId"] = DeviceId ?? string.Empty;
-			mine["userId"] = UserId ?? string.Empty;
+			mine["userId"] = string.Empty;
 			tournamentScores.Add(mine);
 		}
 		if (score > ReadInt(mine, "score", 0))
@@ -311,10 +271,10 @@ public class CloudServer
 	/// </summary>
 	void EnsureChallengePeriod()
 	{
-		if (challengeEntry == null || UtcNow >= challengeEnd)
+		if (challengeEntry == null || DateTime.UtcNow >= challengeEnd)
 		{
 			challengeCounter++;
-			challengeEnd = UtcNow + ChallengeDuration;
+			challengeEnd = DateTime.UtcNow + ChallengeDuration;
 			challengeEntry = new Hashtable();
 			challengeEntry["challengeId"] = challengeCounter;
 			challengeEntry["challengeEntryId"] = challengeCounter;
@@ -329,7 +289,7 @@ public class CloudServer
 		EnsureChallengePeriod();
 		Hashtable answer = new Hashtable();
 		answer["userEntry"] = challengeEntry;
-		answer["secondsLeft"] = Math.Max(0, (int)(challengeEnd - UtcNow).TotalSeconds);
+		answer["secondsLeft"] = Math.Max(0, (int)(challengeEnd - DateTime.UtcNow).TotalSeconds);
 		return answer;
 	}
 
@@ -383,120 +343,6 @@ public class CloudServer
 		return answer;
 	}
 
-	// ---- leaderboards
-
-	Hashtable LeaderboardSubmit(Hashtable args, out object error)
-	{
-		error = null;
-		if (string.IsNullOrEmpty(UserId))
-		{
-			error = "No user signed in";
-			return null;
-		}
-		int board = ReadInt(args, "leaderboard", 0);
-		Dictionary<string, int> scores;
-		if (!leaderboards.TryGetValue(board, out scores))
-		{
-			scores = new Dictionary<string, int>();
-			leaderboards[board] = scores;
-		}
-		int score = ReadInt(args, "score", 0);
-		int best;
-		if (!scores.TryGetValue(UserId, out best) || score > best)
-		{
-			scores[UserId] = score;
-		}
-		Hashtable answer = new Hashtable();
-		answer["score"] = ScoreEntry(board, UserId, scores[UserId]);
-		return answer;
-	}
-
-	Hashtable LeaderboardScores(Hashtable args)
-	{
-		Hashtable result = new Hashtable();
-		ArrayList ids = args["leaderboards"] as ArrayList ?? new ArrayList();
-		foreach (object id in ids)
-		{
-			int board = Convert.ToInt32(id);
-			ArrayList list = new ArrayList();
-			Dictionary<string, int> scores;
-			if (leaderboards.TryGetValue(board, out scores))
-			{
-				foreach (KeyValuePair<string, int> kv in scores)
-				{
-					list.Add(ScoreEntry(board, kv.Key, kv.Value));
-				}
-			}
-			result[board.ToString()] = list;
-		}
-		Hashtable answer = new Hashtable();
-		answer["scores"] = result;
-		return answer;
-	}
-
-	static Hashtable ScoreEntry(int board, string userId, int score)
-	{
-		Hashtable entry = new Hashtable();
-		entry["leaderboard"] = board;
-		entry["score"] = score;
-		entry["userId"] = userId;
-		return entry;
-	}
-
-	// ---- user settings (called by CloudClient)
-
-	public Hashtable GetUserSettings(string userId)
-	{
-		Hashtable settings;
-		return userSettings.TryGetValue(userId, out settings) ? Wire(settings) : null;
-	}
-
-	/// <summary>
-	/// Stores the first cloud copy (version 1); an existing copy is answered unchanged.
-	/// </summary>
-	public Hashtable CreateUserSettings(string userId, Hashtable privateSettings, Hashtable publicSettings)
-	{
-		if (!userSettings.ContainsKey(userId))
-		{
-			userSettings[userId] = MakeSettings(userId, privateSettings, publicSettings, 1);
-			Save();
-		}
-		return GetUserSettings(userId);
-	}
-
-	/// <summary>
-	/// Takes the upload only when it was made from the version kept (then the version goes up);
-	/// otherwise nothing changes and the kept copy is answered for a merge.
-	/// </summary>
-	public Hashtable UpdateUserSettings(string userId, Hashtable privateSettings, Hashtable publicSettings, int version, out bool updated)
-	{
-		Hashtable current;
-		updated = false;
-		if (!userSettings.TryGetValue(userId, out current))
-		{
-			userSettings[userId] = MakeSettings(userId, privateSettings, publicSettings, 1);
-			updated = true;
-		}
-		else if (ReadInt(current, "version", 0) == version)
-		{
-			userSettings[userId] = MakeSettings(userId, privateSettings, publicSettings, version + 1);
-			updated = true;
-		}
-		Save();
-		return GetUserSettings(userId);
-	}
-
-	static Hashtable MakeSettings(string userId, Hashtable privateSettings, Hashtable publicSettings, int version)
-	{
-		Hashtable settings = new Hashtable();
-		settings["_id"] = "settings-" + userId;
-		settings["userId"] = userId;
-		settings["privateSettings"] = Wire(privateSettings);
-		settings["publicSettings"] = Wire(publicSettings);
-		settings["version"] = version;
-		return Wire(settings);
-	}
-
 	// ---- the state file
 
 	static string StatePath
@@ -525,28 +371,10 @@ public class CloudServer
 		challengeEntry = state["challengeEntry"] as Hashtable;
 		challengeEnd = ReadTime(state, "challengeEnd");
 		challengeSubmissions.AddRange(Tables(state["challengeSubmissions"]));
-		foreach (DictionaryEntry user in state["userSettings"] as Hashtable ?? new Hashtable())
-		{
-			userSettings[(string)user.Key] = (Hashtable)user.Value;
-		}
-		foreach (DictionaryEntry board in state["leaderboards"] as Hashtable ?? new Hashtable())
-		{
-			Dictionary<string, int> scores = new Dictionary<string, int>();
-			foreach (DictionaryEntry score in (Hashtable)board.Value)
-			{
-				scores[(string)score.Key] = Convert.ToInt32(score.Value);
-			}
-			leaderboards[int.Parse((string)board.Key)] = scores;
-		}
 	}
 
 	void Save()
 	{
-		Hashtable boards = new Hashtable();
-		foreach (KeyValuePair<int, Dictionary<string, int>> board in leaderboards)
-		{
-			boards[board.Key.ToString()] = new Hashtable(board.Value);
-		}
 		Hashtable state = new Hashtable();
 		state["tournamentCounter"] = tournamentCounter;
 		state["tournamentJoined"] = tournamentJoined;
@@ -562,8 +390,6 @@ public class CloudServer
 		state["challengeEntry"] = challengeEntry;
 		state["challengeEnd"] = challengeEnd.ToString("u", CultureInfo.InvariantCulture);
 		state["challengeSubmissions"] = new ArrayList(challengeSubmissions);
-		state["userSettings"] = new Hashtable(userSettings);
-		state["leaderboards"] = boards;
 		using (System.Text.Json.JsonDocument json = System.Text.Json.JsonDocument.Parse(state.toJson()))
 		{
 			File.WriteAllText(StatePath, System.Text.Json.JsonSerializer.Serialize(json.RootElement, new System.Text.Json.JsonSerializerOptions { WriteIndented = true }));

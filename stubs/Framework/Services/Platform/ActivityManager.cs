@@ -3,42 +3,19 @@ using System;
 
 public static class ActivityManager
 {
-	private static int ignoreNextOnResumeCount;
-
 	/// <summary>
 	/// Raised when the app returns to the foreground; that never happens in this host.
 	/// </summary>
 	public static event Action onResumeEvent;
 
 	/// <summary>
-	/// How many callers currently ask to ignore the next resume (an ad or store screen on top).
+	/// Asks to ignore the next resume (an ad or store screen on top); no resume comes here.
 	/// </summary>
-	public static int IgnoreNextOnResumeCount
-	{
-		get { return ignoreNextOnResumeCount; }
-	}
-
 	public static void PushIgnoreNextOnResumeEventIfNoNewIntent()
 	{
-		ignoreNextOnResumeCount++;
 	}
 
 	public static void PopIgnoreNextOnResumeEventIfNoNewIntent()
 	{
-		if (ignoreNextOnResumeCount > 0)
-		{
-			ignoreNextOnResumeCount--;
-		}
-	}
-
-	/// <summary>
-	/// Raises the resume event, as the activity would (for tests of what runs on resume).
-	/// </summary>
-	public static void SimulateResume()
-	{
-		if (onResumeEvent != null)
-		{
-			onResumeEvent();
-		}
 	}
 }
