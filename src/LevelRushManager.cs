@@ -15,9 +15,9 @@ public class LevelRushManager : FeatureTypeHandlerBase, MapPopupManager.IMapPopu
 {
 	public const string FEATURE_TYPE = "LevelRush";
 
-	public LevelRushManager(LevelRushManagerProvider provider = null) : base(FEATURE_TYPE)
+	public LevelRushManager() : base(FEATURE_TYPE)
 	{
-		Provider = provider ?? new LevelRushManagerProvider();
+		Provider = new LevelRushManagerProvider();
 		Instance = this;
 		MapPopupManager.Instance.RegisterPopupObject(this);
 	}

@@ -391,11 +391,11 @@ public class LevelSession
 		}
 	}
 
-	private void AddGoalProgress(GoalType goal, int amount = 1)
+	private void AddGoalProgress(GoalType goal)
 	{
 		if (Level.goalType == goal)
 		{
-			goalProgress += amount;
+			goalProgress++;
 		}
 	}
 

@@ -15,13 +15,10 @@ public class TournamentManager
 {
 	private readonly TournamentCloudManager tournamentCloudManager;
 
-	/// <summary>
-	/// Without a game event manager the registered one is used.
-	/// </summary>
-	public TournamentManager(TournamentCloudManager tournamentCloudManager, GameEventManager gameEventManager = null)
+	public TournamentManager(TournamentCloudManager tournamentCloudManager)
 	{
 		this.tournamentCloudManager = tournamentCloudManager;
-		(gameEventManager ?? ManagerRepository.Get<GameEventManager>()).OnGameEvent += HandleGameEvent;
+		ManagerRepository.Get<GameEventManager>().OnGameEvent += HandleGameEvent;
 	}
 
 	/// <summary>

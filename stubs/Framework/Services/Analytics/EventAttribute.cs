@@ -9,14 +9,8 @@ namespace SynetroAnalytics
 		public EventAttribute(string name, bool addCommonFields = true)
 		{
 			Name = name;
-			AddCommonFields = addCommonFields;
 		}
 
 		public string Name { get; private set; }
-
-		/// <summary>
-		/// False for error reports, which go without the session's common fields.
-		/// </summary>
-		public bool AddCommonFields { get; private set; }
 	}
 }

@@ -5,14 +5,9 @@ namespace Facebook.Unity
 {
 	public static class FB
 	{
-		public static void LogAppEvent(string logEvent, float? valueToSum = null, Dictionary<string, object> parameters = null)
+		public static void LogAppEvent(string logEvent, Dictionary<string, object> parameters)
 		{
-			Dictionary<string, object> fields = parameters != null ? new Dictionary<string, object>(parameters) : new Dictionary<string, object>();
-			if (valueToSum.HasValue)
-			{
-				fields["valueToSum"] = valueToSum.Value;
-			}
-			SynetroAnalytics.Instance.Record("facebook", logEvent, fields);
+			SynetroAnalytics.Instance.Record("facebook", logEvent, new Dictionary<string, object>(parameters));
 		}
 	}
 }
