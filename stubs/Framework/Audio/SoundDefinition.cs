@@ -16,11 +16,6 @@ public class SoundDefinition : ScriptableObject
 	/// </summary>
 	public int TimesPlayed { get; private set; }
 
-	/// <summary>
-	/// The sound played last, by any definition.
-	/// </summary>
-	public static SoundDefinition LastPlayed { get; private set; }
-
 	public AudioSource Play()
 	{
 		return Play(1f, false);
@@ -46,7 +41,6 @@ public class SoundDefinition : ScriptableObject
 			source.Play();
 		}
 		TimesPlayed++;
-		LastPlayed = this;
 		return source;
 	}
 

@@ -7,8 +7,6 @@ public class PlayerAvatarMapLocation : MonoBehaviour
 
 	public int PlayerLevelIndex { get; private set; }
 
-	public Vector3 PlayerPosition { get; private set; }
-
 	public void Initialize(MapAvatarController.IDataRetriever dataRetriever)
 	{
 		retriever = dataRetriever;
@@ -22,6 +20,5 @@ public class PlayerAvatarMapLocation : MonoBehaviour
 			return;
 		}
 		PlayerLevelIndex = retriever.GetFarthestUnlockedLevel;
-		PlayerPosition = retriever.GetDotPosition(PlayerLevelIndex);
 	}
 }

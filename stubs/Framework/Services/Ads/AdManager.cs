@@ -8,10 +8,6 @@ public class AdManager : AdManagerBase
 {
 	private const string PrefsTotalInterstitialsShown = "AdManagerTotalInterstitialsShown";
 
-	public bool IsInitialized { get; private set; }
-
-	public bool IsBannerRequested { get; private set; }
-
 	/// <summary>
 	/// True after a video was asked for at a level start (it loads at once).
 	/// </summary>
@@ -32,12 +28,10 @@ public class AdManager : AdManagerBase
 
 	public void InitializeIfEnabled()
 	{
-		IsInitialized = true;
 	}
 
 	public void RequestBannerAd()
 	{
-		IsBannerRequested = true;
 	}
 
 	/// <summary>
@@ -45,7 +39,6 @@ public class AdManager : AdManagerBase
 	/// </summary>
 	public void ShowBannerAd()
 	{
-		IsBannerShowing = false;
 	}
 
 	public IEnumerator ShowStartSessionInterstitial()

@@ -69,8 +69,6 @@ public class AdManagerBase
 	/// </summary>
 	public bool AdsHiddenForPurchase { get; private set; }
 
-	public bool IsBannerShowing { get; protected set; }
-
 	public void RegisterLocalBannerManager(ILocalBanner localBanner)
 	{
 	}
@@ -81,6 +79,5 @@ public class AdManagerBase
 	public void HandlePurchaseValidated()
 	{
 		AdsHiddenForPurchase = true;
-		IsBannerShowing = false;
 	}
 }

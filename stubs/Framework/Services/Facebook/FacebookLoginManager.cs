@@ -13,11 +13,6 @@ public class FacebookLoginManager
 		this.cloudClient = cloudClient;
 	}
 
-	/// <summary>
-	/// The error of the last attempt, or null.
-	/// </summary>
-	public object LastError { get; private set; }
-
 	public bool IsLoggedInAndUserRegistered
 	{
 		get { return facebookClient.IsSessionValid && cloudClient.HasValidUser; }
@@ -35,7 +30,6 @@ public class FacebookLoginManager
 		}
 		object error = null;
 		yield return facebookClient.LoginCr(err => error = err);
-		LastError = error;
 		if (error != null)
 		{
 			Debug.Log("Facebook stand-in: not logged in (" + error + ")");

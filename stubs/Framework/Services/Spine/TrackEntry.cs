@@ -7,7 +7,6 @@ namespace Spine
 
 		public TrackEntry(int trackIndex, Animation animation, bool loop, float delay)
 		{
-			TrackIndex = trackIndex;
 			this.animation = animation;
 			Loop = loop;
 			Delay = delay;
@@ -17,8 +16,6 @@ namespace Spine
 		{
 			get { return animation; }
 		}
-
-		public int TrackIndex { get; private set; }
 
 		public bool Loop { get; set; }
 

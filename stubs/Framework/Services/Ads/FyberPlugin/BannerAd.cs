@@ -9,8 +9,6 @@ namespace FyberPlugin
 		{
 		}
 
-		public bool IsDestroyed { get; private set; }
-
 		public BannerAd WithBannerAdCallback(BannerAdCallback callback)
 		{
 			bannerCallback = callback;
@@ -30,7 +28,6 @@ namespace FyberPlugin
 
 		public void Destroy()
 		{
-			IsDestroyed = true;
 		}
 	}
 }
