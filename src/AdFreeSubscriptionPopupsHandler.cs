@@ -9,12 +9,10 @@ using VelviNia.Foundation;
 public class AdFreeSubscriptionPopupsHandler : MapPopupManager.IMapPopup
 {
     private readonly AdFreePeriodEndManager adFreePeriodEndManager;
-    private readonly AdManagerBase adManagerBase;
 
     public AdFreeSubscriptionPopupsHandler(AdFreePeriodEndManager adFreePeriodEndManager, AdManagerBase adManagerBase)
     {
         this.adFreePeriodEndManager = adFreePeriodEndManager;
-        this.adManagerBase = adManagerBase;
         MapPopupManager.Instance.RegisterPopupObject(this);
     }
 

@@ -10,8 +10,6 @@ using UnityEngine;
 /// </summary>
 public class ConveyorModule
 {
-	private float cellSize;
-	private GameBoard board;
 	private List<JumperMonsterPiece> spiders;
 	private List<Coffee> coffees;
 	private List<DestroyerMonster> golems;
@@ -19,8 +17,6 @@ public class ConveyorModule
 
 	public void LevelBegin(float cellSize, GameBoard board, List<Hex> boardCells, List<JumperMonsterPiece> spiders, List<Coffee> coffees, List<DestroyerMonster> golems)
 	{
-		this.cellSize = cellSize;
-		this.board = board;
 		this.spiders = spiders;
 		this.coffees = coffees;
 		this.golems = golems;

@@ -4,18 +4,15 @@ using System.Reflection;
 namespace Synetro
 {
 	/// <summary>
-	/// Reads the player's VIP state from the game's VIP manager (its UserIsVip()) and the
-	/// portraits from the game server client.
+	/// Reads the player's VIP state from the game's VIP manager (its UserIsVip()); portraits are
+	/// the default ones.
 	/// </summary>
 	public class MapAvatarDataProvider
 	{
-		protected readonly CloudClient cloudClient;
-
 		protected readonly object vipManager;
 
 		public MapAvatarDataProvider(CloudClient cloudClient, object vipManager)
 		{
-			this.cloudClient = cloudClient;
 			this.vipManager = vipManager;
 		}
 

@@ -15,11 +15,6 @@ public class FacebookClient
 
 	public event Action FacebookLogout;
 
-	/// <summary>
-	/// How many times a login was tried (each one failed).
-	/// </summary>
-	public int LoginAttempts { get; private set; }
-
 	public bool IsSessionValid
 	{
 		get { return false; }
@@ -31,7 +26,6 @@ public class FacebookClient
 	/// </summary>
 	public IEnumerator LoginCr(Action<object> callback)
 	{
-		LoginAttempts++;
 		yield return null;
 		Debug.Log("Facebook stand-in: login failed (no network)");
 		if (callback != null)

@@ -10,16 +10,10 @@ public class FacebookPortraitWithProgress : MonoBehaviour
 	public Transform progress;
 
 	/// <summary>
-	/// The Facebook id whose picture was asked for.
-	/// </summary>
-	public string FacebookId { get; private set; }
-
-	/// <summary>
 	/// Asks for a user's picture; with no session none loads and the callback gets false.
 	/// </summary>
 	public void Load(FacebookClient facebookClient, string facebookId, Action<bool> callback)
 	{
-		FacebookId = facebookId;
 		if (progress != null)
 		{
 			progress.gameObject.SetActive(false);
