@@ -1,5 +1,3 @@
-using System.Collections.Generic;
-
 /// <summary>
 /// The Google Play games client. Google Play sign-in is not available here, so the player is never
 /// signed in: scores and achievements are not sent, and the leaderboard and achievement screens do
@@ -7,8 +5,6 @@ using System.Collections.Generic;
 /// </summary>
 public class GooglePlayGameServicesClient : GameServiceClientBase
 {
-    private readonly HashSet<string> unlockedAchievements = new HashSet<string>();
-
     /// <summary>
     /// Not signed in, so the score is not sent.
     /// </summary>
@@ -18,15 +14,14 @@ public class GooglePlayGameServicesClient : GameServiceClientBase
 
     public override void SubmitAchievement(string achievementID, float progressPercentage)
     {
-        if (IsLoggedIn() && progressPercentage >= 100f)
-        {
-            unlockedAchievements.Add(achievementID);
-        }
     }
 
+    /// <summary>
+    /// Not signed in, so no achievement was ever unlocked.
+    /// </summary>
     public override bool ContainsAchievement(string achievementID)
     {
-        return unlockedAchievements.Contains(achievementID);
+        return false;
     }
 
     public override bool IsLoggedIn()
