@@ -3,10 +3,6 @@ namespace com.adjust.sdk
 {
 	public class AdjustAttribution
 	{
-		public string trackerName;
 		public string network;
-		public string campaign;
-		public string adgroup;
-		public string creative;
 	}
 }

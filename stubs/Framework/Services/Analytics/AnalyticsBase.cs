@@ -9,7 +9,7 @@ public class AnalyticsBase
 		CloudClient = cloudClient;
 		AdjustSettings = adjustSettings;
 		AppId = appId;
-		AdjustAttribution = new com.adjust.sdk.AdjustAttribution { trackerName = "Organic", network = "Organic" };
+		AdjustAttribution = new com.adjust.sdk.AdjustAttribution { network = "Organic" };
 		SynetroAnalytics.Instance.Clear();
 		SynetroAnalytics.Instance.ConfigurationUpdated(config);
 	}

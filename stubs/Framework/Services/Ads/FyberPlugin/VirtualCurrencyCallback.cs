@@ -1,10 +1,7 @@
-// Stand-in for the Fyber ads SDK (FyberPlugin): the answer to a virtual-currency request.
+// Stand-in for the Fyber ads SDK (FyberPlugin): the answer to a virtual-currency request (only the request error ever comes).
 namespace FyberPlugin
 {
 	public interface VirtualCurrencyCallback : Callback
 	{
-		void OnError(VirtualCurrencyErrorResponse response);
-
-		void OnSuccess(VirtualCurrencyResponse response);
 	}
 }
