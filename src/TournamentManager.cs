@@ -15,13 +15,10 @@ public class TournamentManager
 {
 	private readonly TournamentCloudManager tournamentCloudManager;
 
-	/// <summary>
-	/// Without a game event manager the registered one is used.
-	/// </summary>
-	public TournamentManager(TournamentCloudManager tournamentCloudManager, GameEventManager gameEventManager = null)
+	public TournamentManager(TournamentCloudManager tournamentCloudManager)
 	{
 		this.tournamentCloudManager = tournamentCloudManager;
-		(gameEventManager ?? ManagerRepository.Get<GameEventManager>()).OnGameEvent += HandleGameEvent;
+		ManagerRepository.Get<GameEventManager>().OnGameEvent += HandleGameEvent;
 	}
 
 	/// <summary>
@@ -246,19 +243,6 @@ public class TournamentManager
 		}
 		State.Lives = lives - 1;
 		Save();
-	}
-
-	/// <summary>
-	/// Seconds until the next life comes back, 0 when the lives are full.
-	/// </summary>
-	public int GetSecondsToNextLife()
-	{
-		if (GetNumberOfLives() >= Config.LifeRegenerationMaxCount)
-		{
-			return 0;
-		}
-		TimeSpan elapsed = DateTime.UtcNow - new DateTime(State.LifeRegenerationStartTicks, DateTimeKind.Utc);
-		return Mathf.Max(0, Config.LifeRegenerationTimeInSeconds - (int)elapsed.TotalSeconds);
 	}
 
 	private void RegenerateLives()
