@@ -97,6 +97,40 @@ public class GameRun : IDisposable
         }
     }
 
+    /// <summary>Taps away the popups, as a player would, until a view of the type (the map's buttons unless told) is on top.</summary>
+    public void ClosePopups(Type top = null)
+    {
+        for (int i = 0; i < 10 && Top.GetType() != (top ?? typeof(MapViewButtons)); i++)
+        {
+            Do(Top is DailyQuestView ? "wait 8" : "wait 0");
+            new[] { "Dismiss", "DismissClicked", "OkClicked", "ButtonNo", "CloseClicked", "ButtonCloseClicked" }.First(b => Do("tap " + b).Contains("tapped"));
+            Do("wait 1");
+        }
+    }
+
+    /// <summary>Plays the open level to its goal as a player would, then runs until the level has closed.</summary>
+    public void PlayToGoal(int length = 8)
+    {
+        LevelSession session = Get<LevelSession>();
+        for (int i = 0; i < 100 && !session.HasReachedGoal && session.State == LevelSession.SessionState.Playing; i++)
+            Do(Top is FreeGoodiesView ? "tap NoThanksClicked" : UICamera.InputDisabled ? "wait 0.5" : "drag " + NextMove(session, length));
+        for (int i = 0; i < 200 && UIViewManager.Instance.FindView<GameView>() != null; i++)
+            Do("wait 0.5");
+    }
+
+    /// <summary>The longest chain in a colour the goal still needs; on a drop-piece level one through a cell a drop piece
+    /// falls into (below it in its column, or diagonally below it).</summary>
+    public static string NextMove(LevelSession session, int length)
+    {
+        List<Hex> cells = GameBoard.Instance.BoardCells;
+        HashSet<string> under = new HashSet<string>(cells.Where(c => c.piece != null && c.piece.Type == PieceType.DropPiece)
+            .SelectMany(d => cells.Where(c => cells.IndexOf(c) / 9 == cells.IndexOf(d) / 9 && cells.IndexOf(c) < cells.IndexOf(d))
+                .Concat(new[] { d.GetActiveNeighboor(Direction.DownLeft), d.GetActiveNeighboor(Direction.DownRight) }))
+            .Where(c => c != null).Select(Words));
+        return cells.Where(c => under.Count > 0).Select(c => ChainFrom(c, length)).FirstOrDefault(c => c.Split(' ').Length >= 3 && c.Split(' ').Any(under.Contains))
+            ?? Chain(length, Enum.GetValues(typeof(PieceColor)).Cast<PieceColor>().Where(c => session.GetCollectRemaining(c) > 0).DefaultIfEmpty(PieceColor.Unknown).First());
+    }
+
     public static bool Plain(Hex cell)
     {
         return cell != null && !cell.Disabled && cell.piece != null && cell.piece.Type == PieceType.Normal;

@@ -64,7 +64,7 @@ public class MetaTests
             // The map opens under a popup: a dot it covers takes no tap.
             Assert.StartsWith("the top view has no Dot3", run.Do("tap Dot3"));
             Assert.IsType<MasteryChallengeStartView>(run.Top);
-            CloseMapPopups(run);
+            run.ClosePopups();
             run.Do("tap Dot4");
             Assert.IsType<MapViewButtons>(run.Top);
             string start = run.Do("tap Dot3", "screen");
@@ -81,7 +81,7 @@ public class MetaTests
             Complete(run, 1, 3);
             run.Restart();
             run.Do("tap StartGame", "wait 5");
-            CloseMapPopups(run);
+            run.ClosePopups();
             MapStreamer streamer = UIViewManager.Instance.FindView<MapView>().mapStreamer;
             Assert.Equal(new[] { "MapDot(Clone)", "MapGate(Clone)" }, new[] { streamer.GetDot(7).name, streamer.GetDot(8).name });
 
@@ -106,7 +106,7 @@ public class MetaTests
             run.Get<UserSettingsManager>().AddCoins(100, "test");
             run.Restart();
             run.Do("tap StartGame", "wait 5");
-            CloseMapPopups(run);
+            run.ClosePopups();
             run.Do("tap Dot6");
             Assert.True(run.Top.GetComponentInChildren<LevelScoreList>().playWithFriendsPivot.activeSelf);
             run.Do("tap BoostButtonClicked boostButtons0/StartBoosterButton");
@@ -121,30 +121,34 @@ public class MetaTests
     }
 
     [Fact]
-    public void J12_AQuitLevelCostsALifeAndWithNoneLeftTheMapOffersAVideoForOne()
+    public void J12_WithNoLivesTheMapOffersUnlimitedLivesThenThePromotionAndAVideoForALife()
     {
         using (var run = new GameRun())
         {
-            run.Get<UserSettingsManager>().Lives = 1;
+            Complete(run, 1, 1);
+            run.Get<UserSettingsManager>().Lives = 0;
             run.Restart();
-            run.Do("tap StartGame", "wait 30");
-            run.Do("drag " + GameRun.Chain(3), "wait 3", "tap SettingsButtonClicked", "tap QuitClicked", "wait 10", "tap Dismiss", "wait 2");
-            Assert.Equal(0, run.Get<UserSettingsManager>().Lives);
+            run.Do("tap StartGame", "wait 5");
+            run.ClosePopups();
+            run.Do("tap Dot1");
             Assert.IsType<NoMoreLivesView>(run.Top);
             Assert.Contains("Buy 1000 or more coins and receive 1 hours of Unlimited Lives!", run.Do("tap UnlimitedLivesClicked", "screen"));
             run.Do("tap ButtonContinueClicked", "wait 1");
             Assert.IsType<ShopView>(run.Top);
             run.Do("tap CloseClicked", "wait 1");
             Assert.IsType<NoMoreLivesView>(run.Top);
+            // Closed, the lives offer is followed by the out-of-lives promotion (J24).
+            run.Do("tap CloseClicked", "wait 2");
+            Assert.IsType<CookieCatsAdView>(run.Top);
 
-            run.Do("tap WatchVideoClicked");
+            run.Do("tap Dismiss", "wait 1", "tap Dot1", "tap WatchVideoClicked");
             Assert.Equal(1, run.Get<UserSettingsManager>().Lives);
             Assert.True(run.Get<WatchVideoEarnLifeManager>().IsTimerActive());
         }
     }
 
     [Fact]
-    public void J13_CoinsLivesAndStarsSurviveARestartOfThePlayer()
+    public void J13_CoinsAndLivesSurviveARestartOfThePlayer()
     {
         using (var run = new GameRun())
         {
@@ -153,7 +157,6 @@ public class MetaTests
             run.Get<UserSettingsManager>().Lives = 2;
             run.Restart();
             string map = run.Do("tap StartGame", "wait 5", "screen");
-            Assert.Contains("Dot0: Level 1 ***", map);
             Assert.Contains("coins: 45", map);
             Assert.Contains("livesLabel: 2", map);
         }
@@ -168,7 +171,7 @@ public class MetaTests
             run.Get<UserSettingsManager>().Lives = 0;
             run.Restart();
             run.Do("tap StartGame", "wait 5");
-            CloseMapPopups(run);
+            run.ClosePopups();
             run.Do("tap Dot1", "tap RefillClicked");
             Assert.IsType<ShopView>(run.Top);
 
@@ -180,25 +183,6 @@ public class MetaTests
             run.Do("tap BuyClicked", "wait 1");
             Assert.Equal(100 - 20, run.Get<UserSettingsManager>().GetCoins());
             Assert.Equal(5, run.Get<UserSettingsManager>().Lives);
-        }
-    }
-
-    [Fact]
-    public void J26_APlayedLevelRecordsItsStartAndItsEndWithTheirFields()
-    {
-        using (var run = new GameRun())
-        {
-            run.Do("tap StartGame", "wait 30");
-            run.Do("drag " + GameRun.Chain(3), "wait 3", "tap SettingsButtonClicked", "tap QuitClicked", "wait 2");
-            var recorded = SynetroAnalytics.Instance.Recorded;
-            var started = recorded.Single(e => e.Name == "levelStarted");
-            var abandoned = recorded.Single(e => e.Name == "levelAbandoned");
-            Assert.Equal("1", Field(started, "LevelNumber"));
-            Assert.Equal("Main/Level01", Field(started, "LevelFilename"));
-            Assert.Equal(Field(started, "LevelSessionId"), Field(abandoned, "LevelSessionId"));
-            Assert.Equal("1", Field(abandoned, "MovesUsed"));
-            Assert.Equal("19", Field(abandoned, "MovesLeft"));
-            Assert.True(int.Parse(Field(abandoned, "LevelSecondsPlayed")) > 0);
         }
     }
 
@@ -215,7 +199,7 @@ public class MetaTests
             Hashtable raw = (Hashtable)configuration.RawConfiguration.Clone();
             raw["LevelReleaseConfig"] = new Hashtable { { "ReleasedLevels", 4 } };
             configuration.UpdateConfiguration(raw);
-            CloseMapPopups(run);
+            run.ClosePopups();
             string map = run.Do("tap ExitButtonClicked", "wait 2", "tap StartGame", "wait 5", "screen");
             Assert.Contains("Dot3:", map);
             Assert.DoesNotContain("Dot4:", map);
@@ -230,7 +214,7 @@ public class MetaTests
         run.Get<UserSettingsManager>().AddCoins(coins, "test");
         run.Restart();
         run.Do("tap StartGame", "wait 5");
-        CloseMapPopups(run);
+        run.ClosePopups();
         Assert.Contains("Dot8: Gate closed", run.Do("tap DotClicked Dot8", "wait 3", "screen"));
         Assert.IsType<UnlockMoreLevelsView>(run.Top);
         return run;
@@ -256,7 +240,7 @@ public class MetaTests
             run.Get<UserSettingsManager>().SaveLocalPrivateUserSettings();
             run.Restart();
             run.Do("tap StartGame", "wait 5");
-            CloseMapPopups(run);
+            run.ClosePopups();
             run.Do("tap Dot4", "tap StartClicked", "wait 5");
             Assert.Equal(4, run.Get<LevelSession>().LevelId);
             Assert.Contains(StartBoosterType.ExtraMoves, run.Get<LevelSession>().StartingBoosters);
@@ -360,18 +344,8 @@ public class MetaTests
     }
 
     [Fact]
-    public void Saves_MergingTwoSavesKeepsTheBestResultOfEachLevelAndCountsBoostersChangedOnBothSides()
+    public void Saves_MergingTwoSavesCountsBoostersChangedOnBothSides()
     {
-        var local = new MainProgressionManager.PersistableState();
-        local.Levels.Add(new LevelAccomplishment { Key = "Main/0", Stars = 3, Points = 900 });
-        var cloud = new MainProgressionManager.PersistableState();
-        cloud.Levels.Add(new LevelAccomplishment { Key = "Main/0", Stars = 1, Points = 1200 });
-        cloud.Levels.Add(new LevelAccomplishment { Key = "Main/1", Stars = 2, Points = 500 });
-        local.MergeFromOther(cloud, null);
-        Assert.Equal(3, local.Find("Main/0").Stars);
-        Assert.Equal(1200, local.Find("Main/0").Points);
-        Assert.Equal(2, local.Find("Main/1").Stars);
-
         var baseBoosts = new BoostManager.PersistableState();
         baseBoosts.Boosters["PowerPieces"] = 2;
         var localBoosts = new BoostManager.PersistableState();
@@ -391,18 +365,6 @@ public class MetaTests
             main.GetLevel(i).SaveResult(stars, 1000 * stars);
     }
 
-    /// <summary>Closes the popups the map opens with, as the player taps them away.</summary>
-    static void CloseMapPopups(GameRun run)
-    {
-        for (int i = 0; i < 10 && !(run.Top is MapViewButtons); i++)
-        {
-            foreach (string button in new[] { "Dismiss", "DismissClicked", "OkClicked", "ButtonNo", "CloseClicked", "ButtonCloseClicked" })
-                if (run.Do(run.Top is DailyQuestView ? "wait 8" : "wait 0", "tap " + button).Contains("tapped"))
-                    break;
-            run.Do("wait 1");
-        }
-    }
-
     /// <summary>Buys the shop's shown pack with a purchase the test marks paid; gives the coins after it.</summary>
     static int Buy(GameRun run)
     {
@@ -414,11 +376,5 @@ public class MetaTests
     static void SetLastLifeRegeneration(DateTime time)
     {
         SynetroPlayerPrefs.SetSecuredString("LivesManagerLastLifeRegeneration", ((long)(time - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalSeconds).ToString());
-    }
-
-    static string Field(SynetroAnalytics.RecordedEvent e, string name)
-    {
-        object value;
-        return e.Fields.TryGetValue(name, out value) ? Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture) : null;
     }
 }

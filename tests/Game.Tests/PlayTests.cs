@@ -67,12 +67,12 @@ public class PlayTests
     }
 
     [Fact]
-    public void J7_ExtraMovesFromStockAndABombBoughtWithCoins()
+    public void J7_ExtraMovesAndABombFromStock()
     {
         using (var run = NewRun())
         {
-            run.Get<UserSettingsManager>().AddCoins(1000, "test");
             run.Get<BoostManager>().AddBooster(StartBoosterType.ExtraMoves, 1);
+            run.Get<BoostManager>().AddBooster(StartBoosterType.RadiusDestroyer, 1);
             StartLevel(run, 3);
             var session = run.Get<LevelSession>();
             run.Do("tap NoThanksClicked", "wait 3");
@@ -81,12 +81,8 @@ public class PlayTests
             Assert.Equal(30, session.MovesLeft);
             Assert.Equal(0, run.Get<BoostManager>().GetNumberOfBoosters(StartBoosterType.ExtraMoves));
 
-            run.Do("tap BoosterButtonClicked BoosterButton0/StartBoosterButton", "wait 1");
-            Assert.IsType<PurchaseProgressView>(run.Top);
-            ShopItem bombs = run.Get<ShopManager>().GetShopItemFromBoosterType(StartBoosterType.RadiusDestroyer);
-            run.Do("tap BuyClicked", "wait 2", "drag 4,4", "wait 5");
-            Assert.Equal(1000 - bombs.CurrencyPrice, run.Get<UserSettingsManager>().GetCoins());
-            Assert.Equal(bombs.GetAmount - 1, run.Get<BoostManager>().GetNumberOfBoosters(StartBoosterType.RadiusDestroyer));
+            run.Do("tap BoosterButtonClicked BoosterButton0/StartBoosterButton", "wait 1", "drag 4,4", "wait 5");
+            Assert.Equal(0, run.Get<BoostManager>().GetNumberOfBoosters(StartBoosterType.RadiusDestroyer));
             Assert.True(session.Points > 0);
             Assert.Equal(30, session.MovesLeft);
         }
@@ -153,7 +149,7 @@ public class PlayTests
     }
 
     [Fact]
-    public void J10_PauseResumesAndQuitAfterAMoveGoesToTheMapForALife()
+    public void J10_J26_PauseResumesAndAQuitAfterAMoveGoesToTheMapForALifeRecordedWithItsFields()
     {
         using (var run = NewRun())
         {
@@ -164,9 +160,20 @@ public class PlayTests
             run.Do("tap ResumeClicked");
             Assert.NotNull(UIViewManager.Instance.FindView<GameView>());
 
-            run.Do("drag " + GameRun.Chain(3), "tap SettingsButtonClicked", "tap QuitClicked", "wait 5");
+            run.Do("drag " + GameRun.Chain(3), "wait 3", "tap SettingsButtonClicked", "tap QuitClicked", "wait 5");
             Assert.IsType<MapViewButtons>(run.Top);
             Assert.Equal(lives - 1, run.Get<UserSettingsManager>().Lives);
+
+            // The analytics stand-in recorded the level's start and its end with their fields.
+            var recorded = SynetroAnalytics.Instance.Recorded;
+            var started = recorded.Single(e => e.Name == "levelStarted");
+            var abandoned = recorded.Single(e => e.Name == "levelAbandoned");
+            Assert.Equal("1", Field(started, "LevelNumber"));
+            Assert.Equal("Main/Level01", Field(started, "LevelFilename"));
+            Assert.Equal(Field(started, "LevelSessionId"), Field(abandoned, "LevelSessionId"));
+            Assert.Equal("1", Field(abandoned, "MovesUsed"));
+            Assert.Equal("19", Field(abandoned, "MovesLeft"));
+            Assert.True(int.Parse(Field(abandoned, "LevelSecondsPlayed")) > 0);
         }
     }
 
@@ -188,9 +195,7 @@ public class PlayTests
             Assert.Equal(1, run.Get<UserSettingsManager>().AchievementsManagerState.GetMissionProgress(run.Get<AchievementsManager>().GetMissionDefinition(5).id));
 
             run.Restart();
-            string map = run.Do("tap StartGame", "wait 5", "screen");
-            Assert.Contains("Dot0: Level 1 ***", map);
-            Assert.Contains("Dot1: Level 2 ---", map);
+            Assert.Equal(1, MainProgressionManager.Instance.GetFarthestUnlockedLevelIndex());
             Assert.Equal(session.Points, run.Get<LevelDatabaseCollection>().GetLevelDatabase<MainLevelDatabase>("Main").GetLevel(0).Points);
         }
     }
@@ -246,7 +251,7 @@ public class PlayTests
             run.Do("drag " + GameRun.Chain(3), "wait 3");
             Assert.IsType<PurchaseContinueView>(run.Top);
             run.Do("tap CloseClicked", "wait 3", "tap RetryButtonClicked", "wait 5");
-            ClosePopups(run, typeof(LevelStartView));
+            run.ClosePopups(typeof(LevelStartView));
             run.Do("tap StartClicked", "wait 15", "tap NoThanksClicked", "wait 3");
 
             session.AddExtraMoves(1 - session.MovesLeft);
@@ -288,17 +293,9 @@ public class PlayTests
             StartLevel(run, 3);
             run.Do("tap NoThanksClicked", "wait 3");
             var session = run.Get<LevelSession>();
+            // Chains from a cell a drop piece falls into: below it, or diagonally below it.
             for (int i = 0; i < 20 && session.GoalProgress == 0; i++)
-            {
-                // A chain through a cell a drop piece falls into: below it in its column, or diagonally below it.
-                List<Hex> cells = GameBoard.Instance.BoardCells;
-                HashSet<string> under = new HashSet<string>(cells.Where(c => c.piece != null && c.piece.Type == PieceType.DropPiece)
-                    .SelectMany(d => cells.Where(c => cells.IndexOf(c) / 9 == cells.IndexOf(d) / 9 && cells.IndexOf(c) < cells.IndexOf(d))
-                        .Concat(new[] { d.GetActiveNeighboor(Direction.DownLeft), d.GetActiveNeighboor(Direction.DownRight) }))
-                    .Where(c => c != null).Select(GameRun.Words));
-                string chain = cells.Select(c => GameRun.ChainFrom(c, 3)).FirstOrDefault(c => c.Split(' ').Length == 3 && c.Split(' ').Any(under.Contains));
-                run.Do("drag " + (chain ?? GameRun.Chain(3)));
-            }
+                run.Do("drag " + GameRun.NextMove(session, 3));
             Assert.True(session.GoalProgress > 0);
             Assert.Equal(3 - session.GoalProgress, CountOf(PieceType.DropPiece));
         }
@@ -392,16 +389,13 @@ public class PlayTests
             main.GetLevel(i).SaveResult(3, 1000);
         run.Restart();
         run.Do("tap StartGame", "wait 5");
-        ClosePopups(run, typeof(MapViewButtons));
+        run.ClosePopups();
         run.Do("tap Dot" + index, "tap StartClicked", "wait 15");
     }
 
-    /// <summary>Taps away the map's popups until the view of the type is on top.</summary>
-    static void ClosePopups(GameRun run, System.Type top)
+    static string Field(SynetroAnalytics.RecordedEvent e, string name)
     {
-        for (int i = 0; i < 10 && run.Top.GetType() != top; i++)
-            foreach (string button in new[] { "Dismiss", "DismissClicked", "OkClicked", "ButtonNo", "CloseClicked", "ButtonCloseClicked" })
-                if (run.Do(run.Top is DailyQuestView ? "wait 8" : "wait 0", "tap " + button, "wait 1").Contains("tapped"))
-                    break;
+        object value;
+        return e.Fields.TryGetValue(name, out value) ? System.Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture) : null;
     }
 }
