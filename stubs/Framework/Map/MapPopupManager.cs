@@ -48,11 +48,6 @@ public class MapPopupManager
 	/// </summary>
 	public PopupResult popupResult;
 
-	/// <summary>
-	/// The class names of the popups that ran in the last Run, in order.
-	/// </summary>
-	public List<string> LastShownPopups { get; private set; } = new List<string>();
-
 	public bool IsRunning { get; private set; }
 
 	public void RegisterPopupObject(IMapPopup popup)
@@ -80,7 +75,6 @@ public class MapPopupManager
 	{
 		IsRunning = true;
 		popupResult = new PopupResult();
-		LastShownPopups = new List<string>();
 		PopupConfig config = (provider != null ? provider.PopupConfig : null) ?? new PopupConfig();
 
 		if (provider != null)
@@ -107,7 +101,6 @@ public class MapPopupManager
 			}
 			shownThisRun++;
 			shownThisSession++;
-			LastShownPopups.Add(popup.GetType().Name);
 			foreach (IEnumerator routine in flow.Popups)
 			{
 				yield return routine;
