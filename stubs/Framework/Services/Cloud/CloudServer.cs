@@ -19,7 +19,7 @@ using System.IO;
 ///   challenge/submit      userEntry (progress), any other keys      → submitted (true), userEntry; every submission is kept (ChallengeSubmissions)
 ///   challenge/reseat      userEntry (optional progress)             → userEntry
 ///   challenge/getOtherPlayers {}                                    → entries [], users [] (no other players)
-///   features/get          targeting (not used to choose)            → upcoming (the features put in <see cref="UpcomingFeatures"/>), time (server seconds since 1970)
+///   features/get          targeting (not used to choose)            → upcoming [] (no features of the server's own), time (server seconds since 1970)
 /// An unknown method answers an error.
 /// A server outlives the game: what it keeps is read from server.json in the data folder (beside the
 /// save) when it starts and written there after each request; its times are UTC text, so a
@@ -36,7 +36,6 @@ public class CloudServer
 
 	public CloudServer()
 	{
-		UpcomingFeatures = new ArrayList();
 		Load();
 	}
 
@@ -71,12 +70,6 @@ public class CloudServer
 	{
 		get { return ConfiguredMinutes("ChallengeConfig", TimeSpan.FromDays(7)); }
 	}
-
-	/// <summary>
-	/// Feature schedules the server announces (Hashtables as the features response reads them);
-	/// empty unless a test puts some in.
-	/// </summary>
-	public ArrayList UpcomingFeatures { get; private set; }
 
 	// tournament
 	int tournamentCounter;
@@ -145,7 +138,7 @@ public class CloudServer
 			break;
 		case "features/get":
 			answer = new Hashtable();
-			answer["upcoming"] = UpcomingFeatures;
+			answer["upcoming"] = new ArrayList();
 			answer["time"] = (double)Seconds(DateTime.UtcNow);
 			break;
 		default:
