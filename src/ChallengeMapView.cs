@@ -129,7 +129,29 @@ public class ChallengeMapView : MapViewBase
 
 	protected override LevelProxy FarthestUnlockedLevel
 	{
-		get { return Database.ChallengeLevels.GetLevel(ChallengeManagerBase.Instance.HighestLevelUnlocked); }
+		get { return Database.ChallengeLevels.GetLevel(FarthestUnlockedDot); }
+	}
+
+	/// <summary>
+	/// The dot after the one of the farthest completed level (chests are dots too), the dot a won level's map walks
+	/// to; the first dot before any level is completed.
+	/// </summary>
+	static int FarthestUnlockedDot
+	{
+		get
+		{
+			int completed = ChallengeManagerBase.Instance.PublicState.UserEntry.HighestLevelCompleted;
+			int last = Database.ChallengeLevels.NumberOfAvailableLevels - 1;
+			for (int dot = 0; dot < last; dot++)
+			{
+				GateMetaData gate = Database.ChallengeLevels.GetLevel(dot).LevelMetaData as GateMetaData;
+				if (gate != null && gate.gateIndex == completed)
+				{
+					return dot + 1;
+				}
+			}
+			return completed < 0 ? 0 : Mathf.Max(0, last);
+		}
 	}
 
 	/// <summary>
@@ -168,7 +190,7 @@ public class ChallengeMapView : MapViewBase
 
 		public int GetFarthestUnlockedLevel
 		{
-			get { return ChallengeManagerBase.Instance.HighestLevelUnlocked; }
+			get { return FarthestUnlockedDot; }
 		}
 
 		public bool CanShowOtherAvatars

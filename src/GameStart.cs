@@ -67,6 +67,7 @@ public class GameStart : MonoBehaviour
 		ManagerRepository.Set(mapStreamerCollection);
 		mapStreamerCollection.Register((MapIdentifier)"Challenge", new MapSettings { mapBuilder = Resources.Load<MapBuilderChallenge>("Maps/MapBuilderChallenge") });
 		mapStreamerCollection.Register((MapIdentifier)"Main", new MapSettings { mapBuilder = Resources.Load<MapBuilder>("Maps/MapBuilder") });
+		mapStreamerCollection.Register((MapIdentifier)"MasteryChallenge", new MapSettings { mapBuilder = Resources.Load<MapBuilderMasteryChallenge>("Maps/MapBuilderMasteryChallenge") });
 
 		// A fresh popup registry, so a start never keeps the popups of an earlier one.
 		var mapPopupManager = new MapPopupManager();
@@ -110,12 +111,14 @@ public class GameStart : MonoBehaviour
 		// Map popups: these register themselves with the map popup manager as they are created.
 		var dailyQuestManager = new DailyQuestManager(configurationManager, currencySystemManager, badgeManager, celebrationManager, gameEventManager, levelDatabaseCollection, userSettingsManager);
 		ManagerRepository.Set(dailyQuestManager);
-		ManagerRepository.Set(new AdFreePeriodEndManager(userSettingsManager, configurationManager, inAppPurchaseManager, featureManager, adManager, shopManager, adManager));
+		var adFreePeriodEndManager = new AdFreePeriodEndManager(userSettingsManager, configurationManager, inAppPurchaseManager, featureManager, adManager, shopManager, adManager);
+		ManagerRepository.Set(adFreePeriodEndManager);
+		// The ads library asks the game whether ads are off (a no-ads trial or subscription, a paying player) each time one would show.
+		adManager.AdsDisabled = () => adFreePeriodEndManager.IsAdControlSystemInitialized() && adFreePeriodEndManager.IsAdsDisabled;
 		ManagerRepository.Set(new CrossPromotionManager(configurationManager, adManager, new AssetBundleManager(), UIViewManager.Instance));
 		MasteryChallengeManager.CreateInstance(featureManager, new Synetro.MasteryChallengeManagerProvider(mapPopupManager, configurationManager));
 		new MasteryChallengeStartPopup();
 		new MasteryChallengeEndPopup();
-		mapStreamerCollection.Register((MapIdentifier)"MasteryChallenge", new MapSettings { mapBuilder = Resources.Load<MapBuilderMasteryChallenge>("Maps/MapBuilderMasteryChallenge") });
 		// ... and these do not.
 		mapPopupManager.RegisterPopupObject(new DailyQuestUnlockedSessionStartPopup(dailyQuestManager));
 		mapPopupManager.RegisterPopupObject(new VipReminderPopup(levelDatabaseCollection));
@@ -134,11 +137,6 @@ public class GameStart : MonoBehaviour
 
 		// A VIP's bonus of the day, given once per day at the start.
 		vipManager.ClaimDayBonus();
-		// A no-ads trial or subscription still running keeps the ads hidden from the start.
-		if (ManagerRepository.Get<AdFreePeriodEndManager>().IsAdsDisabled)
-		{
-			adManager.HandlePurchaseValidated();
-		}
 		userSettingsManager.SyncUserSettings();
 		GameSessionManager.Instance.StartNewSession();
 

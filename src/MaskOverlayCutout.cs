@@ -9,19 +9,15 @@ public class MaskOverlayCutout
 
 	public Vector2 Size { get; private set; }
 
-	public bool IsOval { get; private set; }
-
 	public void SetRectFromGameobject(GameObject target, Vector2 size)
 	{
 		Target = target;
 		Size = size;
-		IsOval = false;
 	}
 
 	public void SetOvalFromGameObject(GameObject target, Vector2 size)
 	{
 		Target = target;
 		Size = size;
-		IsOval = true;
 	}
 }

@@ -14,11 +14,8 @@ public class SocialChallengeManager : ChallengeManagerBase, MapPopupManager.IMap
 
 	private bool offerShown;
 
-	/// <summary>
-	/// Without arguments the registered cloud client and configuration manager are used.
-	/// </summary>
-	public SocialChallengeManager(CloudClient cloudClient = null, ConfigurationManager configurationManager = null)
-		: base(FEATURE_TYPE, cloudClient ?? ManagerRepository.Get<CloudClient>(), configurationManager ?? ManagerRepository.Get<ConfigurationManager>())
+	public SocialChallengeManager(CloudClient cloudClient, ConfigurationManager configurationManager)
+		: base(FEATURE_TYPE, cloudClient, configurationManager)
 	{
 		MapPopupManager.Instance.RegisterPopupObject(this);
 	}

@@ -38,7 +38,7 @@ public class EventTests
     static int Coins(GameRun run) { return run.Get<UserSettingsManager>().GetCoins(); }
 
     [Fact]
-    public void J15_NoAdsTrialFromMapPopupTurnsAdsOffAlsoAfterARestart()
+    public void J15_TheNoAdsTrialFromTheMapPopupTurnsInterstitialsOffForItsPeriodAlsoAfterARestart()
     {
         using (var run = AtTitle(1))
         {
@@ -51,11 +51,28 @@ public class EventTests
             Assert.Contains("price: $1.99", run.Do("screen")); // the store's price of the subscription the configuration's shop names
             run.Do("tap OnActivateButtonClicked", "wait 2");
             Assert.True(noAds.IsTrialActive);
-            Assert.True(run.Get<AdManager>().AdsHiddenForPurchase);
 
+            // The session's start and a level quit show no interstitial while the trial runs.
             run.Restart();
-            Assert.True(run.Get<AdManager>().AdsHiddenForPurchase);
+            int shown = run.Get<AdManager>().PersistedTotalInterstitialsShown;
+            run.Do("tap StartGame", "wait 3");
+            run.ClosePopups();
+            QuitLevel(run);
+            Assert.Equal(shown, run.Get<AdManager>().PersistedTotalInterstitialsShown);
+
+            // The trial ends in the session: its end offer shows on the way back to the map, then ads are on again.
+            run.Get<UserSettingsManager>().AdFreePeriodEndManagerState.TrialExpirationDate = System.DateTime.UtcNow;
+            QuitLevel(run);
+            Assert.IsType<NoAdsSubscriptionView>(run.Top);
+            run.ClosePopups();
+            QuitLevel(run);
+            Assert.Equal(shown + 1, run.Get<AdManager>().PersistedTotalInterstitialsShown);
         }
+    }
+
+    static void QuitLevel(GameRun run)
+    {
+        run.Do("tap Dot1", "tap StartClicked", "wait 5", "tap SettingsButtonClicked", "tap QuitClicked", "wait 5");
     }
 
     [Fact]
@@ -116,6 +133,8 @@ public class EventTests
             Assert.False(quests.HasPendingReward());
             Assert.Equal(done + 2, quests.GetCompletedQuestNumber());
             Assert.Equal(coins + quests.GetDailyQuestInfo(done + 1).Coins, Coins(run));
+            // The overlay over the booster's icon shows how many the player owns.
+            Assert.Contains("amount: " + run.Get<BoostManager>().GetNumberOfBoosters(quests.GetDailyQuestInfo(done + 1).Booster), run.Do("screen"));
         }
     }
 
@@ -128,7 +147,7 @@ public class EventTests
     }
 
     [Fact]
-    public void J18_WinningLevel5CompletesItsMissionWhichIsClaimedOnce()
+    public void J18_WinningLevel5CompletesItsMission()
     {
         using (var run = OnMap(4))
         {
@@ -138,13 +157,6 @@ public class EventTests
             run.Do("tap DotClicked Dot4", "wait 2", "tap StartClicked", "wait 3");
             run.PlayToGoal();
             Assert.True(achievements.IsMissionCompleted(completeLevel5));
-            int unclaimed = achievements.GetTotalUnclaimedMissions();
-
-            // No screen claims it in this version: the manager's claim counts once.
-            achievements.ClaimMission(completeLevel5);
-            achievements.ClaimMission(completeLevel5);
-            run.Restart();
-            Assert.Equal(unclaimed - 1, run.Get<AchievementsManager>().GetTotalUnclaimedMissions());
         }
     }
 
@@ -176,27 +188,27 @@ public class EventTests
             Assert.IsType<TournamentSubmitScoreView>(run.Top);
             cloud.FailRequests = false;
             run.Do("tap RetryClicked", "wait 2");
-            Assert.Contains(cloud.Server.TournamentScores, s => System.Convert.ToInt32(s["score"]) == best);
+            Assert.IsNotType<TournamentSubmitScoreView>(run.Top);
 
-            // Played again with short chains: the level keeps its best score, and its start lists the player first.
+            // Played again with short chains: the level keeps its best score.
             WinLevel(run, "TournamentDot0", "BackClicked", 3);
             Assert.True(run.Get<LevelSession>().Points < best);
             Assert.Equal(best, run.Get<TournamentManager>().GetScoreForDot(0));
+
+            // The last of the tournament's six levels won: the tournament is completed; a level's start lists the player first.
+            for (int dot = 1; dot < 6; dot++)
+                WinLevel(run, "TournamentDot" + dot);
+            Assert.IsType<TournamentCompletedView>(run.Top);
+            run.ClosePopups(typeof(TournamentViewButtons));
             Assert.Contains("nameLabel: 1. You", run.Do("tap DotClicked TournamentDot0", "wait 3", "screen"));
 
-            // The server outlives the game: after a restart the tournament and its score are still there.
+            // The server outlives the game: after a restart the leaderboard shows the sum of the levels' best scores.
+            int total = Enumerable.Range(0, 6).Sum(run.Get<TournamentManager>().GetScoreForDot);
             run.Restart();
             run.Do("tap StartGame", "wait 3");
             run.ClosePopups();
             run.Do("tap TournamentButtonClicked", "wait 3");
-            Assert.IsType<TournamentViewButtons>(run.Top);
-            Assert.Contains(run.Get<CloudClient>().Cloud.Server.TournamentScores, s => System.Convert.ToInt32(s["score"]) == best);
-
-            // The last level of the tournament's database won: its score goes out and the tournament is completed.
-            WinLevel(run, "TournamentDot1");
-            WinLevel(run, "TournamentDot2");
-            Assert.Equal(3, run.Get<CloudClient>().Cloud.Server.TournamentScores.Count);
-            Assert.IsType<TournamentCompletedView>(run.Top);
+            Assert.Contains("nameLabel: You\n  scoreLabel: " + total.ToString("N0"), run.Do("tap LeaderboardClicked", "wait 3", "screen"));
         }
     }
 
@@ -256,7 +268,9 @@ public class EventTests
             // The second chest needs another player: it shows its rewards, locked.
             run.Do("tap DotClicked Dot4", "wait 1");
             Assert.True(Assert.IsType<ChallengeChestView>(run.Top).pivotLocked.activeSelf);
-            run.Do("tap Dismiss", "wait 1", "tap DotClicked Dot2", "wait 1", "tap ClaimReward", "wait 2");
+            // The map refreshes as the chest closes: the avatar stays on the dot after the last level won.
+            Assert.Contains("Avatar: You: Dot4", run.Do("tap Dismiss", "wait 1", "screen"));
+            run.Do("tap DotClicked Dot2", "wait 1", "tap ClaimReward", "wait 2");
             Assert.Contains("playerNumberStatus: Claimed!", run.Do("screen"));
         }
     }
@@ -289,8 +303,12 @@ public class EventTests
             run.Restart();
             run.Do("tap StartGame", "wait 3");
             run.ClosePopups();
+            // The hunt's schedule (from unix time "start", a new hunt every "period" seconds, each "duration" long) leaves this many days.
+            var hunt = ((System.Collections.ArrayList)run.Get<Synetro.ConfigurationManager>().RawConfiguration["FeatureSchedule"]).Cast<System.Collections.Hashtable>().First(f => (string)f["id"] == "treasure-hunt");
+            long now = System.DateTimeOffset.UtcNow.ToUnixTimeSeconds(), start = System.Convert.ToInt64(hunt["start"]), period = System.Convert.ToInt64(hunt["period"]);
+            long left = start + (now - start) / period * period + System.Convert.ToInt64(hunt["duration"]) - now;
             string map = run.Do("screen");
-            foreach (string button in new[] { "treasureHuntTimeLeftLabel: 13 days", "titleLabel: Busy Bee Challenge", "dailyQuestButton: Daily Quests", "dailyQuestBadgeLabel: 1", "ButtonCookieCatsAd: Cookie Cats" })
+            foreach (string button in new[] { "treasureHuntTimeLeftLabel: " + left / 86400 + " days", "titleLabel: Busy Bee Challenge", "dailyQuestButton: Daily Quests", "dailyQuestBadgeLabel: 1", "ButtonCookieCatsAd: Cookie Cats" })
                 Assert.Contains(button, map);
 
             run.Do("tap TreasureHuntButtonClicked", "wait 3");

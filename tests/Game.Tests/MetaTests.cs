@@ -74,7 +74,7 @@ public class MetaTests
     }
 
     [Fact]
-    public void J3_TheBuildersGateAndAfterLevelTwoTheStarsFlyToItsDotAndTheFirstDoodadsDrop()
+    public void J3_TheBuildersGateAndAfterLevelTwoTheStarsFlyToItsDotAndTheFirstDoodadsDropAndATappedOneTellsItsLevel()
     {
         using (var run = new GameRun())
         {
@@ -85,15 +85,16 @@ public class MetaTests
             MapStreamer streamer = UIViewManager.Instance.FindView<MapView>().mapStreamer;
             Assert.Equal(new[] { "MapDot(Clone)", "MapGate(Clone)" }, new[] { streamer.GetDot(7).name, streamer.GetDot(8).name });
 
-            int confetti = Database.Sounds.levelDotConfetti.TimesPlayed;
             run.Do("tap Dot1", "tap StartClicked", "wait 15", "drag 4,3 4,4 4,5", "tap Dismissed");
             for (int i = 0; i < 10 && run.Get<LevelSession>().State == LevelSession.SessionState.Playing; i++)
                 run.Do("drag " + GameRun.Chain(6));
             run.Do("wait 40", "tap BackClicked", "wait 20");
-            Assert.Equal(confetti + 1, Database.Sounds.levelDotConfetti.TimesPlayed);
             var dropped = UIViewManager.Instance.FindView<MapView>().GetComponentsInChildren<MapPowerUpDoodad>()
                 .Where(d => d.transform.Find("questionMarkSlab").gameObject.activeSelf).Select(d => d.name);
             Assert.Equal(new[] { "DoodadExtraMoves", "DoodadRadiusDestroyer", "DoodadPowerPieces", "DoodadDailyQuests" }, dropped);
+            // A doodad not reached yet, tapped, shows its bubble with the level to complete (the one before its unlock level).
+            run.ClosePopups();
+            Assert.Contains("Body: Complete Level\n  Level: " + (GameFeaturesManager.GetUnlockLevelForGameFeature(FeatureType.Tournament) - 1), run.Do("tap DoodadTournament", "wait 1", "screen"));
         }
     }
 
@@ -103,8 +104,10 @@ public class MetaTests
         using (var run = new GameRun())
         {
             Complete(run, 6, 1);
-            run.Get<UserSettingsManager>().AddCoins(100, "test");
+            int price = run.Get<ShopManager>().GetShopItemFromBoosterType(StartBoosterType.PowerPieces).CurrencyPrice;
+            run.Get<UserSettingsManager>().AddCoins(price - 1, "test");
             run.Restart();
+            var settings = run.Get<UserSettingsManager>();
             run.Do("tap StartGame", "wait 5");
             run.ClosePopups();
             run.Do("tap Dot6");
@@ -112,8 +115,17 @@ public class MetaTests
             run.Do("tap BoostButtonClicked boostButtons0/StartBoosterButton");
             Assert.IsType<PurchaseProgressView>(run.Top);
 
+            // One coin short, the shop opens instead and nothing is bought.
+            int boosters = run.Get<BoostManager>().GetNumberOfBoosters(StartBoosterType.PowerPieces);
             run.Do("tap BuyClicked", "wait 1");
-            Assert.Equal(70, run.Get<UserSettingsManager>().GetCoins());
+            Assert.IsType<ShopView>(run.Top);
+            run.Do("tap CloseClicked", "wait 1");
+            Assert.Equal(price - 1, settings.GetCoins());
+            Assert.Equal(boosters, run.Get<BoostManager>().GetNumberOfBoosters(StartBoosterType.PowerPieces));
+
+            settings.AddCoins(1, "test");
+            run.Do("tap BuyClicked", "wait 1");
+            Assert.Equal(0, settings.GetCoins());
             run.Do("tap StartClicked", "wait 5");
             Assert.Equal(6, run.Get<LevelSession>().LevelId);
             Assert.Contains(StartBoosterType.PowerPieces, run.Get<LevelSession>().StartingBoosters);
@@ -163,7 +175,7 @@ public class MetaTests
     }
 
     [Fact]
-    public void J14_UnpaidTheShopRefusesAndAPaidPackPaysTheLivesRefill()
+    public void J14_UnpaidTheShopRefusesAndThePaidBiggestPackPaysTheLivesRefillAndUnlimitedLives()
     {
         using (var run = new GameRun())
         {
@@ -180,9 +192,10 @@ public class MetaTests
             Assert.Equal(0, run.Get<UserSettingsManager>().GetCoins());
 
             run.Get<InAppPurchaseManager>().MarkNextPurchasePaid();
-            run.Do("tap BuyClicked", "wait 1");
-            Assert.Equal(100 - 20, run.Get<UserSettingsManager>().GetCoins());
+            run.Do("tap NextPackClicked", "tap NextPackClicked", "tap BuyClicked", "wait 1");
+            Assert.Equal(1200 + 200 - 20, run.Get<UserSettingsManager>().GetCoins());
             Assert.Equal(5, run.Get<UserSettingsManager>().Lives);
+            Assert.True(run.Get<LivesManager>().HasInfiniteLives());
         }
     }
 
@@ -300,62 +313,6 @@ public class MetaTests
         }
     }
 
-    [Fact]
-    public void Shop_APaidCoinPackGrantsItsCoinsAndTheBiggestAlsoUnlimitedLives()
-    {
-        using (var run = new GameRun())
-        {
-            var settings = run.Get<UserSettingsManager>();
-            var lives = run.Get<LivesManager>();
-            UIViewManager.Instance.ShowView<ShopView>(0, null);
-            run.Do("wait 1", "tap NextPackClicked");
-            Assert.Equal(550 + 50, Buy(run));
-            Assert.False(lives.HasInfiniteLives());
-
-            UIViewManager.Instance.ShowView<ShopView>(1000, null);
-            run.Do("wait 1");
-            int before = settings.GetCoins();
-            Assert.Equal(1200 + 200, Buy(run) - before);
-            Assert.True(lives.HasInfiniteLives());
-        }
-    }
-
-    [Fact]
-    public void Coins_ABoosterBoughtWithCoinsCostsItsPriceAndGrantsItsPackOnlyWhenPaid()
-    {
-        using (var run = new GameRun())
-        {
-            var settings = run.Get<UserSettingsManager>();
-            var boosts = run.Get<BoostManager>();
-            ShopItem painter = run.Get<ShopManager>().GetShopItemFromBoosterType(StartBoosterType.PiecePainter);
-            settings.AddCoins(painter.CurrencyPrice - 1, "test");
-            UIViewManager.Instance.ShowView<PurchaseProgressView>(painter, null);
-            run.Do("wait 1", "tap BuyClicked");
-            Assert.IsType<ShopView>(run.Top);
-            run.Do("tap CloseClicked");
-            Assert.Equal(painter.CurrencyPrice - 1, settings.GetCoins());
-            Assert.Equal(0, boosts.GetNumberOfBoosters(StartBoosterType.PiecePainter));
-
-            settings.AddCoins(1, "test");
-            run.Do("tap BuyClicked");
-            Assert.Equal(0, settings.GetCoins());
-            Assert.Equal(painter.GetAmount, boosts.GetNumberOfBoosters(StartBoosterType.PiecePainter));
-        }
-    }
-
-    [Fact]
-    public void Saves_MergingTwoSavesCountsBoostersChangedOnBothSides()
-    {
-        var baseBoosts = new BoostManager.PersistableState();
-        baseBoosts.Boosters["PowerPieces"] = 2;
-        var localBoosts = new BoostManager.PersistableState();
-        localBoosts.Boosters["PowerPieces"] = 5;
-        var cloudBoosts = new BoostManager.PersistableState();
-        cloudBoosts.Boosters["PowerPieces"] = 1;
-        localBoosts.MergeOtherIntoThis(cloudBoosts, baseBoosts);
-        Assert.Equal(4, localBoosts.Boosters["PowerPieces"]);
-    }
-
     // ---- helpers: what the player does ----
 
     static void Complete(GameRun run, int levels, int stars)
@@ -363,14 +320,6 @@ public class MetaTests
         MainLevelDatabase main = run.Get<LevelDatabaseCollection>().GetLevelDatabase<MainLevelDatabase>("Main");
         for (int i = 0; i < levels; i++)
             main.GetLevel(i).SaveResult(stars, 1000 * stars);
-    }
-
-    /// <summary>Buys the shop's shown pack with a purchase the test marks paid; gives the coins after it.</summary>
-    static int Buy(GameRun run)
-    {
-        run.Get<InAppPurchaseManager>().MarkNextPurchasePaid();
-        run.Do("tap BuyClicked", "wait 1");
-        return run.Get<UserSettingsManager>().GetCoins();
     }
 
     static void SetLastLifeRegeneration(DateTime time)

@@ -51,23 +51,7 @@ public class PlayTests
     }
 
     [Fact]
-    public void Crash_ABoosterUsedInALevelCutShortComesBackWithAMessageOnTheMap()
-    {
-        using (var run = NewRun())
-        {
-            run.Get<BoostManager>().AddBooster(StartBoosterType.ExtraMoves, 1);
-            StartLevel(run, 3);
-            run.Do("tap NoThanksClicked", "wait 3", "tap BoosterButtonClicked BoosterButton1/StartBoosterButton", "wait 1", "drag 4,4", "wait 8");
-            Assert.Equal(0, run.Get<BoostManager>().GetNumberOfBoosters(StartBoosterType.ExtraMoves));
-
-            run.Restart();
-            Assert.Contains("Whoops!", run.Do("tap StartGame", "wait 5", "screen"));
-            Assert.Equal(1, run.Get<BoostManager>().GetNumberOfBoosters(StartBoosterType.ExtraMoves));
-        }
-    }
-
-    [Fact]
-    public void J7_ExtraMovesAndABombFromStock()
+    public void J7_ExtraMovesAndABombFromStockComeBackWithAMessageWhenTheLevelIsCutShort()
     {
         using (var run = NewRun())
         {
@@ -85,6 +69,12 @@ public class PlayTests
             Assert.Equal(0, run.Get<BoostManager>().GetNumberOfBoosters(StartBoosterType.RadiusDestroyer));
             Assert.True(session.Points > 0);
             Assert.Equal(30, session.MovesLeft);
+
+            // The level is cut short (the program stops): the boosters used in it come back with a message on the map.
+            run.Restart();
+            Assert.Contains("Whoops!", run.Do("tap StartGame", "wait 5", "screen"));
+            Assert.Equal(1, run.Get<BoostManager>().GetNumberOfBoosters(StartBoosterType.ExtraMoves));
+            Assert.Equal(1, run.Get<BoostManager>().GetNumberOfBoosters(StartBoosterType.RadiusDestroyer));
         }
     }
 

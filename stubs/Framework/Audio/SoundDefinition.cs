@@ -11,11 +11,6 @@ public class SoundDefinition : ScriptableObject
 
 	private AudioSource source;
 
-	/// <summary>
-	/// How many times this sound has been played.
-	/// </summary>
-	public int TimesPlayed { get; private set; }
-
 	public AudioSource Play()
 	{
 		return Play(1f, false);
@@ -40,7 +35,6 @@ public class SoundDefinition : ScriptableObject
 		{
 			source.Play();
 		}
-		TimesPlayed++;
 		return source;
 	}
 

@@ -1,24 +1,13 @@
-// Replacement for the maker's map library: the marker that tells where on the map the player's avatar stands.
+// Replacement for the maker's map library: the marker that points the player at the avatar's place off screen; nothing is drawn, so it has no state (the avatar's place is kept by MapAvatarController).
 using UnityEngine;
 
 public class PlayerAvatarMapLocation : MonoBehaviour
 {
-	MapAvatarController.IDataRetriever retriever;
-
-	public int PlayerLevelIndex { get; private set; }
-
 	public void Initialize(MapAvatarController.IDataRetriever dataRetriever)
 	{
-		retriever = dataRetriever;
-		UpdatePlayerAvatar();
 	}
 
 	public void UpdatePlayerAvatar()
 	{
-		if (retriever == null)
-		{
-			return;
-		}
-		PlayerLevelIndex = retriever.GetFarthestUnlockedLevel;
 	}
 }

@@ -11,6 +11,7 @@ using UnityEngine;
 public class UIButton : UIElement
 {
     GameObject receiverObject;
+    [SerializeField]
     string method = "";
 
     public GameObject receiver

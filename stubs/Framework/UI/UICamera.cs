@@ -2,10 +2,12 @@
 using UnityEngine;
 
 /// <summary>
-/// Holds the current touch and the last object hit. DisableInput/EnableInput are counted: input
-/// stays off while any lock taken is not given back (a lock given back twice frees no other). Stand-in helpers Press, Drag and Release let the player or a test touch an object:
-/// they set currentTouch and lastHit and send OnPress(bool) / OnDrag(Vector2 delta) to the object's
-/// components, as the toolkit's camera does; they do nothing while input is disabled.
+/// Holds the current touch and the last object hit. DisableInput/EnableInput are counted: each
+/// DisableInput takes a lock and each EnableInput gives one back (never below none), and input
+/// stays off while any lock is held. Stand-in helpers Press, Drag and Release let the player or a
+/// test touch an object: they set currentTouch and lastHit and send OnPress(bool) / OnDrag(Vector2
+/// delta) to the object's components, as the toolkit's camera does; they do nothing while input is
+/// disabled.
 /// </summary>
 public class UICamera : MonoBehaviour
 {

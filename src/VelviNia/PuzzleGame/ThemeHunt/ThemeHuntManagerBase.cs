@@ -20,12 +20,9 @@ namespace VelviNia.PuzzleGame.ThemeHunt
 	{
 		public const string FEATURE_TYPE = "ThemeHunt";
 
-		/// <summary>
-		/// Without a game event manager the registered one is used.
-		/// </summary>
-		public ThemeHuntManagerBase(GameEventManager gameEventManager = null) : base(FEATURE_TYPE)
+		public ThemeHuntManagerBase(GameEventManager gameEventManager) : base(FEATURE_TYPE)
 		{
-			(gameEventManager ?? ManagerRepository.Get<GameEventManager>()).OnGameEvent += OnGameEvent;
+			gameEventManager.OnGameEvent += OnGameEvent;
 			MapPopupManager.Instance.RegisterPopupObject(this);
 		}
 

@@ -14,11 +14,6 @@ public class AdManager : AdManagerBase
 	public bool IsFreeBoostVideoLoaded { get; private set; }
 
 	/// <summary>
-	/// How many rewarded videos were "watched" this session.
-	/// </summary>
-	public int RewardedVideosWatched { get; private set; }
-
-	/// <summary>
 	/// Interstitials ever shown to this player (kept in the prefs).
 	/// </summary>
 	public int PersistedTotalInterstitialsShown
@@ -56,12 +51,12 @@ public class AdManager : AdManagerBase
 	}
 
 	/// <summary>
-	/// Unless a purchase hides the ads, the interstitial is "shown": nothing is drawn, it is printed
+	/// Unless the game says ads are off, the interstitial is "shown": nothing is drawn, it is printed
 	/// and added to the total shown, as the ads library counts it.
 	/// </summary>
 	private IEnumerator ShowInterstitial(string placement)
 	{
-		if (!AdsHiddenForPurchase)
+		if (!AreAdsDisabled)
 		{
 			SynetroPlayerPrefs.SetInt(PrefsTotalInterstitialsShown, PersistedTotalInterstitialsShown + 1);
 			Debug.Log("Ads stand-in: " + placement + " interstitial shown (" + PersistedTotalInterstitialsShown + " in all)");
@@ -89,7 +84,7 @@ public class AdManager : AdManagerBase
 	public bool IsFreeBoostVideoEnabledForLevel()
 	{
 		AdConfig config = ActiveConfiguration;
-		if (!config.FreeBoostVideoEnabled || AdsHiddenForPurchase || !IsFreeBoostVideoLoaded)
+		if (!config.FreeBoostVideoEnabled || AreAdsDisabled || !IsFreeBoostVideoLoaded)
 		{
 			return false;
 		}
@@ -104,7 +99,6 @@ public class AdManager : AdManagerBase
 	public IEnumerator ShowRewardedVideo(Action<bool> videoCompleted)
 	{
 		yield return null;
-		RewardedVideosWatched++;
 		IsFreeBoostVideoLoaded = false;
 		Debug.Log("Ads stand-in: rewarded video watched to its end");
 		if (videoCompleted != null)

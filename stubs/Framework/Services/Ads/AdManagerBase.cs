@@ -1,4 +1,5 @@
 // Stand-in for the maker's ad manager base (AdManagerBase): ad settings from the configuration's "AdConfig" section, banners and interstitials that never show.
+using System;
 
 public class AdManagerBase
 {
@@ -65,19 +66,27 @@ public class AdManagerBase
 	}
 
 	/// <summary>
-	/// True once a purchase was validated: the player pays, so ads are hidden.
+	/// The game's answer whether ads are off now (a no-ads trial or subscription runs, or the player pays),
+	/// handed in where the game starts. Without one, ads show.
 	/// </summary>
-	public bool AdsHiddenForPurchase { get; private set; }
+	public Func<bool> AdsDisabled { get; set; }
+
+	/// <summary>
+	/// Asked each time an ad would show.
+	/// </summary>
+	public bool AreAdsDisabled
+	{
+		get { return AdsDisabled != null && AdsDisabled(); }
+	}
 
 	public void RegisterLocalBannerManager(ILocalBanner localBanner)
 	{
 	}
 
 	/// <summary>
-	/// A purchase went through: the ads on screen are taken away.
+	/// A purchase went through: the ads on screen are taken away; none is ever on screen here.
 	/// </summary>
 	public void HandlePurchaseValidated()
 	{
-		AdsHiddenForPurchase = true;
 	}
 }

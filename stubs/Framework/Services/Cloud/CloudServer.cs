@@ -97,14 +97,6 @@ public class CloudServer
 		get { return challengeSubmissions; }
 	}
 
-	/// <summary>
-	/// The tournament scores kept (copies of what was submitted, best per board).
-	/// </summary>
-	public List<Hashtable> TournamentScores
-	{
-		get { return tournamentScores; }
-	}
-
 	public Hashtable Handle(string method, Hashtable args, out object error)
 	{
 		error = null;

@@ -20,11 +20,6 @@ namespace Spine
 
 		public AnimationStateData Data { get; private set; }
 
-		/// <summary>
-		/// Every animation set or queued, in order, as "track:name" (what a test can read back).
-		/// </summary>
-		public List<string> History { get; } = new List<string>();
-
 		public TrackEntry GetCurrent(int trackIndex)
 		{
 			TrackEntry entry;
@@ -39,7 +34,6 @@ namespace Spine
 			TrackEntry entry = new TrackEntry(trackIndex, Data.skeletonData.FindAnimation(animationName), loop, 0f);
 			current[trackIndex] = entry;
 			Queue(trackIndex).Clear();
-			History.Add(trackIndex + ":" + animationName);
 			return entry;
 		}
 
@@ -61,7 +55,6 @@ namespace Spine
 			}
 			TrackEntry entry = new TrackEntry(trackIndex, Data.skeletonData.FindAnimation(animationName), loop, delay);
 			queue.Add(entry);
-			History.Add(trackIndex + ":" + animationName);
 			return entry;
 		}
 
