@@ -1,4 +1,4 @@
-// Replacement for the maker's map library: the marker that points the player at the avatar's place off screen; nothing is drawn, so it has no state (the avatar's place is kept by MapAvatarController).
+// Replacement for the maker's map library: the marker of the player's place on the map; nothing is drawn, so it keeps nothing (the avatar's place is kept by MapAvatarController).
 using UnityEngine;
 
 public class PlayerAvatarMapLocation : MonoBehaviour
