@@ -204,6 +204,11 @@ public class AchievementsManager
             // Single-event types replace progress with the event value. A smaller later value
             // lowers it: with threshold 5, events 3 then 2 leave progress at 2.
             case MissionDefinition.ThresholdType.ValueInSingleEventExact:
+                // A value past the threshold misses the exact mark and leaves progress as it was.
+                if (e.value > definition.objectiveThreshold)
+                {
+                    return;
+                }
                 currentProgress = e.value;
                 break;
             case MissionDefinition.ThresholdType.ValueInSingleEvent:

@@ -55,8 +55,8 @@ public class BeamSpammer : MonoBehaviour
                 }
             }
 
-            // When the loop stopped at the tenth try, no beam is spawned this round.
-            if (i == 10)
+            // When no try found a fitting particle, no beam is spawned this round.
+            if (particlePosition.x < -100f || particlePosition.x > 200f || particlePosition.y < -300 || particlePosition.y > 400f || particleLifetime < 4f)
                 continue;
 
             GameObject tmp = Instantiate(beam);

@@ -37,7 +37,8 @@ public class BoosterShow : MonoBehaviour
         // not destroyed along with it.
         booster.visualPivot.SetParent(booster.transform, true);
         booster.transform.parent = gameView.transform;
-        src = visualPivot.position;
+        // Update adds the depth offset to the pivot, so the slide starts from the animated position.
+        src = animatedPosition;
         endPos = new Vector3(0, gameView.GetElementSize().y * -0.5f - 500, 0);
         yield return FiberAnimation.Animate(0.5f, Database.Curves.easeInOut, t =>
         {

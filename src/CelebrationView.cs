@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Foundation = VelviNia.Foundation;
 
@@ -210,6 +211,7 @@ public class CelebrationView : UIView
 				if (rewards.ContainsKey("Coins") || rewards.ContainsKey("Coin"))
 				{
 					PrepareBackgroundItem("CoinStack", true, false);
+					willGiveCoins = true;
 					rewardSequence.Add(AnimateCoins(5));
 				}
 				break;
@@ -272,7 +274,8 @@ public class CelebrationView : UIView
 		float currentZ = -3f;
 		int currentIndex = 0;
 		int totalAmountOfRewards = 0;
-		int totalRewardTypes = rewards.Count;
+		// Above the limit only rewards other than "Coins" that have a prefab get an object.
+		int totalRewardTypes = rewards.Count(r => r.Key != "Coins" && GetIconicPrefab(Foundation.ManagerRepository.Get<CelebrationManager>().GetNameFromReward(r.Key)) != null);
 		int itemsToAmountSplitMinLimit = 7;
 		bool isAboveLimit = false;
 
@@ -402,7 +405,7 @@ public class CelebrationView : UIView
 
 	System.Collections.IEnumerator SlidePanelOutOfView()
 	{
-		yield return FiberAnimation.MoveLocalTransform(panel, panel.position, panel.position + Vector3.up * -1000f, Database.Curves.viewSlideOut, .5f);
+		yield return FiberAnimation.MoveLocalTransform(panel, panel.localPosition, panel.localPosition + Vector3.up * -1000f, Database.Curves.viewSlideOut, .5f);
 		panel.gameObject.SetActive(false);
 	}
 
@@ -428,7 +431,7 @@ public class CelebrationView : UIView
 
 		foreach (CelebrationItem item in rewardItems)
 		{
-			enumerators.Add(AnimateReward( item, waitTime, multiplier));
+			enumerators.Add(AnimateReward( item, waitTime, travelMultipliers[item.name]));
 		}
 		return enumerators;
 	}
@@ -511,6 +514,8 @@ public class CelebrationView : UIView
 				defferedList.Add(FiberAnimation.ScaleTransform(objPivot, objPivot.localScale, Vector3.zero, null, 0.2f));
 			}
 
+			// The last flights carry what is left, so no more than the amount is taken.
+			amountStep = Mathf.Min(amountStep, item.Amount);
 			item.Amount -= amountStep;
 			rewards[item.RewardName] -= amountStep;
 

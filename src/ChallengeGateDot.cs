@@ -69,9 +69,8 @@ public class ChallengeGateDot : ChallengeLevelDot
         int requiredPlayers = ChallengeManagerBase.Instance.GetRequiredPlayersForChestRank(Rank);
         // Player has not yet completed level, and is thus not included here.
         List<string> otherPlayers = ChallengeManagerBase.Instance.GetOtherPlayersAtOrAfterLevel(requiredPlayers, followsAfterLevel);
-        // Here the player counts only when the highest completed level is exactly DotId - 1,
-        // rather than by IsUnlocked.
-        int playersToShow = ChallengeManagerBase.Instance.PublicState.UserEntry.HighestLevelCompleted == DotId - 1 ? otherPlayers.Count + 1 : otherPlayers.Count;
+        // Once unlocked, the local player counts, as in UpdateUI.
+        int playersToShow = IsUnlocked ? otherPlayers.Count + 1 : otherPlayers.Count;
         return playersToShow >= requiredPlayers;
     }
 

@@ -37,7 +37,7 @@ public class ColorDestroyer : Piece, IFlyIn
     public override IEnumerator AnimateRemoval()
     {
         // Pushes the graphic towards the camera so it draws above other pieces while it grows.
-        gfxPivot.localScale += Vector3.back * 5;
+        gfxPivot.localPosition += Vector3.back * 5;
         activated = true;
         randomAnimationFiber.Terminate();
         spine.PlayAnimation(1, "active", false);

@@ -19,8 +19,11 @@ public class ConnectBusyBeesMapAnimationEffects : MonoBehaviour
 
     private void OnDestroy()
     {
-        // If Start never ran, the skeleton field is null when this line runs.
-        skeletonAnimation.state.Event -= HandleAnimarionEvent;
+        // If Start never ran, nothing was subscribed.
+        if (skeletonAnimation != null)
+        {
+            skeletonAnimation.state.Event -= HandleAnimarionEvent;
+        }
     }
 
     private void HandleAnimarionEvent(Spine.AnimationState state, int trackIndex, Spine.Event animationEvent)

@@ -572,6 +572,8 @@ public abstract class CrossPromotionManagerBase : SingleInstance<CrossPromotionM
 	/// </summary>
 	private IEnumerator LoadAssetBundle(CrossPromotion promotion, bool keepInMemory)
 	{
+		// Verified again by this load; a failed one leaves it unverified.
+		promotion.isVerified = false;
 		using (downloader = AssetBundleTools.LoadFromCacheOrDownload(promotion.url, 0))
 		{
 			yield return downloader;

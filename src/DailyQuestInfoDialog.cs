@@ -88,6 +88,11 @@ public class DailyQuestInfoDialog : MonoBehaviour
             smallDialogIcon.SpriteName = "Ticket" + ticketRank;
             smallDialogItemAmount.text = "1";
         }
+        else
+        {
+            // Coins only: the icon goes back to coins after an earlier booster or ticket.
+            smallDialogIcon.SpriteName = "Coin";
+        }
         // Refit after the sprite swap so the new icon keeps its proportions.
         smallDialogIcon.CorrectAspect(AspectCorrection.Fit);
 

@@ -288,7 +288,7 @@ public class DailyQuestManager : MapPopupManager.IMapPopup
 		if (!MainLevelDatabaseUtility.IsLevelIdValid( levelIndex ))
 			return;
 
-		var mainLevelDatabase = levelDatabaseCollection.GetLevelDatabase<MainLevelDatabase>("Main");
+		var mainLevelDatabase = levelDatabaseCollection.GetLevelDatabase<MainLevelDatabase>("Daily");
 		if (mainLevelDatabase.GetLevel(levelIndex).LevelMetaData is GateMetaData)
 			return;
 

@@ -604,6 +604,7 @@ public class DailyQuestView : UIView
 
 		var starsToGive = 1;
 		if (starsToGive > 0 && showChestCelebration) {
+			currencyOverlay.PauseRefreshingCoins(false);
 			yield break;
 		}
 

@@ -87,12 +87,12 @@ public class GameBoardTutorial
 
 	/// <summary>
 	/// Rebuilds the finger path for the last applied step after the board changed. Does nothing
-	/// before the first step or while the player is pressing.
+	/// before the first step, after the last one or while the player is pressing.
 	/// </summary>
 	public void RefreshTutorialStep()
 	{
-		// no update required at first step
-		if (tutorialStepIndex == 0) {
+		// no update required at first step, nor once the last step is passed
+		if (tutorialStepIndex == 0 || currentTutorialStep == null) {
 			return;
 		}
 		

@@ -318,7 +318,7 @@ public class GameView : UIView
     private IEnumerator AnimateElementOut(Transform targetTransform, Vector3 distance)
     {
         yield return FiberAnimation.MoveLocalTransform(targetTransform,
-            targetTransform.position,
+            targetTransform.localPosition,
             targetTransform.localPosition + distance,
             Curves.easeInOutSoft, 0.4f);
     }

@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Collections.Generic;
 using Fibers;
 using VelviNia.Consent;
 using UnityEngine;
@@ -14,6 +15,8 @@ public class LevelFailElements : MonoBehaviour
     [SerializeField] private Transform cloudParticles3;
 
     private Fiber animFiber = new Fiber(FiberBucket.Manual);
+    /// <summary>Each cloud's resting position, taken the first time it animates in.</summary>
+    private readonly Dictionary<Transform, Vector3> restingPositions = new Dictionary<Transform, Vector3>();
 
     private void OnEnable()
     {
@@ -54,7 +57,11 @@ public class LevelFailElements : MonoBehaviour
 
     private IEnumerator AnimateCloudParticles(Transform clouds, float delay, float time)
     {
-        Vector3 originalPos = clouds.localPosition;
+        Vector3 originalPos;
+        if (!restingPositions.TryGetValue(clouds, out originalPos))
+        {
+            restingPositions[clouds] = originalPos = clouds.localPosition;
+        }
         // Clouds start Screen.height + 600 below their resting position, for example 1680 units on
         // a 1080-pixel screen. They stay hidden until their delay ends.
         Vector3 newPos = originalPos + Vector3.down * (Screen.height + 600);

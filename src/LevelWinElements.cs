@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Collections.Generic;
 using Fibers;
 using VelviNia.Consent;
 using UnityEngine;
@@ -10,6 +11,8 @@ public class LevelWinElements : MonoBehaviour
     [SerializeField] private Transform cloudParticles3;
 
     private Fiber animFiber = new Fiber(FiberBucket.Manual);
+    /// <summary>Each cloud's resting position, taken the first time it animates in.</summary>
+    private readonly Dictionary<Transform, Vector3> restingPositions = new Dictionary<Transform, Vector3>();
     
     private void OnEnable()
     {
@@ -53,8 +56,11 @@ public class LevelWinElements : MonoBehaviour
 
     private IEnumerator AnimateCloudParticlesIn(Transform clouds, float delay, float time, float heightOffset)
     {
-        Vector3 originalPos = clouds.localPosition;
-        // The resting position is whatever localPosition holds when the animation starts.
+        Vector3 originalPos;
+        if (!restingPositions.TryGetValue(clouds, out originalPos))
+        {
+            restingPositions[clouds] = originalPos = clouds.localPosition;
+        }
         Vector3 newPos = originalPos + Vector3.up * (Screen.height + heightOffset);
         clouds.localPosition = newPos;
         yield return FiberHelper.Wait(delay);

@@ -104,11 +104,11 @@ public class MapCars : MonoBehaviour
             currentCar = null;
         }
 
-        // After the first run this needs at least two cars, or the loop never exits.
+        // With a single car the same car drives again.
         do {
             currentCar = cars.GetRandom();
         }
-        while (currentCar == previousCar);
+        while (currentCar == previousCar && cars.Count > 1);
 
         var direction = carDirections.Find(c => c.car == currentCar);
         if (direction.AllowedDirections == CarAllowedDirections.Both) {

@@ -341,6 +341,7 @@ public class MapPowerUpDoodad : MonoBehaviour
         }
 
         this.questionMarkSlab.gameObject.SetActive(false);
+        this.objectsToReveal.ForEach(o => o.SetActive(true));
         if (objectPivot)
         {
             objectPivot.SetActive(true);

@@ -152,7 +152,7 @@ public class MasteryChallengeBusyBeeMapView : MapViewBase {
             levelProxy = levelProxy,
             levelIndex = levelProxy.Index,
             levelType = GameFlow.LevelType.MasteryChallenge,
-            titleText = L.Get("Level " + levelProxy.DisplayName)
+            titleText = string.Format(L.Get("Level {0}"), levelProxy.DisplayName)
         };
 
         GameFlow.StartNewGameFlow(levelFlowParameters);

@@ -357,9 +357,8 @@ public class MasteryChallengeManager
 
     public void LevelCompleted(LevelProxy levelProxy)
     {
-        // Overwrites progress with this index rather than taking the maximum, so replaying an
-        // earlier level lowers it.
-        provider.PersistableState.SetActiveFarthestProgressLevel(levelProxy.Index);
+        // Progress only grows, so replaying an earlier level keeps it.
+        provider.PersistableState.SetActiveFarthestProgressLevel(Math.Max(levelProxy.Index, GetFarthestCompletedLevel));
         Save();
     }
 
@@ -426,8 +425,9 @@ public class MasteryChallengeManager
 
         public int GetActiveFarthestProgressLevel()
         {
-            // Throws KeyNotFoundException if the current key was never initialised or merged in.
-            return Progress[ConstructProgressKey(MasteryChallengeManager.Instance.CurrentGoalType, MasteryChallengeManager.Instance.CurrentSetId)];
+            // A key never initialised or merged in reads as -1, no level completed yet.
+            int level;
+            return Progress.TryGetValue(ConstructProgressKey(MasteryChallengeManager.Instance.CurrentGoalType, MasteryChallengeManager.Instance.CurrentSetId), out level) ? level : -1;
         }
 
         public bool DataEquals(PersistableState other)

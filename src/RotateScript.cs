@@ -17,8 +17,9 @@ public class RotateScript : MonoBehaviour
     void Update()
     {
         float timeFactor = Time.deltaTime;
-        // Scaled by frame time, so the values are degrees per second. q is applied on the right,
-        // so it turns about the object's own axes.
+        // Scaled by frame time, so the values are degrees per second. In local space q is applied
+        // on the right, turning about the object's own axes; otherwise on the left, about the
+        // world axes.
         Quaternion q = Quaternion.Euler(xDegreesPerSecond * timeFactor, yDegreesPerSecond * timeFactor, zDegreesPerSecond * timeFactor);
 
         if (localSpace)
@@ -27,7 +28,7 @@ public class RotateScript : MonoBehaviour
         }
         else
         {
-            transform.rotation = transform.rotation * q;
+            transform.rotation = q * transform.rotation;
         }
     }
 }

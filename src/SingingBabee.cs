@@ -70,11 +70,12 @@ public class SingingBabee : MonoBehaviour
     {
         isPlaying = false;
         GetComponent<AudioSource>().Stop();
-        anim.state.SetAnimation(0, "sing", true);
-        // Both transforms return to unit scale. When squashAndStretch is set, orgScale is not
-        // reapplied until the next update.
+        anim.state.SetAnimation(0, "idle", true);
+        // The animated root returns to its original scale, upright; the object itself to unit
+        // scale when a squashAndStretch child is animated instead.
         transform.localScale = Vector3.one;
-        squashAndStretch.localScale = Vector3.one;
+        AnimatableRoot.localScale = Vector3.one * orgScale;
+        AnimatableRoot.localRotation = Quaternion.identity;
     }
 
     void Update()

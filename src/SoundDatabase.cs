@@ -237,10 +237,14 @@ public class SoundDatabase : ScriptableObject
 
         songs.AddRange(victoryMultiTracks); 
 
-        // When the pool holds more ids than there are tracks, it is thrown away and rebuilt in
-        // this call. For example, weights 2, 1 and 1 over three tracks give a fresh pool of four
-        // ids, which is more than three.
-        if (randVicSongs.Count > songs.Count)
+        // When the pool holds more ids than the tracks' weights add up to, it is thrown away and
+        // rebuilt in this call. For example, weights 2, 1 and 1 give a full pool of four ids.
+        int totalWeight = 0;
+        foreach (MultiTrack track in songs)
+        {
+            totalWeight += Mathf.CeilToInt(Mathf.Max(0, track.probability));
+        }
+        if (randVicSongs.Count > totalWeight)
         {
             randVicSongs.Clear();
         }

@@ -24,6 +24,7 @@ public class SpineLights : MonoBehaviour {
 	private void Go ()
 	{
 		sa = GetComponent<SkeletonAnimation> ();
+		slots.Clear ();
 		int cp = 1;
 		// A skeleton that is not loaded yet yields no slots, and the animation then loops over an
 		// empty list.
@@ -51,7 +52,7 @@ public class SpineLights : MonoBehaviour {
 	/// </summary>
 	void Update ()
 	{
-		// Go appends to slots on every run, so each mode change adds the same slots again.
+		// Go collects the slots anew on every run.
 		if (lastMode != mode) {
 			Go ();
 			lastMode = mode;

@@ -83,9 +83,9 @@ public class StartBoosterButton : MonoBehaviour
     public void HidePlusAndAmount(bool v)
     {
         this.hidePlusAndAmount = v;
-        this.plusPivot.SetActive(v);
-        this.amountPivot.SetActive(v);
         this.boostFinger.SetActive(v);
+        // The plus and amount pivots follow the flag as UpdateUI sets them.
+        UpdateUI();
     }
     
     public bool Unlocked { get; private set; }
@@ -122,9 +122,7 @@ public class StartBoosterButton : MonoBehaviour
                 var shouldWantAttention = boostManager.IsBoosterNeedingAttention(id);
                 if (shouldWantAttention)
                 {
-                    // Sets the field rather than the property, so the UI is refreshed only once at
-                    // the end of Initialize.
-                    selected = true;
+                    this.WantsAttention = true;
                 }
             }
         }

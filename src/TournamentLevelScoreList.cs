@@ -77,9 +77,9 @@ public class TournamentLevelScoreList : LevelScoreListBase
         }
         else
         {
-            this.loadingPivot.SetActive(true);
-            this.connectingErrorPivot.SetActive(false);
-            this.noScoresYet.SetActive(false);
+            // No scores came back: the connection error shows in UpdateScores.
+            this.loadingPivot.SetActive(false);
+            this.UpdateScores(scores);
         }
     }
 

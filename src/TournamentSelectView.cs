@@ -202,7 +202,7 @@ public class TournamentSelectView : UIView
 
                 // Counts down to TournamentUtcEndTime while joining is closed. A time already past
                 // is clamped to zero, so the label reads 00:00:00 instead of negative parts.
-                // Example: 1h 5m 9s left shows "01:05:09".
+                // Example: 1h 5m 9s left shows "01:05:09"; whole days count as hours.
                 var endTime = tournamentCloudManager.TournamentUtcEndTime;
                 var diff = endTime - DateTime.UtcNow;
                 if (diff.TotalMilliseconds < 0)
@@ -210,7 +210,7 @@ public class TournamentSelectView : UIView
                     diff = new TimeSpan();
                 }
 
-                var text = string.Format("{0:D2}:{1:D2}:{2:D2}", diff.Hours, diff.Minutes, diff.Seconds);
+                var text = string.Format("{0:D2}:{1:D2}:{2:D2}", (int)diff.TotalHours, diff.Minutes, diff.Seconds);
                 timerCountdown1.text = text;
                 timerCountdown2.text = text;
             }
@@ -252,6 +252,12 @@ public class TournamentSelectView : UIView
         if (this.rank != rank)
         {
             parentView.ChangeTournamentRank(rank, rankSwitchAnimationDuration);
+            // A tier picked in the grid slides the ticket panel over to it; the first pick at load
+            // is shown at once.
+            if (this.rank != TournamentRank.None)
+            {
+                animationFiber.Start(AnimateTicketPanel());
+            }
         }
 
         this.rank = rank;
@@ -387,15 +393,14 @@ public class TournamentSelectView : UIView
         {
             GameObject go =
                 UnityEngine.Object.Instantiate(prefab);
+            // Destroyed once the parallel 0.5 s move and scale finish, or when the join stops.
+            yield return new Fiber.OnExit(() => Destroy(go));
             go.SetLayerRecursively(gameObject.layer);
                 
             Database.Sounds.boosterReceived.Play();
             yield return FiberHelper.RunParallel(
                 FiberAnimation.MoveTransform(go.transform, sourcePos, destPos, ticketAnimationCurve, 0.5f),
                 FiberAnimation.ScaleTransform(go.transform, scaleSource, scaleDest, ticketAnimationCurve, 0.5f));
-
-            // Destroyed once the parallel 0.5 s move and scale finish.
-            Destroy(go);
         }
     }
                     
@@ -424,10 +429,10 @@ public class TournamentSelectView : UIView
 
         if (error == null)
         {
-            yield return AnimateTicketOnJoin();
-            // The ticket is removed only after the server join succeeds and the animation ends. A
-            // failed join keeps the ticket and leaves this view open.
+            // The ticket is removed once the server join succeeds, before the animation. A failed
+            // join keeps the ticket and leaves this view open.
             tournamentManager.RemoveTicketFromUser(1, rank);
+            yield return AnimateTicketOnJoin();
             Close(Result.Success);
         }
         else

@@ -87,6 +87,8 @@ public class TournamentView : UIView
 		{
 			ManagerRepository.Get<TournamentManager>().PlayingTournamentLevel = false;
 			TransitionAnimation.TransitionToView<MapView>(new object[0]);
+			// Leaving for the map ends the startup sequence here, so no level starts.
+			this.tournamentFiber.Terminate();
 		}
 		else if (ManagerRepository.Get<TournamentCloudManager>().IsTournamentResultReady)
 		{
@@ -167,9 +169,14 @@ public class TournamentView : UIView
 		}
 		if (this.showTutorial && this.tutorial.Count > 0)
 		{
-			// Adds the countdown's parent as a mask object of the third tutorial step.
+			// Shown once: a later startup on this view does not show it again.
+			this.showTutorial = false;
+			// Adds the countdown's parent as a mask object of the third tutorial step, when there is one.
 			GameObject countdownParent = ((TournamentViewButtons)buttonsView.View).countdown.transform.parent.gameObject;
-			this.tutorial[2].maskObjects.Add(countdownParent);
+			if (this.tutorial.Count > 2)
+			{
+				this.tutorial[2].maskObjects.Add(countdownParent);
+			}
 			this.SetTutorialText();
 			UIViewManager.Instance.ShowView<TournamentTutorialMessage>(new object[]
 			{

@@ -210,7 +210,7 @@ public class TreasureHuntMapView : MapViewBase
             levelProxy = levelProxy,
             levelIndex = levelProxy.Index,
             levelType = GameFlow.LevelType.TreasureHunt,
-            titleText = L.Get("Level " + levelProxy.DisplayName)
+            titleText = string.Format(L.Get("Level {0}"), levelProxy.DisplayName)
         };
 
         GameFlow.StartNewGameFlow(data, null);

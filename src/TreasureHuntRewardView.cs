@@ -83,6 +83,8 @@ public class TreasureHuntRewardView : UIView
     private IEnumerator ClaimRewards()
     {
         UICamera.DisableInput();
+        // Input comes back when the sequence ends, also when the view closes mid-animation.
+        yield return new Fiber.OnExit(UICamera.EnableInput);
         LevelSession levelSession = ManagerRepository.Get<LevelSession>();
         Analytics.Instance.LogItemsRecieved(rewardItems, treasureHuntManager.FeatureType, treasureHuntManager.GetActivatedFeature().Id, "0", levelSession);
 
@@ -161,8 +163,6 @@ public class TreasureHuntRewardView : UIView
         Close(1);
 
         TransitionAnimation.TransitionToView<MapView>();
-
-        UICamera.EnableInput();
     }
 
     private IEnumerator AnimateItemsUp (ItemAmount item, int itemIndex, int totalItems, int fanAngle)

@@ -10,7 +10,7 @@ public class UnlimitedLivesView : UIView
         LivesConfig config = Synetro.ConfigurationManager.Get<LivesConfig>();
         System.TimeSpan timeSpan   = System.TimeSpan.FromSeconds(config.InfiniteLivesDurationInSeconds);
 
-        int hours = timeSpan.Hours;
+        int hours = (int)timeSpan.TotalHours;
 
         // The hours value comes from the configured infinite-lives duration in seconds.
         description.text = string.Format(L.Get("Buy {0} or more coins and receive {1} hours of Unlimited Lives!"), config.MinCoinsPurchForInfLives, hours);

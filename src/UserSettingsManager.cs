@@ -914,11 +914,11 @@ public class UserSettingsManager
 		}
 		if (newVersion == myVersion)
 		{
-			localSettings.Public.LatestUnlockedLevel = Mathf.Max(newPublicSettings.LatestUnlockedLevel, this.LatestUnlockedLevel);
+			this.LatestUnlockedLevel = Mathf.Max(newPublicSettings.LatestUnlockedLevel, this.LatestUnlockedLevel);
 		}
 		else if (newVersion > myVersion)
 		{
-			localSettings.Public.LatestUnlockedLevel = newPublicSettings.LatestUnlockedLevel;
+			this.LatestUnlockedLevel = newPublicSettings.LatestUnlockedLevel;
 		}
 		// else ignore
 

@@ -57,9 +57,7 @@ public class ValvavanFace : MonoBehaviour
                 UpdateAnimation();
                 break;
             case BlockType.LoadGame:
-                // LoadGame loops "win". PlayPuchLine is then skipped because the current animation
-                // is not idle.
-                valvavanSpine.state.SetAnimation(0, "win", true);
+                UpdateAnimation();
                 break;
             case BlockType.Booster:
                 break;
@@ -72,7 +70,9 @@ public class ValvavanFace : MonoBehaviour
             case BlockType.ActivateTarget:
                 break;
             case BlockType.LevelComplete:
-                UpdateAnimation();
+                // A completed level loops "win". PlayPuchLine is then skipped because the current
+                // animation is not idle.
+                valvavanSpine.state.SetAnimation(0, "win", true);
                 break;
             case BlockType.DoLevelPlayedOverChallengeFlow:
                 break;

@@ -213,6 +213,20 @@ public class EventTests
     }
 
     [Fact]
+    public void J19_AnotherTierPickedInTheGridMovesTheTicketPanelToIt()
+    {
+        using (var run = OnMap(22))
+        {
+            run.ClosePopups();
+            run.Do("tap TournamentButtonClicked", "wait 3");
+            TicketPanel panel = run.Top.GetComponentInChildren<TicketPanel>();
+            Assert.Equal(1.2f, panel.silverTicket.localScale.x);
+            run.Do("tap BronzeClicked", "wait 2");
+            Assert.Equal(new[] { 1.2f, 1f }, new[] { panel.bronzeTicket.localScale.x, panel.silverTicket.localScale.x });
+        }
+    }
+
+    [Fact]
     public void J20_EachWonMasteryLevelOpensTheNextAndTheLastPaysTheReward()
     {
         using (var run = OnMap(3))

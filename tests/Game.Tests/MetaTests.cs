@@ -144,7 +144,13 @@ public class MetaTests
             run.ClosePopups();
             run.Do("tap Dot1");
             Assert.IsType<NoMoreLivesView>(run.Top);
-            Assert.Contains("Buy 1000 or more coins and receive 1 hours of Unlimited Lives!", run.Do("tap UnlimitedLivesClicked", "screen"));
+            // A remote configuration giving two days of unlimited lives offers them all, in hours.
+            var configuration = run.Get<Synetro.ConfigurationManager>();
+            Hashtable raw = (Hashtable)configuration.RawConfiguration.Clone(), lives = (Hashtable)((Hashtable)raw["LivesConfig"]).Clone();
+            lives["InfiniteLivesDurationInSeconds"] = 2 * 86400;
+            raw["LivesConfig"] = lives;
+            configuration.UpdateConfiguration(raw);
+            Assert.Contains("Buy 1000 or more coins and receive 48 hours of Unlimited Lives!", run.Do("tap UnlimitedLivesClicked", "screen"));
             run.Do("tap ButtonContinueClicked", "wait 1");
             Assert.IsType<ShopView>(run.Top);
             run.Do("tap CloseClicked", "wait 1");

@@ -84,7 +84,7 @@ public class PlayTests
         using (var run = NewRun())
         {
             run.Get<BoostManager>().AddBooster(StartBoosterType.PowerPieces, 1);
-            StartLevel(run, 4);
+            StartLevel(run, 4, StartBoosterType.PowerPieces);
             int power = CountOf(PieceType.PowerPiece);
             Assert.True(power > 0);
             Assert.Equal(0, run.Get<BoostManager>().GetNumberOfBoosters(StartBoosterType.PowerPieces));
@@ -262,7 +262,7 @@ public class PlayTests
         {
             run.Get<BoostManager>().AddBooster(StartBoosterType.PiecePainter, 1);
             run.Get<BoostManager>().AddBooster(StartBoosterType.ColorDestroyer, 1);
-            StartLevel(run, 7);
+            StartLevel(run, 7, StartBoosterType.PiecePainter, StartBoosterType.ColorDestroyer);
             run.Do("tap NoThanksClicked", "wait 3");
             // The level has four colours.
             Assert.Equal(3, GameBoard.Instance.BoardCells.Where(GameRun.Plain).Select(c => c.piece.PieceColor).Distinct().Count());
@@ -371,8 +371,8 @@ public class PlayTests
         Assert.Contains("Level Complete", run.Do("wait 1", "screen"));
     }
 
-    /// <summary>Opens a main level from the map and plays it from its level start (owned boosters come selected).</summary>
-    static void StartLevel(GameRun run, int index)
+    /// <summary>Opens a main level from the map and plays it from its level start with the start boosters the player taps.</summary>
+    static void StartLevel(GameRun run, int index, params StartBoosterType[] boosters)
     {
         MainLevelDatabase main = run.Get<LevelDatabaseCollection>().GetLevelDatabase<MainLevelDatabase>("Main");
         for (int i = 0; i < index; i++)
@@ -380,7 +380,15 @@ public class PlayTests
         run.Restart();
         run.Do("tap StartGame", "wait 5");
         run.ClosePopups();
-        run.Do("tap Dot" + index, "tap StartClicked", "wait 15");
+        run.Do("tap Dot" + index);
+        foreach (StartBoosterType booster in boosters)
+        {
+            // A booster the player owns asks for attention and is taken only when tapped.
+            StartBoosterButton button = run.Top.GetComponentsInChildren<StartBoosterButton>().Single(b => b.BoosterId == booster);
+            Assert.True(button.WantsAttention && !button.Selected);
+            run.Do("tap BoostButtonClicked " + button.transform.parent.name + "/" + button.name);
+        }
+        run.Do("tap StartClicked", "wait 15");
     }
 
     static string Field(SynetroAnalytics.RecordedEvent e, string name)

@@ -44,7 +44,7 @@ namespace Garlevan.RoadSegments
             this.lastElement = null;
             this.currentRoadElements.Clear();
             this.delayToSpawn = 0;
-            // With Both, the direction is chosen per spawn in SetDirectionAndPath.
+            // With Both, the direction is chosen in SetDirectionAndPath when a spawn finds the lane empty.
             if (this.direction != PathDirection.Both)
             {
                 this.currentDirection = this.direction;
@@ -162,7 +162,8 @@ namespace Garlevan.RoadSegments
 
         private void SetDirectionAndPath(RoadElement roadElement)
         {
-            if (this.direction == PathDirection.Both)
+            // The lane shares one direction, so it only turns while nothing else is on it.
+            if (this.direction == PathDirection.Both && this.currentRoadElements.Count == 1)
             {
                 this.currentDirection = Random.Range(0f, 100f) <= 50f ? PathDirection.LeftToRight : PathDirection.RightToLeft;
             }
