@@ -4,7 +4,7 @@ using VelviNia.PuzzleGame.MainLevels;
 using Xunit;
 
 /// <summary>
-/// The timed events, offers and social features (jobs J15-J25), driven from the player as a player reaches them.
+/// The timed events, offers and social features driven from the player as a player reaches them.
 /// </summary>
 public class EventTests
 {
@@ -38,7 +38,7 @@ public class EventTests
     static int Coins(GameRun run) { return run.Get<UserSettingsManager>().GetCoins(); }
 
     [Fact]
-    public void J15_TheNoAdsTrialFromTheMapPopupTurnsInterstitialsOffForItsPeriodAlsoAfterARestart()
+    public void TheNoAdsTrialFromTheMapPopupTurnsInterstitialsOffForItsPeriodAlsoAfterARestart()
     {
         using (var run = AtTitle(1))
         {
@@ -76,7 +76,7 @@ public class EventTests
     }
 
     [Fact]
-    public void J16_TheVipReminderShowsWhenLevel70OpensAndVipComesOnlyWithAPaidPurchaseWithItsStartBonusOnce()
+    public void TheVipReminderShowsWhenLevel70OpensAndVipComesOnlyWithAPaidPurchaseWithItsStartBonusOnce()
     {
         using (var run = OnMap(69))
         {
@@ -103,7 +103,7 @@ public class EventTests
     }
 
     [Fact]
-    public void J17_AWonQuestLevelMovesTheLadderOnAndPaysOnceAndTheNextDayIsAChest()
+    public void AWonQuestLevelMovesTheLadderOnAndPaysOnceAndTheNextDayIsAChest()
     {
         using (var run = OnMap(4))
         {
@@ -147,7 +147,7 @@ public class EventTests
     }
 
     [Fact]
-    public void J18_WinningLevel5CompletesItsMission()
+    public void WinningLevel5CompletesItsMission()
     {
         using (var run = OnMap(4))
         {
@@ -161,7 +161,7 @@ public class EventTests
     }
 
     [Fact]
-    public void J19_ABoughtTicketJoinsAndThePlayedLevelsPutTheBestScoresOnTheLeaderboard()
+    public void ABoughtTicketJoinsAndThePlayedLevelsPutTheBestScoresOnTheLeaderboard()
     {
         using (var run = OnMap(9))
         {
@@ -213,7 +213,7 @@ public class EventTests
     }
 
     [Fact]
-    public void J19_AnotherTierPickedInTheGridMovesTheTicketPanelToIt()
+    public void AnotherTierPickedInTheGridMovesTheTicketPanelToIt()
     {
         using (var run = OnMap(22))
         {
@@ -227,7 +227,7 @@ public class EventTests
     }
 
     [Fact]
-    public void J20_EachWonMasteryLevelOpensTheNextAndTheLastPaysTheReward()
+    public void EachWonMasteryLevelOpensTheNextAndTheLastPaysTheReward()
     {
         using (var run = OnMap(3))
         {
@@ -251,7 +251,7 @@ public class EventTests
     }
 
     [Fact]
-    public void J21_PlayedChallengeLevelsAreSubmittedAFailedSubmitIsOfferedAgainAndTheChestIsClaimed()
+    public void PlayedChallengeLevelsAreSubmittedAFailedSubmitIsOfferedAgainAndTheChestIsClaimed()
     {
         using (var run = OnMap(9))
         {
@@ -290,7 +290,7 @@ public class EventTests
     }
 
     [Fact]
-    public void J22_TheLastTreasureHuntLevelWonOpensTheChestWhichPays()
+    public void TheLastTreasureHuntLevelWonOpensTheChestWhichPays()
     {
         using (var run = OnMap(9))
         {
@@ -307,7 +307,7 @@ public class EventTests
     }
 
     [Fact]
-    public void J3_EachRunningEventIsEnteredAgainFromItsMapButtonAfterItsPopupAndARestart()
+    public void EachRunningEventIsEnteredAgainFromItsMapButtonAfterItsPopupAndARestart()
     {
         using (var run = OnMap(4))
         {
@@ -339,7 +339,7 @@ public class EventTests
     }
 
     [Fact]
-    public void J23_LevelRushPresentsAndTheThemeHuntRewardGrantTheirItemsOnceAndTheHuntEnds()
+    public void LevelRushPresentsAndTheThemeHuntRewardGrantTheirItemsOnceAndTheHuntEnds()
     {
         using (var run = OnMap(2))
         {
@@ -381,7 +381,7 @@ public class EventTests
     }
 
     [Fact]
-    public void J24_ConfiguredPromotionShowsOnTheMap()
+    public void ConfiguredPromotionShowsOnTheMap()
     {
         using (var run = OnMap(9))
         {
@@ -396,7 +396,7 @@ public class EventTests
     }
 
     [Fact]
-    public void J25_FacebookConnectIsRefusedAndTheGameGoesOn()
+    public void FacebookConnectIsRefusedAndTheGameGoesOn()
     {
         using (var run = AtTitle(3))
         {

@@ -8,13 +8,13 @@ using VelviNia.PuzzleGame.MainLevels;
 using Xunit;
 
 /// <summary>
-/// The meta jobs (first play, map, level start, lives, saves, coins and shop, analytics, configuration) driven
+/// The meta features (first play, map, level start, lives, saves, coins and shop, analytics, configuration) driven
 /// from the player, then the rules they rest on.
 /// </summary>
 public class MetaTests
 {
     [Fact]
-    public void J2_NewPlayerGoesStraightIntoLevelOneAndAfterTheWinTheMapWalksTheFirstDots()
+    public void NewPlayerGoesStraightIntoLevelOneAndAfterTheWinTheMapWalksTheFirstDots()
     {
         var dotsWalked = new List<int>();
         Action<int, Transform> onDot = (dot, t) => dotsWalked.Add(dot);
@@ -50,7 +50,7 @@ public class MetaTests
     }
 
     [Fact]
-    public void J3_MapShowsTheLevelsWithTheirStarsAndAnOpenDotLeadsToTheLevelStart()
+    public void MapShowsTheLevelsWithTheirStarsAndAnOpenDotLeadsToTheLevelStart()
     {
         using (var run = new GameRun())
         {
@@ -74,7 +74,7 @@ public class MetaTests
     }
 
     [Fact]
-    public void J3_TheBuildersGateAndAfterLevelTwoTheStarsFlyToItsDotAndTheFirstDoodadsDropAndATappedOneTellsItsLevel()
+    public void TheBuildersGateAndAfterLevelTwoTheStarsFlyToItsDotAndTheFirstDoodadsDropAndATappedOneTellsItsLevel()
     {
         using (var run = new GameRun())
         {
@@ -99,7 +99,7 @@ public class MetaTests
     }
 
     [Fact]
-    public void J4_ABoosterBoughtWithCoinsAtTheLevelStartIsTakenIntoTheLevel()
+    public void ABoosterBoughtWithCoinsAtTheLevelStartIsTakenIntoTheLevel()
     {
         using (var run = new GameRun())
         {
@@ -133,7 +133,7 @@ public class MetaTests
     }
 
     [Fact]
-    public void J12_WithNoLivesTheMapOffersUnlimitedLivesThenThePromotionAndAVideoForALife()
+    public void WithNoLivesTheMapOffersUnlimitedLivesThenThePromotionAndAVideoForALife()
     {
         using (var run = new GameRun())
         {
@@ -155,7 +155,7 @@ public class MetaTests
             Assert.IsType<ShopView>(run.Top);
             run.Do("tap CloseClicked", "wait 1");
             Assert.IsType<NoMoreLivesView>(run.Top);
-            // Closed, the lives offer is followed by the out-of-lives promotion (J24).
+            // Closed, the lives offer is followed by the out-of-lives promotion.
             run.Do("tap CloseClicked", "wait 2");
             Assert.IsType<CookieCatsAdView>(run.Top);
 
@@ -166,7 +166,7 @@ public class MetaTests
     }
 
     [Fact]
-    public void J13_CoinsAndLivesSurviveARestartOfThePlayer()
+    public void CoinsAndLivesSurviveARestartOfThePlayer()
     {
         using (var run = new GameRun())
         {
@@ -181,7 +181,7 @@ public class MetaTests
     }
 
     [Fact]
-    public void J14_UnpaidTheShopRefusesAndThePaidBiggestPackPaysTheLivesRefillAndUnlimitedLives()
+    public void UnpaidTheShopRefusesAndThePaidBiggestPackPaysTheLivesRefillAndUnlimitedLives()
     {
         using (var run = new GameRun())
         {
@@ -206,7 +206,7 @@ public class MetaTests
     }
 
     [Fact]
-    public void J27_ARemoteConfigurationReleasingFewerLevelsShortensTheMap()
+    public void ARemoteConfigurationReleasingFewerLevelsShortensTheMap()
     {
         using (var run = new GameRun())
         {
@@ -240,7 +240,7 @@ public class MetaTests
     }
 
     [Fact]
-    public void J27_AClosedGateIsUnlockedWithCoins()
+    public void AClosedGateIsUnlockedWithCoins()
     {
         using (var run = AtGate(100))
         {
@@ -250,7 +250,7 @@ public class MetaTests
     }
 
     [Fact]
-    public void J27_APlayerBackAfterDaysAwayGetsExtraMovesOnTheNextLevels()
+    public void APlayerBackAfterDaysAwayGetsExtraMovesOnTheNextLevels()
     {
         using (var run = new GameRun())
         {
@@ -278,7 +278,7 @@ public class MetaTests
         }
     }
 
-    // ---- the rules the jobs rest on ----
+    // ---- the rules they rest on ----
 
     [Fact]
     public void Lives_ComeBackOnePerPeriodWhileAwayUpToTheMaximum()

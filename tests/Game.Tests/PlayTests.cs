@@ -7,12 +7,12 @@ using VelviNia.PuzzleGame.MainLevels;
 using Xunit;
 
 /// <summary>
-/// Playing a level (J5 to J11) driven from the player, then the board rules they rest on. Boards are seeded.
+/// Playing a level driven from the player, then the board rules they rest on. Boards are seeded.
 /// </summary>
 public class PlayTests
 {
     [Fact]
-    public void J5_ChainOfThreeClearsScoresUsesAMoveAndRefillsAndShortOrMixedChainsAreRefused()
+    public void ChainOfThreeClearsScoresUsesAMoveAndRefillsAndShortOrMixedChainsAreRefused()
     {
         using (var run = NewRun())
         {
@@ -33,7 +33,7 @@ public class PlayTests
     }
 
     [Fact]
-    public void J6_TutorialStepAcceptsOnlyTheHintedChainThenMovesOn()
+    public void TutorialStepAcceptsOnlyTheHintedChainThenMovesOn()
     {
         using (var run = NewRun())
         {
@@ -51,7 +51,7 @@ public class PlayTests
     }
 
     [Fact]
-    public void J7_ExtraMovesAndABombFromStockComeBackWithAMessageWhenTheLevelIsCutShort()
+    public void ExtraMovesAndABombFromStockComeBackWithAMessageWhenTheLevelIsCutShort()
     {
         using (var run = NewRun())
         {
@@ -79,7 +79,7 @@ public class PlayTests
     }
 
     [Fact]
-    public void J8_StartBoosterAndFreeVideoBoosterAreOnTheBoard()
+    public void StartBoosterAndFreeVideoBoosterAreOnTheBoard()
     {
         using (var run = NewRun())
         {
@@ -95,7 +95,7 @@ public class PlayTests
     }
 
     [Fact]
-    public void J8_HotStreakBonusBoostersArePlacedAtLevelStartWithoutTakingStock()
+    public void HotStreakBonusBoostersArePlacedAtLevelStartWithoutTakingStock()
     {
         using (var run = NewRun())
         {
@@ -113,7 +113,7 @@ public class PlayTests
     }
 
     [Fact]
-    public void J9_OutOfMovesOffersAContinueForCoinsAndDecliningFailsAndCostsALife()
+    public void OutOfMovesOffersAContinueForCoinsAndDecliningFailsAndCostsALife()
     {
         using (var run = NewRun())
         {
@@ -139,7 +139,7 @@ public class PlayTests
     }
 
     [Fact]
-    public void J10_J26_PauseResumesAndAQuitAfterAMoveGoesToTheMapForALifeRecordedWithItsFields()
+    public void PauseResumesAndAQuitAfterAMoveGoesToTheMapForALifeRecordedWithItsFields()
     {
         using (var run = NewRun())
         {
@@ -168,7 +168,7 @@ public class PlayTests
     }
 
     [Fact]
-    public void J11_WinShowsLevelCompleteAddsTheAftermathBonusAndSavesAndUnlocks()
+    public void WinShowsLevelCompleteAddsTheAftermathBonusAndSavesAndUnlocks()
     {
         using (var run = NewRun())
         {

@@ -4,7 +4,7 @@ using Xunit;
 public class StartTests
 {
     [Fact]
-    public void J1_TitleOpensEscapeAsksToQuitAndStartLeadsOn()
+    public void TitleOpensEscapeAsksToQuitAndStartLeadsOn()
     {
         using (var run = new GameRun())
         {
