@@ -16,7 +16,7 @@ public class MapInstantiator : MonoBehaviour
 		{
 			Destroy(Instance);
 		}
-		Instance = Prefab != null ? (GameObject)Instantiate(Prefab) : new GameObject("Instance");
+		Instance = Prefab != null ? Instantiate(Prefab) : new GameObject("Instance");
 		Instance.transform.SetParent(transform, false);
 		Instance.transform.localPosition = Vector3.zero;
 		Instance.SetActive(true);
