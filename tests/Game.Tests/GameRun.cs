@@ -124,7 +124,7 @@ public class GameRun : IDisposable
     {
         List<Hex> cells = GameBoard.Instance.BoardCells;
         HashSet<string> under = new HashSet<string>(cells.Where(c => c.piece != null && c.piece.Type == PieceType.DropPiece)
-            .SelectMany(d => cells.Where(c => cells.IndexOf(c) / 9 == cells.IndexOf(d) / 9 && cells.IndexOf(c) < cells.IndexOf(d))
+            .SelectMany(d => cells.Where(c => cells.IndexOf(c) / Level.NUM_CELLS_Y == cells.IndexOf(d) / Level.NUM_CELLS_Y && cells.IndexOf(c) < cells.IndexOf(d))
                 .Concat(new[] { d.GetActiveNeighboor(Direction.DownLeft), d.GetActiveNeighboor(Direction.DownRight) }))
             .Where(c => c != null).Select(Words));
         return cells.Where(c => under.Count > 0).Select(c => ChainFrom(c, length)).FirstOrDefault(c => c.Split(' ').Length >= 3 && c.Split(' ').Any(under.Contains))
