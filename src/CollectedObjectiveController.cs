@@ -43,7 +43,7 @@ public class CollectedObjectiveController:MonoBehaviour
     protected virtual CollectedObjectiveAnimationToScoreBar InstantiateAnimation()
     {
         // Each call makes a new instance with no parent, so it sits at the scene root.
-        var result = (CollectedObjectiveAnimationToScoreBar) Instantiate(collectedObjectiveAnimationToScoreBarPrefab);
+        var result = Instantiate(collectedObjectiveAnimationToScoreBarPrefab);
         result.transform.parent = null;
         // Uses this controller's layer so the same camera draws the flying piece.
         result.gameObject.SetLayerRecursively(gameObject.layer);

@@ -1791,7 +1791,7 @@ public class GameBoard : MonoBehaviour {
 				o.UpdateSprite();
 			}
 			
-			deferedList.Add(((Fridge)fridgeCell.piece).AnimatePieceTravel(newNormalPiece));
+			deferedList.Add(fridge.AnimatePieceTravel(newNormalPiece));
 		}
 
 		if (deferedList.Count > 0) {

@@ -12,7 +12,7 @@ public class GameBoardHelper
 		List<Vector2> gamePositions = HexGridUtils.GenerateHexagonGrid(cellSize, numX, numY, true);
 		for (int i = 0; i < gamePositions.Count; i++)
 		{
-			Hex boardCell = (Hex)GameObject.Instantiate(cellPrefab);
+			Hex boardCell = GameObject.Instantiate(cellPrefab);
 			boardCell.transform.SetParent(cellsRoot.transform, false);
 
 			Vector2 gridPos = gamePositions[i];

@@ -210,7 +210,7 @@ public class LevelScoreList : LevelScoreListBase
         for (int i = 0; i < scores.Count; i++)
         {  
             friendCount += 1;
-            var go = GameObject.Instantiate(this.elementPrefab) as GameObject;
+            var go = GameObject.Instantiate(this.elementPrefab);
             go.SetActive(true);
             panel.AddToContent(go.GetComponent<UIElement>());
 
@@ -230,7 +230,7 @@ public class LevelScoreList : LevelScoreListBase
             if (friendCount == 5 || i == scores.Count -1)
             {
                 // Add invite to fb button
-                var inviteGo = GameObject.Instantiate(this.inviteOthersPrefab) as GameObject;
+                var inviteGo = GameObject.Instantiate(this.inviteOthersPrefab);
                 inviteGo.GetComponent<UIButton>().receiver = this.gameObject;
                 inviteGo.GetComponent<UIButton>().methodName = "ButtonAskOther";
                 panel.AddToContent(inviteGo.GetComponent<UIElement>());

@@ -46,7 +46,7 @@ public static class MaskCellGenerator
 						float zigZag = Mathf.Sign(coord.x) * (coord.x%2) * height * 0.5f;
 					
 						Vector3 posCell = new Vector3 (board.transform.localPosition.x + coord.x * 3 /4f * mediumWidth - maskCenter.x, board.transform.localPosition.y + coord.y * height + zigZag - maskCenter.y, board.transform.localPosition.z);
-						GameObject maskTmp = GameObject.Instantiate (maskCell, posCell, boardCells[0].transform.localRotation) as GameObject;
+						GameObject maskTmp = GameObject.Instantiate (maskCell, posCell, boardCells[0].transform.localRotation);
 						maskTmp.SetLayerRecursively (boardCells [0].gameObject.layer);
 						maskTmp.transform.SetParent (maskCells.transform);
 						// Z is reset after parenting so every mask lies flat at the container
