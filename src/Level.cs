@@ -108,29 +108,29 @@ public class Level : LevelAssetBase
 
     public int GetNumberOfPieceType(PieceType type)
 	{
-		int num = 0;
+		int count = 0;
 		foreach (CellInfo cell in cells)
 		{
 			// Disabled cells are not counted, even if they still hold a piece id of this type.
 			if (cell.cellType != CellType.Disabled && cell.PieceType == type)
 			{
-                num++;
+                count++;
 			}
 		}
-		return num;
+		return count;
 	}
 
     public int GetNumberOfSlime()
     {
-        int num = 0;
+        int count = 0;
         foreach (CellInfo cell in cells)
         {
             if (cell.slimeAmount > 0)
             {
-                num++;
+                count++;
             }
         }
-        return num;
+        return count;
     }
 
     public Level()

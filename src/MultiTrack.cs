@@ -34,17 +34,16 @@ public class MultiTrack : ScriptableObject
     /// </summary>
     public string AtAGlance()
     {
-        int num = 0;
-        AudioClip[] array = voices;
-        foreach (AudioClip audioClip in array)
+        int count = 0;
+        foreach (AudioClip audioClip in voices)
         {
             if (audioClip != null)
             {
-                num++;
+                count++;
             }
         }
 
-        if (num >= 4)
+        if (count >= 4)
         {
             return string.Empty;
         }
@@ -54,8 +53,7 @@ public class MultiTrack : ScriptableObject
 
     public bool ReferencesClip(AudioClip clip)
     {
-        AudioClip[] array = voices;
-        foreach (AudioClip audioClip in array)
+        foreach (AudioClip audioClip in voices)
         {
             // A null clip matches any empty voice slot.
             if (audioClip == clip)

@@ -361,8 +361,8 @@ public class Piece : MonoBehaviour
 	public IEnumerator AnimateDropTravel2()
 	{
 		animFiber.Terminate();
-		int n = 0;
-		int it = 0;
+		int leg = 0;
+		int iteration = 0;
 		if(animateSpawn)
 		{
 			PrepareAnimateSpawning();
@@ -374,10 +374,10 @@ public class Piece : MonoBehaviour
 
 		// The route is keyed by drop iteration: each loop step is one iteration, and a leg starts
 		// only when its time matches it; otherwise it waits 0.1 s.
-		while(n < travelRoute.Count)
+		while(leg < travelRoute.Count)
 		{
-			TravelPos tr = travelRoute[n];
-			if(tr.time == it) {
+			TravelPos tr = travelRoute[leg];
+			if(tr.time == iteration) {
 				bool doSpawnAnimation = false;
 				if(animateSpawn) {
 					yield return FiberHelper.Wait(0.2f);
@@ -394,11 +394,11 @@ public class Piece : MonoBehaviour
 				} else {
 					yield return MoveTowards(moveState);
 				}
-				n++;
+				leg++;
 			} else {
 				yield return FiberHelper.Wait(0.1f);
 			}
-			it++;
+			iteration++;
 		}
 
 		Vector3 pos = transform.localPosition;

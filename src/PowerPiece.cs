@@ -75,7 +75,7 @@ public class PowerPiece : Piece, IFlyIn {
 		});
 	}
 	
-	public IEnumerator AnimateFlyout(int num, float y) {
+	public IEnumerator AnimateFlyout(int index, float y) {
 		// Shown pointing up while parked after the fly-out.
 		effectiveDirection = Direction.Up;
 		
@@ -84,19 +84,19 @@ public class PowerPiece : Piece, IFlyIn {
 		if(UIViewManager.Instance.CurrentOrientation == UIViewManager.Orientation.Portrait) {
 			var from = transform.position;
 			var to = transform.position;
-			// Portrait lays pieces out along x, 40 apart; e.g. num 2 gives x 80, z -16.2.
-			to.x = (float)num * 40;
+			// Portrait lays pieces out along x, 40 apart; e.g. index 2 gives x 80, z -16.2.
+			to.x = (float)index * 40;
 			to.y = y;
 			// Each later piece sits 0.1 nearer the camera so overlapping pieces stack in order.
-			to.z = (-16f) + (-0.1f * num);
+			to.z = (-16f) + (-0.1f * index);
 			yield return FiberAnimation.MoveTransform(transform, from, to, AnimationCurve.EaseInOut(0, 0, 1, 1), 0.3f);
 		} else if(UIViewManager.Instance.CurrentOrientation == UIViewManager.Orientation.Landscape) {
 			var from = transform.position;
 			var to = transform.position;
 			// Landscape swaps the axes: y becomes the x position and pieces spread 100 apart on y.
 			to.x = y;
-			to.y = (float)num * 100;
-			to.z = (-16f) + (-0.1f * num);
+			to.y = (float)index * 100;
+			to.z = (-16f) + (-0.1f * index);
 			yield return FiberAnimation.MoveTransform(transform, from, to, AnimationCurve.EaseInOut(0, 0, 1, 1), 0.3f);
 		}
 	}
