@@ -1199,8 +1199,7 @@ public class GameBoard : MonoBehaviour {
 				continue;
 			}
 
-			var blackness = PointedToBlackness();
-			if (blackness) {
+			if (PointedToBlackness()) {
 				callback(true);
 			} 
 			else {
@@ -1491,18 +1490,14 @@ public class GameBoard : MonoBehaviour {
 			pieceDictionary.Clear();
 		}
 		
-		int createNumPieces = numPieces;
-		
-		for (int createIndex = 0; createIndex < createNumPieces; createIndex++) {
+		for (int createIndex = 0; createIndex < numPieces; createIndex++) {
 			Hex cell = FindRandomCellWithUntrappedLarva(new List<Piece>(pieceDictionary.Values));
 			if (cell == null) {
 				continue;
 			}
 			PieceColor pieceColor = cell.piece.PieceColor;
 			
-			Piece newPiece = null;
-			
-			newPiece = SpawnPieceAt(Vector3.up * 500f, type, pieceColor);
+			Piece newPiece = SpawnPieceAt(Vector3.up * 500f, type, pieceColor);
 			
 			if (newPiece != null) {
 				pieceDictionary[newPiece] = cell.piece;
@@ -1733,8 +1728,7 @@ public class GameBoard : MonoBehaviour {
 		for (int i = 0; i < boardCells.Count; i++) {
 			Hex cell = boardCells[i];
 			if (cell.piece != null && cell.piece.Type == PieceType.StompMonsterObstacle) {
-				var kp = (KetchupStain)cell.piece;
-				safeLavaPools.Add(kp);
+				safeLavaPools.Add((KetchupStain)cell.piece);
 			}
 		}
 
@@ -2472,12 +2466,11 @@ public class GameBoard : MonoBehaviour {
 			DestroyerMonster golem = allDestroyerMonsters[i];
 			
 			for (int iCost = 0; iCost < level.spawnWebAmount; iCost++) {
-				var r = golem.CurrentCell.GetNeighboors();
+				var neighbours = golem.CurrentCell.GetNeighboors();
 				List<Hex> cellOptions = new List<Hex>();
-				cellOptions.AddRange(r);
-				foreach (Hex h in r) {
-					var nn = h.GetActiveNeighboors();
-					cellOptions.AddRange(nn);
+				cellOptions.AddRange(neighbours);
+				foreach (Hex h in neighbours) {
+					cellOptions.AddRange(h.GetActiveNeighboors());
 				}
 				
 				Hex lavaCell = golem.FindCellToMoveTo(cellOptions, allDestroyerMonsters);

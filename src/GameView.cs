@@ -975,7 +975,7 @@ public class GameView : UIView
 
             if (board.IsWaitingForBoosterAcceptance == true)
             {
-                activeScoreBar.transform.localPosition = new Vector3(activeScoreBar.transform.localPosition.x, activeScoreBar.transform.localPosition.y, 20f); ;
+                activeScoreBar.transform.localPosition = new Vector3(activeScoreBar.transform.localPosition.x, activeScoreBar.transform.localPosition.y, 20f);
                 activeBottomBar.transform.localPosition = new Vector3(activeBottomBar.transform.localPosition.x, activeBottomBar.transform.localPosition.y, 20f);
             }
 
@@ -1212,7 +1212,6 @@ public class GameView : UIView
 
             if (button.BoosterId == StartBoosterType.RadiusDestroyer)
             {
-                var levelSession = this.levelSession; // Shorthand
                 switch (levelSession.Level.goalType)
                 {
                     case GoalType.Points:
@@ -1248,7 +1247,6 @@ public class GameView : UIView
             }
             else if (button.BoosterId == StartBoosterType.ExtraMoves)
             {
-                var levelSession = this.levelSession; // Shorthand
                 switch (levelSession.Level.goalType)
                 {
                     case GoalType.Points:
