@@ -25,15 +25,15 @@ public class SpineLights : MonoBehaviour {
 	{
 		sa = GetComponent<SkeletonAnimation> ();
 		slots.Clear ();
-		int cp = 1;
+		int slotNumber = 1;
 		// A skeleton that is not loaded yet yields no slots, and the animation then loops over an
 		// empty list.
 		while (sa.skeleton != null ) {
-			Slot cps = sa.skeleton.FindSlot (cp.ToString ());
-			if (cps == null)
+			Slot slot = sa.skeleton.FindSlot (slotNumber.ToString ());
+			if (slot == null)
 				break;
-			slots.Add (cps);
-			cp++;
+			slots.Add (slot);
+			slotNumber++;
 		}
 		switch (mode) {
 		default:
