@@ -2910,7 +2910,7 @@ public class GameBoard : MonoBehaviour {
 			cachedDepth = boardCell.piece.transform.localPosition.z;
 			
 			if (boardCell.piece.travelRoute.Count > 0) {
-				animations.Add(boardCell.piece.AnimateDropTravel2());
+				animations.Add(boardCell.piece.AnimateDropTravel());
 			}
 		}
 

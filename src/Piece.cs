@@ -358,7 +358,7 @@ public class Piece : MonoBehaviour
         yield break;
     }
 
-	public IEnumerator AnimateDropTravel2()
+	public IEnumerator AnimateDropTravel()
 	{
 		animFiber.Terminate();
 		int leg = 0;
