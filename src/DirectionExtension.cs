@@ -20,7 +20,7 @@ public static class DirectionExtension
 		{
 			return dir;
 		}
-		return (Direction)(((int)dir + 3) % 6);
+		return (Direction)(((int)dir + 3) % (int)Direction.COUNT);
 	}
 
 	/// <summary>
@@ -50,7 +50,7 @@ public static class DirectionExtension
 		{
 			angle += 360f;
 		}
-		int index = Mathf.RoundToInt(angle / 60f) % 6;
+		int index = Mathf.RoundToInt(angle / 60f) % (int)Direction.COUNT;
 		return (Direction)index;
 	}
 

@@ -1428,7 +1428,7 @@ public class GameBoard : MonoBehaviour {
 				dir = secondToLast.GetDirectionFromNeighboor(tipOfDragChain);
 			}
 			else {
-				dir = (Direction)UnityEngine.Random.Range(0, 6);
+				dir = (Direction)UnityEngine.Random.Range(0, (int)Direction.COUNT);
 			}
 			dir = dir.EnsureUpright();
 			

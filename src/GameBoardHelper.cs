@@ -50,7 +50,7 @@ public class GameBoardHelper
 				continue;
 			}
 
-			for (int dirIndex = 0; dirIndex < 6; dirIndex++) {
+			for (int dirIndex = 0; dirIndex < (int)Direction.COUNT; dirIndex++) {
 				int neighboorIndex = HexGridUtils.GetNeighboor(numX, numY, i, (Direction)dirIndex);
 				if (neighboorIndex >= 0) {
 					boardCells[i].SetNeighboor((Direction)dirIndex, boardCells[neighboorIndex]);

@@ -41,7 +41,7 @@ public class Hex : MonoBehaviour
 
 	[System.NonSerialized] public HitState hitState = new HitState();
 
-	private readonly Hex[] neighboors = new Hex[6];
+	private readonly Hex[] neighboors = new Hex[(int)Direction.COUNT];
 
 	private bool trapped;
 	private int honeyAmount;
@@ -223,8 +223,8 @@ public class Hex : MonoBehaviour
 	/// </summary>
 	public List<Hex> GetNeighboors()
 	{
-		var list = new List<Hex>(6);
-		for (int i = 0; i < 6; i++)
+		var list = new List<Hex>((int)Direction.COUNT);
+		for (int i = 0; i < (int)Direction.COUNT; i++)
 		{
 			if (neighboors[i] != null)
 			{
@@ -239,8 +239,8 @@ public class Hex : MonoBehaviour
 	/// </summary>
 	public List<Hex> GetActiveNeighboors()
 	{
-		var list = new List<Hex>(6);
-		for (int i = 0; i < 6; i++)
+		var list = new List<Hex>((int)Direction.COUNT);
+		for (int i = 0; i < (int)Direction.COUNT; i++)
 		{
 			if (neighboors[i] != null && !neighboors[i].Disabled)
 			{
@@ -270,7 +270,7 @@ public class Hex : MonoBehaviour
 	/// </summary>
 	public Direction GetDirectionFromNeighboor(Hex neighboor)
 	{
-		for (int i = 0; i < 6; i++)
+		for (int i = 0; i < (int)Direction.COUNT; i++)
 		{
 			if (neighboors[i] == neighboor && neighboor != null)
 			{
@@ -426,7 +426,7 @@ public class Hex : MonoBehaviour
 			return;
 		}
 		int bits = 0;
-		for (int i = 0; i < 6; i++)
+		for (int i = 0; i < (int)Direction.COUNT; i++)
 		{
 			if (neighboors[i] == null || neighboors[i].Disabled)
 			{

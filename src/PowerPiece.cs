@@ -47,7 +47,7 @@ public class PowerPiece : Piece, IFlyIn {
 		prevDirection = direction;
 		// Steps one of six hex directions and wraps, then EnsureUpright folds it to an upright
 		// form, so a press can land back on an equivalent direction.
-		direction = (Direction)(((int)direction + 1) % 6);
+		direction = (Direction)(((int)direction + 1) % (int)Direction.COUNT);
 		direction = direction.EnsureUpright();
 		// The visual rotation in Update eases toward this value.
 		effectiveDirection = direction;
