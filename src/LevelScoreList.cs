@@ -112,9 +112,9 @@ public class LevelScoreList : LevelScoreListBase
     }
     private IEnumerator UpdateScores()
     {
-        var ladLeaderboardManager = ManagerRepository.Get<LeaderboardManager>();
+        var leaderboardManager = ManagerRepository.Get<LeaderboardManager>();
 
-        var scores = ladLeaderboardManager.GetCachedCloudScores(levelID);
+        var scores = leaderboardManager.GetCachedCloudScores(levelID);
         // Cached scores are drawn at once so the list is not empty while the refresh runs.
         if (scores != null && scores.Count > 0)
         {
@@ -128,10 +128,10 @@ public class LevelScoreList : LevelScoreListBase
             this.noScoresYet.SetActive(false);
         }
 
-        yield return ladLeaderboardManager.UpdateCachedCloudScoresCr(levelID);
+        yield return leaderboardManager.UpdateCachedCloudScoresCr(levelID);
 
         // A null result after the refresh shows the connection error in UpdateScores.
-        scores = ladLeaderboardManager.GetCachedCloudScores(levelID);
+        scores = leaderboardManager.GetCachedCloudScores(levelID);
         this.loadingPivot.SetActive(false);
         this.UpdateScores(scores);
     }
@@ -245,8 +245,7 @@ public class LevelScoreList : LevelScoreListBase
         }
         panel.EndAdding();
 
-        Vector2 startPosition;
-        startPosition = new Vector2();
+        Vector2 startPosition = new Vector2();
         // Scrolls first to the end of the content, then to the remembered row, which is centred
         // with half an element width.
         startPosition.x = -Mathf.Max(0, panel.TotalContentSize.x - (panel.Size.x)) - (panel.Size.x * 0.5f);

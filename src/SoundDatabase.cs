@@ -267,28 +267,28 @@ public class SoundDatabase : ScriptableObject
             
         // At least one track needs a probability above zero, or the pool stays empty and reading
         // its first entry throws.
-        MultiTrack temp = songs.Find(t => t.Id == randVicSongs[0]);
+        MultiTrack picked = songs.Find(t => t.Id == randVicSongs[0]);
         // Remove drops only the first matching id, so a track with weight 2 stays in the pool once
         // more. For example, A, B, A becomes B, A after drawing A.
-        randVicSongs.Remove(temp.Id);
+        randVicSongs.Remove(picked.Id);
 
-        return temp;
+        return picked;
     }
 
     public MultiTrack GetTrackById(string id)
     {
         // Intro tracks are searched first, so an id present in both lists returns the intro entry.
         // Bundle songs are not searched, and null means no match.
-        MultiTrack temp = introMultiTracks.Find(t => t.Id == id);
+        MultiTrack track = introMultiTracks.Find(t => t.Id == id);
 
-        if (temp == null)
+        if (track == null)
         {
-            temp = victoryMultiTracks.Find(t => t.Id == id);
+            track = victoryMultiTracks.Find(t => t.Id == id);
         }
 
-        if (temp != null)
+        if (track != null)
         {
-            return temp;
+            return track;
         }
 
         return null;
