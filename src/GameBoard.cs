@@ -66,8 +66,8 @@ public class GameBoard : MonoBehaviour {
 	private Aftermath aftermath;
 	private ConveyorModule conveyorModule = new ConveyorModule();
 	
-	private const int numX = 9;
-	private const int numY = 9;
+	private const int numX = Level.NUM_CELLS_X;
+	private const int numY = Level.NUM_CELLS_Y;
 	
 	private float CELL_SIZE = 112f;
 	
