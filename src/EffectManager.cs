@@ -16,9 +16,9 @@ public class EffectManager : SingletonAsset<EffectManager>
 		return EffectPool.Instance.SpawnEffect(prefabName, worldPos, layer, parameters);
 	}
 
-    public void DespawnEffect(Transform obj)
+    public void DespawnEffect(Transform effect)
     {
-        EffectPool.Instance.DespawnEffect(obj);
+        EffectPool.Instance.DespawnEffect(effect);
     }
 
 	#region Public API

@@ -197,7 +197,7 @@ public class LevelStartView : LevelStartViewBase
         ManagerRepository.Get<UserSettingsManager>().SettingsSynced += OnSettingsSynced;
     }
 
-    private void OnSettingsSynced(UserSettingsManager obj)
+    private void OnSettingsSynced(UserSettingsManager settingsManager)
     {
         ManagerRepository.Get<UserSettingsManager>().SettingsSynced -= OnSettingsSynced;
 

@@ -80,10 +80,10 @@ public class StartBoosterButton : MonoBehaviour
 		}
 	}
     
-    public void HidePlusAndAmount(bool v)
+    public void HidePlusAndAmount(bool hide)
     {
-        this.hidePlusAndAmount = v;
-        this.boostFinger.SetActive(v);
+        this.hidePlusAndAmount = hide;
+        this.boostFinger.SetActive(hide);
         // The plus and amount pivots follow the flag as UpdateUI sets them.
         UpdateUI();
     }
@@ -152,8 +152,8 @@ public class StartBoosterButton : MonoBehaviour
 		int amount = boostManager.GetNumberOfBoosters(BoosterId);
 		
         this.amountLabel.text = amount.ToString();
-        int levelId = Database.ProgressDatabase.GetUnlockLevelForBooster(BoosterId);
-        this.UnlocksAtLevelLabel.text = (levelId).ToString();
+        int unlockLevel = Database.ProgressDatabase.GetUnlockLevelForBooster(BoosterId);
+        this.UnlocksAtLevelLabel.text = unlockLevel.ToString();
         //Update Pivots
         this.amountPivot.SetActive(!this.selected && !this.hidePlusAndAmount && amount > 0);
         if (selectedPivot != null) {

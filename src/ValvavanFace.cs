@@ -39,12 +39,12 @@ public class ValvavanFace : MonoBehaviour
         gameBoard.TutorialStepCompleted -= HandleTutorialStepCompleted;
     }
 
-    private void HandleTutorialStepCompleted(TutorialStep obj)
+    private void HandleTutorialStepCompleted(TutorialStep step)
     {
         pivot.gameObject.SetActive(true);
     }
 
-    private void HandleTutorialStepStarted(TutorialStep obj)
+    private void HandleTutorialStepStarted(TutorialStep step)
     {
         pivot.gameObject.SetActive(false);
     }
