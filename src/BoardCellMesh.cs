@@ -22,9 +22,9 @@ public class BoardCellMesh : UIWidget
 	/// Bit i (0..5) selects side i for a border; 0b000101 draws sides 0 and 2.
 	/// </summary>
 	public int SideBits {
-		get { return sb; }
+		get { return sideBits; }
 		set { 
-			sb = value;
+			sideBits = value;
 		}
 	}
 	
@@ -187,6 +187,6 @@ public class BoardCellMesh : UIWidget
 	}
 	#endregion
 	
-	public int sb;
+	public int sideBits;
 
 }
