@@ -138,8 +138,7 @@ public class PiecesDatabase : ScriptableObject
 		{
 			return generated;
 		}
-		Component component = UnityEngine.Prefab.Create(GetComponentTypeForPiece(type), "Piece" + type);
-		generated = component.gameObject;
+		generated = UnityEngine.Prefab.Create(GetComponentTypeForPiece(type), "Piece" + type).gameObject;
 		generated.SetActive(false);
 		generatedPrefabs[type] = generated;
 		return generated;
