@@ -113,29 +113,28 @@ public class GameBackgroundView : UIView
 
   public IEnumerator DarkenSky()
   {
-    darkSky.gameObject.SetActive(value: true);
+    darkSky.gameObject.SetActive(true);
     darkSky.Alpha = 0f;
     ParticleSystem.MainModule mainA = cloudsA.main;
     ParticleSystem.MainModule mainB = cloudsB.main;
     ParticleSystem.MainModule mainC = cloudsC.main;
     // All three cloud systems are capped at 50 particles while darkening.
-    int maxParticles = (mainB.maxParticles = 50);
-    mainA.maxParticles = (mainC.maxParticles = maxParticles);
+    mainA.maxParticles = mainC.maxParticles = mainB.maxParticles = 50;
     ParticleSystem.ColorOverLifetimeModule colorModuleA = cloudsA.colorOverLifetime;
     ParticleSystem.ColorOverLifetimeModule colorModuleB = cloudsB.colorOverLifetime;
     ParticleSystem.ColorOverLifetimeModule colorModuleC = cloudsC.colorOverLifetime;
     // Runs when the fiber exits, including early termination, so the sky and clouds always end
     // fully dark.
-    yield return new Fiber.OnExit(delegate
+    yield return new Fiber.OnExit(() =>
     {
       darkSky.Alpha = 1f;
-      ParticleSystem.MinMaxGradient minMaxGradient = (colorModuleC.color = (colorModuleB.color = (colorModuleA.color = darkCloudsTintColor)));
+      colorModuleC.color = colorModuleB.color = colorModuleA.color = darkCloudsTintColor;
     });
     // Over 0.8 seconds the sky fades in and the cloud tint blends from white to the dark tint.
-    yield return FiberAnimation.Animate(0.8f, delegate(float f)
+    yield return FiberAnimation.Animate(0.8f, f =>
     {
       darkSky.Alpha = f;
-      ParticleSystem.MinMaxGradient minMaxGradient = (colorModuleC.color = (colorModuleB.color = (colorModuleA.color = Color.Lerp(Color.white, darkCloudsTintColor, f))));
+      colorModuleC.color = colorModuleB.color = colorModuleA.color = Color.Lerp(Color.white, darkCloudsTintColor, f);
     });
   }
 }
