@@ -59,11 +59,11 @@ public class BeamSpammer : MonoBehaviour
             if (particlePosition.x < -100f || particlePosition.x > 200f || particlePosition.y < -300 || particlePosition.y > 400f || particleLifetime < 4f)
                 continue;
 
-            GameObject tmp = Instantiate(beam);
-            tmp.transform.SetParent(this.transform, false);
+            GameObject beamInstance = Instantiate(beam);
+            beamInstance.transform.SetParent(this.transform, false);
             // Integer Range is exclusive at the top, so x shifts by -40..9 and y drops by
             // 114..117.
-            tmp.transform.position = new Vector3(particlePosition.x + UnityEngine.Random.Range(-40, 10), particlePosition.y - UnityEngine.Random.Range(114, 118), -10f);
+            beamInstance.transform.position = new Vector3(particlePosition.x + UnityEngine.Random.Range(-40, 10), particlePosition.y - UnityEngine.Random.Range(114, 118), -10f);
         }
     }
 }

@@ -28,8 +28,6 @@ public class BoosterShow : MonoBehaviour
         yield return FiberAnimation.Animate(0.5f, Database.Curves.easeInOut, t =>
         {
             animatedPosition = FiberAnimation.LerpNoClamp(src, endPos, t);
-            return;
-
         });
         yield return FiberHelper.Wait(waitTime);
 
@@ -43,8 +41,6 @@ public class BoosterShow : MonoBehaviour
         yield return FiberAnimation.Animate(0.5f, Database.Curves.easeInOut, t =>
         {
             animatedPosition = FiberAnimation.LerpNoClamp(src, endPos, t);
-            return;
-
         });
         yield return EndSequence();
     }

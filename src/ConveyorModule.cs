@@ -95,7 +95,6 @@ public class ConveyorModule
 
 	private void MoveCreatures(Dictionary<Hex, Hex> next)
 	{
-		var moves = new List<IEnumerator>();
 		for (int i = 0; i < spiders.Count; i++)
 		{
 			Hex to;
