@@ -4,10 +4,6 @@ using UnityEngine;
 
 public class InGameTutorialButton : MonoBehaviour
 {
-    public InGameTutorialButton()
-    {
-    }
-
     public void Init()
     {
         // Hidden on init; clicks do nothing.

@@ -26,7 +26,7 @@ public class LevelStartViewBase : UIView
 	protected override void ViewLoad(params object[] parameters)
 	{
 		// parameters[0] must be LevelFlowParameters.
-		data = ((LevelFlowParameters)parameters[0]);
+		data = (LevelFlowParameters)parameters[0];
 		LevelProxy levelProxy = data.levelProxy;
 		Initialize(levelProxy);
 	}
@@ -38,9 +38,7 @@ public class LevelStartViewBase : UIView
 		GoalType goalType = GoalType.Points;
 		int goalAmount = 0;
 		int numberOfTutorialStep = 0;
-		Level level = null;
-
-		level = levelProxy.LevelAsset as Level;
+		Level level = levelProxy.LevelAsset as Level;
 
 		if (level != null)
 		{
