@@ -959,10 +959,10 @@ public class GameView : UIView
             }
         }
 
-        var tutorialMessageTmp = tutorialMessage.GetInstance<TutorialMessage>();
-        if (tutorialMessageTmp != null)
+        var message = tutorialMessage.GetInstance<TutorialMessage>();
+        if (message != null)
         {
-            tutorialMessageTmp.ResizeBackgroundBlocker(GetProperReferenceBox().transform.position);
+            message.ResizeBackgroundBlocker(GetProperReferenceBox().transform.position);
         }
 
         if (levelSession.State != LevelSession.SessionState.Completed)

@@ -46,12 +46,12 @@ public static class MaskCellGenerator
 						float zigZag = Mathf.Sign(coord.x) * (coord.x%2) * height * 0.5f;
 					
 						Vector3 posCell = new Vector3 (board.transform.localPosition.x + coord.x * 3 /4f * mediumWidth - maskCenter.x, board.transform.localPosition.y + coord.y * height + zigZag - maskCenter.y, board.transform.localPosition.z);
-						GameObject maskTmp = GameObject.Instantiate (maskCell, posCell, boardCells[0].transform.localRotation);
-						maskTmp.SetLayerRecursively (boardCells [0].gameObject.layer);
-						maskTmp.transform.SetParent (maskCells.transform);
+						GameObject mask = GameObject.Instantiate (maskCell, posCell, boardCells[0].transform.localRotation);
+						mask.SetLayerRecursively (boardCells [0].gameObject.layer);
+						mask.transform.SetParent (maskCells.transform);
 						// Z is reset after parenting so every mask lies flat at the container
 						// depth of -2.
-						maskTmp.transform.localPosition = new Vector3 (maskTmp.transform.localPosition.x, maskTmp.transform.localPosition.y, 0f);
+						mask.transform.localPosition = new Vector3 (mask.transform.localPosition.x, mask.transform.localPosition.y, 0f);
 						masksCreated.Add (hashCell);
 					}
 				}
