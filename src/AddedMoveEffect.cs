@@ -7,10 +7,6 @@ public class AddedMoveEffect : SpawnedEffect
     [SerializeField]
     protected AnimationCurve movesScaleCurve;
 
-    public AddedMoveEffect()
-    {
-    }
-
     /// <summary>
     /// Does nothing when no GameView exists, because the target pivot comes from it.
     /// </summary>

@@ -27,6 +27,6 @@ public class RotatorBeeBooster : BoosterAnimation
 	private IEnumerator UpgradePowerBee(Hex cell)
 	{
 		yield return MoveAndScaleBooster(cell.transform.position, 0.6f, null, 0.2f);
-		SingletonAsset<EffectManager>.Instance.SpawnBlast(cell.transform.position, base.gameObject.layer, PieceColor.Unknown, PieceType.Unknown);
+		SingletonAsset<EffectManager>.Instance.SpawnBlast(cell.transform.position, gameObject.layer, PieceColor.Unknown, PieceType.Unknown);
 	}
 }
