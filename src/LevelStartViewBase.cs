@@ -27,8 +27,7 @@ public class LevelStartViewBase : UIView
 	{
 		// parameters[0] must be LevelFlowParameters.
 		data = (LevelFlowParameters)parameters[0];
-		LevelProxy levelProxy = data.levelProxy;
-		Initialize(levelProxy);
+		Initialize(data.levelProxy);
 	}
 
 	void Initialize(LevelProxy levelProxy)
