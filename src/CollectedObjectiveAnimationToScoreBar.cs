@@ -72,7 +72,7 @@ public class CollectedObjectiveAnimationToScoreBar : MonoBehaviour
             Destroy(gameObject);
         });
 
-        IEnumerator moveToScoreBar = FiberHelper.RunParallel(
+        yield return FiberHelper.RunParallel(
             FiberAnimation.Animate(duration, travelCurve,
             t => {
                 // LerpNoClamp lets curve values outside 0..1 overshoot the endpoints; the y offset
@@ -80,7 +80,6 @@ public class CollectedObjectiveAnimationToScoreBar : MonoBehaviour
                 this.gameObject.transform.position = (FiberAnimation.LerpNoClamp(posSource, posDest, t) + (Vector3.up * yPositionOffsetCurve.Evaluate(t) * 2));
             }, false),
             FiberAnimation.ScaleTransform(this.gameObject.transform, Vector3.zero, Vector3.one, scaleCurve, duration));
-            yield return moveToScoreBar;
 
         // Runs after travel and scale both finish, before the object is destroyed.
         yield return AnimateDisappearing();
