@@ -66,8 +66,8 @@ public class GameBoard : MonoBehaviour {
 	private Aftermath aftermath;
 	private ConveyorModule conveyorModule = new ConveyorModule();
 	
-	private const int numX = 9;
-	private const int numY = 9;
+	private const int numX = Level.NUM_CELLS_X;
+	private const int numY = Level.NUM_CELLS_Y;
 	
 	private float CELL_SIZE = 112f;
 	
@@ -1199,8 +1199,7 @@ public class GameBoard : MonoBehaviour {
 				continue;
 			}
 
-			var blackness = PointedToBlackness();
-			if (blackness) {
+			if (PointedToBlackness()) {
 				callback(true);
 			} 
 			else {
@@ -1429,7 +1428,7 @@ public class GameBoard : MonoBehaviour {
 				dir = secondToLast.GetDirectionFromNeighboor(tipOfDragChain);
 			}
 			else {
-				dir = (Direction)UnityEngine.Random.Range(0, 6);
+				dir = (Direction)UnityEngine.Random.Range(0, (int)Direction.COUNT);
 			}
 			dir = dir.EnsureUpright();
 			
@@ -1491,18 +1490,14 @@ public class GameBoard : MonoBehaviour {
 			pieceDictionary.Clear();
 		}
 		
-		int createNumPieces = numPieces;
-		
-		for (int createIndex = 0; createIndex < createNumPieces; createIndex++) {
+		for (int createIndex = 0; createIndex < numPieces; createIndex++) {
 			Hex cell = FindRandomCellWithUntrappedLarva(new List<Piece>(pieceDictionary.Values));
 			if (cell == null) {
 				continue;
 			}
 			PieceColor pieceColor = cell.piece.PieceColor;
 			
-			Piece newPiece = null;
-			
-			newPiece = SpawnPieceAt(Vector3.up * 500f, type, pieceColor);
+			Piece newPiece = SpawnPieceAt(Vector3.up * 500f, type, pieceColor);
 			
 			if (newPiece != null) {
 				pieceDictionary[newPiece] = cell.piece;
@@ -1733,8 +1728,7 @@ public class GameBoard : MonoBehaviour {
 		for (int i = 0; i < boardCells.Count; i++) {
 			Hex cell = boardCells[i];
 			if (cell.piece != null && cell.piece.Type == PieceType.StompMonsterObstacle) {
-				var kp = (KetchupStain)cell.piece;
-				safeLavaPools.Add(kp);
+				safeLavaPools.Add((KetchupStain)cell.piece);
 			}
 		}
 
@@ -1791,7 +1785,7 @@ public class GameBoard : MonoBehaviour {
 				o.UpdateSprite();
 			}
 			
-			deferedList.Add(((Fridge)fridgeCell.piece).AnimatePieceTravel(newNormalPiece));
+			deferedList.Add(fridge.AnimatePieceTravel(newNormalPiece));
 		}
 
 		if (deferedList.Count > 0) {
@@ -2472,12 +2466,11 @@ public class GameBoard : MonoBehaviour {
 			DestroyerMonster golem = allDestroyerMonsters[i];
 			
 			for (int iCost = 0; iCost < level.spawnWebAmount; iCost++) {
-				var r = golem.CurrentCell.GetNeighboors();
+				var neighbours = golem.CurrentCell.GetNeighboors();
 				List<Hex> cellOptions = new List<Hex>();
-				cellOptions.AddRange(r);
-				foreach (Hex h in r) {
-					var nn = h.GetActiveNeighboors();
-					cellOptions.AddRange(nn);
+				cellOptions.AddRange(neighbours);
+				foreach (Hex h in neighbours) {
+					cellOptions.AddRange(h.GetActiveNeighboors());
 				}
 				
 				Hex lavaCell = golem.FindCellToMoveTo(cellOptions, allDestroyerMonsters);
@@ -2917,7 +2910,7 @@ public class GameBoard : MonoBehaviour {
 			cachedDepth = boardCell.piece.transform.localPosition.z;
 			
 			if (boardCell.piece.travelRoute.Count > 0) {
-				animations.Add(boardCell.piece.AnimateDropTravel2());
+				animations.Add(boardCell.piece.AnimateDropTravel());
 			}
 		}
 
