@@ -13,8 +13,8 @@ using UnityEngine;
 /// </summary>
 public class Configuration
 {
-	[JsonSerializable("InAppProducts", typeof(DalriNex))]
-	public List<DalriNex> InAppProducts { get; set; }
+	[JsonSerializable("InAppProducts", typeof(InAppProductConfig))]
+	public List<InAppProductConfig> InAppProducts { get; set; }
 
 	[JsonSerializable("ShopItems", typeof(ShopItem))]
 	public List<ShopItem> ShopItems { get; set; }
