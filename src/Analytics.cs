@@ -378,8 +378,7 @@ public class Analytics : AnalyticsBase
                 ids.Add(feat.FeatureData.Id);
             }
 
-            string result = String.Join(",", ids.ToArray());
-            return result;
+            return String.Join(",", ids.ToArray());
         }
 
         /// <summary>
@@ -393,8 +392,7 @@ public class Analytics : AnalyticsBase
                 ids.Add(feat.FeatureData.Type);
             }
 
-            string result = String.Join(",", ids.ToArray());
-            return result;
+            return String.Join(",", ids.ToArray());
         }
     }
 

@@ -61,8 +61,7 @@ public class CrossPromotionManager : CrossPromotionManagerBase, MapPopupManager.
 	{
 		// Needs a selected promotion that is not installed, a loaded config, and the farthest
 		// unlocked level at or above LevelNrRequired.
-		bool shouldShowPopup = currentPromotion != null && !currentPromotion.isInstalled && Config != null && !(MainProgressionManager.Instance.GetFarthestUnlockedLevelHumanNumber() < Config.LevelNrRequired);
-		return shouldShowPopup;
+		return currentPromotion != null && !currentPromotion.isInstalled && Config != null && !(MainProgressionManager.Instance.GetFarthestUnlockedLevelHumanNumber() < Config.LevelNrRequired);
     }
 
 	public bool ShouldShowPromotionButton

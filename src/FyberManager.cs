@@ -51,8 +51,7 @@ public class FyberManager : SingleInstance<FyberManager> {
         { 
             // Scales the default height by the device density. For example, a phone uses 50; at
             // density 3 with a sampling factor of 1 that gives 150 pixels. A tablet uses 90.
-            var bannerHeight = ScreenMultiplier * DefaultBannerHeight / resolutionSamplingFactor;
-            return bannerHeight; 
+            return ScreenMultiplier * DefaultBannerHeight / resolutionSamplingFactor; 
         }
     }
 
