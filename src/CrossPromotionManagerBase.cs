@@ -95,27 +95,27 @@ public abstract class CrossPromotionManagerBase : SingleInstance<CrossPromotionM
 				{
 					continue;
 				}
-				string[] array = crossPromotionEntry.ID.Split('_');
+				string[] idParts = crossPromotionEntry.ID.Split('_');
 				// IDs without an underscore have no game prefix to build a banner path from.
-				if (array.Length <= 1)
+				if (idParts.Length <= 1)
 				{
 					continue;
 				}
-				string text = array[0];
-				if (loadedBanners.Contains(text))
+				string gamePrefix = idParts[0];
+				if (loadedBanners.Contains(gamePrefix))
 				{
 					continue;
 				}
 				// Tablets get the "Large" image and phones the "Normal" one, for example
 				// "Banners/Images/AB/AB_Large".
-				string arg = (SystemInfoHelper.IsTablet() ? "Large" : "Normal");
+				string imageSize = (SystemInfoHelper.IsTablet() ? "Large" : "Normal");
 				CrossPromoBannerInfo item = new CrossPromoBannerInfo
 				{
-					texturePath = $"Banners/Images/{text}/{text}_{arg}",
+					texturePath = $"Banners/Images/{gamePrefix}/{gamePrefix}_{imageSize}",
 					config = crossPromotionEntry
 				};
 				bannerInfoList.Add(item);
-				loadedBanners.Add(text);
+				loadedBanners.Add(gamePrefix);
 			}
 			if (bannerInfoList.Count > 0)
 			{
@@ -130,15 +130,15 @@ public abstract class CrossPromotionManagerBase : SingleInstance<CrossPromotionM
 		[CommandHandler(Name = "CrossPromotion.PrintAllCrossPromotions", Description = "Prints out all cross promotions on the client available to be shown")]
 		private static void PrintAllCrossPromotions()
 		{
-			List<CrossPromotion> list = Instance.promotionsToHandle;
-			if (list == null || list.Count == 0)
+			List<CrossPromotion> promotions = Instance.promotionsToHandle;
+			if (promotions == null || promotions.Count == 0)
 			{
 				return;
 			}
-			int num = 0;
-			foreach (CrossPromotion item in list)
+			int count = 0;
+			foreach (CrossPromotion item in promotions)
 			{
-				num++;
+				count++;
 			}
 		}
 
@@ -159,12 +159,12 @@ public abstract class CrossPromotionManagerBase : SingleInstance<CrossPromotionM
 		[CommandHandler(Name = "CrossPromotion.SelectPromotion", Description = "Select a cross promotion to be shown")]
 		private static void SelectPromotion(int index = 0)
 		{
-			List<CrossPromotion> list = Instance.promotionsToHandle;
-			if (list != null && list.Count != 0 && index >= 0 && index < list.Count)
+			List<CrossPromotion> promotions = Instance.promotionsToHandle;
+			if (promotions != null && promotions.Count != 0 && index >= 0 && index < promotions.Count)
 			{
 				// Resets the view count so the chosen promotion gets its full MaxViews before
 				// rotation.
-				Instance.currentPromotion = list[index];
+				Instance.currentPromotion = promotions[index];
 				Instance.currentPromotionViews = 0;
 				Instance.currentPromotionButton = Instance.currentPromotion.button;
 				SynetroPlayerPrefs.SetString("CrossPromotionManagerLastPromotionID", Instance.currentPromotion.entry.ID);
@@ -288,15 +288,15 @@ public abstract class CrossPromotionManagerBase : SingleInstance<CrossPromotionM
 
 	private int GetActiveCrossPromotionsCount()
 	{
-		int num = 0;
+		int count = 0;
 		foreach (CrossPromotionEntryConfig crossPromotionEntry in Config.CrossPromotionEntries)
 		{
 			if (crossPromotionEntry.IsActive)
 			{
-				num++;
+				count++;
 			}
 		}
-		return num;
+		return count;
 	}
 
 	/// <summary>
@@ -305,27 +305,27 @@ public abstract class CrossPromotionManagerBase : SingleInstance<CrossPromotionM
 	/// </summary>
 	public List<CrossPromotionEntryConfig> GetActiveCrossPromotions()
 	{
-		List<CrossPromotionEntryConfig> list = new List<CrossPromotionEntryConfig>();
+		List<CrossPromotionEntryConfig> activeEntries = new List<CrossPromotionEntryConfig>();
 		foreach (CrossPromotionEntryConfig crossPromotionEntry in Config.CrossPromotionEntries)
 		{
 			if (!crossPromotionEntry.IsActive || string.IsNullOrEmpty(crossPromotionEntry.TrackeriOS) || string.IsNullOrEmpty(crossPromotionEntry.TrackerGoogle) || string.IsNullOrEmpty(crossPromotionEntry.TrackerAmazon))
 			{
 				continue;
 			}
-			bool flag = false;
-			for (int i = 0; i < list.Count; i++)
+			bool alreadyListed = false;
+			for (int i = 0; i < activeEntries.Count; i++)
 			{
-				if (list[i].SchemeURLGoogle == crossPromotionEntry.SchemeURLGoogle)
+				if (activeEntries[i].SchemeURLGoogle == crossPromotionEntry.SchemeURLGoogle)
 				{
-					flag = true;
+					alreadyListed = true;
 				}
 			}
-			if (!flag)
+			if (!alreadyListed)
 			{
-				list.Add(crossPromotionEntry);
+				activeEntries.Add(crossPromotionEntry);
 			}
 		}
-		return list;
+		return activeEntries;
 	}
 
 	protected SynetroHubIconLocationDatabase SynetroHubIconLocationDatabase
@@ -401,8 +401,7 @@ public abstract class CrossPromotionManagerBase : SingleInstance<CrossPromotionM
 			}
 			else
 			{
-				bool value = IsGameInstalled(entry);
-				tempDic.Add(entry, value);
+				tempDic.Add(entry, IsGameInstalled(entry));
 			}
 		}
 		// If any eligible game is not installed, only the uninstalled games are offered. Installed
@@ -425,15 +424,15 @@ public abstract class CrossPromotionManagerBase : SingleInstance<CrossPromotionM
 		}
 		else
 		{
-			foreach (KeyValuePair<CrossPromotionEntryConfig, bool> item2 in tempDic)
+			foreach (KeyValuePair<CrossPromotionEntryConfig, bool> item in tempDic)
 			{
-				CrossPromotion crossPromotion2 = new CrossPromotion
+				CrossPromotion crossPromotion = new CrossPromotion
 				{
-					entry = item2.Key,
+					entry = item.Key,
 					isInstalled = true
 				};
-				tempList.Add(crossPromotion2);
-				Log("CrossPromotionManagerBase::VerifyPromotionsToHandle - Adding promotion as installed: " + crossPromotion2.entry.ID);
+				tempList.Add(crossPromotion);
+				Log("CrossPromotionManagerBase::VerifyPromotionsToHandle - Adding promotion as installed: " + crossPromotion.entry.ID);
 			}
 		}
 		// Puts entries with a nonzero Priority before those with zero, and sorts higher Priority
@@ -517,12 +516,12 @@ public abstract class CrossPromotionManagerBase : SingleInstance<CrossPromotionM
 			string lastHandledOfferID = SynetroPlayerPrefs.GetString("CrossPromotionManagerLastPromotionID", string.Empty);
 			if (!string.IsNullOrEmpty(lastHandledOfferID))
 			{
-				CrossPromotion crossPromotion2 = promotionsToHandle.Find((CrossPromotion p) => p.entry.ID == lastHandledOfferID);
-				if (crossPromotion2 != null)
+				CrossPromotion lastHandledPromotion = promotionsToHandle.Find((CrossPromotion p) => p.entry.ID == lastHandledOfferID);
+				if (lastHandledPromotion != null)
 				{
 					promotionViews = SynetroPlayerPrefs.GetInt("CrossPromotionManagerLastPromotionViews", 0);
-					promotionIndex = promotionsToHandle.IndexOf(crossPromotion2);
-					if (promotionViews >= crossPromotion2.entry.MaxViews)
+					promotionIndex = promotionsToHandle.IndexOf(lastHandledPromotion);
+					if (promotionViews >= lastHandledPromotion.entry.MaxViews)
 					{
 						promotionIndex = ((promotionIndex < promotionsToHandle.Count - 1) ? (promotionIndex + 1) : 0);
 						promotionViews = 0;
@@ -531,7 +530,7 @@ public abstract class CrossPromotionManagerBase : SingleInstance<CrossPromotionM
 					// session.
 					if (promotionViews > 0)
 					{
-						crossPromotion2.wasViewShown = true;
+						lastHandledPromotion.wasViewShown = true;
 					}
 				}
 			}
@@ -682,10 +681,10 @@ public abstract class CrossPromotionManagerBase : SingleInstance<CrossPromotionM
 	private string GetCreativeName(string ID)
 	{
 		string result = ID;
-		string[] array = ID.Split('_');
-		if (array.Length > 1)
+		string[] idParts = ID.Split('_');
+		if (idParts.Length > 1)
 		{
-			result = array[1];
+			result = idParts[1];
 			Log("CrossPromotionManagerBase::GetCreativeName - Creative: " + result);
 		}
 		else
