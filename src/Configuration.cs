@@ -143,7 +143,7 @@ public class Configuration
 	/// Gives every null public property marked JsonSerializable a new default instance, recursing
 	/// into non-list types. Properties without the attribute, and non-public ones, stay null.
 	/// </summary>
-	private void SetDefaultConfigs(Type t, object obj)
+	private void SetDefaultConfigs(Type t, object instance)
 	{
 		PropertyInfo[] properties = t.GetProperties(BindingFlags.Instance | BindingFlags.Public);
 		for (int i = 0; i < properties.Length; i++)
@@ -153,7 +153,7 @@ public class Configuration
 			{
 				// Value types are never null here, so ints and bools always skip and keep their
 				// own defaults.
-				if (propertyInfo.GetValue(obj, null) != null)
+				if (propertyInfo.GetValue(instance, null) != null)
 				{
 					continue;
 				}
@@ -173,12 +173,12 @@ public class Configuration
 				if (customAttributes[j] is JsonSerializable)
 				{
 					// The property type needs a public parameterless constructor.
-					propertyInfo.SetValue(obj, Activator.CreateInstance(propertyInfo.PropertyType), null);
+					propertyInfo.SetValue(instance, Activator.CreateInstance(propertyInfo.PropertyType), null);
 					// Lists are left empty, and no elements are created. A non-list type whose
 					// properties lead back to itself would recurse without end.
 					if (!propertyInfo.PropertyType.GetInterfaces().Contains(typeof(IList)))
 					{
-						SetDefaultConfigs(propertyInfo.PropertyType, propertyInfo.GetValue(obj, null));
+						SetDefaultConfigs(propertyInfo.PropertyType, propertyInfo.GetValue(instance, null));
 					}
 					break;
 				}

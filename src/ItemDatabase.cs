@@ -286,25 +286,25 @@ public class ItemDatabase : SingletonAsset<ItemDatabase>
 		{
 			return 0;
 		}
-		int num = 0;
+		int total = 0;
 		for (int i = 0; i < itemsAmount.Count; i++)
 		{
 			ItemAmount itemAmount = itemsAmount[i];
 			// Duplicate entries are summed. Coin 100 and Coin 50 give 150.
 			if (itemAmount.ItemId == type)
 			{
-				num += itemAmount.Amount;
+				total += itemAmount.Amount;
 			}
 		}
-		return num;
+		return total;
 	}
 
 	public List<string> GetBoostersTypeList(List<ItemAmount> rewardItems)
 	{
-		List<string> list = new List<string>();
+		List<string> boosterTypes = new List<string>();
 		if (rewardItems == null)
 		{
-			return list;
+			return boosterTypes;
 		}
 		for (int i = 0; i < rewardItems.Count; i++)
 		{
@@ -312,10 +312,10 @@ public class ItemDatabase : SingletonAsset<ItemDatabase>
 			if (itemAmount.ItemId == "PiecePainter" || itemAmount.ItemId == "PowerPieces" || itemAmount.ItemId == "ExtraMoves" || itemAmount.ItemId == "ColorDestroyer" || itemAmount.ItemId == "RadiusDestroyer")
 			{
 				// Duplicates and input order are kept.
-				list.Add(itemAmount.ItemId);
+				boosterTypes.Add(itemAmount.ItemId);
 			}
 		}
-		return list;
+		return boosterTypes;
 	}
 
 	public Dictionary<TournamentRank, int> GetTournamentTicketsPackage(List<ItemAmount> rewardItems)

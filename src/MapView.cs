@@ -166,7 +166,7 @@ public class MapView : MapViewBase, MapStreamer.IDataProvider
 		ManagerRepository.Get<MainProgressionManager>().Save();
 	}
 
-	private void GateUnlockedHandler(LevelProxy obj)
+	private void GateUnlockedHandler(LevelProxy gateLevel)
 	{	
 	}
 

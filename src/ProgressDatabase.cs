@@ -30,12 +30,12 @@ public class ProgressDatabase : ScriptableObject
 
 	public List<int> GetAllUnlockLevelsForBoosters()
 	{
-		List<int> list = new List<int>();
-		list.Add(GetUnlockLevelForBooster(StartBoosterType.ColorDestroyer));
-		list.Add(GetUnlockLevelForBooster(StartBoosterType.ExtraMoves));
-		list.Add(GetUnlockLevelForBooster(StartBoosterType.PiecePainter));
-		list.Add(GetUnlockLevelForBooster(StartBoosterType.PowerPieces));
-		list.Add(GetUnlockLevelForBooster(StartBoosterType.RadiusDestroyer));
-		return list;
+		List<int> unlockLevels = new List<int>();
+		unlockLevels.Add(GetUnlockLevelForBooster(StartBoosterType.ColorDestroyer));
+		unlockLevels.Add(GetUnlockLevelForBooster(StartBoosterType.ExtraMoves));
+		unlockLevels.Add(GetUnlockLevelForBooster(StartBoosterType.PiecePainter));
+		unlockLevels.Add(GetUnlockLevelForBooster(StartBoosterType.PowerPieces));
+		unlockLevels.Add(GetUnlockLevelForBooster(StartBoosterType.RadiusDestroyer));
+		return unlockLevels;
 	}
 }

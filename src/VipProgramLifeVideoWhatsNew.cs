@@ -88,12 +88,12 @@ public class WatchVideoEarnLifeManager
     {
         get
         {
-            string text = SynetroPlayerPrefs.GetSecuredString("WatchVideoEarnLifeLastVideoShown", string.Empty);
-            if (text.Length > 0)
+            string storedTime = SynetroPlayerPrefs.GetSecuredString("WatchVideoEarnLifeLastVideoShown", string.Empty);
+            if (storedTime.Length > 0)
             {
                 // The format must match the setter exactly. Stored text that doesn't match makes
                 // ParseExact throw.
-                return DateTime.ParseExact(text, "yyyy-MM-dd HH:mm:ss", null);
+                return DateTime.ParseExact(storedTime, "yyyy-MM-dd HH:mm:ss", null);
             }
             // With no stored time, elapsed seconds are huge, so the timer starts inactive.
             return DateTime.MinValue;
@@ -131,8 +131,8 @@ public class WatchVideoEarnLifeManager
         var watchVideoGetLifeRegenerationSeconds = adManager.ActiveConfiguration.WatchVideoGetLifeRegenerationSeconds;
         // Both times are UTC. The stored string carries no zone, so the setter must only ever
         // receive UtcNow.
-        var num = (DateTime.UtcNow - lastVideoShown).TotalSeconds;
-        return num <= watchVideoGetLifeRegenerationSeconds;
+        var elapsedSeconds = (DateTime.UtcNow - lastVideoShown).TotalSeconds;
+        return elapsedSeconds <= watchVideoGetLifeRegenerationSeconds;
     }
 
     public void VideoWasShown()
@@ -149,9 +149,9 @@ public class WatchVideoEarnLifeManager
             return string.Empty;
         }
         var watchVideoGetLifeRegenerationSeconds = adManager.ActiveConfiguration.WatchVideoGetLifeRegenerationSeconds;
-        var num = (DateTime.UtcNow - lastVideoShown).TotalSeconds;
-        var num2 = watchVideoGetLifeRegenerationSeconds - num;
-        var timeSpan = TimeSpan.FromSeconds(num2);
+        var elapsedSeconds = (DateTime.UtcNow - lastVideoShown).TotalSeconds;
+        var secondsLeft = watchVideoGetLifeRegenerationSeconds - elapsedSeconds;
+        var timeSpan = TimeSpan.FromSeconds(secondsLeft);
         // Hours are dropped. With 300 regeneration seconds and 45.2 elapsed, 254.8 is left, which
         // shows "04:14".
         return string.Format("{0:D2}:{1:D2}", timeSpan.Minutes, timeSpan.Seconds);
