@@ -14,7 +14,7 @@ public class ConnectBusyBeesMapAnimationEffects : MonoBehaviour
     void Start ()
     {
         skeletonAnimation = GetComponent<SkeletonAnimation>();
-        skeletonAnimation.state.Event += HandleAnimarionEvent; 
+        skeletonAnimation.state.Event += HandleAnimationEvent; 
     }
 
     private void OnDestroy()
@@ -22,11 +22,11 @@ public class ConnectBusyBeesMapAnimationEffects : MonoBehaviour
         // If Start never ran, nothing was subscribed.
         if (skeletonAnimation != null)
         {
-            skeletonAnimation.state.Event -= HandleAnimarionEvent;
+            skeletonAnimation.state.Event -= HandleAnimationEvent;
         }
     }
 
-    private void HandleAnimarionEvent(Spine.AnimationState state, int trackIndex, Spine.Event animationEvent)
+    private void HandleAnimationEvent(Spine.AnimationState state, int trackIndex, Spine.Event animationEvent)
     {
         if (animationEvent.Data.Name == "'BOOM'")
         {

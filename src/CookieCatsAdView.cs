@@ -34,7 +34,7 @@ public class CookieCatsAdView : CrossPromotionView
         }
         // Runs the cat sequence on its own fiber so it can be stopped; ViewWillDisappear
         // terminates it before the next animation step runs.
-        this.animFiber.Start(this.PlayAnamiation());
+        this.animFiber.Start(this.PlayAnimation());
     }
 
 
@@ -43,7 +43,7 @@ public class CookieCatsAdView : CrossPromotionView
         this.animFiber.Terminate();
     }
 
-    IEnumerator PlayAnamiation()
+    IEnumerator PlayAnimation()
     {
         greenCatAnimation.PlayAnimation(0, "Idle_bowl_full", false, false);
 

@@ -25,7 +25,7 @@ public abstract class GameServiceClientBase : SingleInstance<GameServiceClientBa
     /// <summary>
     /// Always returns the Google Play client, whatever flag values are passed.
     /// </summary>
-    public static GameServiceClientBase Create(bool enableLeaderboards, bool enableAchivements)
+    public static GameServiceClientBase Create(bool enableLeaderboards, bool enableAchievements)
     {
         return new GooglePlayGameServicesClient();
     }

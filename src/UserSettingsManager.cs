@@ -419,11 +419,11 @@ public class UserSettingsManager
 	/// uses the requested value, so asking for -5 while at 0 still logs and saves a 0 to 0 change.
 	/// CoinsChanged fires even when nothing changed.
 	/// </summary>
-	public void SetCoins(int newAount, string causeTag)
+	public void SetCoins(int newAmount, string causeTag)
 	{
-		if (localSettings.Private.Coins != newAount)
+		if (localSettings.Private.Coins != newAmount)
 		{
-			int checkedValue = newAount;
+			int checkedValue = newAmount;
 			if(checkedValue < 0)
 			{
 				checkedValue = 0;
