@@ -501,7 +501,7 @@ public class Analytics : AnalyticsBase
             MovesAddedByInGameBooster = session.InGameBoostersExtraMovesAdded;
             // Each extra-moves start booster is counted as 5 moves, e.g. two of them in the list
             // gives 10.
-            MovesAddedByPreGameBooster = CountEntriesOfEnumType(session.StartingBoosters, StartBoosterType.ExtraMoves) * 5;
+            MovesAddedByPreGameBooster = CountEntriesOfEnumType(session.StartingBoosters, StartBoosterType.ExtraMoves) * GameConstants.NUM_MOVES_IN_EXTRA_MOVES_BOOSTER;
             MovesLeft = session.MovesLeft;
             MovesUsed = session.MovesUsed;
             PresentsCollected = session.PresentsCollectedInSession;

@@ -2,8 +2,7 @@ public static class GameConstants
 {
 
     /// <summary>
-    /// Scoring values; CalculateBaseChainPoints uses the literals 200 and 50, so changing
-    /// BASE_POINTS_DRAGGED or PIECE_LONG_BONUS does not change its result.
+    /// Scoring values.
     /// </summary>
     public const int BASE_POINTS_CASCADED	= 50;	// points for matching 3
     public const int POWERPIECE_POINTS		= 500;	//scaling according to powerpiece level
@@ -41,8 +40,8 @@ public static class GameConstants
 	// base points for a chain, plus a bonus for every third piece
 	public static int CalculateBaseChainPoints(int numInChain)
 	{
-		int numBonus = numInChain / 3;
-		return 200 + numBonus * 50;
+		int numBonus = numInChain / PIECE_BONUS_EVERY_NTH;
+		return BASE_POINTS_DRAGGED + numBonus * PIECE_LONG_BONUS;
 	}
 
 	#endregion
