@@ -120,16 +120,16 @@ public class TransitionAnimation : MonoBehaviour
 		// own list.
 		for (int i = objectsToAttach.Count - 1; i >= 0; i--)
 		{
-			Transform transform = objectsToAttach[i];
-			if (transform == null)
+			Transform element = objectsToAttach[i];
+			if (element == null)
 			{
 				objectsToAttach.RemoveAt(i);
 			}
 			else
 			{
 				// Keeps each element's world position while moving it under the transition root.
-				transform.SetParent(TransitionAnimation.Instance.transform.root, true);
-				transform.gameObject.SetLayerRecursively(30);
+				element.SetParent(TransitionAnimation.Instance.transform.root, true);
+				element.gameObject.SetLayerRecursively(LAYER);
 			}
 		}
 		TransitionAnimation.elementsToAttach.AddRange(objectsToAttach);
