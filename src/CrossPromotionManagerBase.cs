@@ -580,33 +580,33 @@ public abstract class CrossPromotionManagerBase : SingleInstance<CrossPromotionM
 			{
 				if (downloader.assetBundle != null)
 				{
-					UIView uIView = null;
-					GameObject value = null;
-					GameObject gameObject = downloader.assetBundle.LoadAsset<GameObject>(promotion.ViewName);
-					if (gameObject != null)
+					UIView view = null;
+					GameObject button = null;
+					GameObject viewObject = downloader.assetBundle.LoadAsset<GameObject>(promotion.ViewName);
+					if (viewObject != null)
 					{
-						uIView = gameObject.GetComponent<CrossPromotionView>();
+						view = viewObject.GetComponent<CrossPromotionView>();
 					}
 					// A button is loaded only for games that are not installed. Installed games
 					// get no button.
 					if (!promotion.isInstalled)
 					{
 						Log("CrossPromotionManagerBase::LoadAssetBundle - Game is not installed, trying to get a button for: " + promotion.entry.ID);
-						value = downloader.assetBundle.LoadAsset<GameObject>(promotion.ButtonName);
+						button = downloader.assetBundle.LoadAsset<GameObject>(promotion.ButtonName);
 					}
-					if (uIView != null)
+					if (view != null)
 					{
 						Log("CrossPromotionManagerBase::LoadAssetBundle - Adding view to dynamic pool for: " + promotion.entry.ID);
 						if (keepInMemory)
 						{
-							promotion.view = uIView;
+							promotion.view = view;
 						}
-						if (value != null)
+						if (button != null)
 						{
 							Log("CrossPromotionManagerBase::LoadAssetBundle - Adding button for offer: " + promotion.entry.ID);
 							if (keepInMemory)
 							{
-								promotion.button = value;
+								promotion.button = button;
 							}
 						}
 						// A promotion counts as verified when its view is found, whether or not a

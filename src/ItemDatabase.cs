@@ -320,10 +320,10 @@ public class ItemDatabase : SingletonAsset<ItemDatabase>
 
 	public Dictionary<TournamentRank, int> GetTournamentTicketsPackage(List<ItemAmount> rewardItems)
 	{
-		Dictionary<TournamentRank, int> dictionary = new Dictionary<TournamentRank, int>();
+		Dictionary<TournamentRank, int> ticketsByRank = new Dictionary<TournamentRank, int>();
 		if (rewardItems == null)
 		{
-			return dictionary;
+			return ticketsByRank;
 		}
 		for (int i = 0; i < rewardItems.Count; i++)
 		{
@@ -332,10 +332,10 @@ public class ItemDatabase : SingletonAsset<ItemDatabase>
 			if (tournamentRank != TournamentRank.None)
 			{
 				// Dictionary.Add throws ArgumentException if the same ticket rank appears twice.
-				dictionary.Add(tournamentRank, itemAmount.Amount);
+				ticketsByRank.Add(tournamentRank, itemAmount.Amount);
 			}
 		}
-		return dictionary;
+		return ticketsByRank;
 	}
 
 	private TournamentRank ConvertItemIdToTournamentRank(string tournamentTicketItemId)
@@ -373,13 +373,13 @@ public class ItemDatabase : SingletonAsset<ItemDatabase>
 	private ItemDatabaseItem InstantiateItem(Transform parent)
 	{
 		// The prefab is loaded from Resources on every call.
-		UnityEngine.Object @object = Resources.Load(itemObjectPath);
-		GameObject gameObject = UnityEngine.Object.Instantiate(@object) as GameObject;
-		gameObject.transform.parent = parent;
+		UnityEngine.Object prefab = Resources.Load(itemObjectPath);
+		GameObject itemObject = UnityEngine.Object.Instantiate(prefab) as GameObject;
+		itemObject.transform.parent = parent;
 		// Takes the parent's layer so layer-based camera culling treats it like the parent.
-		gameObject.SetLayerRecursively(parent.gameObject.layer);
+		itemObject.SetLayerRecursively(parent.gameObject.layer);
 		// Setting parent keeps the world position, so the local position is reset afterwards.
-		gameObject.transform.localPosition = new Vector3(0f, 0f, -1f);
-		return gameObject.GetComponent<ItemDatabaseItem>();
+		itemObject.transform.localPosition = new Vector3(0f, 0f, -1f);
+		return itemObject.GetComponent<ItemDatabaseItem>();
 	}
 }

@@ -21,15 +21,15 @@ public class MapBuilder : MapBuilderBase
             return false;
         }
 
-        GameObject gameObject = dotPrefab;
+        GameObject prefab = dotPrefab;
         // Gate levels are recognised by their metadata type and use the gate prefab instead of a
         // level dot.
         if (database.GetLevel(dotIndex).LevelMetaData is GateMetaData)
         {
-            gameObject = gatePrefab;
+            prefab = gatePrefab;
         }
 
-        mapInstantiator.Prefab = gameObject.gameObject;
+        mapInstantiator.Prefab = prefab;
         mapInstantiator.CreateInstance();
         // LevelId is the dot index itself, so dot and level indices must line up.
         mapInstantiator.GetInstance<MapDot>().LevelId = dotIndex;
