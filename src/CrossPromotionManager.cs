@@ -80,7 +80,7 @@ public class CrossPromotionManager : CrossPromotionManagerBase, MapPopupManager.
     {
         // Pending promotions are checked two levels ahead of the required one. For example, with
         // LevelNrRequired 10 the check runs when the farthest unlocked level is 8.
-        if (e.type == GameEventType.LevelEnded && MainProgressionManager.Instance.GetFarthestUnlockedLevelHumanNumber() == Config.LevelNrRequired - 2)
+        if (e.type == GameEventType.LevelEnded && MainProgressionManager.Instance.GetFarthestUnlockedLevelHumanNumber() == Config.LevelNrRequired - REQUIRED_LEVEL_THRESHOLD)
             VerifyPromotionsToHandle(); // check if any promotion is pending
     }
 

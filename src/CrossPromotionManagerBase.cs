@@ -153,7 +153,7 @@ public abstract class CrossPromotionManagerBase : SingleInstance<CrossPromotionM
 			// Writes to prefs right away so the value is still there after a restart and
 			// WaitForSelectPromotion picks it up.
 			Instance.currentPromotionViews = views;
-			SynetroPlayerPrefs.SetInt("CrossPromotionManagerLastPromotionViews", Instance.currentPromotionViews);
+			SynetroPlayerPrefs.SetInt(LAST_PROMOTION_VIEWS_KEY, Instance.currentPromotionViews);
 		}
 
 		[CommandHandler(Name = "CrossPromotion.SelectPromotion", Description = "Select a cross promotion to be shown")]
@@ -167,8 +167,8 @@ public abstract class CrossPromotionManagerBase : SingleInstance<CrossPromotionM
 				Instance.currentPromotion = promotions[index];
 				Instance.currentPromotionViews = 0;
 				Instance.currentPromotionButton = Instance.currentPromotion.button;
-				SynetroPlayerPrefs.SetString("CrossPromotionManagerLastPromotionID", Instance.currentPromotion.entry.ID);
-				SynetroPlayerPrefs.SetInt("CrossPromotionManagerLastPromotionViews", Instance.currentPromotionViews);
+				SynetroPlayerPrefs.SetString(LAST_PROMOTION_ID_KEY, Instance.currentPromotion.entry.ID);
+				SynetroPlayerPrefs.SetInt(LAST_PROMOTION_VIEWS_KEY, Instance.currentPromotionViews);
 			}
 		}
 	}
@@ -377,7 +377,7 @@ public abstract class CrossPromotionManagerBase : SingleInstance<CrossPromotionM
 		}
 		// The player qualifies from two levels below LevelNrRequired. For example, with
 		// LevelNrRequired of 10, level 8 is enough.
-		if (GetFarthestUnlockedLevelNr() < Config.LevelNrRequired - 2)
+		if (GetFarthestUnlockedLevelNr() < Config.LevelNrRequired - REQUIRED_LEVEL_THRESHOLD)
 		{
 			Log("CrossPromotionManagerBase::VerifyPromotionsToHandle - User does not meet the level requirement.");
 			isCheckingPromotions = false;
@@ -513,13 +513,13 @@ public abstract class CrossPromotionManagerBase : SingleInstance<CrossPromotionM
 		{
 			// On a fresh start, the last promotion and its view count come back from prefs so
 			// rotation carries on across sessions.
-			string lastHandledOfferID = SynetroPlayerPrefs.GetString("CrossPromotionManagerLastPromotionID", string.Empty);
+			string lastHandledOfferID = SynetroPlayerPrefs.GetString(LAST_PROMOTION_ID_KEY, string.Empty);
 			if (!string.IsNullOrEmpty(lastHandledOfferID))
 			{
 				CrossPromotion lastHandledPromotion = promotionsToHandle.Find((CrossPromotion p) => p.entry.ID == lastHandledOfferID);
 				if (lastHandledPromotion != null)
 				{
-					promotionViews = SynetroPlayerPrefs.GetInt("CrossPromotionManagerLastPromotionViews", 0);
+					promotionViews = SynetroPlayerPrefs.GetInt(LAST_PROMOTION_VIEWS_KEY, 0);
 					promotionIndex = promotionsToHandle.IndexOf(lastHandledPromotion);
 					if (promotionViews >= lastHandledPromotion.entry.MaxViews)
 					{
@@ -560,8 +560,8 @@ public abstract class CrossPromotionManagerBase : SingleInstance<CrossPromotionM
 				this.PromotionButtonUpdated(currentPromotionButton);
 			}
 		}
-		SynetroPlayerPrefs.SetString("CrossPromotionManagerLastPromotionID", currentPromotion.entry.ID);
-		SynetroPlayerPrefs.SetInt("CrossPromotionManagerLastPromotionViews", currentPromotionViews);
+		SynetroPlayerPrefs.SetString(LAST_PROMOTION_ID_KEY, currentPromotion.entry.ID);
+		SynetroPlayerPrefs.SetInt(LAST_PROMOTION_VIEWS_KEY, currentPromotionViews);
 		Log($"CrossPromotionManagerBase::WaitForSelectPromotion - Selected Promotion: {currentPromotion.entry.ID}, Views:  {currentPromotionViews}");
 	}
 
@@ -637,7 +637,7 @@ public abstract class CrossPromotionManagerBase : SingleInstance<CrossPromotionM
 		if (!activatedByTheUser)
 		{
 			currentPromotionViews++;
-			SynetroPlayerPrefs.SetInt("CrossPromotionManagerLastPromotionViews", currentPromotionViews);
+			SynetroPlayerPrefs.SetInt(LAST_PROMOTION_VIEWS_KEY, currentPromotionViews);
 		}
 		Log($"CrossPromotionManagerBase::ShowPromotionView - Showing protmoion: {currentPromotion.entry.ID}, Views:  {currentPromotionViews}");
 		UIViewManager.UIViewState vs = UIViewManager.Instance.ShowView(currentPromotion.ViewName, currentPromotion.isInstalled, IsOutOfLives(), activatedByTheUser);
@@ -734,7 +734,7 @@ public abstract class CrossPromotionManagerBase : SingleInstance<CrossPromotionM
 	{
 		string url = string.Empty;
 		string trackerName = string.Empty;
-		string creativeName = "Vanilla";
+		string creativeName = DEFAULT_CREATIVE_NAME;
 		string advertisementPlatform = string.Empty;
 		string advertisementId = string.Empty;
 		// Hub and banner clicks report the "Vanilla" creative and not the one parsed from the ID.
@@ -826,7 +826,7 @@ public abstract class CrossPromotionManagerBase : SingleInstance<CrossPromotionM
 	{
 		get
 		{
-			string securedString = SynetroPlayerPrefs.GetSecuredString("PREFS_GAMES_CLICKED_IN_SYNETRO_HUB", string.Empty);
+			string securedString = SynetroPlayerPrefs.GetSecuredString(PREFS_GAMES_CLICKED_IN_SYNETRO_HUB, string.Empty);
 			if (securedString.Length > 0)
 			{
 				return JsonSerializer.ArrayListToGenericList<string>(MiniJsonExtensions.arrayListFromJson(securedString));
@@ -837,11 +837,11 @@ public abstract class CrossPromotionManagerBase : SingleInstance<CrossPromotionM
 		{
 			if (value != null)
 			{
-				SynetroPlayerPrefs.SetSecuredString("PREFS_GAMES_CLICKED_IN_SYNETRO_HUB", MiniJsonExtensions.toJson(JsonSerializer.GenericListToArrayList(value)));
+				SynetroPlayerPrefs.SetSecuredString(PREFS_GAMES_CLICKED_IN_SYNETRO_HUB, MiniJsonExtensions.toJson(JsonSerializer.GenericListToArrayList(value)));
 			}
 			else
 			{
-				SynetroPlayerPrefs.SetSecuredString("PREFS_GAMES_CLICKED_IN_SYNETRO_HUB", string.Empty);
+				SynetroPlayerPrefs.SetSecuredString(PREFS_GAMES_CLICKED_IN_SYNETRO_HUB, string.Empty);
 			}
 		}
 	}
