@@ -61,7 +61,7 @@ public class CrossPromotionManager : CrossPromotionManagerBase, MapPopupManager.
 	{
 		// Needs a selected promotion that is not installed, a loaded config, and the farthest
 		// unlocked level at or above LevelNrRequired.
-		return currentPromotion != null && !currentPromotion.isInstalled && Config != null && !(MainProgressionManager.Instance.GetFarthestUnlockedLevelHumanNumber() < Config.LevelNrRequired);
+		return currentPromotion != null && !currentPromotion.isInstalled && Config != null && MainProgressionManager.Instance.GetFarthestUnlockedLevelHumanNumber() >= Config.LevelNrRequired;
     }
 
 	public bool ShouldShowPromotionButton

@@ -155,18 +155,18 @@ public class ItemDatabase : SingletonAsset<ItemDatabase>
 	{
 		ItemDatabaseItem itemDatabaseItem = InstantiateItem(parent);
 		// Ids outside both branches still get a fresh object, left with the prefab defaults.
-		if (!(item.ItemId == "UnlimitedLives"))
+		if (item.ItemId != "UnlimitedLives")
 		{
 			if (item.ItemId == "PiecePainter" || item.ItemId == "PowerPieces" || item.ItemId == "ExtraMoves" || item.ItemId == "ColorDestroyer" || item.ItemId == "RadiusDestroyer" || item.ItemId == "TicketGold" || item.ItemId == "TicketSilver" || item.ItemId == "TicketBronze" || item.ItemId == "Coin")
 			{
-				itemDatabaseItem.infinitySprite.gameObject.SetActive(value: false);
+				itemDatabaseItem.infinitySprite.gameObject.SetActive(false);
 				itemDatabaseItem.sprite.SpriteName = GetSpriteNameForItem(item);
 				itemDatabaseItem.label.text = item.Amount.ToString();
 			}
 		}
 		else
 		{
-			itemDatabaseItem.infinitySprite.gameObject.SetActive(value: true);
+			itemDatabaseItem.infinitySprite.gameObject.SetActive(true);
 			itemDatabaseItem.sprite.SpriteName = GetSpriteNameForItem(item);
 			// Amount is read as seconds. 7200 gives "2" and 5400 gives "1.5", followed by the
 			// localized "h". The number is formatted with the current culture.
@@ -181,7 +181,7 @@ public class ItemDatabase : SingletonAsset<ItemDatabase>
 		// Only Booster packs are filled in. Other subtypes keep the prefab defaults.
 		if (subtype == ItemSubtype.Booster)
 		{
-			itemDatabaseItem.infinitySprite.gameObject.SetActive(value: false);
+			itemDatabaseItem.infinitySprite.gameObject.SetActive(false);
 			itemDatabaseItem.sprite.SpriteName = GetSpriteNameForSubtype(subtype);
 			itemDatabaseItem.label.text = amount.ToString();
 		}
