@@ -102,13 +102,9 @@ public class TransitionAnimation : MonoBehaviour
 
 	private void SyncFeatures()
 	{
-		using (List<IFeatureTypeHandler>.Enumerator enumerator = FeatureManager.Instance.FeatureHandlers.GetEnumerator())
+		foreach (IFeatureTypeHandler handler in FeatureManager.Instance.FeatureHandlers)
 		{
-			while (enumerator.MoveNext())
-			{
-				IFeatureTypeHandler current = enumerator.Current;
-				current.FadeToBlack();
-			}
+			handler.FadeToBlack();
 		}
 		FeatureManager.Instance.UpdateFeatureLists(null);
 		FeatureManager.StabilizedTime.SyncTime(FeatureManager.Instance);
