@@ -783,9 +783,8 @@ public abstract class CrossPromotionManagerBase : SingleInstance<CrossPromotionM
 
 	public void ShowHub(Vector3? buttonLocation = null)
 	{
-		string viewName = "SynetroHubView";
-		UIViewManager.UIViewState uIViewState = UIViewManager.Instance.ShowView(viewName);
-		SynetroHubView synetroHubView = uIViewState.View as SynetroHubView;
+		UIViewManager.UIViewState viewState = UIViewManager.Instance.ShowView("SynetroHubView");
+		SynetroHubView synetroHubView = viewState.View as SynetroHubView;
 		synetroHubView.StartAnimation(buttonLocation);
 		synetroHubView.IconClicked = CrossPromotionClicked;
 	}
