@@ -80,11 +80,11 @@ public class ItemDatabase : SingletonAsset<ItemDatabase>
 	/// </summary>
 	public string GetSpriteNameForItem(ItemAmount item)
 	{
-		foreach (Item item2 in items)
+		foreach (Item entry in items)
 		{
-			if (item2.itemType == item.ItemId)
+			if (entry.itemType == item.ItemId)
 			{
-				return item2.spriteName;
+				return entry.spriteName;
 			}
 		}
 		return null;
