@@ -146,7 +146,6 @@ public class IntroView : UIView
         if (MainProgressionManager.Instance.GetFarthestUnlockedLevelIndex() == 0)
         {
             var boosters = new System.Collections.Generic.List<StartBoosterType>();
-            var mapDB = ManagerRepository.Get<LevelDatabaseCollection>().GetLevelDatabase<MainLevelDatabase>("Main");
             LevelProxy levelProxy = ManagerRepository.Get<LevelDatabaseCollection>().GetLevelDatabase<MainLevelDatabase>("Main").GetLevel(0);
 
             GameFlow.StartNewGameFlow(new GameFlow.NormalGameFlowData()
