@@ -61,8 +61,7 @@ public class CrossPromotionManager : CrossPromotionManagerBase, MapPopupManager.
 	{
 		// Needs a selected promotion that is not installed, a loaded config, and the farthest
 		// unlocked level at or above LevelNrRequired.
-		bool shouldShowPopup = currentPromotion != null && !currentPromotion.isInstalled && Config != null && !(MainProgressionManager.Instance.GetFarthestUnlockedLevelHumanNumber() < Config.LevelNrRequired);
-		return shouldShowPopup;
+		return currentPromotion != null && !currentPromotion.isInstalled && Config != null && MainProgressionManager.Instance.GetFarthestUnlockedLevelHumanNumber() >= Config.LevelNrRequired;
     }
 
 	public bool ShouldShowPromotionButton
@@ -81,7 +80,7 @@ public class CrossPromotionManager : CrossPromotionManagerBase, MapPopupManager.
     {
         // Pending promotions are checked two levels ahead of the required one. For example, with
         // LevelNrRequired 10 the check runs when the farthest unlocked level is 8.
-        if (e.type == GameEventType.LevelEnded && MainProgressionManager.Instance.GetFarthestUnlockedLevelHumanNumber() == Config.LevelNrRequired - 2)
+        if (e.type == GameEventType.LevelEnded && MainProgressionManager.Instance.GetFarthestUnlockedLevelHumanNumber() == Config.LevelNrRequired - REQUIRED_LEVEL_THRESHOLD)
             VerifyPromotionsToHandle(); // check if any promotion is pending
     }
 

@@ -95,27 +95,27 @@ public abstract class CrossPromotionManagerBase : SingleInstance<CrossPromotionM
 				{
 					continue;
 				}
-				string[] array = crossPromotionEntry.ID.Split('_');
+				string[] idParts = crossPromotionEntry.ID.Split('_');
 				// IDs without an underscore have no game prefix to build a banner path from.
-				if (array.Length <= 1)
+				if (idParts.Length <= 1)
 				{
 					continue;
 				}
-				string text = array[0];
-				if (loadedBanners.Contains(text))
+				string gamePrefix = idParts[0];
+				if (loadedBanners.Contains(gamePrefix))
 				{
 					continue;
 				}
 				// Tablets get the "Large" image and phones the "Normal" one, for example
 				// "Banners/Images/AB/AB_Large".
-				string arg = (SystemInfoHelper.IsTablet() ? "Large" : "Normal");
+				string imageSize = (SystemInfoHelper.IsTablet() ? "Large" : "Normal");
 				CrossPromoBannerInfo item = new CrossPromoBannerInfo
 				{
-					texturePath = $"Banners/Images/{text}/{text}_{arg}",
+					texturePath = $"Banners/Images/{gamePrefix}/{gamePrefix}_{imageSize}",
 					config = crossPromotionEntry
 				};
 				bannerInfoList.Add(item);
-				loadedBanners.Add(text);
+				loadedBanners.Add(gamePrefix);
 			}
 			if (bannerInfoList.Count > 0)
 			{
@@ -130,15 +130,15 @@ public abstract class CrossPromotionManagerBase : SingleInstance<CrossPromotionM
 		[CommandHandler(Name = "CrossPromotion.PrintAllCrossPromotions", Description = "Prints out all cross promotions on the client available to be shown")]
 		private static void PrintAllCrossPromotions()
 		{
-			List<CrossPromotion> list = Instance.promotionsToHandle;
-			if (list == null || list.Count == 0)
+			List<CrossPromotion> promotions = Instance.promotionsToHandle;
+			if (promotions == null || promotions.Count == 0)
 			{
 				return;
 			}
-			int num = 0;
-			foreach (CrossPromotion item in list)
+			int count = 0;
+			foreach (CrossPromotion item in promotions)
 			{
-				num++;
+				count++;
 			}
 		}
 
@@ -153,22 +153,22 @@ public abstract class CrossPromotionManagerBase : SingleInstance<CrossPromotionM
 			// Writes to prefs right away so the value is still there after a restart and
 			// WaitForSelectPromotion picks it up.
 			Instance.currentPromotionViews = views;
-			SynetroPlayerPrefs.SetInt("CrossPromotionManagerLastPromotionViews", Instance.currentPromotionViews);
+			SynetroPlayerPrefs.SetInt(LAST_PROMOTION_VIEWS_KEY, Instance.currentPromotionViews);
 		}
 
 		[CommandHandler(Name = "CrossPromotion.SelectPromotion", Description = "Select a cross promotion to be shown")]
 		private static void SelectPromotion(int index = 0)
 		{
-			List<CrossPromotion> list = Instance.promotionsToHandle;
-			if (list != null && list.Count != 0 && index >= 0 && index < list.Count)
+			List<CrossPromotion> promotions = Instance.promotionsToHandle;
+			if (promotions != null && promotions.Count != 0 && index >= 0 && index < promotions.Count)
 			{
 				// Resets the view count so the chosen promotion gets its full MaxViews before
 				// rotation.
-				Instance.currentPromotion = list[index];
+				Instance.currentPromotion = promotions[index];
 				Instance.currentPromotionViews = 0;
 				Instance.currentPromotionButton = Instance.currentPromotion.button;
-				SynetroPlayerPrefs.SetString("CrossPromotionManagerLastPromotionID", Instance.currentPromotion.entry.ID);
-				SynetroPlayerPrefs.SetInt("CrossPromotionManagerLastPromotionViews", Instance.currentPromotionViews);
+				SynetroPlayerPrefs.SetString(LAST_PROMOTION_ID_KEY, Instance.currentPromotion.entry.ID);
+				SynetroPlayerPrefs.SetInt(LAST_PROMOTION_VIEWS_KEY, Instance.currentPromotionViews);
 			}
 		}
 	}
@@ -288,15 +288,15 @@ public abstract class CrossPromotionManagerBase : SingleInstance<CrossPromotionM
 
 	private int GetActiveCrossPromotionsCount()
 	{
-		int num = 0;
+		int count = 0;
 		foreach (CrossPromotionEntryConfig crossPromotionEntry in Config.CrossPromotionEntries)
 		{
 			if (crossPromotionEntry.IsActive)
 			{
-				num++;
+				count++;
 			}
 		}
-		return num;
+		return count;
 	}
 
 	/// <summary>
@@ -305,27 +305,27 @@ public abstract class CrossPromotionManagerBase : SingleInstance<CrossPromotionM
 	/// </summary>
 	public List<CrossPromotionEntryConfig> GetActiveCrossPromotions()
 	{
-		List<CrossPromotionEntryConfig> list = new List<CrossPromotionEntryConfig>();
+		List<CrossPromotionEntryConfig> activeEntries = new List<CrossPromotionEntryConfig>();
 		foreach (CrossPromotionEntryConfig crossPromotionEntry in Config.CrossPromotionEntries)
 		{
 			if (!crossPromotionEntry.IsActive || string.IsNullOrEmpty(crossPromotionEntry.TrackeriOS) || string.IsNullOrEmpty(crossPromotionEntry.TrackerGoogle) || string.IsNullOrEmpty(crossPromotionEntry.TrackerAmazon))
 			{
 				continue;
 			}
-			bool flag = false;
-			for (int i = 0; i < list.Count; i++)
+			bool alreadyListed = false;
+			for (int i = 0; i < activeEntries.Count; i++)
 			{
-				if (list[i].SchemeURLGoogle == crossPromotionEntry.SchemeURLGoogle)
+				if (activeEntries[i].SchemeURLGoogle == crossPromotionEntry.SchemeURLGoogle)
 				{
-					flag = true;
+					alreadyListed = true;
 				}
 			}
-			if (!flag)
+			if (!alreadyListed)
 			{
-				list.Add(crossPromotionEntry);
+				activeEntries.Add(crossPromotionEntry);
 			}
 		}
-		return list;
+		return activeEntries;
 	}
 
 	protected SynetroHubIconLocationDatabase SynetroHubIconLocationDatabase
@@ -377,7 +377,7 @@ public abstract class CrossPromotionManagerBase : SingleInstance<CrossPromotionM
 		}
 		// The player qualifies from two levels below LevelNrRequired. For example, with
 		// LevelNrRequired of 10, level 8 is enough.
-		if (GetFarthestUnlockedLevelNr() < Config.LevelNrRequired - 2)
+		if (GetFarthestUnlockedLevelNr() < Config.LevelNrRequired - REQUIRED_LEVEL_THRESHOLD)
 		{
 			Log("CrossPromotionManagerBase::VerifyPromotionsToHandle - User does not meet the level requirement.");
 			isCheckingPromotions = false;
@@ -401,8 +401,7 @@ public abstract class CrossPromotionManagerBase : SingleInstance<CrossPromotionM
 			}
 			else
 			{
-				bool value = IsGameInstalled(entry);
-				tempDic.Add(entry, value);
+				tempDic.Add(entry, IsGameInstalled(entry));
 			}
 		}
 		// If any eligible game is not installed, only the uninstalled games are offered. Installed
@@ -425,15 +424,15 @@ public abstract class CrossPromotionManagerBase : SingleInstance<CrossPromotionM
 		}
 		else
 		{
-			foreach (KeyValuePair<CrossPromotionEntryConfig, bool> item2 in tempDic)
+			foreach (KeyValuePair<CrossPromotionEntryConfig, bool> item in tempDic)
 			{
-				CrossPromotion crossPromotion2 = new CrossPromotion
+				CrossPromotion crossPromotion = new CrossPromotion
 				{
-					entry = item2.Key,
+					entry = item.Key,
 					isInstalled = true
 				};
-				tempList.Add(crossPromotion2);
-				Log("CrossPromotionManagerBase::VerifyPromotionsToHandle - Adding promotion as installed: " + crossPromotion2.entry.ID);
+				tempList.Add(crossPromotion);
+				Log("CrossPromotionManagerBase::VerifyPromotionsToHandle - Adding promotion as installed: " + crossPromotion.entry.ID);
 			}
 		}
 		// Puts entries with a nonzero Priority before those with zero, and sorts higher Priority
@@ -514,15 +513,15 @@ public abstract class CrossPromotionManagerBase : SingleInstance<CrossPromotionM
 		{
 			// On a fresh start, the last promotion and its view count come back from prefs so
 			// rotation carries on across sessions.
-			string lastHandledOfferID = SynetroPlayerPrefs.GetString("CrossPromotionManagerLastPromotionID", string.Empty);
+			string lastHandledOfferID = SynetroPlayerPrefs.GetString(LAST_PROMOTION_ID_KEY, string.Empty);
 			if (!string.IsNullOrEmpty(lastHandledOfferID))
 			{
-				CrossPromotion crossPromotion2 = promotionsToHandle.Find((CrossPromotion p) => p.entry.ID == lastHandledOfferID);
-				if (crossPromotion2 != null)
+				CrossPromotion lastHandledPromotion = promotionsToHandle.Find((CrossPromotion p) => p.entry.ID == lastHandledOfferID);
+				if (lastHandledPromotion != null)
 				{
-					promotionViews = SynetroPlayerPrefs.GetInt("CrossPromotionManagerLastPromotionViews", 0);
-					promotionIndex = promotionsToHandle.IndexOf(crossPromotion2);
-					if (promotionViews >= crossPromotion2.entry.MaxViews)
+					promotionViews = SynetroPlayerPrefs.GetInt(LAST_PROMOTION_VIEWS_KEY, 0);
+					promotionIndex = promotionsToHandle.IndexOf(lastHandledPromotion);
+					if (promotionViews >= lastHandledPromotion.entry.MaxViews)
 					{
 						promotionIndex = ((promotionIndex < promotionsToHandle.Count - 1) ? (promotionIndex + 1) : 0);
 						promotionViews = 0;
@@ -531,7 +530,7 @@ public abstract class CrossPromotionManagerBase : SingleInstance<CrossPromotionM
 					// session.
 					if (promotionViews > 0)
 					{
-						crossPromotion2.wasViewShown = true;
+						lastHandledPromotion.wasViewShown = true;
 					}
 				}
 			}
@@ -561,8 +560,8 @@ public abstract class CrossPromotionManagerBase : SingleInstance<CrossPromotionM
 				this.PromotionButtonUpdated(currentPromotionButton);
 			}
 		}
-		SynetroPlayerPrefs.SetString("CrossPromotionManagerLastPromotionID", currentPromotion.entry.ID);
-		SynetroPlayerPrefs.SetInt("CrossPromotionManagerLastPromotionViews", currentPromotionViews);
+		SynetroPlayerPrefs.SetString(LAST_PROMOTION_ID_KEY, currentPromotion.entry.ID);
+		SynetroPlayerPrefs.SetInt(LAST_PROMOTION_VIEWS_KEY, currentPromotionViews);
 		Log($"CrossPromotionManagerBase::WaitForSelectPromotion - Selected Promotion: {currentPromotion.entry.ID}, Views:  {currentPromotionViews}");
 	}
 
@@ -581,33 +580,33 @@ public abstract class CrossPromotionManagerBase : SingleInstance<CrossPromotionM
 			{
 				if (downloader.assetBundle != null)
 				{
-					UIView uIView = null;
-					GameObject value = null;
-					GameObject gameObject = downloader.assetBundle.LoadAsset<GameObject>(promotion.ViewName);
-					if (gameObject != null)
+					UIView view = null;
+					GameObject button = null;
+					GameObject viewObject = downloader.assetBundle.LoadAsset<GameObject>(promotion.ViewName);
+					if (viewObject != null)
 					{
-						uIView = gameObject.GetComponent<CrossPromotionView>();
+						view = viewObject.GetComponent<CrossPromotionView>();
 					}
 					// A button is loaded only for games that are not installed. Installed games
 					// get no button.
 					if (!promotion.isInstalled)
 					{
 						Log("CrossPromotionManagerBase::LoadAssetBundle - Game is not installed, trying to get a button for: " + promotion.entry.ID);
-						value = downloader.assetBundle.LoadAsset<GameObject>(promotion.ButtonName);
+						button = downloader.assetBundle.LoadAsset<GameObject>(promotion.ButtonName);
 					}
-					if (uIView != null)
+					if (view != null)
 					{
 						Log("CrossPromotionManagerBase::LoadAssetBundle - Adding view to dynamic pool for: " + promotion.entry.ID);
 						if (keepInMemory)
 						{
-							promotion.view = uIView;
+							promotion.view = view;
 						}
-						if (value != null)
+						if (button != null)
 						{
 							Log("CrossPromotionManagerBase::LoadAssetBundle - Adding button for offer: " + promotion.entry.ID);
 							if (keepInMemory)
 							{
-								promotion.button = value;
+								promotion.button = button;
 							}
 						}
 						// A promotion counts as verified when its view is found, whether or not a
@@ -638,7 +637,7 @@ public abstract class CrossPromotionManagerBase : SingleInstance<CrossPromotionM
 		if (!activatedByTheUser)
 		{
 			currentPromotionViews++;
-			SynetroPlayerPrefs.SetInt("CrossPromotionManagerLastPromotionViews", currentPromotionViews);
+			SynetroPlayerPrefs.SetInt(LAST_PROMOTION_VIEWS_KEY, currentPromotionViews);
 		}
 		Log($"CrossPromotionManagerBase::ShowPromotionView - Showing protmoion: {currentPromotion.entry.ID}, Views:  {currentPromotionViews}");
 		UIViewManager.UIViewState vs = UIViewManager.Instance.ShowView(currentPromotion.ViewName, currentPromotion.isInstalled, IsOutOfLives(), activatedByTheUser);
@@ -682,10 +681,10 @@ public abstract class CrossPromotionManagerBase : SingleInstance<CrossPromotionM
 	private string GetCreativeName(string ID)
 	{
 		string result = ID;
-		string[] array = ID.Split('_');
-		if (array.Length > 1)
+		string[] idParts = ID.Split('_');
+		if (idParts.Length > 1)
 		{
-			result = array[1];
+			result = idParts[1];
 			Log("CrossPromotionManagerBase::GetCreativeName - Creative: " + result);
 		}
 		else
@@ -735,7 +734,7 @@ public abstract class CrossPromotionManagerBase : SingleInstance<CrossPromotionM
 	{
 		string url = string.Empty;
 		string trackerName = string.Empty;
-		string creativeName = "Vanilla";
+		string creativeName = DEFAULT_CREATIVE_NAME;
 		string advertisementPlatform = string.Empty;
 		string advertisementId = string.Empty;
 		// Hub and banner clicks report the "Vanilla" creative and not the one parsed from the ID.
@@ -784,9 +783,8 @@ public abstract class CrossPromotionManagerBase : SingleInstance<CrossPromotionM
 
 	public void ShowHub(Vector3? buttonLocation = null)
 	{
-		string viewName = "SynetroHubView";
-		UIViewManager.UIViewState uIViewState = UIViewManager.Instance.ShowView(viewName);
-		SynetroHubView synetroHubView = uIViewState.View as SynetroHubView;
+		UIViewManager.UIViewState viewState = UIViewManager.Instance.ShowView("SynetroHubView");
+		SynetroHubView synetroHubView = viewState.View as SynetroHubView;
 		synetroHubView.StartAnimation(buttonLocation);
 		synetroHubView.IconClicked = CrossPromotionClicked;
 	}
@@ -827,7 +825,7 @@ public abstract class CrossPromotionManagerBase : SingleInstance<CrossPromotionM
 	{
 		get
 		{
-			string securedString = SynetroPlayerPrefs.GetSecuredString("PREFS_GAMES_CLICKED_IN_SYNETRO_HUB", string.Empty);
+			string securedString = SynetroPlayerPrefs.GetSecuredString(PREFS_GAMES_CLICKED_IN_SYNETRO_HUB, string.Empty);
 			if (securedString.Length > 0)
 			{
 				return JsonSerializer.ArrayListToGenericList<string>(MiniJsonExtensions.arrayListFromJson(securedString));
@@ -838,11 +836,11 @@ public abstract class CrossPromotionManagerBase : SingleInstance<CrossPromotionM
 		{
 			if (value != null)
 			{
-				SynetroPlayerPrefs.SetSecuredString("PREFS_GAMES_CLICKED_IN_SYNETRO_HUB", MiniJsonExtensions.toJson(JsonSerializer.GenericListToArrayList(value)));
+				SynetroPlayerPrefs.SetSecuredString(PREFS_GAMES_CLICKED_IN_SYNETRO_HUB, MiniJsonExtensions.toJson(JsonSerializer.GenericListToArrayList(value)));
 			}
 			else
 			{
-				SynetroPlayerPrefs.SetSecuredString("PREFS_GAMES_CLICKED_IN_SYNETRO_HUB", string.Empty);
+				SynetroPlayerPrefs.SetSecuredString(PREFS_GAMES_CLICKED_IN_SYNETRO_HUB, string.Empty);
 			}
 		}
 	}

@@ -80,11 +80,11 @@ public class ItemDatabase : SingletonAsset<ItemDatabase>
 	/// </summary>
 	public string GetSpriteNameForItem(ItemAmount item)
 	{
-		foreach (Item item2 in items)
+		foreach (Item entry in items)
 		{
-			if (item2.itemType == item.ItemId)
+			if (entry.itemType == item.ItemId)
 			{
-				return item2.spriteName;
+				return entry.spriteName;
 			}
 		}
 		return null;
@@ -155,18 +155,18 @@ public class ItemDatabase : SingletonAsset<ItemDatabase>
 	{
 		ItemDatabaseItem itemDatabaseItem = InstantiateItem(parent);
 		// Ids outside both branches still get a fresh object, left with the prefab defaults.
-		if (!(item.ItemId == "UnlimitedLives"))
+		if (item.ItemId != "UnlimitedLives")
 		{
 			if (item.ItemId == "PiecePainter" || item.ItemId == "PowerPieces" || item.ItemId == "ExtraMoves" || item.ItemId == "ColorDestroyer" || item.ItemId == "RadiusDestroyer" || item.ItemId == "TicketGold" || item.ItemId == "TicketSilver" || item.ItemId == "TicketBronze" || item.ItemId == "Coin")
 			{
-				itemDatabaseItem.infinitySprite.gameObject.SetActive(value: false);
+				itemDatabaseItem.infinitySprite.gameObject.SetActive(false);
 				itemDatabaseItem.sprite.SpriteName = GetSpriteNameForItem(item);
 				itemDatabaseItem.label.text = item.Amount.ToString();
 			}
 		}
 		else
 		{
-			itemDatabaseItem.infinitySprite.gameObject.SetActive(value: true);
+			itemDatabaseItem.infinitySprite.gameObject.SetActive(true);
 			itemDatabaseItem.sprite.SpriteName = GetSpriteNameForItem(item);
 			// Amount is read as seconds. 7200 gives "2" and 5400 gives "1.5", followed by the
 			// localized "h". The number is formatted with the current culture.
@@ -181,7 +181,7 @@ public class ItemDatabase : SingletonAsset<ItemDatabase>
 		// Only Booster packs are filled in. Other subtypes keep the prefab defaults.
 		if (subtype == ItemSubtype.Booster)
 		{
-			itemDatabaseItem.infinitySprite.gameObject.SetActive(value: false);
+			itemDatabaseItem.infinitySprite.gameObject.SetActive(false);
 			itemDatabaseItem.sprite.SpriteName = GetSpriteNameForSubtype(subtype);
 			itemDatabaseItem.label.text = amount.ToString();
 		}
@@ -286,25 +286,25 @@ public class ItemDatabase : SingletonAsset<ItemDatabase>
 		{
 			return 0;
 		}
-		int num = 0;
+		int total = 0;
 		for (int i = 0; i < itemsAmount.Count; i++)
 		{
 			ItemAmount itemAmount = itemsAmount[i];
 			// Duplicate entries are summed. Coin 100 and Coin 50 give 150.
 			if (itemAmount.ItemId == type)
 			{
-				num += itemAmount.Amount;
+				total += itemAmount.Amount;
 			}
 		}
-		return num;
+		return total;
 	}
 
 	public List<string> GetBoostersTypeList(List<ItemAmount> rewardItems)
 	{
-		List<string> list = new List<string>();
+		List<string> boosterTypes = new List<string>();
 		if (rewardItems == null)
 		{
-			return list;
+			return boosterTypes;
 		}
 		for (int i = 0; i < rewardItems.Count; i++)
 		{
@@ -312,18 +312,18 @@ public class ItemDatabase : SingletonAsset<ItemDatabase>
 			if (itemAmount.ItemId == "PiecePainter" || itemAmount.ItemId == "PowerPieces" || itemAmount.ItemId == "ExtraMoves" || itemAmount.ItemId == "ColorDestroyer" || itemAmount.ItemId == "RadiusDestroyer")
 			{
 				// Duplicates and input order are kept.
-				list.Add(itemAmount.ItemId);
+				boosterTypes.Add(itemAmount.ItemId);
 			}
 		}
-		return list;
+		return boosterTypes;
 	}
 
 	public Dictionary<TournamentRank, int> GetTournamentTicketsPackage(List<ItemAmount> rewardItems)
 	{
-		Dictionary<TournamentRank, int> dictionary = new Dictionary<TournamentRank, int>();
+		Dictionary<TournamentRank, int> ticketsByRank = new Dictionary<TournamentRank, int>();
 		if (rewardItems == null)
 		{
-			return dictionary;
+			return ticketsByRank;
 		}
 		for (int i = 0; i < rewardItems.Count; i++)
 		{
@@ -332,10 +332,10 @@ public class ItemDatabase : SingletonAsset<ItemDatabase>
 			if (tournamentRank != TournamentRank.None)
 			{
 				// Dictionary.Add throws ArgumentException if the same ticket rank appears twice.
-				dictionary.Add(tournamentRank, itemAmount.Amount);
+				ticketsByRank.Add(tournamentRank, itemAmount.Amount);
 			}
 		}
-		return dictionary;
+		return ticketsByRank;
 	}
 
 	private TournamentRank ConvertItemIdToTournamentRank(string tournamentTicketItemId)
@@ -373,13 +373,13 @@ public class ItemDatabase : SingletonAsset<ItemDatabase>
 	private ItemDatabaseItem InstantiateItem(Transform parent)
 	{
 		// The prefab is loaded from Resources on every call.
-		UnityEngine.Object @object = Resources.Load(itemObjectPath);
-		GameObject gameObject = UnityEngine.Object.Instantiate(@object) as GameObject;
-		gameObject.transform.parent = parent;
+		UnityEngine.Object prefab = Resources.Load(itemObjectPath);
+		GameObject itemObject = UnityEngine.Object.Instantiate(prefab) as GameObject;
+		itemObject.transform.parent = parent;
 		// Takes the parent's layer so layer-based camera culling treats it like the parent.
-		gameObject.SetLayerRecursively(parent.gameObject.layer);
+		itemObject.SetLayerRecursively(parent.gameObject.layer);
 		// Setting parent keeps the world position, so the local position is reset afterwards.
-		gameObject.transform.localPosition = new Vector3(0f, 0f, -1f);
-		return gameObject.GetComponent<ItemDatabaseItem>();
+		itemObject.transform.localPosition = new Vector3(0f, 0f, -1f);
+		return itemObject.GetComponent<ItemDatabaseItem>();
 	}
 }
