@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Synetro
 {
-    public partial class MasteryChallengeManagerProvider : MasteryChallengeManager.IMasteryChallengeProvider
+    public class MasteryChallengeManagerProvider : MasteryChallengeManager.IMasteryChallengeProvider
     {
         private ConfigurationManager configurationManager;
 
