@@ -68,7 +68,7 @@ public class DailyQuestFriendAvatar : MonoBehaviour
 		
         for (int i = 0; i < numCoins; ++i)
         {
-            CoinAnimation go = (CoinAnimation)Instantiate(coinAnimationPrefab);
+            CoinAnimation go = Instantiate(coinAnimationPrefab);
             // Gives the spawned coin this avatar's layer so the cameras that draw the avatar also
             // draw the coin.
             go.gameObject.SetLayerRecursively(gameObject.layer);

@@ -316,7 +316,7 @@ public class DailyQuestView : UIView
 		var friendsCompletedQuestDict = GetFriendsCompletedQuest(friends);
 
 		foreach (var friendCompletedQuest in friendsCompletedQuestDict) {
-			var friendAvatar = (DailyQuestFriendAvatar)Instantiate(friendAvatarTemplate);
+			var friendAvatar = Instantiate(friendAvatarTemplate);
 
 			friendAvatar.transform.parent = avatar.transform.parent;
 
@@ -740,7 +740,7 @@ public class DailyQuestView : UIView
 		}
 
 		for (int i = 0; i < numCoins; i++) {
-			CoinAnimation go = (CoinAnimation)Instantiate(coinAnimationPrefab);
+			CoinAnimation go = Instantiate(coinAnimationPrefab);
 			go.gameObject.SetLayerRecursively(gameObject.layer);
 
 			if (!string.IsNullOrEmpty(useCustomSpriteFile)) {

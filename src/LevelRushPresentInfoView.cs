@@ -24,7 +24,7 @@ public class LevelRushPresentInfoView : UIView {
 
 	private LevelRushManagerProvider Provider {
 		get {
-			return (LevelRushManagerProvider)Manager.Provider;
+			return Manager.Provider;
 		}
 	}
 

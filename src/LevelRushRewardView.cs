@@ -50,7 +50,7 @@ public class LevelRushRewardView : UIView
     
     private LevelRushManagerProvider Provider
     {
-        get { return (LevelRushManagerProvider)Manager.Provider; }
+        get { return Manager.Provider; }
     }
     
 

@@ -100,12 +100,12 @@ public class ThemeHuntRewardView : UIView
 			// so a count of 3 takes 6.75 s.
 			for(int i = 0; i < entry.Value; ++i) {
 				// instantiate reward object
-				GameObject rewardObj = (GameObject)Instantiate(rewardPrefab);
+				GameObject rewardObj = Instantiate(rewardPrefab);
 				rewardObj.transform.SetParent(spawnPivot, false);
 				rewardObj.transform.localPosition = new Vector3(0f, 0f, -100);
 				rewardObj.transform.localScale = Vector3.zero;
 
-				rewardObj.gameObject.SetLayerRecursively(gameObject.layer);
+				rewardObj.SetLayerRecursively(gameObject.layer);
 
 				// wait opening box animation
 				yield return FiberHelper.Wait(0.5f);

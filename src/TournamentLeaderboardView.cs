@@ -64,7 +64,7 @@ public class TournamentLeaderboardView : TournamentLeaderboardViewBase
         for (int i = 0; i < sortedOverallScores.Count; i++)
         {
             // Create element
-            GameObject objectPrefab = (GameObject)UnityEngine.Object.Instantiate(elementPrefab);
+            GameObject objectPrefab = UnityEngine.Object.Instantiate(elementPrefab);
             objectPrefab.SetActive(true);
 
 			// Enroll in list

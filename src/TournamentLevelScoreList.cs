@@ -120,7 +120,7 @@ public class TournamentLevelScoreList : LevelScoreListBase
                 }
 
                 friendCount += 1;
-                var go = GameObject.Instantiate(this.elementPrefab) as GameObject;
+                var go = GameObject.Instantiate(this.elementPrefab);
                 go.SetActive(true);
                 panel.AddToContent(go.GetComponent<UIElement>());
 

@@ -346,29 +346,27 @@ public class TournamentView : UIView
 
 	private void ChangeBackground()
 	{
-		GameObject[] array = this.backgrounds;
-		for (int i = 0; i < array.Length; i++)
+		foreach (GameObject background in this.backgrounds)
 		{
-			GameObject gameObject = array[i];
-			gameObject.gameObject.SetActive(false);
+			background.SetActive(false);
 		}
-		int num = 0;
+		int backgroundIndex = 0;
 		// None and Bronze share background 0, and any other rank also falls back to 0. Gold needs
 		// at least three backgrounds.
 		switch (this.rank)
 		{
 		case TournamentRank.None:
 		case TournamentRank.Bronze:
-			num = 0;
+			backgroundIndex = 0;
 			break;
 		case TournamentRank.Silver:
-			num = 1;
+			backgroundIndex = 1;
 			break;
 		case TournamentRank.Gold:
-			num = 2;
+			backgroundIndex = 2;
 			break;
 		}
-		this.backgrounds[num].gameObject.SetActive(true);
+		this.backgrounds[backgroundIndex].SetActive(true);
 	}
 
 	private IEnumerator ShowTournamentSelectView(Action<bool> continueFlow)
