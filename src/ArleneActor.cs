@@ -15,9 +15,9 @@ public class ArleneActor:TheaterActor
     public override void PlayDraggedChain(int piecesOnChain)
     {
         // Chains of 1 to 6 pieces play "short_line"; 7 or more play "long_line".
-        var duration = piecesOnChain <= 6 ? "short_line" : "long_line";
+        var animationName = piecesOnChain <= 6 ? "short_line" : "long_line";
         // After the 0.25 s delay it plays only if the actor is still idle.
-        PlayAnimation(duration, new PlayAnimationParams
+        PlayAnimation(animationName, new PlayAnimationParams
         {
             Delay = 0.25f,
             Conditions = n => InIdleAnimation

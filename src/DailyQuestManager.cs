@@ -32,7 +32,7 @@ public class DailyQuestManager : MapPopupManager.IMapPopup
 	/// <summary>
 	/// Last value of WantAttention, kept so the badge is set only on a false-to-true change.
 	/// </summary>
-	private bool readyToPlayState0 = false;
+	private bool wasReadyToPlay = false;
 	/// <summary>
 	/// Marks a state with no start day yet (IsFirstTime) and a quest not completed on any day.
 	/// </summary>
@@ -137,10 +137,10 @@ public class DailyQuestManager : MapPopupManager.IMapPopup
 		bool readyToPlay = WantAttention();
 
 		// Rising edge only, so the badge is not set again while the player stays ready.
-		if (!readyToPlayState0 && readyToPlay)
+		if (!wasReadyToPlay && readyToPlay)
 			badgeManager.SetBadge(BadgeManager.DAILY_QUESTLEVEL_READY_TO_PLAY, 1);
 
-		readyToPlayState0 = readyToPlay;
+		wasReadyToPlay = readyToPlay;
 	}
 	
 	void HandleGameEvent(GameEvent e)

@@ -387,14 +387,14 @@ public class DailyQuestView : UIView
 
 	private Dictionary<string, int> GetFriendsCompletedQuest(List<CloudUser> friends)
 	{
-		var d = new Dictionary<string, int>();
+		var completedQuests = new Dictionary<string, int>();
 		foreach (var friend in friends) {
-			var cloudUser = cloudClient.GetSettingsForCloudUser(friend);
-			if (cloudUser != null) {
-				d.Add(friend.FacebookId, cloudUser.CompletedQuestNumber);
+			var friendSettings = cloudClient.GetSettingsForCloudUser(friend);
+			if (friendSettings != null) {
+				completedQuests.Add(friend.FacebookId, friendSettings.CompletedQuestNumber);
 			}
 		}
-		return d;
+		return completedQuests;
 	}
 
 	private bool HasFriendProgressed(KeyValuePair<string, int> friendCompletedQuest)

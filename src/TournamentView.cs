@@ -251,9 +251,9 @@ public class TournamentView : UIView
 		this.ChangeBackground();
 		for (int i = 0; i < this.levelDotsPositions.Count; i++)
 		{
-			Transform transform = this.levelDotsPositions[i];
+			Transform dotPosition = this.levelDotsPositions[i];
 			TournamentDot tournamentDot = UnityEngine.Object.Instantiate<TournamentDot>(this.dotPrefab);
-			tournamentDot.transform.parent = transform;
+			tournamentDot.transform.parent = dotPosition;
 			tournamentDot.transform.localPosition = Vector3.zero;
 			this.levelDots.Add(tournamentDot);
 			tournamentDot.DotId = i;
@@ -300,17 +300,17 @@ public class TournamentView : UIView
 		this.avatar.transform.parent = this.dotPool;
 		this.avatar.SetVIP(ManagerRepository.Get<VipManager>().UserIsVip());
 		this.flashAtCurrentLevel.transform.parent = this.dotPool;
-		Vector3 b = Vector3.zero;
+		Vector3 avatarPosition = Vector3.zero;
 		int highestUnlockedLevel = ManagerRepository.Get<TournamentManager>().GetHighestUnlockedLevel();
 		// -1 means no level is unlocked, and then the avatar and flash are not moved. Otherwise
 		// the index must be below levelDotsPositions.Count.
 		if (highestUnlockedLevel > -1)
 		{
-			b = this.levelDotsPositions[highestUnlockedLevel].localPosition;
-			b.z = 0f;
-			this.avatar.transform.localPosition = b;
+			avatarPosition = this.levelDotsPositions[highestUnlockedLevel].localPosition;
+			avatarPosition.z = 0f;
+			this.avatar.transform.localPosition = avatarPosition;
 			// The flash sits one unit off the avatar in z, so the two never share a depth.
-			this.flashAtCurrentLevel.transform.localPosition = b - new Vector3(0f, 0f, 1f);
+			this.flashAtCurrentLevel.transform.localPosition = avatarPosition - new Vector3(0f, 0f, 1f);
 		}
 	}
 
@@ -426,12 +426,12 @@ public class TournamentView : UIView
 			});
 			return;
 		}
-		TournamentDot component = e.sender.GetComponent<TournamentDot>();
-		if (!component.IsUnlocked)
+		TournamentDot dot = e.sender.GetComponent<TournamentDot>();
+		if (!dot.IsUnlocked)
 		{
 			return;
 		}
-		int dotId = component.DotId;
+		int dotId = dot.DotId;
 		TournamentLevelDatabase levelDatabase = ManagerRepository.Get<LevelDatabaseCollection>().GetLevelDatabase<TournamentLevelDatabase>((MapIdentifier)"Tournament");
 		LevelProxy tournamentLevel = levelDatabase.GetTournamentLevel(dotId);
 		GameFlow.StartNewGameFlow(new GameFlow.LevelFlowParameters
