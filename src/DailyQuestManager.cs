@@ -320,9 +320,7 @@ public class DailyQuestManager : MapPopupManager.IMapPopup
 
 	public int GetFurthestAvailableQuest()
 	{
-		const int DailyQuestCount = 25;
-
-		return DailyQuestCount - GetNumberOfUnavailableQuests();
+		return TOTAL_DAILY_QUESTS - GetNumberOfUnavailableQuests();
 	}
 
 	int GetNumberOfUnavailableQuests()

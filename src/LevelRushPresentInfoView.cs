@@ -43,7 +43,7 @@ public class LevelRushPresentInfoView : UIView {
 				width += rewardItem.GetElement().Size.x;
 				// Unlimited lives get one icon whatever the amount, so the loop stops after the
 				// first.
-				if(item.ItemId == "UnlimitedLives") {
+				if(item.ItemId == ItemDatabase.UNLIMITED_LIVES) {
 					break;
 				}
 			}

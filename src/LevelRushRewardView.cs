@@ -127,7 +127,7 @@ public class LevelRushRewardView : UIView
         {
             // UnlimitedLives counts as one object whatever its Amount, because the spawn loop
             // below stops after its first object.
-            totalItems += item.ItemId != "UnlimitedLives" ? item.Amount : 1;
+            totalItems += item.ItemId != ItemDatabase.UNLIMITED_LIVES ? item.Amount : 1;
         }
 
         // Keeps the value at least 1, so the totalItems - 1 passed below is never negative.
@@ -144,7 +144,7 @@ public class LevelRushRewardView : UIView
                 counter++;
 
                 // Only one object is spawned for UnlimitedLives.
-                if ( item.ItemId == "UnlimitedLives")
+                if ( item.ItemId == ItemDatabase.UNLIMITED_LIVES)
                     break;
             }
         }
@@ -154,7 +154,7 @@ public class LevelRushRewardView : UIView
         int index = 0;
         foreach (var rewardPair in rewardObjects)
         {
-            if (rewardPair.Value.ItemId == "UnlimitedLives")
+            if (rewardPair.Value.ItemId == ItemDatabase.UNLIMITED_LIVES)
             {
                 // Lives are not flown to the overlay. They scale up, puff, and are destroyed.
                 yield return FiberAnimation.ScaleTransform(rewardPair.Key.transform, Vector3.zero, Vector3.one, Database.Curves.UnlimitedLivesCurve, 1f);

@@ -60,7 +60,7 @@ public class TreasureHuntRewardView : UIView
         currencyOverlay = this.ObtainOverlay<CurrencyOverlay>();
         foreach(ItemAmount item in rewardItems)
         {
-            if(item.ItemId == "Coin")
+            if(item.ItemId == ItemDatabase.COIN)
             {
                 // The overlay starts at the balance minus the reward's coins, so the coin
                 // animation counts up to the current total.
@@ -102,7 +102,7 @@ public class TreasureHuntRewardView : UIView
         // slot for their whole amount. Example: 3 boosters plus 500 coins gives 4 slots.
         foreach (ItemAmount item in rewardItems)
         {
-            if(item.ItemId != "UnlimitedLives" && item.ItemId != "Coin")
+            if(item.ItemId != ItemDatabase.UNLIMITED_LIVES && item.ItemId != ItemDatabase.COIN)
             {
                 totalItems += item.Amount;
             }
@@ -123,7 +123,7 @@ public class TreasureHuntRewardView : UIView
                 counter++;
                 // Only one object is spawned for lives or coins, matching how they were counted
                 // above. An item with Amount 0 spawns nothing.
-                if (item.ItemId == "UnlimitedLives" || item.ItemId == "Coin") break;
+                if (item.ItemId == ItemDatabase.UNLIMITED_LIVES || item.ItemId == ItemDatabase.COIN) break;
             }
         }
 
@@ -134,7 +134,7 @@ public class TreasureHuntRewardView : UIView
         {
             var key = rewardPair.Key;
             var value = rewardPair.Value;
-            if (value.ItemId == "UnlimitedLives")
+            if (value.ItemId == ItemDatabase.UNLIMITED_LIVES)
             {
                 yield return key.transform.ScaleTransform(Vector3.zero, Vector3.one, Database.Curves.UnlimitedLivesCurve, 2f);
                 puff.transform.position = key.transform.position;
@@ -143,7 +143,7 @@ public class TreasureHuntRewardView : UIView
                 Destroy(key.gameObject);
                 yield return FiberHelper.Wait(0.5f);
             }
-            else if (value.ItemId == "Coin")
+            else if (value.ItemId == ItemDatabase.COIN)
             {
                 yield return AnimateCoins(value.Amount, key.transform);
             }
@@ -169,12 +169,12 @@ public class TreasureHuntRewardView : UIView
     {
         ItemDatabaseItem rewardItem = SingletonAsset<ItemDatabase>.Instance.GetItemObject(item, transform);
 
-        if (item.ItemId == "UnlimitedLives")
+        if (item.ItemId == ItemDatabase.UNLIMITED_LIVES)
         {
             rewardItem.infinitySprite.gameObject.SetActive(true);
             rewardItem.label.gameObject.SetActive(true);
         }
-        else if(item.ItemId == "Coin")
+        else if(item.ItemId == ItemDatabase.COIN)
         {
             rewardItem.infinitySprite.gameObject.SetActive(false);
             rewardItem.label.gameObject.SetActive(true);
