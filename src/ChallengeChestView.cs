@@ -211,8 +211,7 @@ public class ChallengeChestView : UIView
                     }
                     else if (Enum.IsDefined(typeof(TournamentRank), kv.Key.Replace("Ticket", string.Empty)))
                     {
-                        TournamentRank tournamentRank = TournamentRank.None;
-                        tournamentRank = (TournamentRank) Enum.Parse(typeof(TournamentRank), kv.Key.Replace("Ticket", string.Empty));
+                        TournamentRank tournamentRank = (TournamentRank) Enum.Parse(typeof(TournamentRank), kv.Key.Replace("Ticket", string.Empty));
                         ManagerRepository.Get<TournamentManager>().AddTicketsToUser(tournamentRank, kv.Value);
                     }
                     // Every positive reward goes to the celebration, even a key that matched

@@ -170,8 +170,7 @@ public class DailyQuestManager : MapPopupManager.IMapPopup
 	{
 		// Zero on the start day. With StartDayId at -1 this is far past 25, and
 		// EvaluateIfTimeToReset then resets.
-		int daysToday = DateHelper.GetDayID() - State.StartDayId;
-		return daysToday;
+		return DateHelper.GetDayID() - State.StartDayId;
 	}
 	
 	public int GetDaysLeft()
@@ -194,8 +193,7 @@ public class DailyQuestManager : MapPopupManager.IMapPopup
 
 		TimeSpan dateDifference = dateTimeTomorrow - dateTimeNow;
 
-		int secondsLeftTotal = (int)dateDifference.TotalSeconds;
-		return secondsLeftTotal;
+		return (int)dateDifference.TotalSeconds;
 	}
 
 	public string GetSecondsLeftTodayStr()
@@ -206,8 +204,7 @@ public class DailyQuestManager : MapPopupManager.IMapPopup
 	public DailyQuestInfo GetDailyQuestInfo(int dayId)
 	{
 		// Throws when dayId is outside DayItems. IsInUse requires exactly 25 items.
-		DailyQuestInfo dailyQuestInfo = configurationManager.GetConfig<DailyQuestConfig>().DayItems[dayId];		
-		return dailyQuestInfo;
+		return configurationManager.GetConfig<DailyQuestConfig>().DayItems[dayId];
 	}
 	
 	public DailyQuestInfo GetActiveDailyQuestInfo()

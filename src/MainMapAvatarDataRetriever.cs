@@ -16,9 +16,10 @@ public class MainMapAvatarDataRetriever : MapAvatarDataProvider, MapAvatarContro
         mainMapView = view;
         // Only Facebook friends' avatars are provided. Other providers would be added to this
         // list.
-        List<MapAvatarController.IAvatarsInfoProvider> list = new List<MapAvatarController.IAvatarsInfoProvider>();
-        list.Add(new MainMapFBFriendsAvatarsInfoProvider(cloudClient));
-        avatarLists = list;
+        avatarLists = new List<MapAvatarController.IAvatarsInfoProvider>
+        {
+            new MainMapFBFriendsAvatarsInfoProvider(cloudClient)
+        };
     }
 
     public Transform GetAvatarRoot => mainMapView.ScrollPanel.ScrollRoot;

@@ -29,8 +29,7 @@ public class MasteryChallengeDatabase : LevelDatabase
             return LevelProxy.Invalid;
         }
 
-        LevelProxy tierLevelProxy = new LevelProxy(this, new[] { tierIndex });
-        return tierLevelProxy;
+        return new LevelProxy(this, new[] { tierIndex });
     }
 
     public override string GetAnalyticsDescriptor()

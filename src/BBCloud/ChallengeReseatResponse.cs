@@ -10,8 +10,7 @@ namespace BBCloud
             {
                 // Each read parses a new UserEntry from the hashtable.
                 Hashtable entry = (Hashtable)data["userEntry"];
-                ChallengeManagerBase.UserEntry userEntry = JsonSerializer.HashtableToObject<ChallengeManagerBase.UserEntry>(entry);
-                return userEntry;
+                return JsonSerializer.HashtableToObject<ChallengeManagerBase.UserEntry>(entry);
             }
         }
     }

@@ -10,8 +10,7 @@ namespace BBCloud
             {
                 // userEntry must be a JSON object, or this cast throws.
                 Hashtable entry = (Hashtable)data["userEntry"];
-                ChallengeManagerBase.UserEntry userEntry = JsonSerializer.HashtableToObject<ChallengeManagerBase.UserEntry>(entry);
-                return userEntry;
+                return JsonSerializer.HashtableToObject<ChallengeManagerBase.UserEntry>(entry);
             }
         }
 

@@ -10,8 +10,7 @@ namespace BBCloud
         {
             get
             {
-                var entry = JsonSerializer.HashtableToObject<StarTournamentManagerBase.Entry>((Hashtable)data["entry"]);
-                return entry;
+                return JsonSerializer.HashtableToObject<StarTournamentManagerBase.Entry>((Hashtable)data["entry"]);
             }
         }
 
