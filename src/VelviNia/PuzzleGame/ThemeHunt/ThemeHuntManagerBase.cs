@@ -1,4 +1,3 @@
-// The game's theme hunt manager, in the namespace its callers name (VelviNia.PuzzleGame.ThemeHunt).
 using System.Collections;
 using System.Collections.Generic;
 using Synetro;
