@@ -151,8 +151,7 @@ public class TournamentLevelScoreList : LevelScoreListBase
             // If every score was skipped, the list shows "no scores" and does not scroll.
             if (friendCount > 0)
             {
-                Vector2 startPosition;
-                startPosition = new Vector2();
+                Vector2 startPosition = new Vector2();
                 startPosition.x = -Mathf.Max(0, panel.TotalContentSize.x - (panel.Size.x)) - (panel.Size.x * 0.5f);
                 startPosition.y = -panel.TotalContentSize.y * 0.5f;
                 panel.SetScroll(startPosition);
