@@ -32,7 +32,7 @@ public class DailyQuestManager : MapPopupManager.IMapPopup
 	/// <summary>
 	/// Last value of WantAttention, kept so the badge is set only on a false-to-true change.
 	/// </summary>
-	private bool readyToPlayState0 = false;
+	private bool wasReadyToPlay = false;
 	/// <summary>
 	/// Marks a state with no start day yet (IsFirstTime) and a quest not completed on any day.
 	/// </summary>
@@ -137,10 +137,10 @@ public class DailyQuestManager : MapPopupManager.IMapPopup
 		bool readyToPlay = WantAttention();
 
 		// Rising edge only, so the badge is not set again while the player stays ready.
-		if (!readyToPlayState0 && readyToPlay)
+		if (!wasReadyToPlay && readyToPlay)
 			badgeManager.SetBadge(BadgeManager.DAILY_QUESTLEVEL_READY_TO_PLAY, 1);
 
-		readyToPlayState0 = readyToPlay;
+		wasReadyToPlay = readyToPlay;
 	}
 	
 	void HandleGameEvent(GameEvent e)
@@ -170,8 +170,7 @@ public class DailyQuestManager : MapPopupManager.IMapPopup
 	{
 		// Zero on the start day. With StartDayId at -1 this is far past 25, and
 		// EvaluateIfTimeToReset then resets.
-		int daysToday = DateHelper.GetDayID() - State.StartDayId;
-		return daysToday;
+		return DateHelper.GetDayID() - State.StartDayId;
 	}
 	
 	public int GetDaysLeft()
@@ -194,8 +193,7 @@ public class DailyQuestManager : MapPopupManager.IMapPopup
 
 		TimeSpan dateDifference = dateTimeTomorrow - dateTimeNow;
 
-		int secondsLeftTotal = (int)dateDifference.TotalSeconds;
-		return secondsLeftTotal;
+		return (int)dateDifference.TotalSeconds;
 	}
 
 	public string GetSecondsLeftTodayStr()
@@ -206,8 +204,7 @@ public class DailyQuestManager : MapPopupManager.IMapPopup
 	public DailyQuestInfo GetDailyQuestInfo(int dayId)
 	{
 		// Throws when dayId is outside DayItems. IsInUse requires exactly 25 items.
-		DailyQuestInfo dailyQuestInfo = configurationManager.GetConfig<DailyQuestConfig>().DayItems[dayId];		
-		return dailyQuestInfo;
+		return configurationManager.GetConfig<DailyQuestConfig>().DayItems[dayId];
 	}
 	
 	public DailyQuestInfo GetActiveDailyQuestInfo()
@@ -320,9 +317,7 @@ public class DailyQuestManager : MapPopupManager.IMapPopup
 
 	public int GetFurthestAvailableQuest()
 	{
-		const int DailyQuestCount = 25;
-
-		return DailyQuestCount - GetNumberOfUnavailableQuests();
+		return TOTAL_DAILY_QUESTS - GetNumberOfUnavailableQuests();
 	}
 
 	int GetNumberOfUnavailableQuests()
