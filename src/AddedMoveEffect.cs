@@ -30,7 +30,7 @@ public class AddedMoveEffect : SpawnedEffect
                         var t = Database.Curves.easeIn.Evaluate(progress);
                         // The target is read on every frame, so the effect still lands on the
                         // pivot if the score bar moves.
-                        var targetPos = GameView.Instance.GetActiveScoreBar().MovesPivot.transform.position;
+                        var targetPos = GameView.Instance.GetActiveScoreBar().MovesPivot.position;
 
                         var x = Mathf.LerpUnclamped(startPosition.x, targetPos.x, t);
                         var y = Mathf.LerpUnclamped(startPosition.y, targetPos.y, t);

@@ -64,7 +64,7 @@ public class BoardCellMesh : UIWidget
 		
 		
 		t.GetComponent<Renderer> ().sharedMaterial = borderMaterial;
-		t.transform.localPosition = Vector3.zero;
+		t.localPosition = Vector3.zero;
 		
 		t.gameObject.hideFlags = HideFlags.DontSave;
 		t.hideFlags = HideFlags.DontSave;

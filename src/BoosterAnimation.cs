@@ -40,10 +40,10 @@ public class BoosterAnimation : MonoBehaviour {
 
         if (moveToCenter) {            
             visualPivot.gameObject.SetActive(true);
-            visualPivot.transform.position = new Vector3(0,
+            visualPivot.position = new Vector3(0,
                 gameView.GetElementSize().y * -0.5f - visualSize, 0.0f);
 
-            visualPivot.transform.localScale = Vector3.one * 0.1f;
+            visualPivot.localScale = Vector3.one * 0.1f;
 
             yield return MoveAndScaleBooster(gameView.transform.position + 
                 new Vector3(x, 0, 0), 1f, Database.Curves.easeInOut, 0.5f);
@@ -63,8 +63,8 @@ public class BoosterAnimation : MonoBehaviour {
     protected IEnumerator MoveAndScaleBooster(Vector3 endPos, float endScale, AnimationCurve curve, float duration) {
         // Starts from wherever the pivot is now, so a position set directly just before this call
         // becomes the start point.
-        Vector3 src = visualPivot.transform.position;
-        float scale = visualPivot.transform.localScale.x;
+        Vector3 src = visualPivot.position;
+        float scale = visualPivot.localScale.x;
 
         yield return FiberAnimation.Animate(duration,
             curve, t => {
@@ -83,6 +83,6 @@ public class BoosterAnimation : MonoBehaviour {
 
     private void Update() {
         Vector3 pos = animatedPosition + new Vector3(0f, 0f, z - 30f);
-        visualPivot.transform.position = pos;
+        visualPivot.position = pos;
     }
 }

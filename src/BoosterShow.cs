@@ -20,7 +20,7 @@ public class BoosterShow : MonoBehaviour
         booster.visualPivot.SetParent(boosterPivot, false);
         // Start height is half the game view height plus 500 below zero. For example, a height of
         // 1000 gives y = -1000.
-        visualPivot.transform.position = new Vector3(0, gameView.GetElementSize().y * -0.5f - 500, 0);
+        visualPivot.position = new Vector3(0, gameView.GetElementSize().y * -0.5f - 500, 0);
         z = gameView.transform.position.z;
         visualPivot.gameObject.SetActive(true);
         Vector3 src = visualPivot.position;
@@ -56,7 +56,7 @@ public class BoosterShow : MonoBehaviour
         // Position is applied each frame from animatedPosition, with z set 30 below the game
         // view's z.
         Vector3 result = animatedPosition + new Vector3(0, 0, z - 30);
-        visualPivot.transform.position = result;
+        visualPivot.position = result;
     }
 
     private Vector3 animatedPosition;

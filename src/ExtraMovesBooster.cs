@@ -69,10 +69,10 @@ public class ExtraMovesBooster : BoosterAnimation {
             spineObject.PlayAnimation(0, "closed", true);
 
             visualPivot.gameObject.SetActive(true);
-            visualPivot.transform.position = new Vector3(0,
+            visualPivot.position = new Vector3(0,
                 gameView.GetElementSize().y * -0.5f - visualSize, 0.0f);
 
-            visualPivot.transform.localScale = Vector3.one * 0.1f;
+            visualPivot.localScale = Vector3.one * 0.1f;
             // Input stays off for the 0.3 s entrance so a tap cannot answer before the character
             // arrives.
             UICamera.DisableInput();
@@ -139,7 +139,7 @@ public class ExtraMovesBooster : BoosterAnimation {
 
         yield return AddMoves();
 
-        Vector3 target = visualPivot.transform.position;
+        Vector3 target = visualPivot.position;
         target.x = gameView.GetElementSize().x * 0.5f + visualSize;
         // Exits to the right, visualSize past the board's right edge, keeping the current y and z.
         yield return MoveAndScaleBooster(target, 1f, Database.Curves.easeInOut, 0.5f);

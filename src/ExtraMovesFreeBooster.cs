@@ -30,7 +30,7 @@ public class ExtraMovesFreeBooster : ExtraMovesBooster {
 
         yield return AddMoves();
 
-        Vector3 target = visualPivot.transform.position;
+        Vector3 target = visualPivot.position;
         target.x = gameView.GetElementSize().x * 0.5f + visualSize;
         yield return MoveAndScaleBooster(target, 1f, Database.Curves.easeInOut, 0.5f);
 

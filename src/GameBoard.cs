@@ -228,7 +228,7 @@ public class GameBoard : MonoBehaviour {
 	}
 	
 	public void Clear() {
-		Destroy(cellsRoot.gameObject);
+		Destroy(cellsRoot);
 		cellsRoot = null;
 		
 		boardCells.Clear();

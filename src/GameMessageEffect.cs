@@ -52,7 +52,7 @@ public class GameMessageEffect : SpawnedEffect
         }
 
         yield return FiberHelper.RunParallel(
-            FiberAnimation.ScaleTransform(this.animatedRoot.transform, Vector3.zero, Vector3.one, this.curve, 0),
+            FiberAnimation.ScaleTransform(this.animatedRoot, Vector3.zero, Vector3.one, this.curve, 0),
             FiberAnimation.Animate(0, this.fade, (progress) => { this.label.Alpha = progress; if (this.label2 != null) this.label2.Alpha = progress; }, false));
 
         if (this.particles != null)

@@ -924,10 +924,10 @@ public class GameView : UIView
 
         orientation = aspectRatio >= 1f ? OrientationType.Portrait : OrientationType.Landscape;
 
-        boosterMessagePivotPortrait.gameObject.SetActive(orientation == OrientationType.Portrait);
+        boosterMessagePivotPortrait.SetActive(orientation == OrientationType.Portrait);
         boosterMessageLabelPortrait.gameObject.SetActive(orientation == OrientationType.Portrait);
 
-        boosterMessagePivotLandscape.gameObject.SetActive(orientation == OrientationType.Landscape);
+        boosterMessagePivotLandscape.SetActive(orientation == OrientationType.Landscape);
         boosterMessageLabelLandscape.gameObject.SetActive(orientation == OrientationType.Landscape);
 
         boosterMessageLabel = orientation == OrientationType.Portrait
@@ -967,11 +967,11 @@ public class GameView : UIView
 
         if (levelSession.State != LevelSession.SessionState.Completed)
         {
-            scoreBarPortrait.gameObject.SetActive(aspectRatio >= 1f);
-            bottomBarPortrait.gameObject.SetActive(aspectRatio >= 1f);
+            scoreBarPortrait.SetActive(aspectRatio >= 1f);
+            bottomBarPortrait.SetActive(aspectRatio >= 1f);
 
-            scoreBarLandscape.gameObject.SetActive(aspectRatio < 1f);
-            bottomBarLandscape.gameObject.SetActive(aspectRatio < 1f);
+            scoreBarLandscape.SetActive(aspectRatio < 1f);
+            bottomBarLandscape.SetActive(aspectRatio < 1f);
 
             if (board.IsWaitingForBoosterAcceptance == true)
             {
@@ -1004,10 +1004,10 @@ public class GameView : UIView
 
         SetBoosterButtonAttention(id, showButton, false);
 
-        boosterMessagePivotPortrait.gameObject.SetActive(orientation == OrientationType.Portrait);
+        boosterMessagePivotPortrait.SetActive(orientation == OrientationType.Portrait);
         boosterMessageLabelPortrait.gameObject.SetActive(orientation == OrientationType.Portrait);
 
-        boosterMessagePivotLandscape.gameObject.SetActive(orientation == OrientationType.Landscape);
+        boosterMessagePivotLandscape.SetActive(orientation == OrientationType.Landscape);
         boosterMessageLabelLandscape.gameObject.SetActive(orientation == OrientationType.Landscape);
 
         boosterMessageLabel = orientation == OrientationType.Portrait
@@ -1415,7 +1415,7 @@ public class GameView : UIView
         // Board resolving is cancelled and the bottom bar hidden before the session ends and the
         // view closes with a Lost result.
         board.CancelResolving();
-        activeBottomBar.gameObject.SetActive(false);
+        activeBottomBar.SetActive(false);
 
         EndSession(result);
 
@@ -1454,8 +1454,8 @@ public class GameView : UIView
     private void GotoMapView()
     {
         board.CancelResolving();
-        activeScoreBar.gameObject.SetActive(false);
-        activeBottomBar.gameObject.SetActive(false);
+        activeScoreBar.SetActive(false);
+        activeBottomBar.SetActive(false);
 
         var result = new GameResult
         {
