@@ -82,7 +82,6 @@ public class BoosterAnimation : MonoBehaviour {
     }
 
     private void Update() {
-        Vector3 pos = animatedPosition + new Vector3(0f, 0f, z - 30f);
-        visualPivot.position = pos;
+        visualPivot.position = animatedPosition + new Vector3(0f, 0f, z - 30f);
     }
 }

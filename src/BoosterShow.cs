@@ -55,8 +55,7 @@ public class BoosterShow : MonoBehaviour
     {
         // Position is applied each frame from animatedPosition, with z set 30 below the game
         // view's z.
-        Vector3 result = animatedPosition + new Vector3(0, 0, z - 30);
-        visualPivot.position = result;
+        visualPivot.position = animatedPosition + new Vector3(0, 0, z - 30);
     }
 
     private Vector3 animatedPosition;

@@ -131,8 +131,7 @@ namespace Code.System.SpecialContinue
 		{
 			// Probability is a percentage: 25 gives a 0.25 chance, and values above 100 clamp to
 			// 1.
-			var result = Random.value < Mathf.Clamp(Probability * 0.01f, 0f, 1f);
-			return result;
+			return Random.value < Mathf.Clamp(Probability * 0.01f, 0f, 1f);
 		}
 	}
 }
