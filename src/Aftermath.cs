@@ -126,7 +126,7 @@ public class Aftermath
 
     private void GivePoints(int points)
     {
-        ManagerRepository.Get<GameEventManager>().Emit(GameEventType.Points, points: points);
+        ManagerRepository.Get<GameEventManager>().Emit(GameEventType.Points, value: points);
     }
 
 }

@@ -127,9 +127,9 @@ public class EffectManager : SingletonAsset<EffectManager>
 		return SpawnEffect("AddMove", worldPos, layer);
 	}
 
-	public void SpawnFireworks(Vector3 wordPos, int layer)
+	public void SpawnFireworks(Vector3 worldPos, int layer)
 	{
-		SpawnEffect("Fireworks", wordPos, layer);
+		SpawnEffect("Fireworks", worldPos, layer);
 	}
 
 	public SpawnedEffect SpawnCollectedPiece(Vector3 worldPos, int layer, PieceColor color, Vector3 endPosition)

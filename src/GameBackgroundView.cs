@@ -106,7 +106,7 @@ public class GameBackgroundView : UIView
     darkSkyFiber.Terminate();
   }
 
-  public void LooseAnimation()
+  public void LoseAnimation()
   {
     darkSkyFiber.Start(DarkenSky());
   }

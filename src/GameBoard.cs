@@ -278,7 +278,7 @@ public class GameBoard : MonoBehaviour {
 		allJumperMonsters.Clear();
 		allDestroyerMonsters.Clear();
 		
-		GameBoardHelper.BuilBoard(level, cellPrefab, cellsRoot, CELL_SIZE, numX, numY, backgroundLayer, boardCells);
+		GameBoardHelper.BuildBoard(level, cellPrefab, cellsRoot, CELL_SIZE, numX, numY, backgroundLayer, boardCells);
 		
 		UpdateBoardCellParameters();
 		MaskCellGenerator.GenerateMaskCells(numX, numY, maskCell, CELL_SIZE, this, boardCells, true);
@@ -3036,7 +3036,7 @@ public class GameBoard : MonoBehaviour {
 	/// True only when exactly one piece of the type exists and it meets the point: for drop pieces,
 	/// at most criticalPoint pieces below it; for frozen pieces, at most criticalPoint turns left.
 	/// </summary>
-	public bool CheckIfCritialPointIsMet(PieceType pieceType, int criticalPoint) {
+	public bool CheckIfCriticalPointIsMet(PieceType pieceType, int criticalPoint) {
 		var cells = GetCellsWithPieceType(pieceType);
 		int countingCellsReachingCriticalPoint = 0;
 		switch (pieceType)

@@ -7,7 +7,7 @@ public class GameBoardHelper
 	/// holds at least as many entries as the grid yields, indexed in the same order as the
 	/// positions.
 	/// </summary>
-	public static void BuilBoard(Level level, Hex cellPrefab, GameObject cellsRoot, float cellSize, int numX, int numY, int backgroundLayer, List<Hex> boardCells)
+	public static void BuildBoard(Level level, Hex cellPrefab, GameObject cellsRoot, float cellSize, int numX, int numY, int backgroundLayer, List<Hex> boardCells)
 	{
 		List<Vector2> gamePositions = HexGridUtils.GenerateHexagonGrid(cellSize, numX, numY, true);
 		for (int i = 0; i < gamePositions.Count; i++)

@@ -7,9 +7,9 @@ public class GameEventManager
 {
     public event Action<GameEvent> OnGameEvent;
 
-    public void Emit(GameEventType type, object context = null, int points = 0)
+    public void Emit(GameEventType type, object context = null, int value = 0)
     {
-        Emit(new GameEvent(type, context, points));
+        Emit(new GameEvent(type, context, value));
     }
 
     public void Emit(GameEvent gameEvent)

@@ -140,7 +140,7 @@ public class GameView : UIView
     private GameFlow.LevelFlowParameters data;
     private GameBackgroundView backgroundView;
 
-    private Vector3 portratPivotOriginalPosition;
+    private Vector3 portraitPivotOriginalPosition;
     private ScoreBar scoreBarPortraitRef;
     private ScoreBar scoreBarLandscapeRef;
     private CollectBoxRow collectBoxRowPortraitRef;
@@ -218,7 +218,7 @@ public class GameView : UIView
         if (ftueManager.IsRunning)
         {
             var portraitPivot = backgroundView.PortraitPivot;
-            portratPivotOriginalPosition = portraitPivot.localPosition;
+            portraitPivotOriginalPosition = portraitPivot.localPosition;
             portraitPivot.localPosition = portraitPivot.up*-200f;
 
             hideBoard = true;
@@ -226,7 +226,7 @@ public class GameView : UIView
         else if (levelSession.Level.tutorialSteps.Count == 0 && !Level.InTestMode)
         {
             var portraitPivot = backgroundView.PortraitPivot;
-            portratPivotOriginalPosition = portraitPivot.localPosition;
+            portraitPivotOriginalPosition = portraitPivot.localPosition;
 
             portraitPivot.position = potraitIntroPivot.position;
 
@@ -280,7 +280,7 @@ public class GameView : UIView
                 yield break;
             }
 
-            backgroundView.LooseAnimation();
+            backgroundView.LoseAnimation();
             yield return FiberHelper.RunParallel(AnimateBackgroundAndBoardOut(), AnimateUIOut());
             yield break;
         }
@@ -348,17 +348,17 @@ public class GameView : UIView
         /* Boosters are initialized with index instead of levelFlowParameters.levelId. The
          * `Gate` types are not working with levelFlowParameters.levelId.
          */
-        var lastCleartLevel = levelFlowParameters.levelType == GameFlow.LevelType.Normal
+        var levelIndex = levelFlowParameters.levelType == GameFlow.LevelType.Normal
             ? levelFlowParameters.levelIndex
             : MainProgressionManager.Instance.GetFarthestUnlockedLevelIndex();
 
         // Slot order is fixed here and relied on by SetBoosterButtonAttention and
         // EnableFreeBoosterOnButton: index 0 is the bomb and index 1 is extra moves.
-        boosterButtons[0].GetInstance<StartBoosterButton>().Initialize(StartBoosterType.RadiusDestroyer, lastCleartLevel, false, false, level.disabledBoosters.Contains(StartBoosterType.RadiusDestroyer));
-        boosterButtons[1].GetInstance<StartBoosterButton>().Initialize(StartBoosterType.ExtraMoves, lastCleartLevel, false, false, level.disabledBoosters.Contains(StartBoosterType.ExtraMoves));
+        boosterButtons[0].GetInstance<StartBoosterButton>().Initialize(StartBoosterType.RadiusDestroyer, levelIndex, false, false, level.disabledBoosters.Contains(StartBoosterType.RadiusDestroyer));
+        boosterButtons[1].GetInstance<StartBoosterButton>().Initialize(StartBoosterType.ExtraMoves, levelIndex, false, false, level.disabledBoosters.Contains(StartBoosterType.ExtraMoves));
 
-        boosterButtonsLandscape[0].GetInstance<StartBoosterButton>().Initialize(StartBoosterType.RadiusDestroyer, lastCleartLevel, false, false, level.disabledBoosters.Contains(StartBoosterType.RadiusDestroyer));
-        boosterButtonsLandscape[1].GetInstance<StartBoosterButton>().Initialize(StartBoosterType.ExtraMoves, lastCleartLevel, false, false, level.disabledBoosters.Contains(StartBoosterType.ExtraMoves));
+        boosterButtonsLandscape[0].GetInstance<StartBoosterButton>().Initialize(StartBoosterType.RadiusDestroyer, levelIndex, false, false, level.disabledBoosters.Contains(StartBoosterType.RadiusDestroyer));
+        boosterButtonsLandscape[1].GetInstance<StartBoosterButton>().Initialize(StartBoosterType.ExtraMoves, levelIndex, false, false, level.disabledBoosters.Contains(StartBoosterType.ExtraMoves));
     }
 
     protected override void ViewUnload()
@@ -692,13 +692,13 @@ public class GameView : UIView
     private IEnumerator AnimateBackgroundIn()
     {
         // The same condition as the two branches in AnimateIn that saved
-        // portratPivotOriginalPosition. Levels with tutorial steps or in test mode skip the slide.
+        // portraitPivotOriginalPosition. Levels with tutorial steps or in test mode skip the slide.
         if ((levelSession.Level.tutorialSteps.Count == 0 && !Level.InTestMode) || ftueManager.IsRunning)
         {
             yield return FiberHelper.RunParallel(
                 FiberAnimation.MoveLocalTransform(backgroundView.PortraitPivot,
                     backgroundView.PortraitPivot.localPosition,
-                    portratPivotOriginalPosition,
+                    portraitPivotOriginalPosition,
                     Curves.easeIn, 0.5f)
                 );
         }
@@ -1094,7 +1094,7 @@ public class GameView : UIView
                 });
                 // Removes the highlight and advances a tutorial step that was waiting for this
                 // booster.
-                ActiateBoosterButtonAttention(id, TutorialDismissType.UseBoosterExtraMoves);
+                ClearBoosterButtonAttention(id, TutorialDismissType.UseBoosterExtraMoves);
                 break;
             }
 
@@ -1117,7 +1117,7 @@ public class GameView : UIView
                             }
                         }
                     });
-                ActiateBoosterButtonAttention(id, TutorialDismissType.UseBoosterBomb);
+                ClearBoosterButtonAttention(id, TutorialDismissType.UseBoosterBomb);
                 break;
             }
 
@@ -1174,7 +1174,7 @@ public class GameView : UIView
         InGameBoosterUsed?.Invoke();
     }
 
-    private void ActiateBoosterButtonAttention(StartBoosterType startBoosterType, TutorialDismissType tutorialDismissType)
+    private void ClearBoosterButtonAttention(StartBoosterType startBoosterType, TutorialDismissType tutorialDismissType)
     {
         SetBoosterButtonAttention(startBoosterType, false, false);
 
@@ -1230,12 +1230,12 @@ public class GameView : UIView
                         // The bomb is suggested only when exactly one piece is missing and the
                         // board check passes for that piece type.
                         button.SetExtraAttention(levelSession.MovesLeft <= 3 && 
-                            (levelSession.GoalAmount - levelSession.GoalProgress == 1 && board.CheckIfCritialPointIsMet(PieceType.DropPiece, 3)));
+                            (levelSession.GoalAmount - levelSession.GoalProgress == 1 && board.CheckIfCriticalPointIsMet(PieceType.DropPiece, 3)));
                         break;
 
                     case GoalType.FreePieces:
                         button.SetExtraAttention(levelSession.MovesLeft <= 3 && 
-                            (levelSession.GoalAmount - levelSession.GoalProgress == 1 && board.CheckIfCritialPointIsMet(PieceType.FrozenPiece, 5)));
+                            (levelSession.GoalAmount - levelSession.GoalProgress == 1 && board.CheckIfCriticalPointIsMet(PieceType.FrozenPiece, 5)));
                         break;
                     case GoalType.CollectPieces:
                         break;
@@ -1265,11 +1265,11 @@ public class GameView : UIView
                     case GoalType.CollectDropPieces:
                         // Extra moves are suggested when more than one piece is missing, or when
                         // the board check used for the bomb fails.
-                        button.SetExtraAttention(levelSession.MovesLeft <= 3 && (levelSession.GoalAmount - levelSession.GoalProgress > 1 || !board.CheckIfCritialPointIsMet(PieceType.DropPiece, 3)));
+                        button.SetExtraAttention(levelSession.MovesLeft <= 3 && (levelSession.GoalAmount - levelSession.GoalProgress > 1 || !board.CheckIfCriticalPointIsMet(PieceType.DropPiece, 3)));
                         break;
 
                     case GoalType.FreePieces:
-                        button.SetExtraAttention(levelSession.MovesLeft <= 3 && (levelSession.GoalAmount - levelSession.GoalProgress > 1 || !board.CheckIfCritialPointIsMet(PieceType.FrozenPiece, 5)));
+                        button.SetExtraAttention(levelSession.MovesLeft <= 3 && (levelSession.GoalAmount - levelSession.GoalProgress > 1 || !board.CheckIfCriticalPointIsMet(PieceType.FrozenPiece, 5)));
                         break;
                     case GoalType.CollectPieces:
                         button.SetExtraAttention(levelSession.MovesLeft <= 2);
