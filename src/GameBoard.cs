@@ -1601,12 +1601,12 @@ public class GameBoard : MonoBehaviour {
 				var view = UIViewManager.Instance.ShowView<GotPresentsView>(L.Get("You got a Present!"));
 				// The view needs input even if the board disabled UI input for the resolve; the
 				// prior state is restored after the view closes.
-				bool disableUIInput = UICamera.InputDisabled;
-				if (disableUIInput) {
+				bool inputWasDisabled = UICamera.InputDisabled;
+				if (inputWasDisabled) {
 					UICamera.EnableInput();
 				}
 				yield return view.WaitForClose();
-				if (disableUIInput) {
+				if (inputWasDisabled) {
 					UICamera.DisableInput();
 				}
 			}
@@ -1745,10 +1745,10 @@ public class GameBoard : MonoBehaviour {
 		yield return FiberHelper.RunParallel(cracksToHealAnim.ToArray());
 
 		for (int i = 0; i < cracksToHeal.Count; i++) {
-			KetchupStain pickedPiece = cracksToHeal[i];
-			Hex cellOfPick = FindCellWithPiece(pickedPiece);
-			cellOfPick.piece = null;
-			DespawnPiece(pickedPiece);
+			KetchupStain lavaPool = cracksToHeal[i];
+			Hex lavaPoolCell = FindCellWithPiece(lavaPool);
+			lavaPoolCell.piece = null;
+			DespawnPiece(lavaPool);
 		}
 
 		yield return null;
@@ -1776,16 +1776,16 @@ public class GameBoard : MonoBehaviour {
 					break;
 			}
 			
-			var newNormalPiece = SpawnPieceAt(fridgeCell.transform.localPosition, typeToSpawn, color, hideElementsAtSpawn: true);
-			newNormalPiece.transform.localPosition = newNormalPiece.transform.localPosition.WithZ(-5);
+			var newPiece = SpawnPieceAt(fridgeCell.transform.localPosition, typeToSpawn, color, hideElementsAtSpawn: true);
+			newPiece.transform.localPosition = newPiece.transform.localPosition.WithZ(-5);
 			
 			if (typeToSpawn == PieceType.Obstacle) {
-				Obstacle o = (Obstacle)newNormalPiece;
+				Obstacle o = (Obstacle)newPiece;
 				o.HitsLeft = 1;
 				o.UpdateSprite();
 			}
 			
-			deferedList.Add(fridge.AnimatePieceTravel(newNormalPiece));
+			deferedList.Add(fridge.AnimatePieceTravel(newPiece));
 		}
 
 		if (deferedList.Count > 0) {
@@ -2325,7 +2325,7 @@ public class GameBoard : MonoBehaviour {
 			}
 			
 			else {
-				for (int iCost = 0; iCost < level.spawnWebAmount; iCost++) {
+				for (int attempt = 0; attempt < level.spawnWebAmount; attempt++) {
 					Hex hexToSpawnWebAt = slug.FindCellToSpread(boardCells, occupiedList);
 					
 					if (hexToSpawnWebAt == null) {
@@ -2375,11 +2375,11 @@ public class GameBoard : MonoBehaviour {
 			
 			else {
 			
-				for (int iCost = 0; iCost < level.spawnWebAmount; iCost++) {
+				for (int attempt = 0; attempt < level.spawnWebAmount; attempt++) {
 					Lottery<Hex> hexes = new Lottery<Hex>();
 					
-					for (int neighboorIndex = 0; neighboorIndex < boardCells.Count; neighboorIndex++) {
-						Hex spiderWebCell = boardCells[neighboorIndex];
+					for (int cellIndex = 0; cellIndex < boardCells.Count; cellIndex++) {
+						Hex spiderWebCell = boardCells[cellIndex];
 						if (spiderWebCell.piece == null || spiderWebCell.piece.Type != PieceType.JumperMonsterObstacle) {
 							continue;
 						}
@@ -2465,7 +2465,7 @@ public class GameBoard : MonoBehaviour {
 		for (int i = 0; i < allDestroyerMonsters.Count; i++) {
 			DestroyerMonster golem = allDestroyerMonsters[i];
 			
-			for (int iCost = 0; iCost < level.spawnWebAmount; iCost++) {
+			for (int attempt = 0; attempt < level.spawnWebAmount; attempt++) {
 				var neighbours = golem.CurrentCell.GetNeighboors();
 				List<Hex> cellOptions = new List<Hex>();
 				cellOptions.AddRange(neighbours);
@@ -3044,14 +3044,14 @@ public class GameBoard : MonoBehaviour {
 			case PieceType.DropPiece:
 				for (int i = 0; i < cells.Count; i++) {
 					var cell = cells[i];
-					var cellBelow = cell.GetRowOfNeighboors(Direction.Down);
+					var cellsBelow = cell.GetRowOfNeighboors(Direction.Down);
 					int countingCellsHavingPieces = 0;
-					for (int j = 0; j < cellBelow.Count; j++) {
-						var cb = cellBelow[j];
-						if (cb == null) continue;
-						if (cb.piece == null) continue;
-						if (cb.piece.Type == PieceType.None) continue;
-						if (cb.Disabled) continue;
+					for (int j = 0; j < cellsBelow.Count; j++) {
+						var cellBelow = cellsBelow[j];
+						if (cellBelow == null) continue;
+						if (cellBelow.piece == null) continue;
+						if (cellBelow.piece.Type == PieceType.None) continue;
+						if (cellBelow.Disabled) continue;
 						countingCellsHavingPieces++;
 					}
 					if (countingCellsHavingPieces <= criticalPoint) {

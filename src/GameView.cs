@@ -1014,21 +1014,21 @@ public class GameView : UIView
             ? boosterMessageLabelPortrait
             : boosterMessageLabelLandscape;
 
-        var sbPos = activeScoreBar.transform.position;
-        var bsPos = activeBottomBar.transform.position;
-        var bPos = board.transform.position;
+        var scoreBarPosition = activeScoreBar.transform.position;
+        var bottomBarPosition = activeBottomBar.transform.position;
+        var boardPosition = board.transform.position;
 
         // While the message shows, the score and bottom bars move back to z = 20 behind it;
         // otherwise they come forward to -10.
         if (showMessage)
         {
-            sbPos.z = 20;
-            bsPos.z = 20;
+            scoreBarPosition.z = 20;
+            bottomBarPosition.z = 20;
         }
         else
         {
-            sbPos.z = -10;
-            bsPos.z = -10;
+            scoreBarPosition.z = -10;
+            bottomBarPosition.z = -10;
         }
 
         // Board depth per flag: 20 pushes it behind, 0 is normal, and -8 brings it in front. Mask
@@ -1037,23 +1037,23 @@ public class GameView : UIView
         {
             case BoardVisibilityFlag.OutOfFocus:
                 MaskCellGenerator.HideMaskCells();
-                bPos.z = 20;
+                boardPosition.z = 20;
                 break;
 
             case BoardVisibilityFlag.Normal:
                 MaskCellGenerator.ShowMaskCells();
-                bPos.z = 0;
+                boardPosition.z = 0;
                 break;
 
             case BoardVisibilityFlag.InFocus:
                 MaskCellGenerator.HideMaskCells();
-                bPos.z = -8f;
+                boardPosition.z = -8f;
                 break;
         }
 
-        activeScoreBar.transform.position = sbPos;
-        activeBottomBar.transform.position = bsPos;
-        board.transform.position = bPos;
+        activeScoreBar.transform.position = scoreBarPosition;
+        activeBottomBar.transform.position = bottomBarPosition;
+        board.transform.position = boardPosition;
 
         for (int i = 0; i < board.BoardCells.Count; i++)
         {
