@@ -52,7 +52,7 @@ public class GoalRemoveItem : LevelGoalBase
         LevelSession session = ManagerRepository.Get<LevelSession>();
 
         itemObjectiveIcon.SpriteName = Database.GoalsDatabase.GetInGameSpriteNameForGoalType(session.Level.goalType);
-        shimmer.gameObject.SetActive(false);
+        shimmer.SetActive(false);
         sparkles.Stop();
 
         // Labels start fully transparent so PlayObjectiveAnimationCr can fade them in to white.
@@ -106,7 +106,7 @@ public class GoalRemoveItem : LevelGoalBase
     private IEnumerator PlayObjectiveAnimationCr()
     {
         // The shimmer shows first; sparkles and labels follow 0.15 s later.
-        this.shimmer.gameObject.SetActive(true);
+        this.shimmer.SetActive(true);
 
         yield return FiberHelper.Wait(0.15f);
 

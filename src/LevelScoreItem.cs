@@ -89,17 +89,17 @@ public class LevelScoreItem : MonoBehaviour
 
         // The crown is hidden first so a reused row never keeps a stale crown. The player's own
         // status comes from VipManager, others' from their public settings.
-        vipCrown.gameObject.SetActive(false);
+        vipCrown.SetActive(false);
         if (cloudClient.CachedMe != null&& cloudClient.CachedMe == cloudUser)
         {
-            vipCrown.gameObject.SetActive(ManagerRepository.Get<VipManager>().UserIsVip());
+            vipCrown.SetActive(ManagerRepository.Get<VipManager>().UserIsVip());
         }
         else
         {
             PublicUserSettings settings = cloudClient.GetSettingsForCloudUser(cloudUser);
             if (settings != null)
             {
-                vipCrown.gameObject.SetActive(settings.UserIsVip);
+                vipCrown.SetActive(settings.UserIsVip);
             }
         }
     }

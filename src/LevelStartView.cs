@@ -102,17 +102,17 @@ public class LevelStartView : LevelStartViewBase
 
             if (farthestIndex == 2)// can't close if on level 2 and still gaze at first board
             {
-                closeButton.gameObject.SetActive(false);
+                closeButton.SetActive(false);
             }
             else
             {
-                closeButton.gameObject.SetActive(true);
+                closeButton.SetActive(true);
             }
 
         }
         else
         {
-            closeButton.gameObject.SetActive(true);
+            closeButton.SetActive(true);
         }
     }
 
@@ -229,7 +229,7 @@ public class LevelStartView : LevelStartViewBase
         {
             // The leaderboard starts loading only once the view is shown. Its fibers are stopped
             // in ViewWillDisappear.
-            instanceLeaderboard.GetComponent<LevelScoreListBase>().Initialize(data.levelIndex);
+            instanceLeaderboard.Initialize(data.levelIndex);
         }
     }
 
@@ -237,7 +237,7 @@ public class LevelStartView : LevelStartViewBase
     {
         if (instanceLeaderboard)
         {
-            instanceLeaderboard.GetComponent<LevelScoreListBase>().StopFibers();
+            instanceLeaderboard.StopFibers();
         }
 
         ManagerRepository.Get<UserSettingsManager>().SettingsSynced -= OnSettingsSynced;

@@ -30,7 +30,7 @@ public class TheaterPositioner: MonoBehaviour {
 			//Scaling the parent proportionally to the screen resolution since the theater has the same size in all devices.
 			parentTransform.localScale =  new Vector3((1 + (aspectRatioDiferencePercentage/110)),(1 + (aspectRatioDiferencePercentage/110)),1);
 			//Moving the board up so it remains in the middle of the screen and guarantees the not going out of the theater borders.
-			this.foregroundTransform.transform.localPosition = 	new Vector3(0 ,(aspectRatioConstant * aspectRatioDiferencePercentage) - 150, 1);
+			this.foregroundTransform.localPosition = 	new Vector3(0 ,(aspectRatioConstant * aspectRatioDiferencePercentage) - 150, 1);
 		}
 		
 	}

@@ -49,9 +49,9 @@ public class TutorialMessage : MonoBehaviour
         // The blocker is sized to twice this element. Only the pivot's x follows the board centre,
         // and y and z stay unchanged.
         blockBackground.GetElement().SetSizeAndDoLayout(this.GetElement().Size * 2);
-        Vector3 pos = messagePivot.transform.position;
+        Vector3 pos = messagePivot.position;
         pos.x = boardCenter.x;
-        messagePivot.transform.position = pos;
+        messagePivot.position = pos;
     }
 
     public void Completed(TutorialStep step)
