@@ -48,7 +48,7 @@ public class JumperMonsterPiece : Piece
 
 	public override int GetPoints(HitCause cause)
 	{
-		return 1000;
+		return GameConstants.POINTS_FOR_JUMPER_MONSTER;
 	}
 
 	/// <summary>

@@ -135,8 +135,7 @@ public class Level : LevelAssetBase
 
     public Level()
 	{
-		// The capacity of 81 equals NUM_CELLS_X * NUM_CELLS_Y, one entry per cell.
-		cells = new List<CellInfo>(81);
+		cells = new List<CellInfo>(NUM_CELLS_X * NUM_CELLS_Y);
 		starThresholds = new int[3]
 		{
 			1000,

@@ -111,7 +111,7 @@ public class LevelSession
 		get
 		{
 			int inGame = GetTimesBoosterWasUsed(StartBoosterType.ExtraMoves) - StartingBoosters.FindAll(b => b == StartBoosterType.ExtraMoves).Count;
-			return Mathf.Max(0, inGame) * 5;
+			return Mathf.Max(0, inGame) * GameConstants.NUM_MOVES_IN_EXTRA_MOVES_BOOSTER;
 		}
 	}
 
@@ -290,7 +290,7 @@ public class LevelSession
 		failureSent = false;
 		if (Level.limitType == LimitType.Time && secondsLeft <= 0f)
 		{
-			secondsLeft = 15f;
+			secondsLeft = GameConstants.NUM_SECONDS_IN_CONTINUE;
 		}
 		SetState(SessionState.Playing);
 	}

@@ -12,7 +12,7 @@ public static class MaskCellGenerator
 	public static void GenerateMaskCells (int amountOfCellsOnX, int amountOfCellsOnY, GameObject maskCell, float cellSize,  GameBoard board, List<Hex> boardCells , bool centered = true)
 	{
 		float mediumWidth = cellSize;
-		float height = Mathf.Sqrt(3) / 2 * cellSize;
+		float height = HexGridUtils.WIDTH_TO_HEIGHT * cellSize;
 		
 		// With centered, the offset is half the grid's extent, so masks share the board's centre;
 		// e.g. 8 columns at size 1 give x = 7 * 0.75 / 2 = 2.625.

@@ -33,7 +33,7 @@ public class Obstacle : Piece
 
     public override int GetPoints (HitCause cause)
     {
-        return 50;
+        return GameConstants.POINTS_FOR_OBSTACLE;
     }
 
     public override void PreviewHitState ()

@@ -182,7 +182,7 @@ public class PowerPiece : Piece, IFlyIn {
 	}
 	
 	public override int GetPoints(HitCause cause) {
-		return 500;
+		return GameConstants.POWERPIECE_POINTS;
 	}
 	
 	public override void Cascade(Hex atCell, HitInfo info) {

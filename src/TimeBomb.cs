@@ -83,7 +83,7 @@ public class TimeBomb : Piece {
 	}
 
 	public override int GetPoints(HitCause cause) {
-		return 200;
+		return GameConstants.POINTS_FOR_BOMBS;
 	}
 	
 	public override bool IsPartOfVictoryAnimation {
