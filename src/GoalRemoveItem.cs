@@ -112,14 +112,14 @@ public class GoalRemoveItem : LevelGoalBase
 
         this.sparkles.Play();
         objectiveAmount.gameObject.SetActive(true);
-        List<IEnumerator> defferdList = new List<IEnumerator>();
+        List<IEnumerator> animations = new List<IEnumerator>();
         for (int i = 0; i < this.objectsToHideAndShow.Length; i++)
         {
             // Each label scales from twice its current size down to its current size over 0.3 s.
-            defferdList.Add(FiberAnimation.ScaleTransform(this.objectsToHideAndShow[i].transform, this.objectsToHideAndShow[i].transform.localScale * 2.0f, this.objectsToHideAndShow[i].transform.localScale, Curves.viewScaleIn, 0.3f));
+            animations.Add(FiberAnimation.ScaleTransform(this.objectsToHideAndShow[i].transform, this.objectsToHideAndShow[i].transform.localScale * 2.0f, this.objectsToHideAndShow[i].transform.localScale, Curves.viewScaleIn, 0.3f));
         }
 
-        defferdList.Add(FiberAnimation.Animate(1.0f, t =>
+        animations.Add(FiberAnimation.Animate(1.0f, t =>
         {
             for (int i = 0; i < this.objectsToHideAndShow.Length; i++)
             {
@@ -131,7 +131,7 @@ public class GoalRemoveItem : LevelGoalBase
 
         // The scale and fade animations run together, and the coroutine ends when the longest one
         // ends, after 1 s.
-        yield return FiberHelper.RunParallel(defferdList.ToArray());
+        yield return FiberHelper.RunParallel(animations.ToArray());
     }
 
     public override void UpdateUI()

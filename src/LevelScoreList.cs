@@ -191,9 +191,9 @@ public class LevelScoreList : LevelScoreListBase
                     // shows as rank 3.
                     if (rank != topRank)
                     {
-                        var tmp = scores[topRank];
+                        var topScore = scores[topRank];
                         scores[topRank] = scores[rank];
-                        scores[rank] = tmp;
+                        scores[rank] = topScore;
                     }
                 }
             }

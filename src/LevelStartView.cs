@@ -98,9 +98,9 @@ public class LevelStartView : LevelStartViewBase
         // unlocked one. It is rechecked after a settings sync, since progress may change then.
         if (levelProxy.HumanNumber == 2)// first level
         {
-            int farthestIndex = VelviNia.PuzzleGame.MainLevels.MainProgressionManager.Instance.GetFarthestUnlockedLevelHumanNumber();
+            int farthestHumanNumber = VelviNia.PuzzleGame.MainLevels.MainProgressionManager.Instance.GetFarthestUnlockedLevelHumanNumber();
 
-            if (farthestIndex == 2)// can't close if on level 2 and still gaze at first board
+            if (farthestHumanNumber == 2)// can't close if on level 2 and still gaze at first board
             {
                 closeButton.SetActive(false);
             }

@@ -30,13 +30,13 @@ public static class MaskCellGenerator
 			foreach(Direction dir in dirs)
 			{
 				Coord coord = HexGridUtils.GetNeighboorNoConstraint(amountOfCellsOnX, amountOfCellsOnY, h, dir);
-				int indexNeigbour = HexGridUtils.GetNeighboor(amountOfCellsOnX, amountOfCellsOnY, h, dir);
+				int neighbourIndex = HexGridUtils.GetNeighboor(amountOfCellsOnX, amountOfCellsOnY, h, dir);
 				// The key uses a height of amountOfCellsOnY+2 so that coordinates one step outside
 				// the grid still get distinct indices; duplicates are skipped with it.
 				int hashCell = HexGridUtils.GetIndexFromCoord(amountOfCellsOnY+2, coord.x, coord.y);
 
 				// A mask goes wherever a cell borders the outside of the grid or a disabled cell.
-				if(indexNeigbour == -1 || boardCells[indexNeigbour].Disabled)
+				if(neighbourIndex == -1 || boardCells[neighbourIndex].Disabled)
 				{
 					if(!masksCreated.Contains(hashCell))
 					{

@@ -97,10 +97,10 @@ public class Obstacle : Piece
     {
         // Clamped so zero or too many hits still shows a valid pivot; exactly one pivot is active,
         // matching the remaining hits.
-        int numberOfPivotsHit = Mathf.Clamp(hitsLeft, 1, pivotPerHitpoint.Count);
+        int hitsShown = Mathf.Clamp(hitsLeft, 1, pivotPerHitpoint.Count);
         for(int i = 0; i < pivotPerHitpoint.Count; ++i)
         {
-            pivotPerHitpoint[i].SetActive(numberOfPivotsHit -1 == i);
+            pivotPerHitpoint[i].SetActive(hitsShown -1 == i);
         }
     }
 }

@@ -158,10 +158,10 @@ public class ScoreBar : MonoBehaviour
 
     private IEnumerator FlashMovesCr()
     {
-        Transform t = movesLabel.transform;
-        yield return new Fiber.OnExit(() => t.localScale = Vector3.one);
-        yield return FiberAnimation.ScaleTransform(t, Vector3.one, Vector3.one * 1.4f, null, 0.1f);
-        yield return FiberAnimation.ScaleTransform(t, Vector3.one * 1.4f, Vector3.one, null, 0.15f);
+        Transform movesTransform = movesLabel.transform;
+        yield return new Fiber.OnExit(() => movesTransform.localScale = Vector3.one);
+        yield return FiberAnimation.ScaleTransform(movesTransform, Vector3.one, Vector3.one * 1.4f, null, 0.1f);
+        yield return FiberAnimation.ScaleTransform(movesTransform, Vector3.one * 1.4f, Vector3.one, null, 0.15f);
     }
 
     private void HandleGameEvent(GameEvent e)

@@ -56,13 +56,13 @@ public class SimpleTrailMesh : MonoBehaviour
 			vertices.Add(points[i] - side);
 			if (i > 0)
 			{
-				int b = (i - 1) * 2;
-				triangles.Add(b);
-				triangles.Add(b + 2);
-				triangles.Add(b + 1);
-				triangles.Add(b + 1);
-				triangles.Add(b + 2);
-				triangles.Add(b + 3);
+				int previousVertex = (i - 1) * 2;
+				triangles.Add(previousVertex);
+				triangles.Add(previousVertex + 2);
+				triangles.Add(previousVertex + 1);
+				triangles.Add(previousVertex + 1);
+				triangles.Add(previousVertex + 2);
+				triangles.Add(previousVertex + 3);
 			}
 		}
 		mesh.SetVertices(vertices);

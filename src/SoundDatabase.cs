@@ -172,7 +172,7 @@ public class SoundDatabase : ScriptableObject
     public SoundDefinition ShopBackgroundMusic;
     
     /// <summary>
-    /// Set only through AddVinctorySongBundle, and a later call replaces it. As a private field
+    /// Set only through AddVictorySongBundle, and a later call replaces it. As a private field
     /// without SerializeField it is not saved with the asset.
     /// </summary>
     private SoundBundleContainer victorySongsBundle;
@@ -182,7 +182,7 @@ public class SoundDatabase : ScriptableObject
     /// The draw pool lives only in memory and persists across calls until it is empty or reset
     /// above.
     /// </summary>
-    private List<string> randVicSongs = new List<string>();
+    private List<string> victoryTrackPool = new List<string>();
 
     /// <summary>
     /// These are fixed values and cannot be edited in the inspector.
@@ -202,7 +202,7 @@ public class SoundDatabase : ScriptableObject
         }
     }
 
-    public void AddVinctorySongBundle(SoundBundleContainer bundle)
+    public void AddVictorySongBundle(SoundBundleContainer bundle)
     { 
         victorySongsBundle = bundle;
     }
@@ -244,12 +244,12 @@ public class SoundDatabase : ScriptableObject
         {
             totalWeight += Mathf.CeilToInt(Mathf.Max(0, track.probability));
         }
-        if (randVicSongs.Count > totalWeight)
+        if (victoryTrackPool.Count > totalWeight)
         {
-            randVicSongs.Clear();
+            victoryTrackPool.Clear();
         }
     
-        if (randVicSongs.Count <= 0)
+        if (victoryTrackPool.Count <= 0)
         {
             // Each id goes in as many times as its probability. With weights 2 and 1 the pool is
             // A, A, B before shuffling. A probability of zero or less adds nothing.
@@ -258,19 +258,19 @@ public class SoundDatabase : ScriptableObject
                 for (int i = 0; i < track.probability; i++)
                 {
 
-                    randVicSongs.Add(track.Id);
+                    victoryTrackPool.Add(track.Id);
                 }
             }
 
-            randVicSongs.Shuffle();            
+            victoryTrackPool.Shuffle();            
         }
             
         // At least one track needs a probability above zero, or the pool stays empty and reading
         // its first entry throws.
-        MultiTrack picked = songs.Find(t => t.Id == randVicSongs[0]);
+        MultiTrack picked = songs.Find(t => t.Id == victoryTrackPool[0]);
         // Remove drops only the first matching id, so a track with weight 2 stays in the pool once
         // more. For example, A, B, A becomes B, A after drawing A.
-        randVicSongs.Remove(picked.Id);
+        victoryTrackPool.Remove(picked.Id);
 
         return picked;
     }

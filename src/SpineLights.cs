@@ -8,7 +8,7 @@ using Spine;
 /// </summary>
 [ExecuteInEditMode]
 public class SpineLights : MonoBehaviour {
-	private SkeletonAnimation sa;
+	private SkeletonAnimation skeletonAnimation;
 	private Fibers.Fiber animFiber = new Fibers.Fiber(Fibers.FiberBucket.Manual);
 	public int mode = 0;
 	public float interval = 0.25f;
@@ -23,13 +23,13 @@ public class SpineLights : MonoBehaviour {
 	/// </summary>
 	private void Go ()
 	{
-		sa = GetComponent<SkeletonAnimation> ();
+		skeletonAnimation = GetComponent<SkeletonAnimation> ();
 		slots.Clear ();
 		int slotNumber = 1;
 		// A skeleton that is not loaded yet yields no slots, and the animation then loops over an
 		// empty list.
-		while (sa.skeleton != null ) {
-			Slot slot = sa.skeleton.FindSlot (slotNumber.ToString ());
+		while (skeletonAnimation.skeleton != null ) {
+			Slot slot = skeletonAnimation.skeleton.FindSlot (slotNumber.ToString ());
 			if (slot == null)
 				break;
 			slots.Add (slot);

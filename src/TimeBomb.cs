@@ -73,8 +73,8 @@ public class TimeBomb : Piece {
 
 	public override IEnumerator PlayParticles () {
 		yield return GetBasePlayParticles();
-		foreach(var x in GetComponentsInChildren<UnityEngine.ParticleSystem>()) {
-			x.Play();
+		foreach(var particles in GetComponentsInChildren<UnityEngine.ParticleSystem>()) {
+			particles.Play();
 		}
 	}
 
