@@ -2123,7 +2123,7 @@ public class GameBoard : MonoBehaviour {
 			Hex jumpCell = s.FindCellForEscape(boardCells, allJumperMonsters);
 			if (jumpCell != null) {
 				// Landing animations play only when a single web is left on the board.
-				s.JumpTo(jumpCell, moveFlowerBackInPlace: true, playLandingAnimations: GetCellsWithPieceType(PieceType.JumperMonsterObstacle).Count == 1, startTime: cell.hitState.timing*0.05f);
+				s.JumpTo(jumpCell, wasHit: true, playLandingAnimations: GetCellsWithPieceType(PieceType.JumperMonsterObstacle).Count == 1, startTime: cell.hitState.timing*0.05f);
 			}
 			else {
 				gameEventManager.Emit(GameEventType.PieceCleared, new ClearedPieceArgs { piece = s, hitCause = s.CurrentCell.hitState.cause });

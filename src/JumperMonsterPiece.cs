@@ -64,20 +64,20 @@ public class JumperMonsterPiece : Piece
 		State = newState;
 	}
 
-	public void JumpTo(Hex newCell, bool moveFlowerBackInPlace, bool playLandingAnimations, float startTime = 0f)
+	public void JumpTo(Hex newCell, bool wasHit, bool playLandingAnimations, float startTime = 0f)
 	{
-		animFiber.Start(AnimateJumpTo(newCell, moveFlowerBackInPlace, playLandingAnimations, startTime));
+		animFiber.Start(AnimateJumpTo(newCell, wasHit, playLandingAnimations, startTime));
 	}
 
 	/// <summary>
 	/// CurrentCell changes at once so the board sees the new cell while the jump plays. A jump
-	/// because of a hit (moveFlowerBackInPlace) leaves the spider dizzy.
+	/// because of a hit (wasHit) leaves the spider dizzy.
 	/// </summary>
-	public IEnumerator AnimateJumpTo(Hex newCell, bool moveFlowerBackInPlace, bool playLandingAnimations, float startTime)
+	public IEnumerator AnimateJumpTo(Hex newCell, bool wasHit, bool playLandingAnimations, float startTime)
 	{
 		Hex oldCell = CurrentCell;
 		CurrentCell = newCell;
-		if (moveFlowerBackInPlace)
+		if (wasHit)
 		{
 			State = MonsterPieceState.DizzyEscaped;
 		}
@@ -101,7 +101,7 @@ public class JumperMonsterPiece : Piece
 
 		if (Spine != null)
 		{
-			string landing = (moveFlowerBackInPlace && Spine.HasAnimation("dizzy")) ? "dizzy" : "idle";
+			string landing = (wasHit && Spine.HasAnimation("dizzy")) ? "dizzy" : "idle";
 			Spine.PlayAnimation(0, landing, true);
 			if (playLandingAnimations && Spine.HasAnimation("unhappy"))
 			{

@@ -70,7 +70,7 @@ public class ValvavanFace : MonoBehaviour
             case BlockType.ActivateTarget:
                 break;
             case BlockType.LevelComplete:
-                // A completed level loops "win". PlayPuchLine is then skipped because the current
+                // A completed level loops "win". PlayPunchLine is then skipped because the current
                 // animation is not idle.
                 valvavanSpine.state.SetAnimation(0, "win", true);
                 break;
@@ -81,7 +81,7 @@ public class ValvavanFace : MonoBehaviour
             case BlockType.FriendsPointsSettled:
                 break;
             case BlockType.Focused:
-                PlayPuchLine();
+                PlayPunchLine();
                 break;
         }
     }
@@ -119,7 +119,7 @@ public class ValvavanFace : MonoBehaviour
         }
     }
 
-    public void PlayPuchLine()
+    public void PlayPunchLine()
     {
         // The punch line plays only over idle. It runs once on track 1, layered above the looping
         // track 0.
