@@ -30,8 +30,7 @@ public class PowerPiece : Piece, IFlyIn {
 	
 	protected override void OnSpawned() {
 		base.OnSpawned();
-		string animationName = "idle";
-		spine.PlayAnimation(0, animationName, true);
+		spine.PlayAnimation(0, "idle", true);
 	}
 	
 	void OnDisable() {

@@ -286,12 +286,7 @@ public class SoundDatabase : ScriptableObject
             track = victoryMultiTracks.Find(t => t.Id == id);
         }
 
-        if (track != null)
-        {
-            return track;
-        }
-
-        return null;
+        return track;
     }
 
 }

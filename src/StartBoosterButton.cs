@@ -119,8 +119,7 @@ public class StartBoosterButton : MonoBehaviour
             if (checkForAttention)
             {
                 var boostManager = ManagerRepository.Get<BoostManager>();
-                var shouldWantAttention = boostManager.IsBoosterNeedingAttention(id);
-                if (shouldWantAttention)
+                if (boostManager.IsBoosterNeedingAttention(id))
                 {
                     this.WantsAttention = true;
                 }

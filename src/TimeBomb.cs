@@ -72,14 +72,10 @@ public class TimeBomb : Piece {
 	}
 
 	public override IEnumerator PlayParticles () {
-		yield return GetBasePlayParticles();
+		yield return base.PlayParticles();
 		foreach(var particles in GetComponentsInChildren<UnityEngine.ParticleSystem>()) {
 			particles.Play();
 		}
-	}
-
-	IEnumerator GetBasePlayParticles () {
-		return base.PlayParticles();
 	}
 
 	public override int GetPoints(HitCause cause) {
