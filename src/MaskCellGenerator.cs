@@ -11,12 +11,11 @@ public static class MaskCellGenerator
 	/// <param name="maskCell">Mask cell prefab</param>
 	public static void GenerateMaskCells (int amountOfCellsOnX, int amountOfCellsOnY, GameObject maskCell, float cellSize,  GameBoard board, List<Hex> boardCells , bool centered = true)
 	{
-		float mediumWidth = cellSize;
 		float height = HexGridUtils.WIDTH_TO_HEIGHT * cellSize;
 		
 		// With centered, the offset is half the grid's extent, so masks share the board's centre;
 		// e.g. 8 columns at size 1 give x = 7 * 0.75 / 2 = 2.625.
-		Vector2 maskCenter = centered ? new Vector2((amountOfCellsOnX - 1) * (mediumWidth*3)/4, (amountOfCellsOnY - 0.5f) * height): Vector2.zero;
+		Vector2 maskCenter = centered ? new Vector2((amountOfCellsOnX - 1) * (cellSize*3)/4, (amountOfCellsOnY - 0.5f) * height): Vector2.zero;
 		maskCenter *= 0.5f;
 		maskCells = new GameObject ("MaskCells");
 		maskCells.transform.SetParent (board.transform);
@@ -45,7 +44,7 @@ public static class MaskCellGenerator
 						// for negative columns, where % gives a negative result.
 						float zigZag = Mathf.Sign(coord.x) * (coord.x%2) * height * 0.5f;
 					
-						Vector3 posCell = new Vector3 (board.transform.localPosition.x + coord.x * 3 /4f * mediumWidth - maskCenter.x, board.transform.localPosition.y + coord.y * height + zigZag - maskCenter.y, board.transform.localPosition.z);
+						Vector3 posCell = new Vector3 (board.transform.localPosition.x + coord.x * 3 /4f * cellSize - maskCenter.x, board.transform.localPosition.y + coord.y * height + zigZag - maskCenter.y, board.transform.localPosition.z);
 						GameObject mask = GameObject.Instantiate (maskCell, posCell, boardCells[0].transform.localRotation);
 						mask.SetLayerRecursively (boardCells [0].gameObject.layer);
 						mask.transform.SetParent (maskCells.transform);

@@ -18,7 +18,7 @@ public class NextPageEffect : MonoBehaviour
         }
         set
         {
-            // A speed of zero or less becomes 0.1, which keeps stepSpeed positive.
+            // A speed of zero or less becomes 0.1, which keeps secondsPerStep positive.
             overallSpeed = value <= 0f ? 0.1f : value;
         }
     }
@@ -36,7 +36,7 @@ public class NextPageEffect : MonoBehaviour
         
         this.Clean();
         // The total time is split evenly, so 0.5 s over 5 steps gives 0.1 s per step.
-        var stepSpeed = overallSpeed / steps.Length;
+        var secondsPerStep = overallSpeed / steps.Length;
         for(int i=0;i<steps.Length;i++)
         {
             // The next step is shown before the previous one is hidden, so no frame has every step
@@ -47,7 +47,7 @@ public class NextPageEffect : MonoBehaviour
                 steps[i - 1].SetActive(false);
             }
 
-            yield return FiberHelper.Wait(stepSpeed);
+            yield return FiberHelper.Wait(secondsPerStep);
         }
        
         this.Clean();

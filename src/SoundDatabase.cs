@@ -179,8 +179,7 @@ public class SoundDatabase : ScriptableObject
     public List<MultiTrack> introMultiTracks = new List<MultiTrack>();
     public List<MultiTrack> victoryMultiTracks = new List<MultiTrack>();
     /// <summary>
-    /// The draw pool lives only in memory and persists across calls until it is empty or reset
-    /// above.
+    /// The draw pool lives only in memory and persists across calls until it is empty or reset.
     /// </summary>
     private List<string> victoryTrackPool = new List<string>();
 
