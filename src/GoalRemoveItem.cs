@@ -52,7 +52,7 @@ public class GoalRemoveItem : LevelGoalBase
         LevelSession session = ManagerRepository.Get<LevelSession>();
 
         itemObjectiveIcon.SpriteName = Database.GoalsDatabase.GetInGameSpriteNameForGoalType(session.Level.goalType);
-        shimmer.gameObject.SetActive(false);
+        shimmer.SetActive(false);
         sparkles.Stop();
 
         // Labels start fully transparent so PlayObjectiveAnimationCr can fade them in to white.
@@ -106,20 +106,20 @@ public class GoalRemoveItem : LevelGoalBase
     private IEnumerator PlayObjectiveAnimationCr()
     {
         // The shimmer shows first; sparkles and labels follow 0.15 s later.
-        this.shimmer.gameObject.SetActive(true);
+        this.shimmer.SetActive(true);
 
         yield return FiberHelper.Wait(0.15f);
 
         this.sparkles.Play();
         objectiveAmount.gameObject.SetActive(true);
-        List<IEnumerator> defferdList = new List<IEnumerator>();
+        List<IEnumerator> animations = new List<IEnumerator>();
         for (int i = 0; i < this.objectsToHideAndShow.Length; i++)
         {
             // Each label scales from twice its current size down to its current size over 0.3 s.
-            defferdList.Add(FiberAnimation.ScaleTransform(this.objectsToHideAndShow[i].transform, this.objectsToHideAndShow[i].transform.localScale * 2.0f, this.objectsToHideAndShow[i].transform.localScale, Curves.viewScaleIn, 0.3f));
+            animations.Add(FiberAnimation.ScaleTransform(this.objectsToHideAndShow[i].transform, this.objectsToHideAndShow[i].transform.localScale * 2.0f, this.objectsToHideAndShow[i].transform.localScale, Curves.viewScaleIn, 0.3f));
         }
 
-        defferdList.Add(FiberAnimation.Animate(1.0f, t =>
+        animations.Add(FiberAnimation.Animate(1.0f, t =>
         {
             for (int i = 0; i < this.objectsToHideAndShow.Length; i++)
             {
@@ -131,7 +131,7 @@ public class GoalRemoveItem : LevelGoalBase
 
         // The scale and fade animations run together, and the coroutine ends when the longest one
         // ends, after 1 s.
-        yield return FiberHelper.RunParallel(defferdList.ToArray());
+        yield return FiberHelper.RunParallel(animations.ToArray());
     }
 
     public override void UpdateUI()

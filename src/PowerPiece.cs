@@ -30,8 +30,7 @@ public class PowerPiece : Piece, IFlyIn {
 	
 	protected override void OnSpawned() {
 		base.OnSpawned();
-		string animationName = "idle";
-		spine.PlayAnimation(0, animationName, true);
+		spine.PlayAnimation(0, "idle", true);
 	}
 	
 	void OnDisable() {
@@ -182,7 +181,7 @@ public class PowerPiece : Piece, IFlyIn {
 	}
 	
 	public override int GetPoints(HitCause cause) {
-		return 500;
+		return GameConstants.POWERPIECE_POINTS;
 	}
 	
 	public override void Cascade(Hex atCell, HitInfo info) {

@@ -72,18 +72,14 @@ public class TimeBomb : Piece {
 	}
 
 	public override IEnumerator PlayParticles () {
-		yield return GetBasePlayParticles();
-		foreach(var x in GetComponentsInChildren<UnityEngine.ParticleSystem>()) {
-			x.Play();
+		yield return base.PlayParticles();
+		foreach(var particles in GetComponentsInChildren<UnityEngine.ParticleSystem>()) {
+			particles.Play();
 		}
 	}
 
-	IEnumerator GetBasePlayParticles () {
-		return base.PlayParticles();
-	}
-
 	public override int GetPoints(HitCause cause) {
-		return 200;
+		return GameConstants.POINTS_FOR_BOMBS;
 	}
 	
 	public override bool IsPartOfVictoryAnimation {
