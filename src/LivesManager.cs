@@ -156,7 +156,7 @@ public class LivesManager
             seconds = Config.InfiniteLivesDurationInSeconds;
         }
 
-        long start = Math.Max(Now, (long)userSettingsManager.UnlimitedLivesSecondsSaved);
+        long start = Math.Max(Now, userSettingsManager.UnlimitedLivesSecondsSaved);
         userSettingsManager.UnlimitedLivesSecondsSaved = (int)Math.Min(int.MaxValue, start + seconds);
         UpdateLives();
     }

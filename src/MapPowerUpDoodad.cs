@@ -105,10 +105,10 @@ public class MapPowerUpDoodad : MonoBehaviour
 	private void Start ()
     {
         //First we clamp the resting position for the info-bubble within the map.
-        Vector3 infoBubblePosition = this.infoBubble.transform.position;
+        Vector3 infoBubblePosition = this.infoBubble.position;
         // Keeps the bubble inside the map width; e.g. a bubble at x = 175 rests at 160.
         infoBubblePosition.x = Mathf.Clamp(infoBubblePosition.x, -160f, MAX_MAP_X_VALUE);
-        this.infoBubble.transform.position = infoBubblePosition;
+        this.infoBubble.position = infoBubblePosition;
 
         // Falls back to the skeleton's configured animation when the idle name is not in its data.
         if (this.character != null && this.character.skeleton.Data.FindAnimation(this.idleAnimation) == null)

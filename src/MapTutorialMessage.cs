@@ -71,10 +71,10 @@ public class MapTutorialMessage : UIView
 		blockBackground.GetElement().SetSizeAndDoLayout(this.GetElement().Size);
 
 		// Also update the message.
-		var pos = messagePivot.transform.position;
+		var pos = messagePivot.position;
 		// Only x follows the board; the message keeps its height.
 		pos.x = boardCenter.x;
-		messagePivot.transform.position = pos;
+		messagePivot.position = pos;
 	}
 
 	public void Completed(global::TutorialStep step)

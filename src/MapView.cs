@@ -739,29 +739,29 @@ public class MapView : MapViewBase, MapStreamer.IDataProvider
 			Transform targetTransform =  levelDotTarget.StarsEmpty[i].transform;
 			
 			// add a wake! 
-			GameObject wake = Instantiate (wakeParticle) as GameObject;
-			wake.transform.SetParent (animatedStar.transform, false);
+			GameObject wake = Instantiate (wakeParticle);
+			wake.transform.SetParent (animatedStar, false);
 			
 			// The sound starts 0.2 s into the 0.5 s flight, which also makes two full turns (720
 			// degrees).
 			yield return FiberHelper.RunParallel(
 			StarSoundDelayed(0.2f, i),
-			FiberAnimation.MoveTransform(animatedStar.transform, animatedStar.transform.position, targetTransform.position, Database.Curves.StarsOnLevelDot, 0.5f),
-			FiberAnimation.ScaleTransform( animatedStar.transform, animatedStar.transform.localScale, new Vector3(0.19f, 0.19f, 0.19f), Database.Curves.StarsOnLevelDot, 0.5f),
-			FiberAnimation.RotateTransform(animatedStar.transform, Vector3.zero, Vector3.forward * 720, null, 0.5f));
+			FiberAnimation.MoveTransform(animatedStar, animatedStar.position, targetTransform.position, Database.Curves.StarsOnLevelDot, 0.5f),
+			FiberAnimation.ScaleTransform( animatedStar, animatedStar.localScale, new Vector3(0.19f, 0.19f, 0.19f), Database.Curves.StarsOnLevelDot, 0.5f),
+			FiberAnimation.RotateTransform(animatedStar, Vector3.zero, Vector3.forward * 720, null, 0.5f));
 			
 			
 			// The third star is the only one with confetti, matching the confetti sound played for
 			// index 2 in StarSoundDelayed.
 			if (i == 2)
-				SingletonAsset<EffectManager>.Instance.SpawnConfettiLevelDot(animatedStar.transform.position, 20);
+				SingletonAsset<EffectManager>.Instance.SpawnConfettiLevelDot(animatedStar.position, 20);
 			
 			
 			Destroy(animatedStar.gameObject);
 			levelDotTarget.ActiveStar(i);
 		}
 
-		Destroy(starsPivot.gameObject);
+		Destroy(starsPivot);
 	}
 
 

@@ -161,7 +161,7 @@ public class TransitionAnimation : MonoBehaviour
 		this.clouds.gameObject.SetLayerRecursively(LAYER);
 		// The clouds start Screen.width + 1000 to the left. On a 1080-wide screen that is -2080,
 		// and they slide to 0 in 0.3 s.
-		yield return FiberAnimation.MoveLocalTransform(this.clouds, Vector3.left * (float)(Screen.width + 1000), Vector3.zero, Database.Curves.easeIn, 0.3f);
+		yield return FiberAnimation.MoveLocalTransform(this.clouds, Vector3.left * (Screen.width + 1000), Vector3.zero, Database.Curves.easeIn, 0.3f);
 		if (this.OnTransitionIn != null)
 		{
 			// Fired only after the clouds cover the screen.
@@ -175,7 +175,7 @@ public class TransitionAnimation : MonoBehaviour
 		if (this.clouds.gameObject.activeSelf)
 		{
 			Vector3 startPosition = this.clouds.localPosition;
-			Vector3 endPosition = this.clouds.localPosition + Vector3.right * (float)(Screen.width + 1000);
+			Vector3 endPosition = this.clouds.localPosition + Vector3.right * (Screen.width + 1000);
 			this.clouds.localPosition = endPosition;
 			yield return FiberAnimation.MoveLocalTransform(this.clouds, startPosition, endPosition, Database.Curves.easeOut, 0.3f);
 		}

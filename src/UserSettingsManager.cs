@@ -946,16 +946,16 @@ public class UserSettingsManager
 		}
 
 		// settings based on other classes
-		localSettings.Private.LevelDatabaseState.MergeFromOther (newPrivateSettings.LevelDatabaseState, oldPrivateSettings == null ? (MainProgressionManager.PersistableState)null : oldPrivateSettings.LevelDatabaseState);
-		localSettings.Private.BoostManagerState.MergeOtherIntoThis (newPrivateSettings.BoostManagerState, oldPrivateSettings == null ? (BoostManager.PersistableState)null : oldPrivateSettings.BoostManagerState);
-		localSettings.Private.AchievementsManagerState.MergeOtherIntoThis (newPrivateSettings.AchievementsManagerState, oldPrivateSettings == null ? (AchievementsManager.PersistableState)null : oldPrivateSettings.AchievementsManagerState);
-		localSettings.Private.PresentsManagerState.MergeOtherIntoThis (newPrivateSettings.PresentsManagerState, oldPrivateSettings == null ? (PresentsManager.PersistableState)null : oldPrivateSettings.PresentsManagerState);
-		localSettings.Private.VipManagerState.MergeOtherIntoThis (newPrivateSettings.VipManagerState, oldPrivateSettings == null ? (VipManager.PersistableState)null : oldPrivateSettings.VipManagerState);
-		localSettings.Private.DailyQuestManagerState.MergeOtherIntoThis (newPrivateSettings.DailyQuestManagerState, oldPrivateSettings == null ? (DailyQuestManager.PersistableState)null : oldPrivateSettings.DailyQuestManagerState);
-		localSettings.Private.TournamentManagerState.MergeOtherIntoThis (newPrivateSettings.TournamentManagerState, oldPrivateSettings == null ? (TournamentManager.PersistableState)null : oldPrivateSettings.TournamentManagerState);
-		localSettings.Private.GateManagerState.MergeFromOther (newPrivateSettings.GateManagerState, oldPrivateSettings == null ? 	(GateManager.PersistableState)null : oldPrivateSettings.GateManagerState);
-		localSettings.Private.ReengagementRewardsState.MergeFromOther (newPrivateSettings.ReengagementRewardsState, oldPrivateSettings == null ? (PersistableState)null : oldPrivateSettings.ReengagementRewardsState);
-		localSettings.Private.GameStatisticsState.MergeOtherIntoThis(newPrivateSettings.GameStatisticsState, oldPrivateSettings == null ? (GameStatistics.PersistableState)null : oldPrivateSettings.GameStatisticsState);
+		localSettings.Private.LevelDatabaseState.MergeFromOther (newPrivateSettings.LevelDatabaseState, oldPrivateSettings == null ? null : oldPrivateSettings.LevelDatabaseState);
+		localSettings.Private.BoostManagerState.MergeOtherIntoThis (newPrivateSettings.BoostManagerState, oldPrivateSettings == null ? null : oldPrivateSettings.BoostManagerState);
+		localSettings.Private.AchievementsManagerState.MergeOtherIntoThis (newPrivateSettings.AchievementsManagerState, oldPrivateSettings == null ? null : oldPrivateSettings.AchievementsManagerState);
+		localSettings.Private.PresentsManagerState.MergeOtherIntoThis (newPrivateSettings.PresentsManagerState, oldPrivateSettings == null ? null : oldPrivateSettings.PresentsManagerState);
+		localSettings.Private.VipManagerState.MergeOtherIntoThis (newPrivateSettings.VipManagerState, oldPrivateSettings == null ? null : oldPrivateSettings.VipManagerState);
+		localSettings.Private.DailyQuestManagerState.MergeOtherIntoThis (newPrivateSettings.DailyQuestManagerState, oldPrivateSettings == null ? null : oldPrivateSettings.DailyQuestManagerState);
+		localSettings.Private.TournamentManagerState.MergeOtherIntoThis (newPrivateSettings.TournamentManagerState, oldPrivateSettings == null ? null : oldPrivateSettings.TournamentManagerState);
+		localSettings.Private.GateManagerState.MergeFromOther (newPrivateSettings.GateManagerState, oldPrivateSettings == null ? null : oldPrivateSettings.GateManagerState);
+		localSettings.Private.ReengagementRewardsState.MergeFromOther (newPrivateSettings.ReengagementRewardsState, oldPrivateSettings == null ? null : oldPrivateSettings.ReengagementRewardsState);
+		localSettings.Private.GameStatisticsState.MergeOtherIntoThis(newPrivateSettings.GameStatisticsState, oldPrivateSettings == null ? null : oldPrivateSettings.GameStatisticsState);
 		localSettings.Private.FeatureManagerState.MergeFromOther(newPrivateSettings.FeatureManagerState);
 		localSettings.Private.ThemeHuntManagerState.MergeOtherIntoThis(newPrivateSettings.ThemeHuntManagerState);
 		localSettings.Private.MasteryChallengeManagerState.MergeOtherIntoThis(newPrivateSettings.MasteryChallengeManagerState);
