@@ -258,14 +258,12 @@ public class Analytics : AnalyticsBase
 
     public void LogFeatureUpgradeException(Exception e, int fromVersion, int toVersion)
     {
-        ErrorReportingFeatureUpgradeExceptionEvent evt = new ErrorReportingFeatureUpgradeExceptionEvent(e, fromVersion, toVersion);
-        SynetroAnalytics.Instance.LogEvent(evt);
+        SynetroAnalytics.Instance.LogEvent(new ErrorReportingFeatureUpgradeExceptionEvent(e, fromVersion, toVersion));
     }
 
     public void LogFeatureUpgradeVersionError(int fromVersion, int toVersion, int resultVersion, int targetVersion)
     {
-        ErrorReportingFeatureUpgradeVersionEvent evt = new ErrorReportingFeatureUpgradeVersionEvent(fromVersion, toVersion, resultVersion, targetVersion);
-        SynetroAnalytics.Instance.LogEvent(evt);
+        SynetroAnalytics.Instance.LogEvent(new ErrorReportingFeatureUpgradeVersionEvent(fromVersion, toVersion, resultVersion, targetVersion));
     }
 
     public void LogUserConsented(string viewName, int age)

@@ -73,9 +73,8 @@ public abstract class CrossPromotionManagerBase : SingleInstance<CrossPromotionM
 		{
 			// Remembers the banner it picked, so a later click is credited to the promotion that
 			// was actually shown.
-			CrossPromoBannerInfo random = bannerInfoList.GetRandom();
-			activeCrossPromo = random;
-			return random.texturePath;
+			activeCrossPromo = bannerInfoList.GetRandom();
+			return activeCrossPromo.texturePath;
 		}
 
 		public void OnBannerClicked()
@@ -383,8 +382,8 @@ public abstract class CrossPromotionManagerBase : SingleInstance<CrossPromotionM
 			isCheckingPromotions = false;
 			yield break;
 		}
-		Dictionary<CrossPromotionEntryConfig, bool> tempDic = new Dictionary<CrossPromotionEntryConfig, bool>();
-		List<CrossPromotion> tempList = new List<CrossPromotion>();
+		Dictionary<CrossPromotionEntryConfig, bool> installedByEntry = new Dictionary<CrossPromotionEntryConfig, bool>();
+		List<CrossPromotion> promotions = new List<CrossPromotion>();
 		Dictionary<string, AssetBundleManager.AssetBundleInfo> availableAssetBundles = GetAvailableAssetBundles();
 		foreach (CrossPromotionEntryConfig entry in Config.CrossPromotionEntries)
 		{
@@ -401,14 +400,14 @@ public abstract class CrossPromotionManagerBase : SingleInstance<CrossPromotionM
 			}
 			else
 			{
-				tempDic.Add(entry, IsGameInstalled(entry));
+				installedByEntry.Add(entry, IsGameInstalled(entry));
 			}
 		}
 		// If any eligible game is not installed, only the uninstalled games are offered. Installed
 		// games are used only when every game is already installed.
-		if (tempDic.ContainsValue(false))
+		if (installedByEntry.ContainsValue(false))
 		{
-			foreach (KeyValuePair<CrossPromotionEntryConfig, bool> item in tempDic)
+			foreach (KeyValuePair<CrossPromotionEntryConfig, bool> item in installedByEntry)
 			{
 				if (!item.Value)
 				{
@@ -417,30 +416,30 @@ public abstract class CrossPromotionManagerBase : SingleInstance<CrossPromotionM
 						entry = item.Key,
 						isInstalled = false
 					};
-					tempList.Add(crossPromotion);
+					promotions.Add(crossPromotion);
 					Log("CrossPromotionManagerBase::VerifyPromotionsToHandle - Adding promotion as not installed: " + crossPromotion.entry.ID);
 				}
 			}
 		}
 		else
 		{
-			foreach (KeyValuePair<CrossPromotionEntryConfig, bool> item in tempDic)
+			foreach (KeyValuePair<CrossPromotionEntryConfig, bool> item in installedByEntry)
 			{
 				CrossPromotion crossPromotion = new CrossPromotion
 				{
 					entry = item.Key,
 					isInstalled = true
 				};
-				tempList.Add(crossPromotion);
+				promotions.Add(crossPromotion);
 				Log("CrossPromotionManagerBase::VerifyPromotionsToHandle - Adding promotion as installed: " + crossPromotion.entry.ID);
 			}
 		}
 		// Puts entries with a nonzero Priority before those with zero, and sorts higher Priority
 		// values first. Entries with zero priority keep no set order among themselves.
-		tempList.Sort((CrossPromotion y, CrossPromotion x) => (x.entry.Priority != 0 || y.entry.Priority != 0) ? ((x.entry.Priority != 0) ? ((y.entry.Priority != 0) ? x.entry.Priority.CompareTo(y.entry.Priority) : 1) : (-1)) : 0);
+		promotions.Sort((CrossPromotion y, CrossPromotion x) => (x.entry.Priority != 0 || y.entry.Priority != 0) ? ((x.entry.Priority != 0) ? ((y.entry.Priority != 0) ? x.entry.Priority.CompareTo(y.entry.Priority) : 1) : (-1)) : 0);
 		// Downloading rebuilds promotionsToHandle, which selection then reads, so the order of
 		// these two steps matters.
-		yield return DownloadCrossPromotions(tempList);
+		yield return DownloadCrossPromotions(promotions);
 		yield return WaitForSelectPromotion();
 		isCheckingPromotions = false;
 	}
@@ -758,8 +757,7 @@ public abstract class CrossPromotionManagerBase : SingleInstance<CrossPromotionM
 
 	private void SendToStore(CrossPromotionEntryConfig promotion, AdGroupContext adGroupContext)
 	{
-		string storeUrl = string.Empty;
-		storeUrl = promotion.StoreURLGoogle;
+		string storeUrl = promotion.StoreURLGoogle;
 		Log("CrossPromotionManager::SendToStore -  Sending to Google Store");
 		if (!string.IsNullOrEmpty(storeUrl))
 		{
@@ -769,8 +767,7 @@ public abstract class CrossPromotionManagerBase : SingleInstance<CrossPromotionM
 
 	private void LaunchGame(CrossPromotionEntryConfig promotion)
 	{
-		string packageName = string.Empty;
-		packageName = promotion.SchemeURLGoogle;
+		string packageName = promotion.SchemeURLGoogle;
 		ActivityAndroid.launchOtherApp(packageName);
 		Log("CrossPromotionManager::LaunchGame - Launching Android Google app.");
 	}

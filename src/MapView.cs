@@ -676,10 +676,10 @@ public class MapView : MapViewBase, MapStreamer.IDataProvider
 		LevelDot []levelDots =  FindObjectsOfType (typeof(LevelDot)) as LevelDot [];
 		LevelDot levelDotTarget = null;
 
-		foreach (LevelDot o in levelDots) {
+		foreach (LevelDot levelDot in levelDots) {
 
-			if (dotIndex == o.LevelId) {
-				levelDotTarget = o;
+			if (dotIndex == levelDot.LevelId) {
+				levelDotTarget = levelDot;
 				break;
 			}
 		}

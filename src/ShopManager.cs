@@ -181,7 +181,7 @@ public class ShopManager : SingleInstance<ShopManager>
     /// <summary>
     /// Runs for every successful store purchase, through the subscription made in the constructor.
     /// </summary>
-    private void HandleIapSuccess(InAppPurchaseManagerBase.PurchaseSuccessfulEventData purchaseEventDate)
+    private void HandleIapSuccess(InAppPurchaseManagerBase.PurchaseSuccessfulEventData purchaseEventData)
     {
         // Data set by SetCurrentPurchaseCoinShopDataForAnalytics is not cleared here, so it stays
         // in use for later purchases until replaced. Only the default made below is dropped after
@@ -201,12 +201,12 @@ public class ShopManager : SingleInstance<ShopManager>
 
         // These ids are written onto the stored object itself, replacing any ids left from an
         // earlier purchase.
-        currentPurchaseCoinShopDataForAnalytics.purchaseSessionId = purchaseEventDate.PurchaseSessionId;
-        currentPurchaseCoinShopDataForAnalytics.transactionId = purchaseEventDate.TransactionId;
+        currentPurchaseCoinShopDataForAnalytics.purchaseSessionId = purchaseEventData.PurchaseSessionId;
+        currentPurchaseCoinShopDataForAnalytics.transactionId = purchaseEventData.TransactionId;
 
         // A product id matching no configured item gives null; nothing is granted, but settings
         // are still synced.
-        var shopItem = GetShopItemFromFullIapIdentifier(purchaseEventDate.ProductId);
+        var shopItem = GetShopItemFromFullIapIdentifier(purchaseEventData.ProductId);
 
         HandleShopItemBought(shopItem, currentPurchaseCoinShopDataForAnalytics);
 
