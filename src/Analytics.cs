@@ -491,7 +491,7 @@ public class Analytics : AnalyticsBase
             LevelGoalPiecesCollected = session.GoalProgress;
             LevelSecondsPlayed = session.GetSecondsPlayed();
             // Each continue is counted as 5 added moves, e.g. 2 continues gives 10.
-            MovesAddedByContinue = session.GetTimesBoosterWasUsed(StartBoosterType.Continue) * 5;
+            MovesAddedByContinue = session.GetTimesBoosterWasUsed(StartBoosterType.Continue) * GameConstants.NUM_MOVES_IN_CONTINUE;
             // This is 1 when the last free boost was extra moves, whatever number of moves it
             // added.
             MovesAddedByFreebie = session.LastFreeBoostType == StartBoosterType.ExtraMoves ? 1 : 0;

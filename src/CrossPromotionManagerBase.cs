@@ -711,7 +711,7 @@ public abstract class CrossPromotionManagerBase : SingleInstance<CrossPromotionM
 			advertisementId = SystemInfoHelper.AID;
 			if (!string.IsNullOrEmpty(advertisementId) && !string.IsNullOrEmpty(trackerName))
 			{
-				url = string.Format("https://view.adjust.com/impression/{0}?campaign={1}&adgroup={2}&creative={3}&{4}={5}", trackerName, CAMPAIGN_CONTEXT, adGroupContext, creativeName, advertisementPlatform, advertisementId);
+				url = string.Format(IMPRESSION_URL, trackerName, CAMPAIGN_CONTEXT, adGroupContext, creativeName, advertisementPlatform, advertisementId);
 				Log("CrossPromotionManagerBase::LogImpression - Adjust URL: " + url);
 				using (WWW www = new WWW(url))
 				{
@@ -744,7 +744,7 @@ public abstract class CrossPromotionManagerBase : SingleInstance<CrossPromotionM
 		trackerName = promotion.TrackerGoogle;
 		advertisementPlatform = "gps_adid";
 		advertisementId = SystemInfoHelper.AID;
-		url = string.Format("https://app.adjust.com/{0}?campaign={1}&adgroup={2}&creative={3}&{4}={5}&s2s=1", trackerName, CAMPAIGN_CONTEXT, adGroupContext, creativeName, advertisementPlatform, advertisementId);
+		url = string.Format(CLICK_TRACKER_URL, trackerName, CAMPAIGN_CONTEXT, adGroupContext, creativeName, advertisementPlatform, advertisementId);
 		if (!string.IsNullOrEmpty(trackerName))
 		{
 			Log("CrossPromotionManagerBase::TrackClick - URL: " + url);

@@ -107,7 +107,7 @@ public class MapPowerUpDoodad : MonoBehaviour
         //First we clamp the resting position for the info-bubble within the map.
         Vector3 infoBubblePosition = this.infoBubble.position;
         // Keeps the bubble inside the map width; e.g. a bubble at x = 175 rests at 160.
-        infoBubblePosition.x = Mathf.Clamp(infoBubblePosition.x, -160f, MAX_MAP_X_VALUE);
+        infoBubblePosition.x = Mathf.Clamp(infoBubblePosition.x, -MAX_MAP_X_VALUE, MAX_MAP_X_VALUE);
         this.infoBubble.position = infoBubblePosition;
 
         // Falls back to the skeleton's configured animation when the idle name is not in its data.

@@ -28,7 +28,7 @@ public class TransitionAnimation : MonoBehaviour
 		{
 			if (TransitionAnimation.instance == null)
 			{
-				TransitionAnimation.instance = (UnityEngine.Object.Instantiate(Resources.Load("TransitionAnimation/TransitionAnimation", typeof(TransitionAnimation))) as TransitionAnimation);
+				TransitionAnimation.instance = (UnityEngine.Object.Instantiate(Resources.Load(PREFAB_PATH, typeof(TransitionAnimation))) as TransitionAnimation);
 				TransitionAnimation.instance.name = "TransitionAnimation";
 				TransitionAnimation.instance.transform.position = Vector3.zero;
 				TransitionAnimation.instance.gameObject.SetActive(false);
