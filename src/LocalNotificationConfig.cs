@@ -1,20 +1,17 @@
 /// <summary>
 /// Read from the server config under the LocalNotificationConfig name. Each reminder kind pairs an
-/// on/off flag with an hour of the day.
+/// on/off flag with an hour of the day. The JSON keys keep the server config's spelling
+/// ("Nofication").
 /// </summary>
 [Synetro.ConfigProvider("LocalNotificationConfig")]
 public class LocalNotificationConfig
 {
     [JsonSerializable("ReturnToGameNoficationsInUse", null)]
-    public bool ReturnToGameNoficationsInUse { get; set; }
+    public bool ReturnToGameNotificationsInUse { get; set; }
 
     [JsonSerializable("ReturnToGameNoficationDayHour", null)]
-    public int ReturnToGameNoficationDayHour { get; set; }
+    public int ReturnToGameNotificationDayHour { get; set; }
 
-    /// <summary>
-    /// The JSON key keeps its own spelling, so renaming the property does not change which key is
-    /// read.
-    /// </summary>
     [JsonSerializable("TournamentNoficationsInUse", null)]
     public bool TournamentNotificationsInUse { get; set; }
 
