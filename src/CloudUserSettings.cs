@@ -7,10 +7,6 @@ using System.Collections;
 /// </summary>
 public class CloudUserSettings
 {
-	public CloudUserSettings()
-	{
-	}
-
 	[JsonSerializable("_id")]
 	public string CloudId { get; set; }
 

@@ -131,12 +131,12 @@ public class Configuration
 	public AgeInfoConfig AgeInfoConfig { get; set; }
 
 	/// <summary>
-	/// base.GetType() returns the runtime type, so the public properties of a derived class are
+	/// GetType() returns the runtime type, so the public properties of a derived class are
 	/// filled too.
 	/// </summary>
 	public Configuration()
 	{
-		SetDefaultConfigs(base.GetType(), this);
+		SetDefaultConfigs(GetType(), this);
 	}
 
 	/// <summary>

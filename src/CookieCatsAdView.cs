@@ -11,10 +11,6 @@ public class CookieCatsAdView : CrossPromotionView
 
     Fibers.Fiber animFiber = new Fibers.Fiber();
 
-    public CookieCatsAdView() : base()
-    {
-    }
-
     protected override void ViewLoad(object[] parameters)
     {
         bool hasLives = false;
