@@ -258,14 +258,12 @@ public class Analytics : AnalyticsBase
 
     public void LogFeatureUpgradeException(Exception e, int fromVersion, int toVersion)
     {
-        ErrorReportingFeatureUpgradeExceptionEvent evt = new ErrorReportingFeatureUpgradeExceptionEvent(e, fromVersion, toVersion);
-        SynetroAnalytics.Instance.LogEvent(evt);
+        SynetroAnalytics.Instance.LogEvent(new ErrorReportingFeatureUpgradeExceptionEvent(e, fromVersion, toVersion));
     }
 
     public void LogFeatureUpgradeVersionError(int fromVersion, int toVersion, int resultVersion, int targetVersion)
     {
-        ErrorReportingFeatureUpgradeVersionEvent evt = new ErrorReportingFeatureUpgradeVersionEvent(fromVersion, toVersion, resultVersion, targetVersion);
-        SynetroAnalytics.Instance.LogEvent(evt);
+        SynetroAnalytics.Instance.LogEvent(new ErrorReportingFeatureUpgradeVersionEvent(fromVersion, toVersion, resultVersion, targetVersion));
     }
 
     public void LogUserConsented(string viewName, int age)
@@ -493,7 +491,7 @@ public class Analytics : AnalyticsBase
             LevelGoalPiecesCollected = session.GoalProgress;
             LevelSecondsPlayed = session.GetSecondsPlayed();
             // Each continue is counted as 5 added moves, e.g. 2 continues gives 10.
-            MovesAddedByContinue = session.GetTimesBoosterWasUsed(StartBoosterType.Continue) * 5;
+            MovesAddedByContinue = session.GetTimesBoosterWasUsed(StartBoosterType.Continue) * GameConstants.NUM_MOVES_IN_CONTINUE;
             // This is 1 when the last free boost was extra moves, whatever number of moves it
             // added.
             MovesAddedByFreebie = session.LastFreeBoostType == StartBoosterType.ExtraMoves ? 1 : 0;
