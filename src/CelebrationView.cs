@@ -246,7 +246,7 @@ public class CelebrationView : UIView
 
 			if (slideWithPanel)
 			{
-				item.transform.parent = objPivot.transform.parent;
+				item.transform.parent = objPivot.parent;
 			}
 
 			item.SetActive(show);
@@ -361,8 +361,8 @@ public class CelebrationView : UIView
 		{
 			celebrationItem.SetCharacterActive();
 			// The last item's character is moved onto characterPivot and centred there.
-			celebrationItem.AnimationPivot.transform.SetParent(characterPivot, false);
-			celebrationItem.AnimationPivot.transform.localPosition = Vector3.zero;
+			celebrationItem.AnimationPivot.SetParent(characterPivot, false);
+			celebrationItem.AnimationPivot.localPosition = Vector3.zero;
 		}
 
 		rewardItems.Add(celebrationItem);
@@ -382,7 +382,7 @@ public class CelebrationView : UIView
 		{
 			// Moves objPivot out of the panel, keeping its world position, so the items stay on
 			// screen while the panel slides away.
-			objPivot.parent = panel.transform.parent;
+			objPivot.parent = panel.parent;
 		}
 
 		FiberCtrl.Pool.Run(OkClickedCr());
@@ -560,7 +560,7 @@ public class CelebrationView : UIView
 			CoinAnimation go = GameObject.Instantiate(coinAnimationPrefab);
 			go.transform.parent = null;
 			go.gameObject.SetLayerRecursively(this.gameObject.layer);
-			go.GetComponent<CoinAnimation>().StartAnimation(sourcePos, destPos, scaleSource, scaleDest);
+			go.StartAnimation(sourcePos, destPos, scaleSource, scaleDest);
 			yield return FiberHelper.Wait(0.1f);
 		}
 		yield return FiberHelper.Wait(0.1f);

@@ -77,7 +77,7 @@ public abstract class ChallengeManagerBase : FeatureTypeHandlerBase
 		string json = SynetroPlayerPrefs.GetSecuredString(PrefsState, string.Empty);
 		if (json.Length > 0)
 		{
-			Hashtable table = MiniJsonExtensions.hashtableFromJson(json) as Hashtable;
+			Hashtable table = MiniJsonExtensions.hashtableFromJson(json);
 			if (table != null)
 			{
 				ChallengeState loaded = JsonSerializer.HashtableToObject<ChallengeState>(table);

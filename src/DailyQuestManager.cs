@@ -623,7 +623,7 @@ public class DailyQuestManager : MapPopupManager.IMapPopup
 			string friendsCompletedQuestJsonString = SynetroPlayerPrefs.GetSecuredString(PrefsFriendsCompletedQuest, string.Empty);
 			if( friendsCompletedQuestJsonString.Length > 0 )
 			{
-				Hashtable table = MiniJsonExtensions.hashtableFromJson( friendsCompletedQuestJsonString) as Hashtable;
+				Hashtable table = MiniJsonExtensions.hashtableFromJson( friendsCompletedQuestJsonString);
 				Dictionary<string,int> completedQuest = JsonSerializer.HashtableToObject<PersistedFriendsCompletedQuestWrapper>( table ).PersistedFriendsCompletedQuest;
 				if( completedQuest != null )
 					return completedQuest;

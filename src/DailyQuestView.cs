@@ -253,7 +253,7 @@ public class DailyQuestView : UIView
 			yield break;
 		}
 
-		Vector3 targetPos = dots[activeDotId].gameObject.transform.position;
+		Vector3 targetPos = dots[activeDotId].transform.position;
 
 		if (moveAnimation) {
 			Vector3 currentPos = avatar.transform.position;
@@ -514,8 +514,8 @@ public class DailyQuestView : UIView
 		var chestScale1 = dot.transform.localScale * CHEST_SCALE;
 
 		yield return FiberHelper.RunParallel(
-			FiberAnimation.MoveTransform(dot.gameObject.transform, chestPos0, chestPos1, Database.Curves.viewSlideIn, REWARD_FADE_IN_DURATION),
-			FiberAnimation.ScaleTransform(dot.gameObject.transform, chestScale0, chestScale1, Database.Curves.viewSlideIn, REWARD_FADE_IN_DURATION),
+			FiberAnimation.MoveTransform(dot.transform, chestPos0, chestPos1, Database.Curves.viewSlideIn, REWARD_FADE_IN_DURATION),
+			FiberAnimation.ScaleTransform(dot.transform, chestScale0, chestScale1, Database.Curves.viewSlideIn, REWARD_FADE_IN_DURATION),
 			FiberAnimation.Animate(REWARD_FADE_IN_DURATION, Database.Curves.viewSlideIn, progress => {
 				chestRewardDarkOverlay.Alpha = REWARD_OVERLAY_ALPHA * progress;
 			})
@@ -546,8 +546,8 @@ public class DailyQuestView : UIView
 		var chestScale1 = dot.transform.localScale;
 
 		yield return FiberHelper.RunParallel(
-			FiberAnimation.MoveTransform(dot.gameObject.transform, chestPos0, chestPos1, Database.Curves.viewSlideOut, REWARD_FADE_IN_DURATION),
-			FiberAnimation.ScaleTransform(dot.gameObject.transform, chestScale1, chestScale0, Database.Curves.viewSlideOut, REWARD_FADE_IN_DURATION),
+			FiberAnimation.MoveTransform(dot.transform, chestPos0, chestPos1, Database.Curves.viewSlideOut, REWARD_FADE_IN_DURATION),
+			FiberAnimation.ScaleTransform(dot.transform, chestScale1, chestScale0, Database.Curves.viewSlideOut, REWARD_FADE_IN_DURATION),
 			FiberAnimation.Animate(REWARD_FADE_IN_DURATION, Database.Curves.viewSlideOut, progress => {
 				chestRewardDarkOverlay.Alpha = REWARD_OVERLAY_ALPHA * (1 - progress);
 			})
@@ -800,7 +800,7 @@ public class DailyQuestView : UIView
 			UICamera.DisableInput();
 
 			var posBegin = currencyOverlay.icon.transform.position;
-			var posEnd = coinSpawnPos.gameObject.transform.position;
+			var posEnd = coinSpawnPos.position;
 			var scaleBegin = new Vector3(1.0f, 1.0f, 1.0f);
 			var scaleEnd = new Vector3(0.5f, 0.5f, 1.0f);
 

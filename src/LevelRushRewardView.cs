@@ -161,7 +161,7 @@ public class LevelRushRewardView : UIView
                 puff.transform.position = rewardPair.Key.transform.position;
                 puff.Play(true);
                 Database.Sounds.livesPop.Play();
-                Destroy(rewardPair.Key.gameObject);
+                Destroy(rewardPair.Key);
                 yield return FiberHelper.Wait(0.5f);
             }
             else

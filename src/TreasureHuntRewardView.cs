@@ -140,7 +140,7 @@ public class TreasureHuntRewardView : UIView
                 puff.transform.position = key.transform.position;
                 puff.Play(true);
                 Database.Sounds.livesPop.Play();
-                Destroy(key.gameObject);
+                Destroy(key);
                 yield return FiberHelper.Wait(0.5f);
             }
             else if (value.ItemId == ItemDatabase.COIN)
