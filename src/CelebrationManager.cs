@@ -116,8 +116,7 @@ public class CelebrationManager
         // fresh list.
         shouldResetList = true;
 
-        var vs = UIViewManager.Instance.ShowView<CelebrationView>(parameters.ToArray());
-        yield return vs.WaitForClose();
+        yield return UIViewManager.Instance.ShowView<CelebrationView>(parameters.ToArray()).WaitForClose();
     }
     #endregion
 

@@ -191,9 +191,8 @@ public class ChallengeChestView : UIView
         yield return ChallengeManagerBase.Instance.SubmitChestOpened(rank, error => { if (error != null) { err = error; }});
         if (err != null)
         {
-            UIViewManager.UIViewState vs = UIViewManager.Instance.ShowView<MessageBoxView>( new object[] {
-                L.Get("Sorry"), L.Get("There was a problem when trying to open the chest. Please try again later") } );
-            yield return vs.WaitForClose();
+            yield return UIViewManager.Instance.ShowView<MessageBoxView>( new object[] {
+                L.Get("Sorry"), L.Get("There was a problem when trying to open the chest. Please try again later") } ).WaitForClose();
             yield break;
         }
         Analytics.Instance.LogChallengeChestOpened(rank);

@@ -178,9 +178,7 @@ public class DailyQuestManager : MapPopupManager.IMapPopup
 		int daysToday = GetTodayId();
 		
 		// Example: start day 0 gives 25, day 24 gives 1, day 25 or later gives 0.
-		int daysLeft = Mathf.Clamp(TOTAL_DAILY_QUESTS - daysToday, 0, TOTAL_DAILY_QUESTS);
-		
-		return daysLeft;
+		return Mathf.Clamp(TOTAL_DAILY_QUESTS - daysToday, 0, TOTAL_DAILY_QUESTS);
 	}
 
 	public int GetSecondsLeftToday()
@@ -220,8 +218,6 @@ public class DailyQuestManager : MapPopupManager.IMapPopup
 			return;
 
 		ShowView();
-
-		return;
 	}
 
 	#region handling of welcome view
@@ -329,9 +325,7 @@ public class DailyQuestManager : MapPopupManager.IMapPopup
 		int todayAdjustment = HasQuestBeenCompletedToday() ? 1 : 0;
 		int daysLeft = GetDaysLeft() - todayAdjustment;
 		
-		int numberOfUnavailableQuests = Mathf.Clamp(numQuestsNotDone - daysLeft, 0, TOTAL_DAILY_QUESTS);
-
-		return numberOfUnavailableQuests;
+		return Mathf.Clamp(numQuestsNotDone - daysLeft, 0, TOTAL_DAILY_QUESTS);
 	}	
 	
 	public int GetNewNumberOfUnavailableQuests()

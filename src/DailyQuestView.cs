@@ -666,8 +666,7 @@ public class DailyQuestView : UIView
 
 		yield return FiberHelper.Wait(0.5f);
 
-		var vs = UIViewManager.Instance.ShowView<DailyQuestInfoDaysView>();
-		yield return vs.WaitForClose();
+		yield return UIViewManager.Instance.ShowView<DailyQuestInfoDaysView>().WaitForClose();
 
 		var animateBeginIdx = dailyQuestManager.GetFurthestAvailableQuest();
 		// Uses the count from before SaveNumberOfUnavailableQuests. With 7 dots, furthest
@@ -789,8 +788,7 @@ public class DailyQuestView : UIView
 		if (!ManagerRepository.Get<UserSettingsManager>().HasEnoughCoins(price)) {
 			currencyOverlay.PauseRefreshingCoins(true);
 			var coinsNeeded = price - ManagerRepository.Get<UserSettingsManager>().GetCoins();
-			var vs = UIViewManager.Instance.ShowView<ShopView>(coinsNeeded, analyticsData);
-			yield return vs.WaitForClose();
+			yield return UIViewManager.Instance.ShowView<ShopView>(coinsNeeded, analyticsData).WaitForClose();
 		}
 
 		// Checked again because the player may close the shop without buying.

@@ -45,8 +45,7 @@ public class MasteryChallengeGameFlow : GameFlow
             // keeps the win.
             MasteryChallengeManager.Instance.LevelCompleted(data.levelProxy);
 
-            UIViewManager.UIViewState levelCompletedVS = UIViewManager.Instance.ShowView<MasteryChallengeLevelCompletedView>(data);
-            yield return levelCompletedVS.WaitForClose();
+            yield return UIViewManager.Instance.ShowView<MasteryChallengeLevelCompletedView>(data).WaitForClose();
 
             // The next level is both focused and targeted, and the final true is passed only on a
             // win.

@@ -89,15 +89,14 @@ public class TournamentEndedView : UIView
             else if (!manager.TournamentEnded)
             {
                 // Serious logical error. The time has reversed?
-                var messageViewState = UIViewManager.Instance.ShowView<MessageBoxView> (new object[]
+                yield return UIViewManager.Instance.ShowView<MessageBoxView> (new object[]
                 {
                     L._("Unexpected Time Travelling"),
                     L._("Sorry, it looks like the time has jumped and the tournament had not actually ended!"),
                     L._("Ok"),
                     null,
                     "Placement_icon",
-                });
-                yield return messageViewState.WaitForClose();
+                }).WaitForClose();
                 Close(1);
             }
             else if (manager.IsTournamentResultReady)

@@ -288,8 +288,7 @@ public class TournamentSelectView : UIView
             new Vector3(Screen.width + 400, ticketPanel.transform.position.y, ticketPanel.transform.position.z),
             Database.Curves.viewSlideOut,
             rankSwitchAnimationDuration / 2f);
-        TicketPanel tp = ticketPanel.GetInstance<TicketPanel>();
-        tp.Init(rank);
+        ticketPanel.GetInstance<TicketPanel>().Init(rank);
 
         yield return FiberAnimation.MoveTransform(
             ticketPanel.transform,
@@ -410,8 +409,7 @@ public class TournamentSelectView : UIView
         // without buying cancels the join.
         if (!tournamentManager.HasTicketsForTournament(1, rank))
         {
-            var vs = UIViewManager.Instance.ShowView<TicketShopView>(rank);
-            yield return vs.WaitForClose();
+            yield return UIViewManager.Instance.ShowView<TicketShopView>(rank).WaitForClose();
         }
 
         if (!tournamentManager.HasTicketsForTournament(1, rank))
@@ -437,11 +435,10 @@ public class TournamentSelectView : UIView
         }
         else
         {
-            var msgVS = UIViewManager.Instance.ShowView<MessageBoxView>(
+            yield return UIViewManager.Instance.ShowView<MessageBoxView>(
                 L.Get("Unable to join"),
                 L.Get("It was not possible to join the tournament right now. Please try again later."),
-                L.Get("Ok"));
-            yield return msgVS.WaitForClose();
+                L.Get("Ok")).WaitForClose();
         }
     }
 }

@@ -158,8 +158,7 @@ public class TournamentView : UIView
 				if (!this.HasTournamentCompletedViewBeenShown)
 				{
 					this.HasTournamentCompletedViewBeenShown = true;
-					UIViewManager.UIViewStateGeneric<TournamentCompletedView> completedViewState = UIViewManager.Instance.ShowView<TournamentCompletedView>(new object[0]);
-					yield return completedViewState.WaitForClose();
+					yield return UIViewManager.Instance.ShowView<TournamentCompletedView>(new object[0]).WaitForClose();
 				}
 			}
 			else
