@@ -3,10 +3,6 @@ using VelviNia.Foundation;
 
 public class DailyQuestUnlockedView : UIView
 {
-    public DailyQuestUnlockedView() : base()
-    {
-    }
-
     /// <summary>
     /// Closes with result 0, the only outcome.
     /// </summary>

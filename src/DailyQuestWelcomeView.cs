@@ -3,10 +3,6 @@ using VelviNia.Foundation;
 
 public class DailyQuestWelcomeView : UIView
 {
-    public DailyQuestWelcomeView() : base()
-    {
-    }
-
     protected override void ViewWillAppear()
     {
     }
