@@ -557,10 +557,10 @@ public class CelebrationView : UIView
 
 		for (int i = 0; i < numCoins; i++)
 		{
-			CoinAnimation go = GameObject.Instantiate(coinAnimationPrefab);
-			go.transform.parent = null;
-			go.gameObject.SetLayerRecursively(this.gameObject.layer);
-			go.StartAnimation(sourcePos, destPos, scaleSource, scaleDest);
+			CoinAnimation coin = GameObject.Instantiate(coinAnimationPrefab);
+			coin.transform.parent = null;
+			coin.gameObject.SetLayerRecursively(this.gameObject.layer);
+			coin.StartAnimation(sourcePos, destPos, scaleSource, scaleDest);
 			yield return FiberHelper.Wait(0.1f);
 		}
 		yield return FiberHelper.Wait(0.1f);

@@ -68,11 +68,11 @@ public class DailyQuestFriendAvatar : MonoBehaviour
 		
         for (int i = 0; i < numCoins; ++i)
         {
-            CoinAnimation go = Instantiate(coinAnimationPrefab);
+            CoinAnimation coin = Instantiate(coinAnimationPrefab);
             // Gives the spawned coin this avatar's layer so the cameras that draw the avatar also
             // draw the coin.
-            go.gameObject.SetLayerRecursively(gameObject.layer);
-            go.StartAnimation(posBegin, posEnd, scaleBegin, scaleEnd);
+            coin.gameObject.SetLayerRecursively(gameObject.layer);
+            coin.StartAnimation(posBegin, posEnd, scaleBegin, scaleEnd);
 			
             yield return FiberHelper.Wait(0.1f);
         }

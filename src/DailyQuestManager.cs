@@ -269,8 +269,8 @@ public class DailyQuestManager : MapPopupManager.IMapPopup
 
 	public LevelProxy GetCurrentDailyQuestLevel()
 	{
-		var mainLevelDatabase = levelDatabaseCollection.GetLevelDatabase<MainLevelDatabase>("Daily");
-		return new LevelProxy(mainLevelDatabase, State.CompletedQuestNumber);
+		var dailyLevelDatabase = levelDatabaseCollection.GetLevelDatabase<MainLevelDatabase>("Daily");
+		return new LevelProxy(dailyLevelDatabase, State.CompletedQuestNumber);
 	}
 		
 	public void PlayQuestLevel()
@@ -281,8 +281,8 @@ public class DailyQuestManager : MapPopupManager.IMapPopup
 		if (!MainLevelDatabaseUtility.IsLevelIdValid( levelIndex ))
 			return;
 
-		var mainLevelDatabase = levelDatabaseCollection.GetLevelDatabase<MainLevelDatabase>("Daily");
-		if (mainLevelDatabase.GetLevel(levelIndex).LevelMetaData is GateMetaData)
+		var dailyLevelDatabase = levelDatabaseCollection.GetLevelDatabase<MainLevelDatabase>("Daily");
+		if (dailyLevelDatabase.GetLevel(levelIndex).LevelMetaData is GateMetaData)
 			return;
 
 		PlayingDailyQuest = true;

@@ -282,12 +282,12 @@ public class DailyQuestView : UIView
 		yield return AnimateFriends();
 	}
 
-	private void EnablePulsatorOnActiveDot(bool v)
+	private void EnablePulsatorOnActiveDot(bool enable)
 	{
 		foreach (DailyQuestDot dot in dots) {
 			ScalePulsator pulsator = dot.GetComponentInChildren<ScalePulsator>();
 
-			pulsator.enabled = v && dot == GetActiveDot();
+			pulsator.enabled = enable && dot == GetActiveDot();
 			// Scale is reset so a pulsator stopped mid-pulse does not leave its dot enlarged.
 			pulsator.transform.localScale = Vector3.one;
 		}
@@ -425,14 +425,14 @@ public class DailyQuestView : UIView
 
 	private void DotClicked(UIEvent e)
 	{
-		var tempDotClicked = e.sender.GetComponent<DailyQuestDot>();
+		var tappedDot = e.sender.GetComponent<DailyQuestDot>();
 
 		// The previous dot's dialog is hidden only when a different dot is tapped.
-		if (dotClicked != null && dotClicked != tempDotClicked) {
+		if (dotClicked != null && dotClicked != tappedDot) {
 			dotClicked.HideInfoDialog();
 		}
 
-		dotClicked = tempDotClicked;
+		dotClicked = tappedDot;
 
 		// Unlocked days show no info dialog.
 		if (dailyQuestManager.IsDayUnlocked(dotClicked.DayId)) {
@@ -592,8 +592,8 @@ public class DailyQuestView : UIView
 		if (info.Ticket != TournamentRank.None) {
 			yield return FiberHelper.Wait(0.3f);
 			ManagerRepository.Get<TournamentManager>().AddTicketsToUser(info.Ticket, 1);
-			var boosterIconName = "Ticket" + info.Ticket;
-			yield return AnimateCoins(1, posBegin, posEnd, scaleBegin, scaleEnd, boosterIconName);
+			var ticketIconName = "Ticket" + info.Ticket;
+			yield return AnimateCoins(1, posBegin, posEnd, scaleBegin, scaleEnd, ticketIconName);
 
 			// The ticket-earned view is shown only while tournaments are still locked for the
 			// player.
@@ -739,15 +739,15 @@ public class DailyQuestView : UIView
 		}
 
 		for (int i = 0; i < numCoins; i++) {
-			CoinAnimation go = Instantiate(coinAnimationPrefab);
-			go.gameObject.SetLayerRecursively(gameObject.layer);
+			CoinAnimation coin = Instantiate(coinAnimationPrefab);
+			coin.gameObject.SetLayerRecursively(gameObject.layer);
 
 			if (!string.IsNullOrEmpty(useCustomSpriteFile)) {
-				UISprite sprite = go.GetComponentInChildren<UISprite>();
+				UISprite sprite = coin.GetComponentInChildren<UISprite>();
 				sprite.SpriteName = useCustomSpriteFile;
 				sprite.CorrectAspect(AspectCorrection.Fit);
 			}
-			go.StartAnimation(posBegin, posEnd, scaleBegin, scaleEnd);
+			coin.StartAnimation(posBegin, posEnd, scaleBegin, scaleEnd);
 			yield return FiberHelper.Wait(0.1f);
 		}
 

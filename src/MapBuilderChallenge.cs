@@ -26,17 +26,17 @@ public class MapBuilderChallenge : MapBuilderBase
 
         // Index 0 is the level group prefab and 1 the reward prefab; any other entry type keeps -1
         // and would fail the list lookup.
-        int dotIdx = -1;
+        int prefabIndex = -1;
         if (level is LevelGroupAsset)
         {
-            dotIdx = 0;
+            prefabIndex = 0;
         }
         else if (level is RewardLevelAsset)
         {
-            dotIdx = 1;
+            prefabIndex = 1;
         }
 
-        mapInstantiator.Prefab = mapDotPrefabs[dotIdx].gameObject;
+        mapInstantiator.Prefab = mapDotPrefabs[prefabIndex].gameObject;
         mapInstantiator.CreateInstance();
 
         LevelProxy proxy = new LevelProxy(Database.ChallengeLevels, new[] { dotIndex });

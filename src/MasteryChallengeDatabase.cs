@@ -56,12 +56,12 @@ public class MasteryChallengeDatabase : LevelDatabase
         int levelIndex = levelProxy.Index;
 
         //fake the levels as completed here before we hit the required level
-        int minPassedLevel = MasteryChallengeManager.Instance.GetFarthestCompletedLevel;
+        int farthestCompletedLevel = MasteryChallengeManager.Instance.GetFarthestCompletedLevel;
 
         LevelAccomplishment acc = new LevelAccomplishment();
         // Levels up to the farthest completed one report points; every other level gets an
         // empty accomplishment.
-        if (levelIndex <= minPassedLevel)
+        if (levelIndex <= farthestCompletedLevel)
         {
             // dummy stars
             acc.Points = 1;

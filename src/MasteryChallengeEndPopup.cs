@@ -11,14 +11,14 @@ public class MasteryChallengeEndPopup : MapPopupManager.IMapPopup
         MapPopupManager.Instance.RegisterPopupObject(this);
     }
 
-    private bool ShoulShow()
+    private bool ShouldShow()
     {
         return FeatureManager.Instance.ShouldEnd(MasteryChallengeManager.Instance.GetPersistableState);
     }
 
     public void TryShowPopup(int unlockedLevelIndex, MapPopupManager.PopupFlow popupFlow)
     {
-        if (ShoulShow())
+        if (ShouldShow())
         {
             popupFlow.AddPopup(ShowPopup());
         }

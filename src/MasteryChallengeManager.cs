@@ -142,7 +142,7 @@ public class MasteryChallengeManager
                 {
                     UpdateLocalState(goalType);
                     // Progress starts at -1, meaning no level completed yet.
-                    provider.PersistableState.Initialilze(goalType, setId);
+                    provider.PersistableState.Initialize(goalType, setId);
                 }
             }
         }
@@ -177,10 +177,10 @@ public class MasteryChallengeManager
         // Without a running feature, "Default" parses to the gate goal type.
         var goalTypeStr = "Default";
 
-        var tempPersistableState = this.GetPersistableState;
-        if (tempPersistableState.RunningFeature != null && tempPersistableState.RunningFeature.IsRunning)
+        var persistableState = this.GetPersistableState;
+        if (persistableState.RunningFeature != null && persistableState.RunningFeature.IsRunning)
         {
-            goalTypeStr = (string)tempPersistableState.RunningFeature.Meta["goalType"];
+            goalTypeStr = (string)persistableState.RunningFeature.Meta["goalType"];
         }
 
         UpdateLocalState(ParseGoalType(goalTypeStr));
@@ -373,9 +373,9 @@ public class MasteryChallengeManager
     /// </summary>
     private void Reset()
     {
-        var tempPersistableState = this.GetPersistableState;
-        tempPersistableState.ClientStartDate = DateHelper.DefaultTime;
-        tempPersistableState.RunningFeature = new FeatureManager.FeatureScheduleInfo();
+        var persistableState = this.GetPersistableState;
+        persistableState.ClientStartDate = DateHelper.DefaultTime;
+        persistableState.RunningFeature = new FeatureManager.FeatureScheduleInfo();
         isInitialized = false;
         Save();
     }
@@ -403,7 +403,7 @@ public class MasteryChallengeManager
         [JsonSerializable("rf")]
         public FeatureManager.FeatureScheduleInfo RunningFeature { get; set; }
 
-        public void Initialilze(GoalType goalType, int setId)
+        public void Initialize(GoalType goalType, int setId)
         {
             string key = ConstructProgressKey(goalType, setId);
             // Overwrites any earlier progress for the same goal type and set with -1.

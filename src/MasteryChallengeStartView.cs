@@ -18,8 +18,8 @@ public class MasteryChallengeStartView : UIView {
         }
 
         if (isLevelStart) {
-            var startText = buttonInstantiator.GetInstance<UIElement>().GetComponentInChildren<UILabel>();
-            startText.text = L.Get("Continue");
+            var buttonLabel = buttonInstantiator.GetInstance<UIElement>().GetComponentInChildren<UILabel>();
+            buttonLabel.text = L.Get("Continue");
         }
 
         descriptionLabel.text = L.Get("Beat the levels to complete the Busy Bee Challenge!");

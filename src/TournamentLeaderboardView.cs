@@ -64,14 +64,14 @@ public class TournamentLeaderboardView : TournamentLeaderboardViewBase
         for (int i = 0; i < sortedOverallScores.Count; i++)
         {
             // Create element
-            GameObject objectPrefab = UnityEngine.Object.Instantiate(elementPrefab);
-            objectPrefab.SetActive(true);
+            GameObject row = UnityEngine.Object.Instantiate(elementPrefab);
+            row.SetActive(true);
 
 			// Enroll in list
-			itemList.AddToContent(objectPrefab.GetComponent<UIElement>());
+			itemList.AddToContent(row.GetComponent<UIElement>());
 
 			// Init
-			TournamentLeaderboardItem leaderboardItem = objectPrefab.GetComponent<TournamentLeaderboardItem>();
+			TournamentLeaderboardItem leaderboardItem = row.GetComponent<TournamentLeaderboardItem>();
 			// Ranks are 1-based: index 0 shows rank 1.
 			leaderboardItem.Init(i + 1, sortedOverallScores[i]);
 			leaderboardItem.AppearInPanel();
@@ -81,7 +81,7 @@ public class TournamentLeaderboardView : TournamentLeaderboardViewBase
             if (mine)
             {
                 // Generate focus area
-                focusPosition = new Vector2(objectPrefab.transform.localPosition.x, leaderboardItem.GetElementSize().y*i);
+                focusPosition = new Vector2(row.transform.localPosition.x, leaderboardItem.GetElementSize().y*i);
                 focusSize = leaderboardItem.GetElementSize();
                 myCellElement = leaderboardItem.GetComponent<UIElement>();
 

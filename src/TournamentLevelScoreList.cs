@@ -108,7 +108,7 @@ public class TournamentLevelScoreList : LevelScoreListBase
             var position = new Vector2(0, 0);
             var elementSize = new Vector2(0, 0);
 
-            int friendCount = 0;
+            int rowCount = 0;
             panel.BeginAdding();
             for (int i = 0; i < scores.Count; i++)
             {
@@ -119,7 +119,7 @@ public class TournamentLevelScoreList : LevelScoreListBase
                     continue;
                 }
 
-                friendCount += 1;
+                rowCount += 1;
                 var go = GameObject.Instantiate(this.elementPrefab);
                 go.SetActive(true);
                 panel.AddToContent(go.GetComponent<UIElement>());
@@ -149,7 +149,7 @@ public class TournamentLevelScoreList : LevelScoreListBase
             panel.EndAdding();
 
             // If every score was skipped, the list shows "no scores" and does not scroll.
-            if (friendCount > 0)
+            if (rowCount > 0)
             {
                 Vector2 startPosition = new Vector2();
                 startPosition.x = -Mathf.Max(0, panel.TotalContentSize.x - (panel.Size.x)) - (panel.Size.x * 0.5f);

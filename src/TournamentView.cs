@@ -446,9 +446,9 @@ public class TournamentView : UIView
 
 	private void UpdateLevelIcons()
 	{
-		foreach (TournamentDot current in this.levelDots)
+		foreach (TournamentDot dot in this.levelDots)
 		{
-			current.UpdateUI();
+			dot.UpdateUI();
 		}
 	}
 

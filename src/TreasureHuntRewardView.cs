@@ -132,27 +132,27 @@ public class TreasureHuntRewardView : UIView
         int rewardCounter = 0;
         foreach(var rewardPair in rewardObjects)
         {
-            var key = rewardPair.Key;
-            var value = rewardPair.Value;
-            if (value.ItemId == ItemDatabase.UNLIMITED_LIVES)
+            var rewardObject = rewardPair.Key;
+            var reward = rewardPair.Value;
+            if (reward.ItemId == ItemDatabase.UNLIMITED_LIVES)
             {
-                yield return key.transform.ScaleTransform(Vector3.zero, Vector3.one, Database.Curves.UnlimitedLivesCurve, 2f);
-                puff.transform.position = key.transform.position;
+                yield return rewardObject.transform.ScaleTransform(Vector3.zero, Vector3.one, Database.Curves.UnlimitedLivesCurve, 2f);
+                puff.transform.position = rewardObject.transform.position;
                 puff.Play(true);
                 Database.Sounds.livesPop.Play();
-                Destroy(key);
+                Destroy(rewardObject);
                 yield return FiberHelper.Wait(0.5f);
             }
-            else if (value.ItemId == ItemDatabase.COIN)
+            else if (reward.ItemId == ItemDatabase.COIN)
             {
-                yield return AnimateCoins(value.Amount, key.transform);
+                yield return AnimateCoins(reward.Amount, rewardObject.transform);
             }
             else
             {
-                currencyOverlay.PrepareDisplayInfo(SingletonAsset<ItemDatabase>.Instance.GetSpriteNameForItem(value), SingletonAsset<ItemDatabase>.Instance.GetNumberOfItem(value));
+                currencyOverlay.PrepareDisplayInfo(SingletonAsset<ItemDatabase>.Instance.GetSpriteNameForItem(reward), SingletonAsset<ItemDatabase>.Instance.GetNumberOfItem(reward));
                 // Each later reward starts 0.2 s later. Example: the third reward (index 2) uses
                 // 1.4.
-                currencyOverlay.AnimateItem(key.transform, true, 1f + rewardCounter*0.2f, 1f);
+                currencyOverlay.AnimateItem(rewardObject.transform, true, 1f + rewardCounter*0.2f, 1f);
                 yield return currencyOverlay.WaitForAnimationToComplete();
             }
             rewardCounter++;

@@ -20,14 +20,14 @@ namespace BBCloud
             {
                 // A missing or empty competitors block yields null, not an empty list, so callers
                 // must check before iterating.
-                var topCompetitorList = (Hashtable)data["competitors"];
-                if (topCompetitorList == null || topCompetitorList.Count <= 0)
+                var competitors = (Hashtable)data["competitors"];
+                if (competitors == null || competitors.Count <= 0)
                 {
                     return null;
                 }
 
                 var starTournamentEntryList = new List<StarTournamentManagerBase.Entry>();
-                var arr = (ArrayList)topCompetitorList["entries"];
+                var arr = (ArrayList)competitors["entries"];
                 foreach (Hashtable entry in arr)
                 {
                     starTournamentEntryList.Add(JsonSerializer.HashtableToObject<StarTournamentManagerBase.Entry>(entry));
@@ -42,13 +42,13 @@ namespace BBCloud
             get
             {
                 // Same null rule as Entries, and users are read from the same competitors block.
-                var topCompetitorList = (Hashtable)data["competitors"];
-                if (topCompetitorList == null || topCompetitorList.Count <= 0)
+                var competitors = (Hashtable)data["competitors"];
+                if (competitors == null || competitors.Count <= 0)
                 {
                     return null;
                 }
                 var users = new List<CloudUser>();
-                var arr = (ArrayList)topCompetitorList["users"];
+                var arr = (ArrayList)competitors["users"];
                 foreach (Hashtable entry in arr)
                 {
                     var user = JsonSerializer.HashtableToObject<CloudUser>(entry);

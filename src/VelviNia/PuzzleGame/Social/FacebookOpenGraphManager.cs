@@ -116,7 +116,7 @@ namespace VelviNia.PuzzleGame.Social
             var start = DateTime.UtcNow;
             var end = start;
 
-            string tournamentId = string.Empty;
+            string storyObjectId = string.Empty;
             // Placements 1 to 3 map to their own IDs. Any other placement, including 0 or a
             // negative number, maps to honorable mention. An unknown tier leaves the ID empty and
             // still posts.
@@ -126,16 +126,16 @@ namespace VelviNia.PuzzleGame.Social
                     switch (placement)
                     {
                         case (1):
-                            tournamentId = CompleteBronzeTournamentFirstPlace;
+                            storyObjectId = CompleteBronzeTournamentFirstPlace;
                             break;
                         case (2):
-                            tournamentId = CompleteBronzeTournamentSecondPlace;
+                            storyObjectId = CompleteBronzeTournamentSecondPlace;
                             break;
                         case (3):
-                            tournamentId = CompleteBronzeTournamentThirdPlace;
+                            storyObjectId = CompleteBronzeTournamentThirdPlace;
                             break;
                         default:
-                            tournamentId = CompleteBronzeTournamentHonorableMention;
+                            storyObjectId = CompleteBronzeTournamentHonorableMention;
                             break;
                     }
                     break;
@@ -144,16 +144,16 @@ namespace VelviNia.PuzzleGame.Social
                     switch (placement)
                     {
                         case (1):
-                            tournamentId = CompleteSilverTournamentFirstPlace;
+                            storyObjectId = CompleteSilverTournamentFirstPlace;
                             break;
                         case (2):
-                            tournamentId = CompleteSilverTournamentSecondPlace;
+                            storyObjectId = CompleteSilverTournamentSecondPlace;
                             break;
                         case (3):
-                            tournamentId = CompleteSilverTournamentThirdPlace;
+                            storyObjectId = CompleteSilverTournamentThirdPlace;
                             break;
                         default:
-                            tournamentId = CompleteSilverTournamentHonorableMention;
+                            storyObjectId = CompleteSilverTournamentHonorableMention;
                             break;
                     }
                     break;
@@ -162,21 +162,21 @@ namespace VelviNia.PuzzleGame.Social
                     switch (placement)
                     {
                         case (1):
-                            tournamentId = CompleteGoldTournamentFirstPlace;
+                            storyObjectId = CompleteGoldTournamentFirstPlace;
                             break;
                         case (2):
-                            tournamentId = CompleteGoldTournamentSecondPlace;
+                            storyObjectId = CompleteGoldTournamentSecondPlace;
                             break;
                         case (3):
-                            tournamentId = CompleteGoldTournamentThirdPlace;
+                            storyObjectId = CompleteGoldTournamentThirdPlace;
                             break;
                         default:
-                            tournamentId = CompleteGoldTournamentHonorableMention;
+                            storyObjectId = CompleteGoldTournamentHonorableMention;
                             break;
                     }
                     break;
                 default:
-                    tournamentId = string.Empty;
+                    storyObjectId = string.Empty;
                     break;
             }
             
@@ -185,7 +185,7 @@ namespace VelviNia.PuzzleGame.Social
             var fbClient = ManagerRepository.Get<FacebookClient> ();
 
             yield return fbClient.PostOpenGraphStoryCr(
-                "complete", "tournament", tournamentId,
+                "complete", "tournament", storyObjectId,
                 new Dictionary<string, string>
                 {
                     {"placement", placement.ToOrdinalAsString()},
