@@ -63,10 +63,9 @@ namespace VelviNia.PuzzleGame.Social
         {
             var start = DateTime.UtcNow;
             var end = start;
-            var prefix = Constants.CLOUD_URL;
             // The story object is a URL under CLOUD_URL, with the level number, stars and level
             // type in the query string.
-            var url = prefix + string.Format ("/facebook/og/level?level_num={0}&num_stars={1}&level_type={2}",
+            var url = Constants.CLOUD_URL + string.Format ("/facebook/og/level?level_num={0}&num_stars={1}&level_type={2}",
                 levelNr, starAmount, levelType);
 
             var fbClient = ManagerRepository.Get<FacebookClient>();
@@ -88,10 +87,9 @@ namespace VelviNia.PuzzleGame.Social
         {
             var start = DateTime.UtcNow;
             var end = start;
-            var prefix = Constants.CLOUD_URL;
             // The same tournamentRank string fills both the tournament_type query parameter and
             // the tournament_rank property.
-            var url = prefix 
+            var url = Constants.CLOUD_URL
                 + string.Format ("/facebook/og/tournamentlevel?level_num={0}&level_type={1}&tournament_type={2}",
                     levelNr, levelType, tournamentRank);
 
