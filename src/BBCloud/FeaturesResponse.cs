@@ -13,14 +13,14 @@ namespace BBCloud
                 //read the collection of hashtables
                 var featureList = (ArrayList)data["upcoming"];
                 // An empty upcoming array gives an empty list.
-                foreach (Hashtable s in featureList)
+                foreach (Hashtable entry in featureList)
                 {
-                    var feature = JsonSerializer.HashtableToObject<FeatureManager.FeatureScheduleInfoDTO>(s);
+                    var feature = JsonSerializer.HashtableToObject<FeatureManager.FeatureScheduleInfoDTO>(entry);
                     // Every feature gets the same response-wide server time.
                     feature.ServerTime = (long)(double)data["time"];
 
                     //raw metadata has to be set manually
-                    feature.RawMetaData = (Hashtable)s["meta"];
+                    feature.RawMetaData = (Hashtable)entry["meta"];
 
                     features.Add(feature);
                 }
