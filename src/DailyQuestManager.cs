@@ -178,9 +178,7 @@ public class DailyQuestManager : MapPopupManager.IMapPopup
 		int daysToday = GetTodayId();
 		
 		// Example: start day 0 gives 25, day 24 gives 1, day 25 or later gives 0.
-		int daysLeft = Mathf.Clamp(TOTAL_DAILY_QUESTS - daysToday, 0, TOTAL_DAILY_QUESTS);
-		
-		return daysLeft;
+		return Mathf.Clamp(TOTAL_DAILY_QUESTS - daysToday, 0, TOTAL_DAILY_QUESTS);
 	}
 
 	public int GetSecondsLeftToday()
@@ -220,8 +218,6 @@ public class DailyQuestManager : MapPopupManager.IMapPopup
 			return;
 
 		ShowView();
-
-		return;
 	}
 
 	#region handling of welcome view
@@ -273,8 +269,8 @@ public class DailyQuestManager : MapPopupManager.IMapPopup
 
 	public LevelProxy GetCurrentDailyQuestLevel()
 	{
-		var mainLevelDatabase = levelDatabaseCollection.GetLevelDatabase<MainLevelDatabase>("Daily");
-		return new LevelProxy(mainLevelDatabase, State.CompletedQuestNumber);
+		var dailyLevelDatabase = levelDatabaseCollection.GetLevelDatabase<MainLevelDatabase>("Daily");
+		return new LevelProxy(dailyLevelDatabase, State.CompletedQuestNumber);
 	}
 		
 	public void PlayQuestLevel()
@@ -285,8 +281,8 @@ public class DailyQuestManager : MapPopupManager.IMapPopup
 		if (!MainLevelDatabaseUtility.IsLevelIdValid( levelIndex ))
 			return;
 
-		var mainLevelDatabase = levelDatabaseCollection.GetLevelDatabase<MainLevelDatabase>("Daily");
-		if (mainLevelDatabase.GetLevel(levelIndex).LevelMetaData is GateMetaData)
+		var dailyLevelDatabase = levelDatabaseCollection.GetLevelDatabase<MainLevelDatabase>("Daily");
+		if (dailyLevelDatabase.GetLevel(levelIndex).LevelMetaData is GateMetaData)
 			return;
 
 		PlayingDailyQuest = true;
@@ -329,9 +325,7 @@ public class DailyQuestManager : MapPopupManager.IMapPopup
 		int todayAdjustment = HasQuestBeenCompletedToday() ? 1 : 0;
 		int daysLeft = GetDaysLeft() - todayAdjustment;
 		
-		int numberOfUnavailableQuests = Mathf.Clamp(numQuestsNotDone - daysLeft, 0, TOTAL_DAILY_QUESTS);
-
-		return numberOfUnavailableQuests;
+		return Mathf.Clamp(numQuestsNotDone - daysLeft, 0, TOTAL_DAILY_QUESTS);
 	}	
 	
 	public int GetNewNumberOfUnavailableQuests()
@@ -623,7 +617,7 @@ public class DailyQuestManager : MapPopupManager.IMapPopup
 			string friendsCompletedQuestJsonString = SynetroPlayerPrefs.GetSecuredString(PrefsFriendsCompletedQuest, string.Empty);
 			if( friendsCompletedQuestJsonString.Length > 0 )
 			{
-				Hashtable table = MiniJsonExtensions.hashtableFromJson( friendsCompletedQuestJsonString) as Hashtable;
+				Hashtable table = MiniJsonExtensions.hashtableFromJson( friendsCompletedQuestJsonString);
 				Dictionary<string,int> completedQuest = JsonSerializer.HashtableToObject<PersistedFriendsCompletedQuestWrapper>( table ).PersistedFriendsCompletedQuest;
 				if( completedQuest != null )
 					return completedQuest;

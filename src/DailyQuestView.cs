@@ -253,7 +253,7 @@ public class DailyQuestView : UIView
 			yield break;
 		}
 
-		Vector3 targetPos = dots[activeDotId].gameObject.transform.position;
+		Vector3 targetPos = dots[activeDotId].transform.position;
 
 		if (moveAnimation) {
 			Vector3 currentPos = avatar.transform.position;
@@ -282,12 +282,12 @@ public class DailyQuestView : UIView
 		yield return AnimateFriends();
 	}
 
-	private void EnablePulsatorOnActiveDot(bool v)
+	private void EnablePulsatorOnActiveDot(bool enable)
 	{
 		foreach (DailyQuestDot dot in dots) {
 			ScalePulsator pulsator = dot.GetComponentInChildren<ScalePulsator>();
 
-			pulsator.enabled = v && dot == GetActiveDot();
+			pulsator.enabled = enable && dot == GetActiveDot();
 			// Scale is reset so a pulsator stopped mid-pulse does not leave its dot enlarged.
 			pulsator.transform.localScale = Vector3.one;
 		}
@@ -425,14 +425,14 @@ public class DailyQuestView : UIView
 
 	private void DotClicked(UIEvent e)
 	{
-		var tempDotClicked = e.sender.GetComponent<DailyQuestDot>();
+		var tappedDot = e.sender.GetComponent<DailyQuestDot>();
 
 		// The previous dot's dialog is hidden only when a different dot is tapped.
-		if (dotClicked != null && dotClicked != tempDotClicked) {
+		if (dotClicked != null && dotClicked != tappedDot) {
 			dotClicked.HideInfoDialog();
 		}
 
-		dotClicked = tempDotClicked;
+		dotClicked = tappedDot;
 
 		// Unlocked days show no info dialog.
 		if (dailyQuestManager.IsDayUnlocked(dotClicked.DayId)) {
@@ -514,8 +514,8 @@ public class DailyQuestView : UIView
 		var chestScale1 = dot.transform.localScale * CHEST_SCALE;
 
 		yield return FiberHelper.RunParallel(
-			FiberAnimation.MoveTransform(dot.gameObject.transform, chestPos0, chestPos1, Database.Curves.viewSlideIn, REWARD_FADE_IN_DURATION),
-			FiberAnimation.ScaleTransform(dot.gameObject.transform, chestScale0, chestScale1, Database.Curves.viewSlideIn, REWARD_FADE_IN_DURATION),
+			FiberAnimation.MoveTransform(dot.transform, chestPos0, chestPos1, Database.Curves.viewSlideIn, REWARD_FADE_IN_DURATION),
+			FiberAnimation.ScaleTransform(dot.transform, chestScale0, chestScale1, Database.Curves.viewSlideIn, REWARD_FADE_IN_DURATION),
 			FiberAnimation.Animate(REWARD_FADE_IN_DURATION, Database.Curves.viewSlideIn, progress => {
 				chestRewardDarkOverlay.Alpha = REWARD_OVERLAY_ALPHA * progress;
 			})
@@ -546,8 +546,8 @@ public class DailyQuestView : UIView
 		var chestScale1 = dot.transform.localScale;
 
 		yield return FiberHelper.RunParallel(
-			FiberAnimation.MoveTransform(dot.gameObject.transform, chestPos0, chestPos1, Database.Curves.viewSlideOut, REWARD_FADE_IN_DURATION),
-			FiberAnimation.ScaleTransform(dot.gameObject.transform, chestScale1, chestScale0, Database.Curves.viewSlideOut, REWARD_FADE_IN_DURATION),
+			FiberAnimation.MoveTransform(dot.transform, chestPos0, chestPos1, Database.Curves.viewSlideOut, REWARD_FADE_IN_DURATION),
+			FiberAnimation.ScaleTransform(dot.transform, chestScale1, chestScale0, Database.Curves.viewSlideOut, REWARD_FADE_IN_DURATION),
 			FiberAnimation.Animate(REWARD_FADE_IN_DURATION, Database.Curves.viewSlideOut, progress => {
 				chestRewardDarkOverlay.Alpha = REWARD_OVERLAY_ALPHA * (1 - progress);
 			})
@@ -592,8 +592,8 @@ public class DailyQuestView : UIView
 		if (info.Ticket != TournamentRank.None) {
 			yield return FiberHelper.Wait(0.3f);
 			ManagerRepository.Get<TournamentManager>().AddTicketsToUser(info.Ticket, 1);
-			var boosterIconName = "Ticket" + info.Ticket;
-			yield return AnimateCoins(1, posBegin, posEnd, scaleBegin, scaleEnd, boosterIconName);
+			var ticketIconName = "Ticket" + info.Ticket;
+			yield return AnimateCoins(1, posBegin, posEnd, scaleBegin, scaleEnd, ticketIconName);
 
 			// The ticket-earned view is shown only while tournaments are still locked for the
 			// player.
@@ -666,8 +666,7 @@ public class DailyQuestView : UIView
 
 		yield return FiberHelper.Wait(0.5f);
 
-		var vs = UIViewManager.Instance.ShowView<DailyQuestInfoDaysView>();
-		yield return vs.WaitForClose();
+		yield return UIViewManager.Instance.ShowView<DailyQuestInfoDaysView>().WaitForClose();
 
 		var animateBeginIdx = dailyQuestManager.GetFurthestAvailableQuest();
 		// Uses the count from before SaveNumberOfUnavailableQuests. With 7 dots, furthest
@@ -740,15 +739,15 @@ public class DailyQuestView : UIView
 		}
 
 		for (int i = 0; i < numCoins; i++) {
-			CoinAnimation go = Instantiate(coinAnimationPrefab);
-			go.gameObject.SetLayerRecursively(gameObject.layer);
+			CoinAnimation coin = Instantiate(coinAnimationPrefab);
+			coin.gameObject.SetLayerRecursively(gameObject.layer);
 
 			if (!string.IsNullOrEmpty(useCustomSpriteFile)) {
-				UISprite sprite = go.GetComponentInChildren<UISprite>();
+				UISprite sprite = coin.GetComponentInChildren<UISprite>();
 				sprite.SpriteName = useCustomSpriteFile;
 				sprite.CorrectAspect(AspectCorrection.Fit);
 			}
-			go.StartAnimation(posBegin, posEnd, scaleBegin, scaleEnd);
+			coin.StartAnimation(posBegin, posEnd, scaleBegin, scaleEnd);
 			yield return FiberHelper.Wait(0.1f);
 		}
 
@@ -789,8 +788,7 @@ public class DailyQuestView : UIView
 		if (!ManagerRepository.Get<UserSettingsManager>().HasEnoughCoins(price)) {
 			currencyOverlay.PauseRefreshingCoins(true);
 			var coinsNeeded = price - ManagerRepository.Get<UserSettingsManager>().GetCoins();
-			var vs = UIViewManager.Instance.ShowView<ShopView>(coinsNeeded, analyticsData);
-			yield return vs.WaitForClose();
+			yield return UIViewManager.Instance.ShowView<ShopView>(coinsNeeded, analyticsData).WaitForClose();
 		}
 
 		// Checked again because the player may close the shop without buying.
@@ -800,7 +798,7 @@ public class DailyQuestView : UIView
 			UICamera.DisableInput();
 
 			var posBegin = currencyOverlay.icon.transform.position;
-			var posEnd = coinSpawnPos.gameObject.transform.position;
+			var posEnd = coinSpawnPos.position;
 			var scaleBegin = new Vector3(1.0f, 1.0f, 1.0f);
 			var scaleEnd = new Vector3(0.5f, 0.5f, 1.0f);
 

@@ -158,8 +158,7 @@ public class TournamentView : UIView
 				if (!this.HasTournamentCompletedViewBeenShown)
 				{
 					this.HasTournamentCompletedViewBeenShown = true;
-					UIViewManager.UIViewStateGeneric<TournamentCompletedView> completedViewState = UIViewManager.Instance.ShowView<TournamentCompletedView>(new object[0]);
-					yield return completedViewState.WaitForClose();
+					yield return UIViewManager.Instance.ShowView<TournamentCompletedView>(new object[0]).WaitForClose();
 				}
 			}
 			else
@@ -447,9 +446,9 @@ public class TournamentView : UIView
 
 	private void UpdateLevelIcons()
 	{
-		foreach (TournamentDot current in this.levelDots)
+		foreach (TournamentDot dot in this.levelDots)
 		{
-			current.UpdateUI();
+			dot.UpdateUI();
 		}
 	}
 
