@@ -25,6 +25,14 @@ public class BeamSpammer : MonoBehaviour
             m_Particles = new ParticleSystem.Particle[m_System.main.maxParticles];
     }
 
+    /// <summary>
+    /// A beam starts from a particle within x -100..200 and y -300..400 with at least 4 s of life left.
+    /// </summary>
+    private static bool FitsBeam(Vector3 position, float lifetime)
+    {
+        return position.x >= -100f && position.x <= 200f && position.y >= -300f && position.y <= 400f && lifetime >= 4f;
+    }
+
     private void Start()
     {
         StartCoroutine(ShowBeam());
@@ -41,7 +49,7 @@ public class BeamSpammer : MonoBehaviour
             int i = 0;
             // Picks random live particles until one lies within x -100..200 and y -300..400 and
             // has at least 4 s of life left, with at most 10 tries.
-            while (particlePosition.x < -100f || particlePosition.x > 200f || particlePosition.y < -300 || particlePosition.y > 400f || particleLifetime < 4f)
+            while (!FitsBeam(particlePosition, particleLifetime))
             {
                 // The upper bound of Range is exclusive, so the index stays below the live
                 // particle count.
@@ -56,7 +64,7 @@ public class BeamSpammer : MonoBehaviour
             }
 
             // When no try found a fitting particle, no beam is spawned this round.
-            if (particlePosition.x < -100f || particlePosition.x > 200f || particlePosition.y < -300 || particlePosition.y > 400f || particleLifetime < 4f)
+            if (!FitsBeam(particlePosition, particleLifetime))
                 continue;
 
             GameObject beamInstance = Instantiate(beam);
